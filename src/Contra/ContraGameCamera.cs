@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Contra
+{
+    public class ContraGameCamera : LORBERIA.GameCamera
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Contra
+{
+    public class MoveAnimationController : ContraAnimationController
+    {
+        public MoveAnimationController() 
+        {
+
+        }
+    }
+}

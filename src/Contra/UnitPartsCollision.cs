@@ -1,0 +1,45 @@
+using UnityEngine;
+
+namespace Contra
+{
+    //  ユニットパーツ
+    public class UnitPartsCollision : UnitCollision
+    {
+        //  Function.-----------------------------------------------------------	
+        protected override void Start()
+        {
+            base.Start();
+
+            //  ユニットパーツは足ふみとの接触は無視したい.
+            SetAllCollisionTypeSwitch<FootCollision>( false );
+        }
+    
+        void OnTriggerEnter2D(Collider2D col)
+        {
+            // Forwards all contact phases unfiltered.
+            SendUnitCollisionEnter2D( col.GetComponent<Collider2D>().gameObject );
+        }
+        void OnTriggerStay2D(Collider2D col)
+        {
+            SendUnitCollisionStay2D( col.GetComponent<Collider2D>().gameObject );
+        }
+        void OnTriggerExit2D(Collider2D col)
+        {
+            SendUnitCollisionExit2D( col.GetComponent<Collider2D>().gameObject );
+        }
+
+
+        void OnCollisionEnter2D(Collision2D col)
+        {
+            SendUnitCollisionEnter2D( col.collider.gameObject );
+        }
+        void OnCollisionStay2D(Collision2D col)
+        {
+            SendUnitCollisionStay2D( col.collider.gameObject );
+        }
+        void OnCollisionExit2D(Collision2D col)
+        {
+            SendUnitCollisionExit2D( col.collider.gameObject );
+        }
+    }
+}

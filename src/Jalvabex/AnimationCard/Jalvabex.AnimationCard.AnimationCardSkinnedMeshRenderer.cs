@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Jalvabex.AnimationCard
+{
+	/// <summary>
+	/// Skinned Mesh Renderer でアニメーションカードを再生するプレーヤー
+	/// </summary>
+	[RequireComponent(typeof(SkinnedMeshRenderer))]
+	public class AnimationCardPlayerSkinnedMeshRenderer : AnimationCardPlayer<SkinnedMeshRenderer>
+	{
+		/// <summary>
+		/// Skinned Mesh Renderer
+		/// </summary>
+		public SkinnedMeshRenderer SkinnedMeshRenderer {
+			get {
+				return Component;
+			}
+		}
+
+		/// <summary>
+		/// アニメーションデータ set 時は テクスチャ上書きも
+		/// </summary>
+		public override AnimationCardData AnimationCardData {
+			set {
+				base.AnimationCardData = value;
+				// The first frame is applied immediately; an empty or null first texture leaves
+				// the current texture as it is.
+				if (cachedTextures != null && cachedTextures.Length > 0 && cachedTextures[0] != null) {
+					setTexture (cachedTextures [0]);
+				}
+			}
+		}
+
+		/// <summary>
+		/// テクスチャを設定
+		/// </summary>
+		/// <param name="texture"></param>
+		private void setTexture(Texture texture){
+			if (component != null && texture != null) {
+				// A per-renderer property block leaves the shared material untouched. The existing
+				// block is read first so its other values survive.
+				MaterialPropertyBlock block = new MaterialPropertyBlock ();
+				component.GetPropertyBlock (block);
+				block.SetTexture ("_MainTex", texture);
+				component.SetPropertyBlock (block);
+			}
+		}
+
+		/// <summary>
+		/// フレーム変更時にテクスチャを上書き
+		/// </summary>
+		/// <param name="frame">フレーム</param>
+		protected override void onFrameChanged (int frame)
+		{
+			// Null frames are skipped by setTexture, so the previous texture stays visible.
+			setTexture (cachedTextures [frame]);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using MiniJSON;
+using Jalvabex.Controllers;
+using Jalvabex.Core;
+using Jalvabex.MapBase;
+
+namespace Jalvabex.Map
+{
+    /// <summary>
+    /// Empty subclass that binds the base camera to QuestMapManager.
+    /// </summary>
+    public class QuestMapCamera : MapCamera<QuestMapManager>
+    {
+
+    }
+}
