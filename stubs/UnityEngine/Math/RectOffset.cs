@@ -1,0 +1,28 @@
+// Engine stand-in: UnityEngine.RectOffset, the left/right/top/bottom padding of a layout.
+namespace UnityEngine
+{
+	public class RectOffset
+	{
+		public RectOffset()
+		{
+		}
+
+		public RectOffset(int left, int right, int top, int bottom)
+		{
+			this.left = left;
+			this.right = right;
+			this.top = top;
+			this.bottom = bottom;
+		}
+
+		public int left { get; set; }
+		public int right { get; set; }
+		public int top { get; set; }
+		public int bottom { get; set; }
+
+		public override string ToString()
+		{
+			return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", left, right, top, bottom);
+		}
+	}
+}
