@@ -1,0 +1,159 @@
+// Part of the engine stand-in: Animator and AnimatorStateInfo; parameters are kept, a played state is finished at once.
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal int m_FullPath;
+        internal int m_Name;
+        internal int m_Tag;
+        internal float m_NormalizedTime;
+        internal float m_Length;
+        internal bool m_Loop;
+
+        public int fullPathHash { get { return m_FullPath; } }
+        public int nameHash { get { return m_FullPath; } }
+        public int shortNameHash { get { return m_Name; } }
+        public int tagHash { get { return m_Tag; } }
+        public float normalizedTime { get { return m_NormalizedTime; } }
+        public float length { get { return m_Length; } }
+        public bool loop { get { return m_Loop; } }
+
+        public bool IsName(string name)
+        {
+            if (m_FullPath == 0 && m_Name == 0) return false;
+            int hash = Animator.StringToHash(name);
+            return hash == m_FullPath || hash == m_Name;
+        }
+
+        public bool IsTag(string tag)
+        {
+            return Animator.StringToHash(tag) == m_Tag;
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        // A state counts as finished as soon as it is played; code tests "normalizedTime > 1".
+        internal const float FinishedTime = 1.0001f;
+
+        private struct LayerState
+        {
+            public int fullPath;
+            public int shortName;
+        }
+
+        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        private readonly Dictionary<int, LayerState> states = new Dictionary<int, LayerState>();
+        private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        private int highestLayer;
+
+        public Animator()
+        {
+            speed = 1f;
+        }
+
+        public float speed { get; set; }
+
+        public int layerCount { get { return highestLayer + 1; } }
+
+        public static int StringToHash(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return 0;
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in Encoding.UTF8.GetBytes(name))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            return unchecked((int)~crc);
+        }
+
+        public void Play(string stateName)
+        {
+            Play(stateName, -1, float.NegativeInfinity);
+        }
+
+        public void Play(string stateName, int layer)
+        {
+            Play(stateName, layer, float.NegativeInfinity);
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            if (layer < 0) layer = 0;
+            if (stateName == null) return; // null keeps the current state
+            string fullPath = stateName;
+            string shortName = stateName;
+            int dot = stateName.LastIndexOf('.');
+            if (dot >= 0)
+                shortName = stateName.Substring(dot + 1);
+            else
+                fullPath = LayerName(layer) + "." + stateName;
+            states[layer] = new LayerState { fullPath = StringToHash(fullPath), shortName = StringToHash(shortName) };
+            if (layer > highestLayer) highestLayer = layer;
+        }
+
+        public void CrossFade(string stateName, float transitionDuration)
+        {
+            Play(stateName, -1, float.NegativeInfinity);
+        }
+
+        public void Rebind()
+        {
+            states.Clear();
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            LayerState state;
+            states.TryGetValue(layerIndex < 0 ? 0 : layerIndex, out state);
+            return new AnimatorStateInfo
+            {
+                m_FullPath = state.fullPath,
+                m_Name = state.shortName,
+                m_NormalizedTime = FinishedTime,
+            };
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            // No transition is ever in progress.
+            return new AnimatorStateInfo();
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            layerWeights[layerIndex] = weight;
+            if (layerIndex > highestLayer) highestLayer = layerIndex;
+        }
+
+        public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { bools[id] = value; }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { bool v; bools.TryGetValue(id, out v); return v; }
+
+        public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { floats[id] = value; }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { float v; floats.TryGetValue(id, out v); return v; }
+
+        public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { ints[id] = value; }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { int v; ints.TryGetValue(id, out v); return v; }
+
+        public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
+        public void SetTrigger(int id) { bools[id] = true; }
+
+        private static string LayerName(int layer)
+        {
+            return layer == 0 ? "Base Layer" : "Layer " + layer;
+        }
+    }
+}
