@@ -1,4 +1,5 @@
 // Part of the engine stand-in: legacy Animation, AnimationState and AnimationClip; values are kept, nothing plays.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,7 +25,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        private readonly Dictionary<string, AnimationState> animationStates = new Dictionary<string, AnimationState>();
+        [NonSerialized] private readonly Dictionary<string, AnimationState> animationStates = new Dictionary<string, AnimationState>();
         private AnimationClip defaultClip;
 
         public Animation()

@@ -1,4 +1,5 @@
 // Part of the engine stand-in: Animator and AnimatorStateInfo; parameters are kept, a played state is finished at once.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -45,11 +46,12 @@ namespace UnityEngine
             public int shortName;
         }
 
-        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
-        private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, LayerState> states = new Dictionary<int, LayerState>();
-        private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        // Runtime state: an Instantiate copy starts with its own, as in Unity.
+        [NonSerialized] private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        [NonSerialized] private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        [NonSerialized] private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        [NonSerialized] private readonly Dictionary<int, LayerState> states = new Dictionary<int, LayerState>();
+        [NonSerialized] private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         private int highestLayer;
 
         public Animator()
