@@ -125,7 +125,7 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                asset = MakeTextAsset(File.ReadAllBytes(file));
+                asset = new TextAsset(File.ReadAllBytes(file));
             }
             else if (made == typeof(Texture2D))
             {
@@ -144,19 +144,13 @@ namespace UnityEngine
             {
                 asset = StandIn.Host.MakePlaceholder(shortName).GetComponent(made);
             }
-            else if (typeof(ScriptableObject).IsAssignableFrom(made))
-            {
-                asset = ScriptableObject.CreateInstance(made);
-            }
-            else if (typeof(AssetBundle).IsAssignableFrom(made) || made.GetConstructor(
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
-                null, Type.EmptyTypes, null) == null)
+            else if (typeof(AssetBundle).IsAssignableFrom(made))
             {
                 return null;
             }
             else
             {
-                asset = (Object)Activator.CreateInstance(made, true);
+                return StandIn.SerializedData.BlankAsset(made, shortName);
             }
             if (asset != null && !(asset is Component))
             {
@@ -212,11 +206,6 @@ namespace UnityEngine
         {
             string extension = Path.GetExtension(path);
             return extension.Length > 0 ? path.Substring(0, path.Length - extension.Length) : path;
-        }
-
-        static TextAsset MakeTextAsset(byte[] bytes)
-        {
-            return new TextAsset(bytes);
         }
     }
 }
