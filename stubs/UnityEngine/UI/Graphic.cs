@@ -16,6 +16,7 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private bool m_RaycastTarget = true;
 
+		[System.NonSerialized]
 		private CanvasRenderer m_CanvasRenderer;
 
 		public virtual Color color

@@ -56,9 +56,10 @@ namespace UnityEngine.UI
 		{
 		}
 
-		// Not serialized here: when the prefab's reference is missing, the children Unity creates for a new
-		// InputField ("Text" and "Placeholder") are used.
+		[SerializeField]
 		private Text m_TextComponent;
+
+		[SerializeField]
 		private Graphic m_Placeholder;
 
 		[SerializeField]
@@ -91,6 +92,7 @@ namespace UnityEngine.UI
 		[SerializeField]
 		protected string m_Text = string.Empty;
 
+		[NonSerialized]
 		private bool m_HasFocus;
 
 		public string text
@@ -118,13 +120,15 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// On a placeholder, the label and placeholder a prefab would have wired are the children Unity makes for a new
+		// InputField: "Text" and "Placeholder".
 		public Text textComponent
 		{
 			get
 			{
 				if (m_TextComponent == null)
 				{
-					m_TextComponent = FindChildComponent<Text>("Text");
+					m_TextComponent = PlaceholderParts.Child<Text>(this, "Text");
 				}
 				return m_TextComponent;
 			}
@@ -137,7 +141,13 @@ namespace UnityEngine.UI
 			{
 				if (m_Placeholder == null)
 				{
-					m_Placeholder = FindChildComponent<Graphic>("Placeholder");
+					// Unity's default placeholder is a Text; a graphic already on the child is kept.
+					Transform child = PlaceholderParts.Find(this, "Placeholder");
+					if (child != null)
+					{
+						Graphic[] graphics = child.GetComponents<Graphic>();
+						m_Placeholder = graphics.Length > 0 ? graphics[0] : child.GetComponent<Text>();
+					}
 				}
 				return m_Placeholder;
 			}
@@ -213,12 +223,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_OnValueChanged; }
 			set { m_OnValueChanged = value; }
-		}
-
-		private T FindChildComponent<T>(string childName) where T : Component
-		{
-			Transform child = transform.Find(childName);
-			return child != null ? child.GetComponent<T>() : null;
 		}
 
 		/// <summary>The label shows the text (asterisks for a password); the placeholder shows only while it is empty.</summary>

@@ -13,6 +13,7 @@ namespace UnityEngine.UI
 	[ExecuteInEditMode]
 	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
 	{
+		[System.NonSerialized]
 		private Graphic m_Graphic;
 
 		protected Graphic graphic

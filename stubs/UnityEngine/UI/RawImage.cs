@@ -28,7 +28,7 @@ namespace UnityEngine.UI
 			get { return m_UVRect; }
 			set
 			{
-				if (m_UVRect == value)
+				if (m_UVRect.Equals(value))
 				{
 					return;
 				}

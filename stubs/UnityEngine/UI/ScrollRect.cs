@@ -72,11 +72,67 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
+		[NonSerialized]
 		private Vector2 m_Velocity;
+
 		private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+
+		[NonSerialized]
 		private bool m_Dragging;
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		// On a placeholder, parts the prefab would have wired are the children at Unity's default paths.
+		public RectTransform content
+		{
+			get
+			{
+				if (m_Content == null)
+				{
+					m_Content = PlaceholderParts.Child<RectTransform>(this, "Viewport/Content");
+				}
+				return m_Content;
+			}
+			set { m_Content = value; }
+		}
+
+		public RectTransform viewport
+		{
+			get
+			{
+				if (m_Viewport == null)
+				{
+					m_Viewport = PlaceholderParts.Child<RectTransform>(this, "Viewport");
+				}
+				return m_Viewport;
+			}
+			set { m_Viewport = value; }
+		}
+
+		public Scrollbar horizontalScrollbar
+		{
+			get
+			{
+				if (m_HorizontalScrollbar == null)
+				{
+					m_HorizontalScrollbar = PlaceholderParts.Child<Scrollbar>(this, "Scrollbar Horizontal");
+				}
+				return m_HorizontalScrollbar;
+			}
+			set { m_HorizontalScrollbar = value; }
+		}
+
+		public Scrollbar verticalScrollbar
+		{
+			get
+			{
+				if (m_VerticalScrollbar == null)
+				{
+					m_VerticalScrollbar = PlaceholderParts.Child<Scrollbar>(this, "Scrollbar Vertical");
+				}
+				return m_VerticalScrollbar;
+			}
+			set { m_VerticalScrollbar = value; }
+		}
+
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
@@ -84,9 +140,6 @@ namespace UnityEngine.UI
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
 		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
 		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
-		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
 		public ScrollbarVisibility horizontalScrollbarVisibility { get { return m_HorizontalScrollbarVisibility; } set { m_HorizontalScrollbarVisibility = value; } }
 		public ScrollbarVisibility verticalScrollbarVisibility { get { return m_VerticalScrollbarVisibility; } set { m_VerticalScrollbarVisibility = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

@@ -78,8 +78,9 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private bool m_Interactable = true;
 
-		// Not serialized here: when the prefab's reference is missing, the graphic on this object is used, which is
-		// what Unity's editor sets when the component is added.
+		// When no graphic was given, the graphic on this object is used: Unity's editor sets that one when the
+		// component is added.
+		[SerializeField]
 		private Graphic m_TargetGraphic;
 
 		public Transition transition
@@ -125,8 +126,13 @@ namespace UnityEngine.UI
 			set { targetGraphic = value; }
 		}
 
+		[field: NonSerialized]
 		protected bool isPointerInside { get; set; }
+
+		[field: NonSerialized]
 		protected bool isPointerDown { get; set; }
+
+		[field: NonSerialized]
 		protected bool hasSelection { get; set; }
 
 		/// <summary>Interactable, and no CanvasGroup above it (up to one that ignores its parents) forbids it.</summary>

@@ -7,11 +7,39 @@ namespace UnityEngine.UI
 	{
 		private static readonly Regex s_RichTextTag = new Regex("</?(b|i|color|size|material|quad)(=[^>]*)?>", RegexOptions.IgnoreCase);
 
-		[SerializeField]
-		private FontData m_FontData = FontData.defaultFontData;
+		// The font settings are kept in the Text's own fields (Unity keeps them in a FontData), so that a copy made by
+		// Instantiate has settings of its own. They start as FontData.defaultFontData.
+		private Font m_Font;
+		private int m_FontSize;
+		private FontStyle m_FontStyle;
+		private float m_LineSpacing;
+		private bool m_RichText;
+		private TextAnchor m_Alignment;
+		private bool m_AlignByGeometry;
+		private bool m_BestFit;
+		private int m_MinSize;
+		private int m_MaxSize;
+		private HorizontalWrapMode m_HorizontalOverflow;
+		private VerticalWrapMode m_VerticalOverflow;
 
 		[SerializeField]
 		protected string m_Text = string.Empty;
+
+		public Text()
+		{
+			FontData defaults = FontData.defaultFontData;
+			m_FontSize = defaults.fontSize;
+			m_FontStyle = defaults.fontStyle;
+			m_LineSpacing = defaults.lineSpacing;
+			m_RichText = defaults.richText;
+			m_Alignment = defaults.alignment;
+			m_AlignByGeometry = defaults.alignByGeometry;
+			m_BestFit = defaults.bestFit;
+			m_MinSize = defaults.minSize;
+			m_MaxSize = defaults.maxSize;
+			m_HorizontalOverflow = defaults.horizontalOverflow;
+			m_VerticalOverflow = defaults.verticalOverflow;
+		}
 
 		public virtual string text
 		{
@@ -38,74 +66,74 @@ namespace UnityEngine.UI
 
 		public Font font
 		{
-			get { return m_FontData.font; }
-			set { m_FontData.font = value; SetAllDirty(); }
+			get { return m_Font; }
+			set { m_Font = value; SetAllDirty(); }
 		}
 
 		public int fontSize
 		{
-			get { return m_FontData.fontSize; }
-			set { m_FontData.fontSize = value; SetAllDirty(); }
+			get { return m_FontSize; }
+			set { m_FontSize = value; SetAllDirty(); }
 		}
 
 		public FontStyle fontStyle
 		{
-			get { return m_FontData.fontStyle; }
-			set { m_FontData.fontStyle = value; SetAllDirty(); }
+			get { return m_FontStyle; }
+			set { m_FontStyle = value; SetAllDirty(); }
 		}
 
 		public float lineSpacing
 		{
-			get { return m_FontData.lineSpacing; }
-			set { m_FontData.lineSpacing = value; SetAllDirty(); }
+			get { return m_LineSpacing; }
+			set { m_LineSpacing = value; SetAllDirty(); }
 		}
 
 		public bool supportRichText
 		{
-			get { return m_FontData.richText; }
-			set { m_FontData.richText = value; SetAllDirty(); }
+			get { return m_RichText; }
+			set { m_RichText = value; SetAllDirty(); }
 		}
 
 		public TextAnchor alignment
 		{
-			get { return m_FontData.alignment; }
-			set { m_FontData.alignment = value; SetAllDirty(); }
+			get { return m_Alignment; }
+			set { m_Alignment = value; SetAllDirty(); }
 		}
 
 		public bool alignByGeometry
 		{
-			get { return m_FontData.alignByGeometry; }
-			set { m_FontData.alignByGeometry = value; SetAllDirty(); }
+			get { return m_AlignByGeometry; }
+			set { m_AlignByGeometry = value; SetAllDirty(); }
 		}
 
 		public bool resizeTextForBestFit
 		{
-			get { return m_FontData.bestFit; }
-			set { m_FontData.bestFit = value; SetAllDirty(); }
+			get { return m_BestFit; }
+			set { m_BestFit = value; SetAllDirty(); }
 		}
 
 		public int resizeTextMinSize
 		{
-			get { return m_FontData.minSize; }
-			set { m_FontData.minSize = value; SetAllDirty(); }
+			get { return m_MinSize; }
+			set { m_MinSize = value; SetAllDirty(); }
 		}
 
 		public int resizeTextMaxSize
 		{
-			get { return m_FontData.maxSize; }
-			set { m_FontData.maxSize = value; SetAllDirty(); }
+			get { return m_MaxSize; }
+			set { m_MaxSize = value; SetAllDirty(); }
 		}
 
 		public HorizontalWrapMode horizontalOverflow
 		{
-			get { return m_FontData.horizontalOverflow; }
-			set { m_FontData.horizontalOverflow = value; SetAllDirty(); }
+			get { return m_HorizontalOverflow; }
+			set { m_HorizontalOverflow = value; SetAllDirty(); }
 		}
 
 		public VerticalWrapMode verticalOverflow
 		{
-			get { return m_FontData.verticalOverflow; }
-			set { m_FontData.verticalOverflow = value; SetAllDirty(); }
+			get { return m_VerticalOverflow; }
+			set { m_VerticalOverflow = value; SetAllDirty(); }
 		}
 
 		public virtual void CalculateLayoutInputHorizontal()

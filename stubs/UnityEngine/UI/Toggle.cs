@@ -23,7 +23,7 @@ namespace UnityEngine.UI
 
 		public Graphic graphic;
 
-		// Not serialized here, so a blank prefab stand-in does not put every toggle into a group of its own.
+		[SerializeField]
 		private ToggleGroup m_Group;
 
 		public ToggleEvent onValueChanged = new ToggleEvent();

@@ -11,6 +11,7 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private bool m_AllowSwitchOff;
 
+		[System.NonSerialized]
 		private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
 		public bool allowSwitchOff

@@ -39,22 +39,13 @@ namespace UnityEngine.UI
 			m_Vertices[i] = vertex;
 		}
 
-		public void AddVert(Vector3 position, Color32 color, Vector2 uv0, Vector2 uv1, Vector3 normal, Vector4 tangent)
-		{
-			m_Vertices.Add(new UIVertex
-			{
-				position = position,
-				color = color,
-				uv0 = uv0,
-				uv1 = uv1,
-				normal = normal,
-				tangent = tangent
-			});
-		}
-
 		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
 		{
-			AddVert(position, color, uv0, Vector2.zero, UIVertex.simpleVert.normal, UIVertex.simpleVert.tangent);
+			UIVertex v = UIVertex.simpleVert;
+			v.position = position;
+			v.color = color;
+			v.uv0 = uv0;
+			m_Vertices.Add(v);
 		}
 
 		public void AddVert(UIVertex v)

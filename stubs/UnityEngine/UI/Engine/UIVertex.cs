@@ -1,11 +1,10 @@
-// Engine stand-in: UnityEngine.UIVertex, one vertex of a UI mesh.
+// Engine stand-in: UnityEngine.UIVertex, one vertex of a UI mesh (no tangent: nothing in the tree uses one).
 namespace UnityEngine
 {
 	public struct UIVertex
 	{
 		public Vector3 position;
 		public Vector3 normal;
-		public Vector4 tangent;
 		public Color32 color;
 		public Vector2 uv0;
 		public Vector2 uv1;
@@ -16,7 +15,6 @@ namespace UnityEngine
 		{
 			position = Vector3.zero,
 			normal = Vector3.back,
-			tangent = new Vector4(1f, 0f, 0f, -1f),
 			color = new Color32(255, 255, 255, 255),
 			uv0 = Vector2.zero,
 			uv1 = Vector2.zero,

@@ -1,4 +1,5 @@
 // Engine stand-in: UnityEngine.EventSystems.EventSystem (current, selection, drag threshold). No input is read.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,8 +11,13 @@ namespace UnityEngine.EventSystems
 		private GameObject m_FirstSelected;
 		private bool m_sendNavigationEvents = true;
 		private int m_DragThreshold = 10;
+		[NonSerialized]
 		private GameObject m_CurrentSelected;
+
+		[NonSerialized]
 		private bool m_SelectionGuard;
+
+		[NonSerialized]
 		private BaseEventData m_DummyData;
 
 		/// <summary>The first enabled event system; null when there is none.</summary>
