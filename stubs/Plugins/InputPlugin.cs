@@ -1,0 +1,14 @@
+// Stand-in for the native text-input plugin (InputPlugin): no keyboard appears, so nothing is submitted or cancelled.
+using System;
+using UnityEngine;
+
+public class InputPlugin : MonoBehaviour
+{
+	public event Action<string> OnSubmit;
+	public event Action<string> OnCancelled;
+
+	/// <summary>Opens the native input over the screen with the given text.</summary>
+	public void Create(string text, int keyboardType, bool multiLine, bool secure, bool hideInput, string placeholder)
+	{
+	}
+}
