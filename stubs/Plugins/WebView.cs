@@ -139,15 +139,10 @@ public class WebView : MonoBehaviour
 			return;
 		}
 		using (HttpResponseMessage message = done.Result) {
-			// A redirect to a scheme the browser cannot open (dciapp://) is a message to the app.
-			Uri location = message.Headers.Location;
-			if ((int)message.StatusCode / 100 == 3 && location != null && location.IsAbsoluteUri
-				&& location.Scheme != Uri.UriSchemeHttp && location.Scheme != Uri.UriSchemeHttps) {
-				SendMessageFromPage(location.OriginalString);
-			} else if (message.RequestMessage != null && message.RequestMessage.RequestUri != null
-				&& message.RequestMessage.RequestUri != new Uri(CurrentUrl)) {
-				// Followed redirects change the URL shown.
-				CurrentUrl = message.RequestMessage.RequestUri.ToString();
+			// Followed redirects change the URL shown.
+			Uri shown = message.RequestMessage != null ? message.RequestMessage.RequestUri : null;
+			if (shown != null && shown != new Uri(CurrentUrl)) {
+				CurrentUrl = shown.ToString();
 				if (OnUrlChanged != null) {
 					OnUrlChanged(CurrentUrl);
 				}
