@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The person's side of the screen: commands read from standard input, and what the program shows printed
+	/// (scene loads, errors, loaded pages, server requests).
+	/// </summary>
+	public class Commands
+	{
+		readonly TextWriter output;
+
+		public Commands(TextWriter output) { this.output = output; }
+
+		public void Attach()
+		{
+			Host.SceneLoaded += name => output.WriteLine("[scene] " + name);
+			Scenes.Unknown += name => output.WriteLine("[scene] no builder for '" + name + "': empty scene");
+			Host.Logged += (type, message) =>
+			{
+				if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) output.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
+			};
+		}
+
+		public void Loop(TextReader input)
+		{
+			Host.RunUntil(() => false, 120);
+			output.WriteLine("ready: type 'help'");
+			string line;
+			while (!Host.QuitRequested && (line = input.ReadLine()) != null)
+			{
+				if (!Execute(line.Trim())) break;
+			}
+		}
+
+		public bool Execute(string line)
+		{
+			if (line.Length == 0 || line.StartsWith("#")) return true;
+			var parts = line.Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "help":
+					output.WriteLine("press PATH | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
+					break;
+				case "frames":
+					Host.RunFrames(int.TryParse(arg, out var n) ? n : 30);
+					break;
+				case "show":
+					Show();
+					break;
+				case "press":
+					Report(Press(arg));
+					Host.RunFrames(30);
+					break;
+				case "back":
+					Input.Press(KeyCode.Escape);
+					Host.RunFrames(30);
+					break;
+				case "quit":
+					return false;
+				default:
+					output.WriteLine("unknown command: " + parts[0]);
+					break;
+			}
+			return true;
+		}
+
+		void Report(string error) { if (error != null) output.WriteLine(error); }
+
+		public static GameObject FindActive(string path)
+		{
+			foreach (var go in Host.ActiveObjects())
+				if (Host.PathOf(go) == path || Host.PathOf(go).EndsWith("/" + path)) return go;
+			return null;
+		}
+
+		/// <summary>A click on the object at the path, as the event system delivers it.</summary>
+		public static string Press(string path)
+		{
+			var go = FindActive(path);
+			if (go == null) return "no active object at " + path;
+			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+			return null;
+		}
+
+		void Show()
+		{
+			foreach (var go in Host.ActiveObjects())
+			{
+				var line = new StringBuilder(Host.PathOf(go));
+				var text = go.GetComponents<Text>().FirstOrDefault();
+				if (text != null && !string.IsNullOrEmpty(text.text)) line.Append("  \"" + text.text.Replace("\n", "\\n") + "\"");
+				var button = go.GetComponents<Button>().FirstOrDefault();
+				if (button != null) line.Append(button.interactable ? "  [button]" : "  [button, disabled]");
+				output.WriteLine(line);
+			}
+		}
+	}
+}
