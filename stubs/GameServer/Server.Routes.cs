@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the route table, the answers in the client's shapes, and the login state.
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -10,6 +11,14 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
+	/// <summary>Marks a method of Server that answers a path under dir.</summary>
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	internal sealed class RouteAttribute : Attribute
+	{
+		public readonly string Path;
+		public RouteAttribute(string path) { Path = path; }
+	}
+
 	public partial class Server
 	{
 		private class User
@@ -55,6 +64,13 @@ namespace GameServer
 				{ "setting/update", settingUpdate },
 			};
 
+			// Each part's answers sit in their own file as methods marked [Route("path")].
+			foreach (var m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)) {
+				foreach (RouteAttribute a in m.GetCustomAttributes(typeof(RouteAttribute), false)) {
+					routes[a.Path] = (Func<Request, Reply>)m.CreateDelegate(typeof(Func<Request, Reply>), this);
+				}
+			}
+
 			init = readData("init.json");
 			news = readData("news.json");
 			playerUpdate = readData("player_update.json");
@@ -81,6 +97,13 @@ namespace GameServer
 				return notFound(request.RawPath);
 			}
 			Func<Request, Reply> handler;
+			// api/unity serves several screens: its route is named by act1 too (api/unity/home/home).
+			string act1;
+			if (request.Path == "api/unity" && request.Query.TryGetValue("act1", out act1) && routes.TryGetValue("api/unity" + act1, out handler)) {
+				lock (gate) {
+					return handler(request);
+				}
+			}
 			if (routes.TryGetValue(request.Path, out handler)) {
 				lock (gate) {
 					return handler(request);
