@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -10,11 +11,26 @@ namespace GameStart
 	/// The scene builder: for each scene name the program loads, the scene's root objects and the manager
 	/// component that the code says runs it. What a scene file would hold besides is blank placeholder content.
 	/// </summary>
-	public static class Scenes
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	sealed class SceneAttribute : Attribute
 	{
-		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
+		public readonly string Name;
+		public SceneAttribute(string name) { Name = name; }
+	}
+
+	public static partial class Scenes
+	{
+		// Each part's scenes sit in their own file (Scenes.<Part>.cs) as static methods marked [Scene("Name")].
+		static readonly Dictionary<string, Action> builders = Discover();
+
+		static Dictionary<string, Action> Discover()
 		{
-		};
+			var map = new Dictionary<string, Action>();
+			foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				foreach (SceneAttribute a in m.GetCustomAttributes(typeof(SceneAttribute), false))
+					map[a.Name] = (Action)m.CreateDelegate(typeof(Action));
+			return map;
+		}
 
 		public static event Action<string> Unknown;
 
@@ -25,7 +41,7 @@ namespace GameStart
 		}
 
 		/// <summary>A scene's canvas: the program moves its children under the Controller's content area.</summary>
-		static GameObject Canvas(string name = "Canvas")
+		internal static GameObject Canvas(string name = "Canvas")
 		{
 			var go = Host.MakeSceneObject(name);
 			go.AddComponent<Canvas>();
