@@ -1,6 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Jalvabex.Battle;
+using Jalvabex.Controllers;
+using Jalvabex.Core;
+using Jalvabex.Singleton;
 
 /// <summary>
 /// Builds the battle field: one BattleCard per unit in unitList, placed into deck[side, y, x] or
@@ -33,7 +37,7 @@ public class BattleCardGenerator : MonoBehaviour
 	public bool CreateDeckFlag { get { return createDeckFlag; } }
 	private bool changeView;
 
-	public void Initialize(IDictionary vdic, IDictionary bdic, IList cl, IList ul, IList dl,BattleWeaponEffectManager bwemgr,BattleEffectManager beMgr)
+	public void Initialize(IDictionary vdic, IDictionary bdic, IList cl, IList ul, IList dl,BattleWeaponEffectManager bwemgr,BattleEffectManager beMgr, IList addWeaponList, bool isChangeView)
 	{
 		// Initialize must run before CreateDeck. CreateDeck reads deckArray and changeView, which
 		// are set here.
@@ -189,7 +193,7 @@ public class BattleCardGenerator : MonoBehaviour
 						bc.ally_enemy_flag = false;
 				}
 
-				DebugEx.Log("Entry name " + bc.name + " id " + unitId);
+				Debug.Log("Entry name " + bc.name + " id " + unitId);
 				// Add throws if unitId is already a key. Each id from the loop is distinct.
 				entryDic.Add(unitId, bc);
 				StartCoroutine(LoadingEntry(bc));
@@ -254,6 +258,8 @@ public class BattleCardGenerator : MonoBehaviour
 		bc.Hp = BattleDefine.ToInt(carddic["max_hp"]);
 		bc.cardType = (BattleDefine.CARD_TYPE)BattleDefine.ToInt(carddic["type"]);
 		bc.weaponType = (BattleDefine.WEAPON_TYPE)BattleDefine.ToInt(carddic["weapon_type"]);
+		// The battle code tells sabers and blasters by the category; CreateSaber sets a saber's own.
+		bc.weaponCategory = (bc.weaponType >= BattleDefine.WEAPON_TYPE.BLASTER_BLUE && bc.weaponType <= BattleDefine.WEAPON_TYPE.SHIELD_BLASTER_RED) ? BattleDefine.WEAPON_CATEGORY.BLASTER : BattleDefine.WEAPON_CATEGORY.OTHER;
 		bc.motionType = (BattleDefine.MOTION_TYPE)BattleDefine.ToInt(carddic["motion_type"]);
 		bc.attribute = (BattleDefine.ATTRIBUTE)BattleDefine.ToInt(carddic["attribute"]);
 		bc.attackDistMin = BattleDefine.ToInt(carddic["attack_dist_min"]);
@@ -269,13 +275,13 @@ public class BattleCardGenerator : MonoBehaviour
 		bc.unitID = unitid;
 		bc.dispmode = (BattleDefine.ICON_DISP_MODE)BattleDefine.ToInt(unitdic["disp_mode"]);
 		bc.bullet = null;
-		bc.powerup_anim = null;
-		bc.powerup_flag = BattleCard.POWERUP_FLAG.NONE;
+		bc.powerUpAnim = null;
+		bc.powerUpParams = BattleCard.ContinuousEffectParams.None;
 		bc.vehicle_effect_anim = null;
 		bc.tarkin_death_star_count = - 1;
 		bc.stackCoroutine= null;
 		bc.shaderCoroutine = null;
-		bc.shader_changed = BattleCard.POWERUP_FLAG.NONE;
+		bc.shader_changed = BattleCard.ContinuousEffectParams.None;
 		bc.cardRootCoroutine = null;
 		bc.plus_status = new BattleCard.Status();
 		bc.minus_status = new BattleCard.Status();
@@ -286,7 +292,7 @@ public class BattleCardGenerator : MonoBehaviour
 
         // A huge creature uses a wide fixed scale. Its HP bar is halved on x and y so it does not
         // stretch along with the card.
-        if (bc.weaponType == BattleDefine.WEAPON_TYPE.WEAPON_TYPE_HUGE_CREATURE)
+        if (bc.weaponType == BattleDefine.WEAPON_TYPE.HUGE_CREATURE)
 		{
 			bc.obj.transform.localScale = new Vector3(6.21f, 2.1f, 1f);
 			Vector3 scale = bc.hp_bar.parent.localScale;
@@ -330,9 +336,9 @@ public class BattleCardGenerator : MonoBehaviour
 		if (loadCount <= 0)
 		{
 			//	カードのロード完了
-			LogFile.RemoveLog(LogFile.LOG_TYPE.MAIN, "BattleStanby");
-			LogFile.AddLog(LogFile.LOG_TYPE.MAIN, "BattleStart");
-			BaseSystem.FinishLoadingScene();
+			LogManager.RemoveLog(LogManager.LogType.PUSH, "BattleStanby");
+			LogManager.AddLog(LogManager.LogType.PUSH, "BattleStart");
+			Controller.FinishLoadingScene();
 		}
 	}
 
@@ -418,7 +424,7 @@ public class BattleCardGenerator : MonoBehaviour
 								}
 
 								//デススター
-								if (bc.weaponType == BattleDefine.WEAPON_TYPE.WEAPON_TYPE_HUGE_CREATURE)
+								if (bc.weaponType == BattleDefine.WEAPON_TYPE.HUGE_CREATURE)
 								{
 									// A huge creature ignores the cell position and always sits at
 									// a fixed spot.
@@ -518,41 +524,41 @@ public class BattleCardGenerator : MonoBehaviour
 		switch (weapontype)
 		{
 			//ベース
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_BLUE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_RED:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_GREEN:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER_RED:
+			case BattleDefine.WEAPON_TYPE.SABER_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER_PURPLE:
 				path = "Prefab/Battle/LightSaber1";
-				category = BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER;
+				category = BattleDefine.WEAPON_CATEGORY.SABER;
 				break;
 			//ダークサイド
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_RED:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_GREEN:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER2_RED:
+			case BattleDefine.WEAPON_TYPE.SABER2_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER2_PURPLE:
 				path = "Prefab/Battle/LightSaberDM";
-				category = BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABERDM;
+				category = BattleDefine.WEAPON_CATEGORY.SABER_DOUBLE_BLADE;
 				break;
 			//エンパイア
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUE2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_RED2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_GREEN2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_PURPLE2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUEGREEN:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUE2:
+			case BattleDefine.WEAPON_TYPE.SABER2_RED2:
+			case BattleDefine.WEAPON_TYPE.SABER2_GREEN2:
+			case BattleDefine.WEAPON_TYPE.SABER2_PURPLE2:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUEGREEN:
 				path = "Prefab/Battle/LightSaber2";
-				category = BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER2;
+				category = BattleDefine.WEAPON_CATEGORY.SABER_2;
 				break;
 			//レイ
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_BLUE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_RED:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_GREEN:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER4_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER4_RED:
+			case BattleDefine.WEAPON_TYPE.SABER4_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER4_PURPLE:
 				path = "Prefab/Battle/LightSaber4";
-				category = BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER4;
+				category = BattleDefine.WEAPON_CATEGORY.SABER_4;
 				break;
 			//エラー
 			default:
-				DebugEx.Log("SaberPrefabPath Missing!! " + weapontype);
+				Debug.Log("SaberPrefabPath Missing!! " + weapontype);
 				path = "Prefab/Battle/LightSaber1";
 				break;
 		}
@@ -570,7 +576,7 @@ public class BattleCardGenerator : MonoBehaviour
 		switch (category)
 		{
 			//基本
-			case BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER:
+			case BattleDefine.WEAPON_CATEGORY.SABER:
 				weapon_transform.FindChild("Body").renderer.material.mainTexture = (Texture)lightsaber_tex;
 				bc.effect_weapon_anim = weapon_transform.FindChild("Body").GetComponent<Animator>();
 				//trailを設定
@@ -593,7 +599,7 @@ public class BattleCardGenerator : MonoBehaviour
 				}
 				break;
 			//アナキン
-			case BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER2:
+			case BattleDefine.WEAPON_CATEGORY.SABER_2:
 				weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_05").renderer.material.mainTexture = (Texture)lightsaber_tex;
 				bc.weapon_trail_obj = new Xft.XWeaponTrail[2];
 				bc.weapon_trail_obj[0] = weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_05/X-WeaponTrail").GetComponent<Xft.XWeaponTrail>();
@@ -635,7 +641,7 @@ public class BattleCardGenerator : MonoBehaviour
 				weapon_transform.localScale = new Vector3(1.26f, 0.86f, 1.21f);
 				break;
 			//レイ
-			case BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABER4:
+			case BattleDefine.WEAPON_CATEGORY.SABER_4:
 				Texture third_tex=(Texture)Resources.Load(effect_path+"Green");
 				string third_path=effect_path+color_str[0]+"Effect";
 				Texture third_sub_tex=Resources.Load(third_path) as Texture;
@@ -680,7 +686,7 @@ public class BattleCardGenerator : MonoBehaviour
 				bc.weapon_obj.transform.localPosition = new Vector3(0f,-0.15f, -0.1f);
 				break;
 			//ダークサイド
-			case BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_SABERDM:
+			case BattleDefine.WEAPON_CATEGORY.SABER_DOUBLE_BLADE:
 				weapon_transform.FindChild("Body/M_lightsaver_2").renderer.material.mainTexture = (Texture)lightsaber_tex;
 				weapon_transform.FindChild("Body/pasted__pasted__M_lightsaver_2").renderer.material.mainTexture = (Texture)lightsaber_tex;
 				bc.weapon_trail_obj = new Xft.XWeaponTrail[2];
@@ -697,7 +703,7 @@ public class BattleCardGenerator : MonoBehaviour
 				bc.weapon_obj.transform.localPosition = Vector3.zero;
 				break;
 			default:
-				DebugEx.Log("Missing Weapon Category!!");
+				Debug.Log("Missing Weapon Category!!");
 				break;
 		}
 		bc.effect_weapon_anim.speed = BattleDefine.LIGHTSABER_SPEED;
@@ -716,47 +722,47 @@ public class BattleCardGenerator : MonoBehaviour
 		switch (bc.weaponType)
 		{
 			//ベース青
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_BLUE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUE2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUE2:
+			case BattleDefine.WEAPON_TYPE.SABER4_BLUE:
 				color_str[0] = "Blue";
 				trail_color[0] = Color.blue;
 				break;
 			//アナキン青
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUE:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUE:
 				color_str[0] = "Blue";
 				color_str[1] = "Green";
 				trail_color[0] = Color.blue;
 				trail_color[1] = Color.green;
 				break;
 			//アナキン青緑
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUEGREEN:
+			case BattleDefine.WEAPON_TYPE.SABER2_BLUEGREEN:
 				color_str[0] = "Green";
 				color_str[1] = "Blue";
 				trail_color[0] = Color.green;
 				trail_color[1] = Color.blue;
 				break;
 			//レッド
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_RED:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_RED:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_RED2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_RED:
+			case BattleDefine.WEAPON_TYPE.SABER_RED:
+			case BattleDefine.WEAPON_TYPE.SABER2_RED:
+			case BattleDefine.WEAPON_TYPE.SABER2_RED2:
+			case BattleDefine.WEAPON_TYPE.SABER4_RED:
 				color_str[0] = "Red";
 				trail_color[0] = Color.red;
 				break;
 			//グリーン
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_GREEN:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_GREEN:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_GREEN2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER2_GREEN:
+			case BattleDefine.WEAPON_TYPE.SABER2_GREEN2:
+			case BattleDefine.WEAPON_TYPE.SABER4_GREEN:
 				color_str[0] = "Green";
 				trail_color[0] = Color.green;
 				break;
 			//パープル
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER_PURPLE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_PURPLE:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_PURPLE2:
-			case BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER2_PURPLE:
+			case BattleDefine.WEAPON_TYPE.SABER2_PURPLE2:
+			case BattleDefine.WEAPON_TYPE.SABER4_PURPLE:
 				color_str[0] = "Purple";
 				trail_color[0] = Color.blue;
 				break;
@@ -775,7 +781,7 @@ public class BattleCardGenerator : MonoBehaviour
 	private void CreateSaber(BattleCard bc)
 	{
 		Destroy(bc.weapon_obj);
-		BattleDefine.WEAPON_CATEGORY category = BattleDefine.WEAPON_CATEGORY.WEAPON_CATEGORY_AREA; 
+		BattleDefine.WEAPON_CATEGORY category = BattleDefine.WEAPON_CATEGORY.AREA; 
 		bc.weapon_obj = Instantiate(Resources.Load(GetSaberPath(bc.weaponType, ref category))) as GameObject;
 		bc.weapon_obj.transform.SetParent(bc.obj_card.transform);
 		if (bc.ally_enemy_flag)
@@ -788,6 +794,7 @@ public class BattleCardGenerator : MonoBehaviour
 			bc.weapon_obj.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 			bc.weapon_obj.tag = "Enemy"; ;
 		}
+		bc.weaponCategory = category;
 		SetSaberParams(bc, category);
 	}
 
@@ -798,12 +805,12 @@ public class BattleCardGenerator : MonoBehaviour
 
 		// This range check depends on enum order: every type up to SABER4_PURPLE is a saber.
 		// SABER2_BLUEGREEN lies outside that range and is listed separately.
-		if (bc.weaponType <= BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER4_PURPLE || bc.weaponType == BattleDefine.WEAPON_TYPE.WEAPON_TYPE_SABER2_BLUEGREEN)
+		if (bc.weaponType <= BattleDefine.WEAPON_TYPE.SABER4_PURPLE || bc.weaponType == BattleDefine.WEAPON_TYPE.SABER2_BLUEGREEN)
 		{
 			CreateSaber(bc);
 		}
 
-		if (bc.weaponType == BattleDefine.WEAPON_TYPE.WEAPON_TYPE_MAGNAGUARD)
+		if (bc.weaponType == BattleDefine.WEAPON_TYPE.MAGNAGUARD)
 		{
 			Destroy(bc.weapon_obj);
 			bc.weapon_obj = Instantiate(Resources.Load(BattleDefine.MAGNA_GUARD_WEAPON_PATH)) as GameObject;
@@ -816,7 +823,7 @@ public class BattleCardGenerator : MonoBehaviour
     /// The array sizes must match the number of SetIconDetail calls. The combined mode fills index
     /// 0 (EPC) and index 1 (Pilot).
     /// </summary>
-    private void SetIcon(BattleCard bc)
+    public void SetIcon(BattleCard bc)
 	{
 		switch (bc.dispmode)
 		{
@@ -899,7 +906,7 @@ public class BattleCardGenerator : MonoBehaviour
 				icon_transform.name += "Ally";
 				break;
 			default:
-				DebugEx.Log("Missing Icon!" + kind);
+				Debug.Log("Missing Icon!" + kind);
 				break;
 		}
 
@@ -1027,7 +1034,7 @@ public class BattleCardGenerator : MonoBehaviour
 			{
 				for (int x = 0; x < 6; x++)
 				{
-					DebugEx.Log("DECK " + deckArray[u, y, x] );
+					Debug.Log("DECK " + deckArray[u, y, x] );
 				}
 			}
 		}
@@ -1054,7 +1061,7 @@ public class BattleCardGenerator : MonoBehaviour
 			else
 			{
 				rate = (float) tex.height / (float) tex.width;
-				DebugEx.Log(bc.name + " " + rate + " rate");
+				Debug.Log(bc.name + " " + rate + " rate");
 				bc.obj.transform.localScale = new Vector3(1f, rate*0.7f, 1f);
 				bc.hp_bar.parent.localScale = new Vector3(scale.x, scale.y * (1.0f / rate) * BattleDefine.CARD_RATIO, 1f);
 			}

@@ -1,14 +1,15 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using JALVABEX.AssetBundle;
+using Jalvabex.AssetBundles;
+using Jalvabex.Singleton;
 
-namespace JALVABEX.Battle
+namespace Jalvabex.Battle
 {
     /// <summary>
     /// Attack screen 覗光疏伺消 輝注壓Assetbundle議猟強
     /// </summary>
-    public class BattleAssetBundleLoader : JALVABEX.Singleton.SingletonBase<BattleAssetBundleLoader>
+    public class BattleAssetBundleLoader : SingletonBase<BattleAssetBundleLoader>
     {
         // 輝注壓Assetbundle伏補倖奔
         private State currentState;
@@ -106,12 +107,19 @@ namespace JALVABEX.Battle
                 string thumb = (string)card["thumb"];
                 int sizeX = (int)(long)card["size_x"];
                 int sizeY = (int)(long)card["size_y"];
-                string url = "";
-                url = CardAssetBundleManager.GetBattleCardImgUrl(cardId, cardType, thumb, "m", sizeX, sizeY, true);
+                // The battle picture of a card: img/<thumb>_m.png; a vehicle's carries its grid size as Y then X,
+                // for example "_b21" for sizeX 1, sizeY 2.
+                string path = "img/" + thumb;
+                if ((BattleDefine.CARD_TYPE)cardType == BattleDefine.CARD_TYPE.CARD_TYPE_VEHICLE)
+                {
+                    path = path + "_b" + sizeY + sizeX;
+                }
+                string url = AssetBundleManager.GetUrlByFilename(AssetBundleManager.GetFilenameByUrl(path + "_m.png"));
                 cardLoadingList.Add(cardId, url);
                 // Each request is started one after another; results are collected in Update, not
                 // here.
-                yield return StartCoroutine(AssetBundleManager.Request(url, 300, 0, string.Empty));
+                AssetBundleManager.Request(url, 300, string.Empty);
+                yield return null;
             }
             Debug.Log("LoadCardImg currentState = State.LOADING");
             // The state is set only after all requests have started, so Update does not report
@@ -146,27 +154,27 @@ namespace JALVABEX.Battle
                 {
                     ulong cardId = cardInfo.Key;
                     string assetBundleUrl = cardInfo.Value;
-                    if (AssetBundleManager.CheckWwwAccessMode(assetBundleUrl) == AssetBundleConst.Status.Finished)
+                    if (AssetBundleManager.GetStatus(assetBundleUrl) == AssetBundleManager.Status.Finished)
                     {
                         UnityEngine.AssetBundle assetBundle = AssetBundleManager.GetAssetBundle(assetBundleUrl);
                         // The texture is kept while the bundle is unloaded with false, so the
                         // loaded texture stays valid.
-                        Texture2D texture = assetBundle.mainAsset as Texture2D;
+                        Texture2D texture = assetBundle.LoadMainAsset<Texture2D>();
                         SetTexture(cardId, texture);
                         assetBundle.Unload(false);
-                        AssetBundleManager.ResetRequest(assetBundleUrl);
+                        AssetBundleManager.Release(assetBundleUrl);
                         removeList.Add(cardId);
                         continue;
                     }
-                    else if (AssetBundleManager.CheckWwwAccessMode(assetBundleUrl) == AssetBundleConst.Status.Access)
+                    else if (AssetBundleManager.GetStatus(assetBundleUrl) == AssetBundleManager.Status.Access)
                     {
                         continue;
                     }
                     // Any status other than Finished or Access counts as failure; the card is
                     // dropped, so GetTexture later returns null for it.
-                    Debug.LogError("failed to load battle card image. url:" + assetBundleUrl + ", mode:" + AssetBundleManager.CheckWwwAccessMode(assetBundleUrl));
+                    Debug.LogError("failed to load battle card image. url:" + assetBundleUrl + ", mode:" + AssetBundleManager.GetStatus(assetBundleUrl));
                     removeList.Add(cardId);
-                    AssetBundleManager.ResetRequest(assetBundleUrl);
+                    AssetBundleManager.Release(assetBundleUrl);
                 }
 
                 if (removeList.Count > 0)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace JALVABEX.Battle
+namespace Jalvabex.Battle
 {
 	public class BattleCamera : MonoBehaviour
 	{
@@ -34,6 +34,7 @@ namespace JALVABEX.Battle
 		private bool FollowFlag = true;
         public bool CanControl = true;
 
+		public Camera uiCamera;
 		private Transform uiCameraTransform;
 
 		public bool XClamp;
@@ -69,6 +70,7 @@ namespace JALVABEX.Battle
 		{
             this.bMgr = bMgr;
 			gameCamera = GetComponent<Camera>();
+			uiCameraTransform = uiCamera.transform;
 
 			targetObj = GameObject.Find("Target").transform;
 

@@ -77,6 +77,17 @@ namespace Jalvabex.Battle{
 		public int		unitID;
 		public long		cardID ;		
 		public string	thumb ;
+		// Card values the card generator copies from the fight data.
+		public string	cml ;
+		public int		rarity ;
+		public int		evoLevel ;
+		public int		Hp ;
+		public int		attackDistMin ;
+		public int		attackDistMax ;
+		public long		characterID ;
+		public long		userID ;
+		public long		serialID ;
+		public BattleCollisionBullet bullet ;
 		public Vector2	size ;						//!< 描画サイズ
 		public int		maxHp;
 		public BattleDefine.CARD_TYPE		cardType ;

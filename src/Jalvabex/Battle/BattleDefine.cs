@@ -119,6 +119,11 @@ namespace Jalvabex.Battle {
 
 		public static string IMAGE_BG_PATH = "BattleBg00";
 		public static string IMAGE_DEFAULT_CARD = "2DImage/Card/ThumbCardEmpty";
+		public static string IMAGE_ICON_ALLY = "2DImage/Battle/Other/IconAlly";
+		public static string IMAGE_ICON_VEHICLE = "2DImage/Battle/Other/IconVehicle";
+		public static string IMAGE_ICON_EVENT_P = "2DImage/Battle/Other/IconEPC";
+		public static float SHADOW_Z_DIFF = 0.15f;
+		public static float CARD_ANIMATION_SPEED = 2.0f;
 
 		public static string LEADER_SKILL_EFFECT_PATH = "Prefab/Battle/Leader";
 		public static string NOISE_TEXTURE_PATH = "2DImage/Battle/Effect/Noise";
@@ -246,6 +251,7 @@ namespace Jalvabex.Battle {
 		public static readonly string SHADER_TRANSPARENT = "Battle/Transparent";
 		public static readonly string SHADER_ADDITIVE = "Battle/Additive";
 		public static readonly string SHADER_CLOAKING_DEVICES = "Battle/NoiseScroll";
+		public static string SHADER_TRANSPARENT_COLOR = "Custom/Transparent";
 
 		// 追加武器
 		public class AdditionalWeapon
@@ -257,7 +263,7 @@ namespace Jalvabex.Battle {
 			public Vector3 position;			// 発射位置
 			public Vector3 rotation;			// 角度
 			public long altType;
-			public double speed;				// 移動速度
+			public float speed;				// 移動速度
 			public int pattern;					// パターン番号
 			public bool isPlural;				// 複数か
 			public bool isBillBoard;			// ビルボードか
@@ -371,6 +377,25 @@ namespace Jalvabex.Battle {
 			FLAME_THROWER = 22,
 			TONFA = 23,
 			OTHER = 24,
+			// Range ends the battle code tests by enum order: sabers are SABER to SABER_OTHER (0 to 6),
+			// and the ones that block blaster shots are SABER to SABER_DOUBLE_BLADE_2 (0 to 4).
+			DARKLIGHTSABER = SABER,
+			SURFBOARD = SABER_OTHER,
+			SABER1 = SABER,
+			PUNCH = SABER_DOUBLE_BLADE_2,
+		}
+
+		// 陣営（DECK_INIT_POS_Zの1つめの添字）
+		public enum COMMAND_TYPE
+		{
+			COMMAND_TYPE_PLAYER = 0,
+			COMMAND_TYPE_ENEMY = 1,
+		}
+
+		// デッキの列（DECK_INIT_POS_Zの2つめの添字）
+		public enum CARD_DECK_AREA
+		{
+			BEFORE = 0,
 		}
 
 		// 武器

@@ -1,6 +1,6 @@
 using UnityEngine;
-using JALVABEX.Singleton;
-namespace JALVABEX.Battle
+using Jalvabex.Singleton;
+namespace Jalvabex.Battle
 {
 	/// <summary>
 	/// Pools battle effect objects so a finished, inactive instance can be reused instead of
@@ -8,6 +8,9 @@ namespace JALVABEX.Battle
 	/// </summary>
 	public class BattleObjectPool : SingletonBase<BattleObjectPool>
 	{
+		/// <summary>The pool in the scene (the battle manager adds it).</summary>
+		public static BattleObjectPool Instance { get { return GetInstance; } }
+
 		/// <summary>GameObjectをキャッシュする配列のサイズ</summary>
 		private readonly int CACHE_SIZE = 20;
 		/// <summary>オブジェクトをキャッシュする配列</summary>

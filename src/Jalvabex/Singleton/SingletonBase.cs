@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-namespace JALVABEX.Singleton
+namespace Jalvabex.Singleton
 {
     /// <summary>
     /// 使わない
