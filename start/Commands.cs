@@ -23,6 +23,7 @@ namespace GameStart
 		{
 			Host.SceneLoaded += name => output.WriteLine("[scene] " + name);
 			Scenes.Unknown += name => output.WriteLine("[scene] no builder for '" + name + "': empty scene");
+			WebView.UrlLoaded += url => output.WriteLine("[page] " + url);
 			Host.Logged += (type, message) =>
 			{
 				if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) output.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
@@ -60,6 +61,15 @@ namespace GameStart
 					Report(Press(arg));
 					Host.RunFrames(30);
 					break;
+				case "type":
+					var typed = arg.Split(new[] { ' ' }, 2);
+					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
+					Host.RunFrames(10);
+					break;
+				case "link":
+					Report(Link(arg));
+					Host.RunFrames(60);
+					break;
 				case "back":
 					Input.Press(KeyCode.Escape);
 					Host.RunFrames(30);
@@ -91,6 +101,26 @@ namespace GameStart
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+			return null;
+		}
+
+		/// <summary>Typing into a field: its text changes, then editing ends, as a person's typing does.</summary>
+		public static string Type(string path, string text)
+		{
+			var go = FindActive(path);
+			var field = go == null ? null : go.GetComponents<InputField>().FirstOrDefault();
+			if (field == null) return "no active input field at " + path;
+			field.text = text;
+			field.onEndEdit.Invoke(text);
+			return null;
+		}
+
+		/// <summary>A page's message to the program: the web view hands it over as the page would.</summary>
+		public static string Link(string message)
+		{
+			var view = UnityEngine.Object.FindObjectOfType<WebView>();
+			if (view == null) return "no web view";
+			view.SendMessageFromPage(message);
 			return null;
 		}
 

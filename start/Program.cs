@@ -13,7 +13,9 @@ namespace GameStart
 				if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
 			var console = new Commands(Console.Out);
 			console.Attach();
-			GameHost.Boot(data);
+			GameHost.Prepare(data);
+			GameHost.Server.OnRequest += request => Console.WriteLine("[request] " + request);
+			GameHost.Start();
 			console.Loop(Console.In);
 			GameHost.Shutdown();
 			return 0;
