@@ -3,18 +3,38 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Jalvabex.Core;
 
 
 /// <summary>
 /// AssetBundle管理クラス
 /// </summary>
-namespace JALVABEX.AssetBundle
+namespace Jalvabex.AssetBundles
 {
 	/// <summary>
 	/// AssetBundleのリクエストを管理する
 	/// </summary>
 	public static class AssetBundleManager
 	{
+		/// <summary>
+		/// リクエストの状態 (None: nothing has been requested under the name)
+		/// </summary>
+		public enum Status {
+			None	= -10,		// リクエストなし.
+			Error	= -9,		// エラー発生.
+			TimeOut	=	-1,		// タイムアウト.
+			NoAccess =	0,		// アクセスしていない.
+			Access	=	1,		// アクセス中.
+			Finished =	2		// アクセス終了
+		}
+
+		/// <summary>
+		/// 読み込み状態 (older names of the states GetStatus returns)
+		/// </summary>
+		public static class LOAD_STATUS {
+			public const Status NOT_EXIST = Status.None;
+		}
+
 		/// <summary>
 		/// AssetBundle取得情報を保持する
 		/// </summary>
@@ -33,7 +53,7 @@ namespace JALVABEX.AssetBundle
 			/// A new reference starts in Access, meaning a download is in flight until a check
 			/// updates it.
 			/// </summary>
-			public AssetBundleConst.Status status = AssetBundleConst.Status.Access;
+			public Status status = Status.Access;
 			
 			public AssetBundleRef (string strModeIn, string strUrlIn, int intVersionIn, int intTimeOutIn, string strCrcIn)
 			{
@@ -78,7 +98,7 @@ namespace JALVABEX.AssetBundle
 		//-- WWWのタイムアウト保持する
 		private static Dictionary<string, int> customTimeOuts = new Dictionary<string, int> ( );
 		//-- WWWの通信結果を保持する
-		private static Dictionary<string, AssetBundleConst.Status> accessModes = new Dictionary<string, AssetBundleConst.Status> ( );
+		private static Dictionary<string, Status> accessModes = new Dictionary<string, Status> ( );
 		//-- WWWデータのキャッシュ
 		private static Dictionary<string, WWW> wwwObjects = new Dictionary<string, WWW> ( );
 		//-- アセットバンドルのバージョンリストを保持する
@@ -118,7 +138,7 @@ namespace JALVABEX.AssetBundle
 
 		private static string GetBaseUrl ( )
 		{
-			return JALVABEX.Core.NetworkManager.GetBaseServer ( false ) + "app_assets/" + platform + "_u/";
+			return NetworkManager.GetBaseServer ( false ) + "app_assets/" + platform + "_u/";
 		}
 		
 		/// <summary>
@@ -238,7 +258,7 @@ namespace JALVABEX.AssetBundle
 			{
 				Debug.LogError ("ABM: Invalid version. LoadFromCacheOrDownload url:" + url
 				                      + ", ver:" + ver + ", crc:" + strCrc);
-				accessModes[fileName] = AssetBundleConst.Status.Error;
+				accessModes[fileName] = Status.Error;
 				yield break;
 			}
 			
@@ -247,9 +267,9 @@ namespace JALVABEX.AssetBundle
 			
 			// A file already being fetched or finished is shared: the new mode is only attached to
 			// the existing WWW, and no second download starts.
-			if (accessModes.ContainsKey (fileName) && accessModes[fileName] != AssetBundleConst.Status.None)
+			if (accessModes.ContainsKey (fileName) && accessModes[fileName] != Status.None)
 			{
-				if (accessModes[fileName] == AssetBundleConst.Status.Finished)
+				if (accessModes[fileName] == Status.Finished)
 				{
 					if (!dictAssetBundleRefs.ContainsKey (mode))
 					{
@@ -258,12 +278,12 @@ namespace JALVABEX.AssetBundle
 					// This assumes the WWW entry still exists for a Finished file, and it reads
 					// the bundle's mainAsset as an AssetBundle.
 					dictAssetBundleRefs[mode].assetBundle = wwwObjects[fileName].assetBundle.mainAsset as UnityEngine.AssetBundle;
-					dictAssetBundleRefs[mode].status = AssetBundleConst.Status.Finished;
+					dictAssetBundleRefs[mode].status = Status.Finished;
 					Debug.Log ("ABM: new AssetBundleRef. " + mode + ", " + url
 					                    + ", " + ver + ", " + timeOut + ", " + strCrc + " status:" + dictAssetBundleRefs[mode].status);
 					yield break;
 				}
-				else if (accessModes[fileName] == AssetBundleConst.Status.Access)
+				else if (accessModes[fileName] == Status.Access)
 				{
 					if (!dictAssetBundleRefs.ContainsKey (mode))
 					{
@@ -286,7 +306,7 @@ namespace JALVABEX.AssetBundle
 			}
 			else
 			{
-				accessModes[fileName] = AssetBundleConst.Status.Access;
+				accessModes[fileName] = Status.Access;
 				dictAssetBundleRefs.Add (mode, new AssetBundleRef (mode, url, ver, timeOut, strCrc));
 			}
 			
@@ -329,20 +349,20 @@ namespace JALVABEX.AssetBundle
 		
 		/// <summary>
 		/// AssetBundleのリクエストを要求する
+		/// <para>The file name of url is the name GetStatus, GetAssetBundle and Release take.</para>
 		/// </summary>
 		/// <param name="url">URL</param>
 		/// <param name="timeOut">タイムアウト</param>
-		/// <param name="version">ver</param>
-		/// <param name="crc">CRC</param>
-		public static IEnumerator Request (string url, int timeOut = 300, int version = 0, string crc = "")
+		/// <param name="crc">CRC ("false" skips the check; empty takes the version list's)</param>
+		public static void Request (string url, int timeOut = 300, string crc = "")
 		{
-			string mode = Path.GetFileName (url);
-			IEnumerator request = Request (mode, url, timeOut, version, crc);
-			// Drives the inner coroutine inline; any value it yields is replaced with null, one
-			// frame per step.
+			// A bundle the version list does not hold yet (the first check caches the title's
+			// bundles before it saves the list) is requested as version 1; its crc decides.
+			int version = GetAssetBundleInfo (url).Count > 0 ? 0 : 1;
+			IEnumerator request = Request (Path.GetFileName (url), url, timeOut, version, crc);
+			// The steps run at once: the request waits only while the cache is not ready.
 			while (request.MoveNext ( ))
 			{
-				yield return null;
 			}
 		}
 
@@ -350,22 +370,21 @@ namespace JALVABEX.AssetBundle
 		/// <summary>
 		/// WWWの通信結果を確認する
 		/// </summary>
-		/// <returns>通信結果</returns>
+		/// <returns>通信結果 (None when nothing was requested under the name)</returns>
 		/// <param name="url">URL</param>
-		public static AssetBundleConst.Status CheckWwwAccessMode (string url)
+		public static Status GetStatus (string url)
 		{
 			string mode = Path.GetFileName (url);
 			if (!dictAssetBundleRefs.ContainsKey (mode))
 			{
-				Debug.LogWarning ("ABM: no dictAssetBundleRefs found. mode:" + mode);
-				return AssetBundleConst.Status.NoAccess;
+				return Status.None;
 			}
 			
 			// Once a reference has left Access, its own status is final and the per-file state is
 			// not consulted again.
-			if (dictAssetBundleRefs[mode].status != AssetBundleConst.Status.Access)
+			if (dictAssetBundleRefs[mode].status != Status.Access)
 			{
-				Debug.Log ("ABM: CheckWwwAccessMode dictAssetBundleRefs[" + mode + "] " + dictAssetBundleRefs[mode].status);
+				Debug.Log ("ABM: GetStatus dictAssetBundleRefs[" + mode + "] " + dictAssetBundleRefs[mode].status);
 				return dictAssetBundleRefs[mode].status;
 			}
 			
@@ -373,20 +392,20 @@ namespace JALVABEX.AssetBundle
 			
 			if (!accessModes.ContainsKey (fileName))
 			{
-				accessModes[fileName] = AssetBundleConst.Status.NoAccess;
+				accessModes[fileName] = Status.NoAccess;
 			}
-			else if (wwwObjects.ContainsKey (fileName) && wwwObjects[fileName] != null && wwwObjects[fileName].isDone && accessModes[fileName] == AssetBundleConst.Status.Access)
+			else if (wwwObjects.ContainsKey (fileName) && wwwObjects[fileName] != null && wwwObjects[fileName].isDone && accessModes[fileName] == Status.Access)
 			{
 				if (wwwObjects[fileName].error == null)
 				{
-					accessModes[fileName] = AssetBundleConst.Status.Finished;
+					accessModes[fileName] = Status.Finished;
 				}
 				else
 				{
-					accessModes[fileName] = AssetBundleConst.Status.Error;
+					accessModes[fileName] = Status.Error;
 				}
 			}
-			else if (wwwObjects.ContainsKey (fileName) && wwwObjects[fileName] != null && !wwwObjects[fileName].isDone && accessModes[fileName] == AssetBundleConst.Status.Access)
+			else if (wwwObjects.ContainsKey (fileName) && wwwObjects[fileName] != null && !wwwObjects[fileName].isDone && accessModes[fileName] == Status.Access)
 			{
 				// Any progress change refreshes lastConnectTimes, but the timeout below counts
 				// from connectTimes, so it limits the total time, not idle time.
@@ -405,14 +424,14 @@ namespace JALVABEX.AssetBundle
 				// passes 310.
 				if (connectTimes[fileName] + GetTimeOut (mode) < Time.realtimeSinceStartup)
 				{
-					accessModes[fileName] = AssetBundleConst.Status.TimeOut;
+					accessModes[fileName] = Status.TimeOut;
 				}
 			}
 			
-			if (accessModes[fileName] != AssetBundleConst.Status.Access)
+			if (accessModes[fileName] != Status.Access)
 			{
-				string strDebug = "ABM: CheckWwwAccessMode " + mode + " " + accessModes[fileName];
-				if (accessModes[fileName] == AssetBundleConst.Status.Error)
+				string strDebug = "ABM: GetStatus " + mode + " " + accessModes[fileName];
+				if (accessModes[fileName] == Status.Error)
 					strDebug = strDebug + " Error " + wwwObjects[fileName].error;
 				Debug.Log (strDebug);
 			}
@@ -429,11 +448,11 @@ namespace JALVABEX.AssetBundle
 		public static bool IsWwwFinished (string url)
 		{
 			string mode = Path.GetFileName (url);
-			CheckWwwAccessMode (mode);
-			// This throws if the URL was never requested, because CheckWwwAccessMode adds no
+			GetStatus (mode);
+			// This throws if the URL was never requested, because GetStatus adds no
 			// reference.
 			string fileName = dictAssetBundleRefs[mode].fileName;
-			return accessModes[fileName] == AssetBundleConst.Status.Finished;
+			return accessModes[fileName] == Status.Finished;
 		}
 
 
@@ -487,7 +506,7 @@ namespace JALVABEX.AssetBundle
 				{
 					Debug.Log ("ABM: Set AssetBundle to dictAssetBundleRefs[" + entry.Key + "] " + entry.Value.fileName);
 					dictAssetBundleRefs[entry.Key].assetBundle = assetBundle;
-					dictAssetBundleRefs[entry.Key].status = AssetBundleConst.Status.Finished;
+					dictAssetBundleRefs[entry.Key].status = Status.Finished;
 				}
 			}
 			return assetBundle;
@@ -499,7 +518,7 @@ namespace JALVABEX.AssetBundle
 		/// <para>再度AssetBundleの取得をさせたいパスに対してコールバックする必要がある</para>
 		/// </summary>
 		/// <param name="url">URL</param>
-		public static void ResetRequest (string url)
+		public static void Release (string url)
 		{
 			string mode = Path.GetFileName (url);
 			string fileName = string.Empty;
@@ -541,15 +560,23 @@ namespace JALVABEX.AssetBundle
 				dictAssetBundleRefs.Remove (mode);
 			}
 			
-			Debug.Log ("ABM: AssetBundle.ResetRequest. " + mode + " " + fileName);
+			Debug.Log ("ABM: AssetBundle.Release. " + mode + " " + fileName);
 		}
 
 
 		/// <summary>
 		/// AssetBundleのリクエストを全て初期化する
 		/// </summary>
-		public static void ResetAllRequest ( )
+		public static void ReleaseAll ( )
 		{
+			// As Release does for each, the bundles taken out are unloaded (their loaded assets stay).
+			foreach (AssetBundleRef abRef in dictAssetBundleRefs.Values)
+			{
+				if (abRef.assetBundle != null)
+				{
+					abRef.assetBundle.Unload (false);
+				}
+			}
 			foreach (WWW www in wwwObjects.Values)
 			{
 				www.Dispose ( );
@@ -645,6 +672,37 @@ namespace JALVABEX.AssetBundle
 
 
 		/// <summary>
+		/// キャッシュフォルダ (downloaded bundle files and their .crc notes); made when first asked for
+		/// </summary>
+		public static string CachePath
+		{
+			get {
+				string path = Path.Combine (Application.temporaryCachePath, "AssetBundles");
+				Directory.CreateDirectory (path);
+				return path;
+			}
+		}
+
+
+		/// <summary>
+		/// リクエストとキャッシュを全て削除する
+		/// </summary>
+		public static IEnumerator Clear ( )
+		{
+			ReleaseAll ( );
+			while (!Caching.ready)
+			{
+				yield return null;
+			}
+			DeleteAllCache ( );
+			foreach (string file in Directory.GetFiles (CachePath))
+			{
+				File.Delete (file);
+			}
+		}
+
+
+		/// <summary>
 		/// Progress状態を取得する
 		/// </summary>
 		/// <returns>進捗状態</returns>
@@ -673,7 +731,7 @@ namespace JALVABEX.AssetBundle
 		{
 			// A path without "@" is converted to bundle file-name form first; only names listed
 			// with a version above 0 count as bundles.
-			string filename = Path.GetFileNameWithoutExtension (path).IndexOf ("@") == -1 ? GetFilenameByPath (path) : path;
+			string filename = Path.GetFileNameWithoutExtension (path).IndexOf ("@") == -1 ? GetFilenameByUrl (path) : path;
 			return GetVersion (filename) > 0;
 		}
 
@@ -720,7 +778,7 @@ namespace JALVABEX.AssetBundle
 		/// </summary>
 		public static void SetAssetBundleVersionList ( )
 		{
-            string path = JALVABEX.Core.InitCheck.GetLocalCheckFile();
+            string path = InitCheck.GetLocalCheckFile();
 			// Despite its name, path holds the JSON text that is deserialized here; an empty
 			// string leaves the list untouched.
 			if (path.Length > 0)
@@ -779,6 +837,17 @@ namespace JALVABEX.AssetBundle
 			
 			return path;
 		}
+
+
+		/// <summary>
+		/// ファイル名からアセットバンドルのURLを返却する
+		/// </summary>
+		/// <param name="filename">ファイル名</param>
+		/// <returns>URL (BaseUrl and the path GetPathByFilename gives)</returns>
+		public static string GetUrlByFilename (string filename)
+		{
+			return BaseUrl + GetPathByFilename (filename);
+		}
 		
 		
 		/// <summary>
@@ -786,7 +855,7 @@ namespace JALVABEX.AssetBundle
 		/// </summary>
 		/// <param name="path">パス</param>
 		/// <returns>ファイル名.unity3d</returns>
-		public static string GetFilenameByPath (string path)
+		public static string GetFilenameByUrl (string path)
 		{
 			if (path.StartsWith ("http"))
 			{

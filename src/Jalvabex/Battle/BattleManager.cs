@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Core;
 using Jalvabex.Controllers;
 

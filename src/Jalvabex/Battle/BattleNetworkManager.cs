@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 
 namespace Jalvabex.Battle {
 	/// <summary>

@@ -1,5 +1,5 @@
 using Jalvabex.Apps;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Jalvabex.Apps;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Chats;
 using Jalvabex.Core;
 using Jalvabex.Localizations;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections;
 using UnityEngine;
 using USnd;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 
 namespace Jalvabex.Core
 {

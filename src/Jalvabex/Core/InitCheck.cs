@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
 using Swfc.Analytics;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Controllers;
 using Jalvabex.Network;
 

@@ -7,7 +7,7 @@ using Jalvabex.Core;
 using Jalvabex.Controllers;
 using Jalvabex.Localizations;
 using MiniJSON;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 
 namespace Jalvabex.DeckEdit
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 
 namespace Jalvabex.Formation {
     //カードのデータを保持するクラス

@@ -1,6 +1,6 @@
 using MiniJSON;
 using Jalvabex.Apps;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Chats;
 using Jalvabex.Consts;
 using Jalvabex.Controllers;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Controllers;
 using Jalvabex.Core;
 using Jalvabex.Localizations;

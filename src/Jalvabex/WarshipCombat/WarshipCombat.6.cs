@@ -12,7 +12,7 @@ using Swfc.Diagnostics;
 using Swfc.Extension;
 using Swfc.Navs;
 using Jalvabex.Controllers.Dialogs;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Utils;
 using Jalvabex.Chats;
 using USnd;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using System;
 
 namespace Jalvabex.WarshipCombat

@@ -32,12 +32,6 @@ namespace UnityEngine
             }
         }
 
-        // The main asset as T: the folder's first file when it is a T, else a blank T.
-        public T LoadMainAsset<T>() where T : Object
-        {
-            return LoadAsset(GetAllAssetNames().FirstOrDefault() ?? MainName, typeof(T)) as T;
-        }
-
         string MainName => string.IsNullOrEmpty(name) ? "mainAsset" : name;
 
         public string[] GetAllAssetNames()
