@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using Swfc.Analytics;
 using Jalvabex.AssetBundles;
 using Jalvabex.Controllers;
 using Jalvabex.Network;
@@ -17,6 +16,7 @@ namespace Jalvabex.Core
             TIMEOUT = -9,
             FILE_ERROR = -2,
             DOWNLOAD_ERROR = -1,
+            NONE = DOWNLOAD_ERROR,  // the highest failure: a state at or below it is a failed check
             NO_ACCESS = 0,
             DOWNLOADING = 1,
             DOWNLOADED = 2,

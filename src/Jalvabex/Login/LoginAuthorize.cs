@@ -152,7 +152,7 @@ namespace Jalvabex.Login
         // An empty "cur" value does not replace the initial currency.
         if(json.ContainsKeyAndValueIsNotNull("cur") && json["cur"].ToString() != string.Empty)
         {
-          global::Debug.Log("Set InitialCurrency " + json["cur"].ToString());
+          UnityEngine.Debug.Log("Set InitialCurrency " + json["cur"].ToString());
 
           SystemData.SetInitialCurrency(json["cur"].ToString());
         }

@@ -25,6 +25,8 @@ namespace Jalvabex.Opening
         {
             animator = GetComponent<Animator>();
             onAnimationEnd = GetComponent<EventHandler>();
+            // The splash's end hands on to the title (the Opening scene), as the prefab's listener did.
+            onAnimationEnd.OnEvent.AddListener(() => Controller.LoadScene("Opening"));
             // Held off until Start, so the animation does not begin before Start has run.
             animator.enabled = false;
         }

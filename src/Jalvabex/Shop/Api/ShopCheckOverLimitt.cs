@@ -4,7 +4,6 @@ using Jalvabex.Network;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Swfc.Menu;
 using Jalvabex.Controllers;
 
 namespace Jalvabex.Shop.Api

@@ -1,6 +1,5 @@
 using MiniJSON;
 using Jalvabex.Core;
-using Swfc.Menu;
 using Jalvabex.Network;
 using System;
 using System.Collections;
