@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Jalvabex;
-using Swfc.Window;
-using SWFC.DataModel;
 
 namespace Jalvabex.Battle
 {

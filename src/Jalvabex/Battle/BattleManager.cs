@@ -681,7 +681,7 @@ namespace Jalvabex.Battle
             {
                 return;
             }
-            //Swfc.Controllers.ControllerでStartProcessingしているのでEndProcessingは不要
+            //Jalvabex.Controllers.ControllerでStartProcessingしているのでEndProcessingは不要
 
             if (!isAlreadyPaused)
             {

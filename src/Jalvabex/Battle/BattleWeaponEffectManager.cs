@@ -91,7 +91,7 @@ namespace Jalvabex.Battle
 
 			// Reflection looks up handlers on this type by this full name, so renaming the class
 			// or the namespace leaves t null and every lookup below fails.
-			string className = "Swfc.Battle.BattleWeaponEffectManager";
+			string className = "Jalvabex.Battle.BattleWeaponEffectManager";
 			Type t = Type.GetType(className);
 
 			Array type = Enum.GetValues(typeof(BattleDefine.WEAPON_TYPE));

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Jalvabex.MapBase;
 using MapPoint = Jalvabex.MapBase.MapUtil.Point;
-using Swfc.Local;
 
 namespace Jalvabex.GalacticOperations
 {

@@ -1,7 +1,6 @@
 namespace Jalvabex.Home
 {
     using Jalvabex.Controllers;
-    using Swfc.Storage;
     using System;
     using System.Collections;
     using System.Collections.Generic;

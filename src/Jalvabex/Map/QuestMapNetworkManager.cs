@@ -2,7 +2,7 @@ using Jalvabex.Controllers;
 using Jalvabex.Core;
 using Jalvabex.Localizations;
 using Jalvabex.MapBase;
-using Jalvabex.Utility;
+using Jalvabex.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

@@ -10,7 +10,6 @@ using Jalvabex.Core;
 using Jalvabex.Utils;
 using Jalvabex.Network;
 using Jalvabex.Shop;
-using Swfc.Ally;
 using System.Collections.Generic;
 using USnd;
 

@@ -8,10 +8,6 @@ using UnityEngine.UI;
 using USnd;
 using Jalvabex.Controllers;
 using Jalvabex.Core;
-using Swfc.Libraries;
-using Swfc.Widget;
-using Swfc.Classess.Nui;
-using Swfc.Classess.Nui.Battle;
 
 namespace Jalvabex.WarshipCombat
 {

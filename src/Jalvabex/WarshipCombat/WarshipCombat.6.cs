@@ -5,19 +5,14 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Collections;
 using System.IO;
-using Swfc.SceneTransitions;
 using Jalvabex.Controllers;
 using Jalvabex.Core;
-using Swfc.Diagnostics;
-using Swfc.Extension;
-using Swfc.Navs;
-using Jalvabex.Controllers.Dialogs;
+using Jalvabex.WarshipCombat;
 using Jalvabex.AssetBundles;
 using Jalvabex.Utils;
 using Jalvabex.Chats;
 using USnd;
 
-using Swfc.Notifications;
 
 namespace Jalvabex.WarshipCombat
 {

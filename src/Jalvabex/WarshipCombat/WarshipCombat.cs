@@ -11,10 +11,7 @@ using Jalvabex.Chats;
 using Jalvabex.Controllers;
 using Jalvabex.Core;
 using Jalvabex.Localizations;
-using Swfc.Models;
 using Jalvabex.Network;
-using Swfc.Services;
-using Swfc.Utilities;
 using Jalvabex.Apps;
 
 namespace Jalvabex.WarshipCombat

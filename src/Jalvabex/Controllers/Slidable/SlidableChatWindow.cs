@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Jalvabex.Chats;
 using Jalvabex.Utils;
-using Swfc.Lobbies;
 using Jalvabex.Localizations;
 using Jalvabex.Core;
 

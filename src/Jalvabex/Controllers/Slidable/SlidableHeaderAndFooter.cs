@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using USnd;
-using Swfc.UI;
 using Jalvabex.Apps;
 using Jalvabex.Core;
 using Jalvabex.Controllers.ButtonSetting;

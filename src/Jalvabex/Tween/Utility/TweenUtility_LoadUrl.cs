@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Jalvabex.Controllers;
 using Jalvabex.Apps;
-using Swfc.Display;
 
 
 namespace Jalvabex.Tween.Utility {
