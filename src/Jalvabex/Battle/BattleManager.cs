@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 
-using Swfc.AssetBundles;
+using Jalvabex.AssetBundles;
 using Jalvabex.Core;
 using Jalvabex.Controllers;
 
@@ -681,7 +681,7 @@ namespace Jalvabex.Battle
             {
                 return;
             }
-            //Swfc.Controllers.ControllerでStartProcessingしているのでEndProcessingは不要
+            //Jalvabex.Controllers.ControllerでStartProcessingしているのでEndProcessingは不要
 
             if (!isAlreadyPaused)
             {
