@@ -1,0 +1,46 @@
+using Jalvabex.Battle;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The battle replay's scene (Battle, run by BattleManager with the card generator and the card image loader)
+	/// and the prologue's (Tutorial, run by Tutorial): the objects the code finds by name, the fields it reads by
+	/// the prefab's names, and what the prefab wires to the managers. Everything else is blank.
+	/// </summary>
+	public static partial class Scenes
+	{
+		[Scene("Battle")]
+		static void Battle()
+		{
+			// The 3D field: the camera with the background, the camera's target, the card groups, the effect pool.
+			Host.MakeSceneObject("Main Camera/Background");
+			Host.MakeSceneObject("Target");
+			Host.MakeSceneObject("3D/Card").AddComponent<BattleBillboard>();
+			Host.MakeSceneObject("3D/Card/Card_Ally/Shadow");
+			Host.MakeSceneObject("3D/Card/Card_Enemy/Shadow");
+			Host.MakeSceneObject("ObjectPool");
+			Host.MakeSceneObject("Scaleform/Swf");
+
+			// The HUD (BattleDefine names its paths from the content area) with the manager on it.
+			var battle = Host.MakeSceneObject("Content/Battle", Canvas().transform);
+			battle.AddComponent<BattleCardGenerator>();
+			battle.AddComponent<BattleAssetBundleLoader>();
+			var manager = battle.AddComponent<BattleManager>();
+			manager.bindFlag = false;
+			// The banners and the result page start hidden.
+			foreach (var banner in new[] { manager.battleStartObj, manager.youWinObj, manager.youLoseObj, manager.drawObj, manager.newRecordObj, manager.timesUpObj, manager.resultPageObj })
+				banner.SetActive(false);
+			// The speed slider: -2 to -1 fast forward, 0 to 2 slower steps, 3 pause.
+			manager.speedSlider.minValue = -2f;
+			manager.speedSlider.maxValue = 3f;
+			manager.speedSlider.wholeNumbers = true;
+			manager.speedSlider.onValueChanged.AddListener(value => manager.SpeedControl());
+			manager.replayButton.GetComponent<Button>().onClick.AddListener(manager.ReplayStart);
+			Host.MakeSceneObject("NameAlly/Text", battle.transform);
+			Host.MakeSceneObject("NameEnemy/Text", battle.transform);
+		}
+	}
+}
