@@ -104,16 +104,16 @@ namespace Jalvabex.Apps
             {
             }
             /// <summary>
-            /// onClick may be null, because the dialog checks for that when the button is pressed.
+            /// action may be null, because the dialog checks for that when the button is pressed.
             /// A null color leaves the image colour unchanged.
             /// </summary>
-            public ButtonSettings(bool enabled, string label = "", Action onClick = null, string se = "se_sys_menu_entr", Color? color = null)
+            public ButtonSettings(bool isEnabled, string text = "", Action action = null, string cueID = "se_sys_menu_entr", Color? color = null)
             {
-                Enabled = enabled;
-                Label = label;
-                SE = se;
-                if(onClick != null)
-                    OnClick = onClick;
+                Enabled = isEnabled;
+                Label = text;
+                SE = cueID;
+                if(action != null)
+                    OnClick = action;
                 Color = color;
             }
             public bool Enabled { get; internal set; }
@@ -371,7 +371,7 @@ namespace Jalvabex.Apps
         protected virtual void OnButtonClicked()
         {
             // Any CancelMode other than Hide dismisses.
-            if (CancelMode == Dialog.CancelType.Hide)
+            if (CancelMode == Dialog.CancelModeType.Hide)
                 Hide();
             else
                 Dismiss();

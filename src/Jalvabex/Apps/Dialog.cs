@@ -1,4 +1,4 @@
-using System; using System.Collections; using System.Collections.Generic; using UnityEngine; using UnityEngine.Events; using UnityEngine.UI;namespace JALVABEX.App {
+using System; using System.Collections; using System.Collections.Generic; using Jalvabex.Controllers; using Jalvabex.Localizations; using UnityEngine; using UnityEngine.Events; using UnityEngine.UI; using USnd;namespace Jalvabex.Apps {
 	/// <summary>
 	/// ダイアログ。
 	/// <note>デフォルトで Frame が有ります。</note>
@@ -550,7 +550,7 @@ using System; using System.Collections; using System.Collections.Generic; using 
 			// NOTICE タイトルはローカライズをするかのフラグで分けられています。
 			if ( InitParams.ShouldUseLocalization ) {
 				// When the key has no value, the lookup falls back to the text "Undefined".
-				Title = Core.Localization.GetValue( InitParams.Title, false, "Undefined" );
+				Title = LocalizationManager.Instance.GetValue( InitParams.Title, false, "Undefined" );
 			}
 			else {
 				Title = InitParams.Title;
@@ -709,7 +709,7 @@ using System; using System.Collections; using System.Collections.Generic; using 
 		/// </summary>
 		public virtual void PlayCancelSound() {
 			if ( !string.IsNullOrEmpty( CancelSound ) ) {
-				DNSound.PlayWithName( CancelSound, -1, 100, false, false );
+				AudioManager.Play( CancelSound );
 			}
 		}
 

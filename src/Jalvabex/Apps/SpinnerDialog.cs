@@ -1,4 +1,4 @@
-using System; using System.Collections; using System.Collections.Generic; using UnityEngine; using UnityEngine.UI;namespace JALVABEX.App {
+using System; using System.Collections; using System.Collections.Generic; using UnityEngine; using UnityEngine.UI;namespace Jalvabex.Apps {
 	/// <summary>
 	/// スピナーダイアログ。
 	/// </summary>
