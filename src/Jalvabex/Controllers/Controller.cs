@@ -1,17 +1,22 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Scaleform;
-using JALVABEX.Core;
-using JALVABEX.Maintenance;
-using JALVABEX.AssetBundle;
-using JALVABEX.Opening;
-using JALVABEX.Tutorial;
+using Jalvabex.Apps;
+using Jalvabex.AssetBundles;
+using Jalvabex.Controllers.ButtonSetting;
+using Jalvabex.Controllers.Slidable;
+using Jalvabex.Core;
+using Jalvabex.Localizations;
+using Jalvabex.Network;
+using Jalvabex.Opening;
+using Jalvabex.Tween;
+using Jalvabex.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using USnd;
 
-namespace JALVABEX.App
+namespace Jalvabex.Controllers
 {
   // An application core program that does logic, rendering, and so on.
   public class Controller : MonoBehaviour
@@ -22,7 +27,7 @@ namespace JALVABEX.App
       = new LinkedList<KeyValuePair<Dialog, GameObject>>(); // A list of currently called dialogues.
     private static EventSystem eventSystem = null; // Global input handler.
     private static ContentType content = ContentType.Normal; // Content type currently loading.
-    private static MenuType menuType = MenuType.Otherwise; // Menu type currently showing.
+    private static MenuType menuType = MenuType.Deactive; // Menu type currently showing.
     private static Animator animatorLayerSystemOverlayTop = null; // A dimmer animator.
     private static Animator animatorOverlay = null; // An animator in which images in a dimmer are used for the content of the last fade.
     private static Vector3[] webViewCorners = null; // Both vertices in the Area.
@@ -40,6 +45,7 @@ namespace JALVABEX.App
     private static bool isTipsEnabled = false; // Flag if tips should be loaded for next scene.
     private static Text textTips = null; // The text UI component that is containg tips.
     private static Button buttonOtherGame = null; // The button that opens another game's page.
+    private static GameObject[] applilinkGameObjects = null; // The Applilink initializer and listener objects.
 
     private class Resources
     {
@@ -365,78 +371,23 @@ namespace JALVABEX.App
 
     public enum ContentLoadingStateType { Loading, Available, Running };
 
-    public enum ContentType { Normal, Swf, Web };
+    public enum ContentType { Normal, Web };
 
     public enum ErrorType { Unknown, NetworkCommunication, NetworkTimeOut, IOFileNotFound };
 
     public enum HeaderType { Normal, Slim };
 
-    public enum HoverElementType { Badge, Alert, Lock };
-
-    public enum MenuType { Global, Ally, Quest, Battle, Card, Otherwise };
-
-    public enum NotificationAllowedButtonType
-    {
-      HeaderGlobalMenu,
-      HeaderCardPack,
-      HeaderShop,
-      HeaderInbox,
-      HeaderGoals,
-      FooterAlly,
-      FooterQuest,
-      FooterBattle,
-      FooterCard,
-      MenuAllyButtonLegion,
-      MenuAllyButtonLegionChat,
-      MenuAllyButtonTrade,
-      MenuAllyButtonAllyList,
-      MenuAllyButtonAllyAddition,
-      MenuAllyButtonComlink,
-      MenuAllyButtonAllyUpdates,
-      MenuQuestButtonQuestNormal,
-      MenuQuestButtonQuestNormalCurrent,
-      MenuQuestButtonQuestMap,
-      MenuBattleButtonBattle,
-      MenuBattleButtonBattleRanking,
-      MenuBattleButtonBattleHistory,
-      MenuBattleButtonLeagueBattle,
-      MenuBattleButtonTrainingRoom,
-      MenuCardButtonFormation,
-      MenuCardButtonCardPack,
-      MenuCardButtonEnhance,
-      MenuCardButtonEvolve,
-      MenuCardButtonUpgrade,
-      MenuCardButtonCardBinder,
-      MenuCardButtonHangar,
-      MenuCardButtonCardArchives,
-      MenuCardButtonCardSelling,
-      MenuGlobalButtonEnhance,
-      MenuGlobalButtonEvolve,
-      MenuGlobalButtonUpgrade,
-      MenuGlobalButtonFormation,
-      MenuGlobalButtonHangar,
-      MenuGlobalButtonWattosShop,
-      MenuGlobalButtonInbox,
-      MenuGlobalButtonTrade,
-      MenuGlobalButtonLegion,
-      MenuGlobalButtonBattleRanking,
-      MenuGlobalButtonGoals,
-      MenuGlobalButtonBlueprint,
-      MenuGlobalButtonWishList,
-      MenuGlobalButtonStatus,
-      MenuGlobalButtonSettings,
-      MenuGlobalButtonHelp
-    };
+    public enum MenuType { Global, Ally, Quest, Battle, Card, Explore, Deactive };
 
     public enum ShortCutType { Home, Inbox, Goals, CardPack, Shop, Otherwise };
 
     private static readonly Dictionary<string, string> HEADER_BUTTON_URLS = new Dictionary<string, string>
     {
-      { "Home", new Uri(NetworkManager.GetUri(NetworkManager.GetContentUrl("home::home"), null, false)).AbsolutePath },
-      { "Inbox", new Uri(NetworkManager.GetUri(NetworkManager.GetContentUrl("gift::list"), null, false)).AbsolutePath },
-      { "Goals", new Uri(NetworkManager.GetUri(NetworkManager.GetContentUrl("mission::list"), null, false)).AbsolutePath },
-      { "CardPack", new Uri(NetworkManager.GetUri(NetworkManager.GetContentUrl("gacha::list"), null, false)).AbsolutePath },
-      { "Shop", new Uri(NetworkManager.GetUri(NetworkManager.GetContentUrl("item::shop_list"), null, false)).AbsolutePath }
+      { "Home", new Uri(NetworkManager.GetUri("home/home", null, false)).AbsolutePath },
+      { "Inbox", new Uri(NetworkManager.GetUri("gift/get/list", null, false)).AbsolutePath },
+      { "Goals", new Uri(NetworkManager.GetUri("mission/list", null, false)).AbsolutePath },
+      { "CardPack", new Uri(NetworkManager.GetUri("gacha/gacha/list", null, false)).AbsolutePath },
+      { "Shop", new Uri(NetworkManager.GetUri("item/shop/list", null, false)).AbsolutePath }
     };
     public static ContentAreaSpreadStateType ContentAreaSpreadState { get; private set; } = // Get a state in which the dimmed area spreads out.
       ContentAreaSpreadStateType.Idle;
@@ -448,12 +399,9 @@ namespace JALVABEX.App
       }
       private set
       {
-        // Leaving Swf content clears the Swf. Any other change, except to Web, stops the web view
-        // timeout, which matters only for Web content.
-        if (
-          content == ContentType.Swf && value != ContentType.Swf
-        ) SwfCamera.ClearSwf();
-        else if ( value != ContentType.Web )
+        // Any change, except to Web, stops the web view timeout, which matters only for Web
+        // content.
+        if ( value != ContentType.Web )
           controller.StopCoroutine("checkWebViewTimeout");
         content = value;
         // Re-applying the stored visibility updates the content, overlay and web view objects for
@@ -475,7 +423,7 @@ namespace JALVABEX.App
         {
           GameObjects.CONTENT.SetActive( Content == ContentType.Normal );
           // For Normal content the overlay covers the area only while the content is hidden. For
-          // Swf and Web content the overlay is always active, because those render outside the
+          // Web content the overlay is always active, because the web view renders outside the
           // content object.
           GameObjects.CONTENT_OVERLAY.SetActive( !value && Content == ContentType.Normal || Content != ContentType.Normal );
           // The web view is shown only when the content is visible and is Web. Hiding the content
@@ -487,11 +435,12 @@ namespace JALVABEX.App
     public static bool IsAvailable { get { return instance != null; } }
     public static Canvas Canvas { get; private set; } // Get a main canvas.
     public static MonoBehaviour MonoBehaviour { get; private set; } = null; // Get a controller class itself if no controller. Otherwise get an instance of this controller class.
-    public static SwfCamera SwfCamera { get; private set; } = null; // Get the camera that renders Swfs.
-    public static SWFCWebView WebView { get; private set; } = null; // Get the web view instance to use in-game.
-    public static string Scene { get; private set; } // Get a current scene.
+    public static SwfcWebView WebView { get; private set; } = null; // Get the web view instance to use in-game.
+    public static string SceneName { get; private set; } // Get a current scene.
     public static Dictionary<string, object> SceneParams { get; private set; } // Get scene parameters.
-    public static HeaderType Header { get; private set; } = HeaderType.Normal;
+    public static HeaderType HeaderLayout { get; private set; } = HeaderType.Normal; // Get the header and footer prefab kind for this screen.
+    public static SlidableHeaderAndFooter Header { get; private set; } = null; // Get the header, which holds the header buttons' settings.
+    public static SlidableHeaderAndFooter Footer { get; private set; } = null; // Get the footer, which holds the footer buttons' settings.
     public static Dialog.StateType ProcessingState { get { return globalSpinnerDialog.State; } } // Get a global spinner dialog state.
     public static bool IsErrorOccurred { get; private set; } = false;
 
@@ -515,9 +464,12 @@ namespace JALVABEX.App
 
     /*
      * Description
-     * Loads a scene into the content area.
+     * Loads a scene into the content area. Pending network and asset bundle requests are reset.
+     * autoDownload: scenes are part of the build, so there is nothing to download for a scene (a
+     * missing scene is reported as IOFileNotFound); the flag matters for Load.
+     * waitFirst: true waits for a load in progress to finish first; false refuses the new load.
      */
-    public static void LoadScene( string sceneName, Dictionary<string, object> sceneParams = null, bool resetAllNetworkRequests = true, bool isFade = false )
+    public static void LoadScene( string sceneName, Dictionary<string, object> sceneParams = null, bool autoDownload = true, bool waitFirst = false )
     {
       // After an error, every load is ignored until the error dialog's OK button clears the flag.
       if ( IsErrorOccurred )
@@ -526,7 +478,10 @@ namespace JALVABEX.App
       // two loads from interleaving.
       if ( ContentLoadingState != ContentLoadingStateType.Running )
       {
-        Debug.LogError( "<color=red>現在シーンを読み込み中のため読み込むことができませんでした.</color>" );
+        if ( waitFirst && IsAvailable )
+          controller.StartCoroutine( waitForRunning( () => LoadScene( sceneName, sceneParams, autoDownload, true ) ) );
+        else
+          Debug.LogError( "<color=red>現在シーンを読み込み中のため読み込むことができませんでした.</color>" );
         return;
       }
 
@@ -542,14 +497,12 @@ namespace JALVABEX.App
       // A null argument becomes an empty dictionary, so readers of SceneParams never see null.
       SceneParams = sceneParams == null ? new Dictionary<string, object>() : sceneParams;
       Content = ContentType.Normal;
-      Scene = sceneName;
+      SceneName = sceneName;
+      ButtonSettingShortcut.OnSceneChanged( sceneName );
       clearUnusedDialogs();
       resetAllEvents();
-      if ( resetAllNetworkRequests )
-      {
-        NetworkManager.ResetAllRequest();
-        AssetBundleManager.ResetAllRequest();
-      }
+      NetworkManager.ResetAllRequest();
+      AssetBundleManager.ReleaseAll();
 
       if ( IsAvailable )
         controller.StartCoroutine( waitForLoadingSceneDone( sceneName ) );
@@ -586,7 +539,7 @@ namespace JALVABEX.App
       Time.timeScale = 1f;
       ContentLoadingState = ContentLoadingStateType.Loading;
       NetworkManager.ResetAllRequest();
-      AssetBundleManager.ResetAllRequest();
+      AssetBundleManager.ReleaseAll();
       ClearContent();
       Content = ContentType.Normal;
       SpreadContentArea( true );
@@ -594,7 +547,54 @@ namespace JALVABEX.App
       controller.StartCoroutine( waitForLoading( null, scriptType ) );
     }
 
-    public static void Load( string resource, Dictionary<string, object> scriptParams = null, bool isFade = false )
+    /*
+     * Description
+     * Instantiates a prefab from Resources as the content; its parameters are the SceneParams.
+     * autoDownload: a prefab that is not in Resources is downloaded as an asset bundle and
+     * instantiated (ControllerDeploymentAssetBundleManager); without it, it is IOFileNotFound.
+     * waitFirst: true waits for a load in progress to finish first; false refuses the new load.
+     */
+    public static void Load( string resource, Dictionary<string, object> scriptParams = null, bool autoDownload = true, bool waitFirst = false )
+    {
+      if ( IsErrorOccurred )
+        return;
+      if ( ContentLoadingState != ContentLoadingStateType.Running )
+      {
+        if ( waitFirst && IsAvailable )
+          controller.StartCoroutine( waitForRunning( () => Load( resource, scriptParams, autoDownload, true ) ) );
+        return;
+      }
+
+      GameObject prefab = UnityEngine.Resources.Load<GameObject>( resource );
+      if ( prefab == null && !autoDownload )
+      {
+        OnError( ErrorType.IOFileNotFound, resource );
+        return;
+      }
+
+      Time.timeScale = 1f;
+      ContentLoadingState = ContentLoadingStateType.Loading;
+      NetworkManager.ResetAllRequest();
+      AssetBundleManager.ReleaseAll();
+      ClearContent();
+      // ClearContent empties SceneParams, so the prefab's parameters are handed on after it.
+      SceneParams = scriptParams == null ? new Dictionary<string, object>() : scriptParams;
+      Content = ContentType.Normal;
+      SpreadContentArea( true );
+      StartProcessing();
+      if ( prefab != null )
+        controller.StartCoroutine( waitForLoading( prefab, null ) );
+      else
+        controller.StartCoroutine( waitForDeployment( resource ) );
+    }
+
+    /*
+     * Description
+     * Loads the tween (a card-pack opening animation and the like) that a page asks for with
+     * tweenc.open. The tween manager downloads the tween's asset bundle, ends the spinner and
+     * instantiates it; the tween then spreads the content area itself (TweenBehaviour).
+     */
+    public static void LoadTween( string json )
     {
       if ( IsErrorOccurred )
         return;
@@ -602,27 +602,30 @@ namespace JALVABEX.App
         return;
 
       Time.timeScale = 1f;
-      ContentLoadingState = ContentLoadingStateType.Loading;
       NetworkManager.ResetAllRequest();
-      AssetBundleManager.ResetAllRequest();
+      AssetBundleManager.ReleaseAll();
       ClearContent();
       Content = ContentType.Normal;
-      SpreadContentArea( true );
       StartProcessing();
-      controller.StartCoroutine( waitForLoading( UnityEngine.Resources.Load<GameObject>( resource ), null ) );
+      ControllerDeploymentAssetBundleManagerBase<TweenManager>.GetInstance<TweenManager>().Load( json );
     }
 
-    public static void LoadUrl( string url, Dictionary<string, string> post = null, bool resetAllNetworkRequests = true )
+    /*
+     * Description
+     * isFirst: the page is a fresh load, so pending network and asset bundle requests are reset
+     * first.
+     */
+    public static void LoadUrl( string url, Dictionary<string, string> post = null, bool isFirst = true )
     {
       if ( IsErrorOccurred )
         return;
       if ( ContentLoadingState != ContentLoadingStateType.Running )
         return;
 
-      if ( resetAllNetworkRequests )
+      if ( isFirst )
       {
         NetworkManager.ResetAllRequest();
-        AssetBundleManager.ResetAllRequest();
+        AssetBundleManager.ReleaseAll();
       }
       Time.timeScale = 1f;
       ClearContent();
@@ -638,28 +641,6 @@ namespace JALVABEX.App
       }
       Content = ContentType.Web;
       WebView.LoadUrl( url, post );
-    }
-
-    public static RenderTexture LoadSwf( string path, Color32 bgColor, string param = null, SFCamera.RenderTime renderTime = default( SFCamera.RenderTime ), bool isRTT = false, RenderTexture renderTexture = null, bool resetAllNetworkRequests = true )
-    {
-      if ( IsErrorOccurred )
-        return renderTexture;
-      if ( ContentLoadingState != ContentLoadingStateType.Running )
-        return renderTexture;
-
-      if ( resetAllNetworkRequests )
-      {
-        NetworkManager.ResetAllRequest();
-        AssetBundleManager.ResetAllRequest();
-      }
-      Time.timeScale = 1f;
-      ClearContent();
-      Content = ContentType.Swf;
-      SpreadContentArea( true );
-      StartProcessing();
-      SwfCamera.WhenToRender = renderTime;
-      // The render texture passed in is returned unchanged when the load is refused.
-      return SwfCamera.LoadSwf( path, bgColor, param, isRTT, renderTexture );
     }
 
     /*
@@ -681,7 +662,7 @@ namespace JALVABEX.App
       Canvas.sortingOrder = SORTING_ORDER_CANVAS_MAIN;
       contentChildren.Clear();
       SceneParams = new Dictionary<string, object>();
-      Scene = string.Empty;
+      SceneName = string.Empty;
       clearUnusedDialogs();
       resetAllEvents();
       // An empty scene replaces the loaded scene's own objects. Only the controller's persistent
@@ -711,7 +692,7 @@ namespace JALVABEX.App
       controller.StopCoroutine( "waitForContentUnspreadingAnimationDone" );
       // In the prologue and on the title screen the header and footer are hidden at once, without
       // the sliding animation.
-      if ( withAnimation && !Tutorial.Tutorial.IsPrologue && !Title.IsTitle )
+      if ( withAnimation && !Tutorial.Tutorial.IsPrologue && !TitleManager.IsTitle )
       {
         ContentAreaSpreadState = ContentAreaSpreadStateType.Spreading;
         controller.StartCoroutine( "waitForContentSpreadingAnimationDone" );
@@ -746,7 +727,7 @@ namespace JALVABEX.App
 
       // The prologue and title never show the header and footer. Only the web view area is
       // refreshed.
-      if ( Tutorial.Tutorial.IsPrologue || Title.IsTitle )
+      if ( Tutorial.Tutorial.IsPrologue || TitleManager.IsTitle )
       {
         setWebViewArea();
         return;
@@ -785,13 +766,53 @@ namespace JALVABEX.App
 
     /*
      * Description
+     * Spreads the content area over the header and footer (includeFooter true) or gives them back
+     * (false), as SpreadContentArea and UnspreadContentArea do. ignore: at once, ignoring the
+     * sliding animation.
+     */
+    public static void SetContentArea( bool includeFooter = true, bool ignore = false )
+    {
+      if ( includeFooter )
+        SpreadContentArea( !ignore );
+      else
+        UnspreadContentArea( !ignore );
+    }
+
+    /*
+     * Description
+     * Stops the web view's page load and its timeout, for a native request that takes over from
+     * the page (login).
+     */
+    public static void StopWebViewLoading()
+    {
+      if ( !IsAvailable )
+        return;
+      controller.StopCoroutine( "checkWebViewTimeout" );
+      if ( WebView != null )
+        WebView.StopLoading();
+    }
+
+    /*
+     * Description
+     * Takes in a canvas made after its scene was loaded (a prefab instantiated by the content):
+     * its children are moved into the content area as a loaded scene's are.
+     */
+    public static void SetCanvasDirty( Canvas canvas )
+    {
+      if ( !IsAvailable || canvas == null || canvas == Canvas )
+        return;
+      moveCanvasChildrenIntoContent( canvas );
+    }
+
+    /*
+     * Description
      * Opens the given menu, or closes it when it is already open.
      */
     public static void ToggleMenu( MenuType menuType )
     {
       MenuType previousMenuType = Controller.menuType;
-      // Selecting the menu that is already open closes it (Otherwise).
-      Controller.menuType = menuType == previousMenuType ? MenuType.Otherwise : menuType;
+      // Selecting the menu that is already open closes it (Deactive).
+      Controller.menuType = menuType == previousMenuType ? MenuType.Deactive : menuType;
 
       // All menu buttons return to the normal sprite first. The open one is then marked with its
       // disabled sprite.
@@ -855,10 +876,47 @@ namespace JALVABEX.App
           // already closed raises nothing.
           if ( previousMenuType == MenuType.Global && OnGlobalMenuClose != null )
             OnGlobalMenuClose();
-          else if ( previousMenuType != MenuType.Otherwise && previousMenuType != MenuType.Global && OnFooterMenuClose != null )
+          else if ( previousMenuType != MenuType.Deactive && previousMenuType != MenuType.Global && OnFooterMenuClose != null )
             OnFooterMenuClose();
           break;
       }
+      // Menu buttons light up while their menu is open.
+      ButtonSettingMenu.OnMenuChanged( Controller.menuType );
+    }
+
+    /*
+     * Description
+     * Returns the slidable menu of a menu type, whose notification and warning texts Home fills.
+     * Explore is the quest menu. Deactive (no menu) gives null.
+     */
+    public static SlidableMenu GetMenu( MenuType menuType )
+    {
+      if ( !IsAvailable )
+        return null;
+
+      GameObject menu;
+      switch ( menuType )
+      {
+        case MenuType.Global:
+          menu = GameObjects.MENU_GLOBAL_CONTENT;
+          break;
+        case MenuType.Ally:
+          menu = GameObjects.MENU_ALLY;
+          break;
+        case MenuType.Quest:
+        case MenuType.Explore:
+          menu = GameObjects.MENU_QUEST;
+          break;
+        case MenuType.Battle:
+          menu = GameObjects.MENU_BATTLE;
+          break;
+        case MenuType.Card:
+          menu = GameObjects.MENU_CARD;
+          break;
+        default:
+          return null;
+      }
+      return menu.GetComponent<SlidableMenu>();
     }
 
     /*
@@ -881,9 +939,9 @@ namespace JALVABEX.App
           dialog.Cancel();
         }
       }
-      else if ( menuType != MenuType.Otherwise )
+      else if ( menuType != MenuType.Deactive )
       {
-        ToggleMenu( MenuType.Otherwise );
+        ToggleMenu( MenuType.Deactive );
       }
       else
       {
@@ -896,12 +954,6 @@ namespace JALVABEX.App
               ConfirmToQuit();
             else if ( OnBackPressed != null )
               OnBackPressed();
-            else
-              ConfirmToReturnToHome();
-            break;
-          case ContentType.Swf:
-            if ( Tutorial.Tutorial.IsPrologue )
-              ConfirmToQuit();
             else
               ConfirmToReturnToHome();
             break;
@@ -947,33 +999,41 @@ namespace JALVABEX.App
       GameObject applinkListenerGameObj = new GameObject( "UnityApplilinkListener" );
       DontDestroyOnLoad( applinkListenerGameObj );
       applinkListenerGameObj.AddComponent<UnityApplilinkListener>();
+      // SetAd turns these on or off when the server's check answer says whether Applilink runs.
+      applilinkGameObjects = new GameObject[] { applinkGameObj, applinkListenerGameObj };
 
       GameObject appsFlyerTrackerCallbacksGameObj = new GameObject( "AppsFlyerTrackerCallbacks" );
       appsFlyerTrackerCallbacksGameObj.AddComponent<AppsFlyerTrackerCallbacks>();
 
-      AdPluginManager.Launch( SystemData.stopAd(), SystemData.GetUserId(), SysdataPlugin.Instance.GetAFReEngagementParam() );
+      AdManager.TrackLaunch( SystemData.GetUserId(), SysdataPlugin.Instance.GetAFReEngagementParam() );
     }
 
-    private static void initDNSound()
+    /*
+     * Description
+     * Turns an ad tool on or off, as the server's check answer (apk_info.ad_enable) says.
+     * Applilink is the only tool the answer names: its initializer and listener objects are
+     * activated or deactivated.
+     */
+    public static void SetAd( bool isOn, Ad.AdType adType )
     {
-      GameObject dnSoundGameObj = new GameObject( "SWFCDNSound" );
-      dnSoundGameObj.AddComponent<SWFCDNSound>();
-      DontDestroyOnLoad( dnSoundGameObj );
-      
-      // The headset callback is addressed to this GameObject by name, so it reaches
-      // OnHeadsetPlugStateChanged.
-      DNSound.SetHeadsetPlugCallback( instance.name, "OnHeadsetPlugStateChanged" );
-      
-      controller.StartCoroutine( SoundAssetBundleManager.InitSound() );
+      if ( ( adType & Ad.AdType.Applilink ) == 0 || applilinkGameObjects == null )
+        return;
+      // The initializer is not kept across scene loads, so it may be gone by now.
+      foreach ( GameObject item in applilinkGameObjects )
+        if ( item != null )
+          item.SetActive( isOn );
+    }
+
+    private static void initSound()
+    {
+      // USnd is booted with its tables and clips. The splash may pause the boot while it plays
+      // (SplashManager.PauseBootOrRebootAudioModule), and the title waits until it is ready.
+      controller.StartCoroutine( AudioHelper.BootOrRebootAudioModule() );
     }
 
     private static void initStatusBarBehaviour()
     {
       StatusBarBehaviour.Init();
-    }
-
-    public void OnHeadsetPlugStateChanged( string status )
-    {
     }
 
     private static void startInitCheck()
@@ -1044,8 +1104,8 @@ namespace JALVABEX.App
       {
         dialogAndGameObjectPair.Value.transform.SetParent( GameObjects.LAYER_SYSTEM_OVERLAY_BOTTOM.transform );
         Dialog dialog = dialogAndGameObjectPair.Key;
-        // The spinner does not get the hide-and-pause events, so showing it does not pause Swf
-        // content through this path.
+        // The spinner does not get the hide events, so showing it does not hide Web content
+        // through this path.
         if ( dialog != globalSpinnerDialog )
           setDialogEvents( dialog );
       }
@@ -1130,13 +1190,13 @@ namespace JALVABEX.App
 
     /*
      * Description
-     * Hides or pauses the content while a dialog is shown, and restores it when the dialog is closed.
+     * Hides Web content while a dialog is shown, and restores it when the dialog is closed.
      */
     private static void setDialogEvents( Dialog dialog )
     {
       dialog.OnShow += () =>
       {
-        // Content is hidden or paused only when the newest dialog is idle. The same check guards
+        // Content is hidden only when the newest dialog is idle. The same check guards
         // restoring it on close.
         Dialog lastDialog = dialogList.Last != null ? dialogList.Last.Value.Key : null;
         if ( lastDialog != null && lastDialog.State != Dialog.StateType.Idle )
@@ -1146,13 +1206,6 @@ namespace JALVABEX.App
         {
           case ContentType.Web:
             ContentVisible = false;
-            break;
-          case ContentType.Swf:
-            if ( SwfCamera.GetSwf() != null )
-            {
-              SwfCamera.GetSwf().SetVisible( false );
-              SwfCamera.GetSwf().SetPaused( true );
-            }
             break;
         }
       };
@@ -1166,17 +1219,6 @@ namespace JALVABEX.App
         {
           case ContentType.Web:
             ContentVisible = true;
-            break;
-          case ContentType.Swf:
-            // If the Swf was cleared while the dialog was open, it is started again rather than
-            // just unpaused.
-            if ( SwfCamera.GetSwf() == null )
-              SwfCamera.PlaySwf();
-            else
-            {
-              SwfCamera.GetSwf().SetVisible( true );
-              SwfCamera.GetSwf().SetPaused( false );
-            }
             break;
         }
       };
@@ -1214,7 +1256,7 @@ namespace JALVABEX.App
       buttonOtherGame.onClick.RemoveAllListeners();
       buttonOtherGame.onClick.AddListener( () =>
      {
-       DNSound.PlayWithName( "se_sys_menu_entr", -1, 100, false, false );
+       AudioManager.Play( "se_sys_menu_entr" );
        if ( !string.IsNullOrEmpty( url ) )
          Application.OpenURL( url );
      } );
@@ -1232,262 +1274,13 @@ namespace JALVABEX.App
         Buttons.MENU_GLOBAL_BANNER.onClick.RemoveAllListeners();
         if ( action != null )
           Buttons.MENU_GLOBAL_BANNER.onClick.AddListener( () => { action(); } );
-        Buttons.MENU_GLOBAL_BANNER.onClick.AddListener( () => { DNSound.PlayWithName( "se_sys_menu_entr", -1, 100, false, false ); } );
+        Buttons.MENU_GLOBAL_BANNER.onClick.AddListener( () => { AudioManager.Play( "se_sys_menu_entr" ); } );
       }
       else
       {
         GameObjects.MENU_GLOBAL_BANNER.SetActive( false );
         GameObjects.MENU_GLOBAL_LINE.SetActive( false );
       }
-    }
-
-    public static void SetHoverElementActived( NotificationAllowedButtonType target, bool active, HoverElementType hoverElement, string text = "" )
-    {
-      GameObject targetButton = null;
-      switch ( target )
-      {
-        case NotificationAllowedButtonType.HeaderGlobalMenu:
-          targetButton = GameObjects.BUTTON_MENU_GLOBAL;
-          break;
-        case NotificationAllowedButtonType.HeaderCardPack:
-          targetButton = GameObjects.BUTTON_CARD_PACK;
-          break;
-        case NotificationAllowedButtonType.HeaderShop:
-          targetButton = GameObjects.BUTTON_SHOP;
-          break;
-        case NotificationAllowedButtonType.HeaderInbox:
-          targetButton = GameObjects.BUTTON_INBOX;
-          break;
-        case NotificationAllowedButtonType.HeaderGoals:
-          targetButton = GameObjects.BUTTON_GOALS;
-          break;
-        case NotificationAllowedButtonType.FooterAlly:
-          targetButton = GameObjects.BUTTON_MENU_ALLY;
-          break;
-        case NotificationAllowedButtonType.FooterQuest:
-          targetButton = GameObjects.BUTTON_MENU_QUEST;
-          break;
-        case NotificationAllowedButtonType.FooterBattle:
-          targetButton = GameObjects.BUTTON_MENU_BATTLE;
-          break;
-        case NotificationAllowedButtonType.FooterCard:
-          targetButton = GameObjects.BUTTON_MENU_CARD;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonLegion:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_LEGION;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonLegionChat:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_LEGION_CHAT;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonTrade:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_TRADE;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonAllyList:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_ALLY_LIST;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonAllyAddition:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_ALLY_ADDITION;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonComlink:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_COMLINK;
-          break;
-        case NotificationAllowedButtonType.MenuAllyButtonAllyUpdates:
-          targetButton = GameObjects.MENU_ALLY_BUTTON_ALLY_UPDATES;
-          break;
-        case NotificationAllowedButtonType.MenuQuestButtonQuestNormal:
-          targetButton = GameObjects.MENU_QUEST_BUTTON_QUEST_NORMAL;
-          break;
-        case NotificationAllowedButtonType.MenuQuestButtonQuestNormalCurrent:
-          targetButton = GameObjects.MENU_QUEST_BUTTON_QUEST_NORMAL_CURRENT;
-          break;
-        case NotificationAllowedButtonType.MenuQuestButtonQuestMap:
-          targetButton = GameObjects.MENU_QUEST_BUTTON_QUEST_MAP;
-          break;
-        case NotificationAllowedButtonType.MenuBattleButtonBattle:
-          targetButton = GameObjects.MENU_BATTLE_BUTTON_BATTLE;
-          break;
-        case NotificationAllowedButtonType.MenuBattleButtonBattleRanking:
-          targetButton = GameObjects.MENU_BATTLE_BUTTON_BATTLE_RANKING;
-          break;
-        case NotificationAllowedButtonType.MenuBattleButtonBattleHistory:
-          targetButton = GameObjects.MENU_BATTLE_BUTTON_BATTLE_HISTORY;
-          break;
-        case NotificationAllowedButtonType.MenuBattleButtonLeagueBattle:
-          targetButton = GameObjects.MENU_BATTLE_BUTTON_LEAGUE_BATTLE;
-          break;
-        case NotificationAllowedButtonType.MenuBattleButtonTrainingRoom:
-          targetButton = GameObjects.MENU_BATTLE_BUTTON_TRAINING_ROOM;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonFormation:
-          targetButton = GameObjects.MENU_CARD_BUTTON_FORMATION;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonEnhance:
-          targetButton = GameObjects.MENU_CARD_BUTTON_ENHANCE;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonEvolve:
-          targetButton = GameObjects.MENU_CARD_BUTTON_EVOLVE;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonUpgrade:
-          targetButton = GameObjects.MENU_CARD_BUTTON_UPGRADE;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonCardBinder:
-          targetButton = GameObjects.MENU_CARD_BUTTON_CARD_BINDER;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonHangar:
-          targetButton = GameObjects.MENU_CARD_BUTTON_HANGAR;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonCardArchives:
-          targetButton = GameObjects.MENU_CARD_BUTTON_CARD_ARCHIVES;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonCardSelling:
-          targetButton = GameObjects.MENU_CARD_BUTTON_CARD_SELLING;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonEnhance:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_ENHANCE;
-          break;
-        case NotificationAllowedButtonType.MenuCardButtonCardPack:
-          targetButton = GameObjects.MENU_CARD_BUTTON_CARD_PACK;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonEvolve:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_EVOLVE;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonUpgrade:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_UPGRADE;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonFormation:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_FORMATION;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonHangar:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_HANGAR;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonInbox:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_INBOX;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonTrade:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_TRADE;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonLegion:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_LEGION;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonBattleRanking:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_BATTLE_RANKING;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonGoals:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_GOALS;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonBlueprint:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_BLUEPRINT;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonWishList:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_WISH_LIST;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonStatus:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_STATUS;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonSettings:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_SETTINGS;
-          break;
-        case NotificationAllowedButtonType.MenuGlobalButtonHelp:
-          targetButton = GameObjects.MENU_GLOBAL_BUTTON_HELP;
-          break;
-      }
-
-      switch ( hoverElement )
-      {
-        case HoverElementType.Badge:
-        {
-          if ( active )
-          {
-            float posX = Badge.DEFAULT_POSITION.x;
-            float posY = Badge.DEFAULT_POSITION.y;
-            // Badges on the global menu and footer buttons sit 5 units lower than the default
-            // position.
-            float footerTargetOffestY = 5f;
-            switch ( target )
-            {
-              case NotificationAllowedButtonType.HeaderGlobalMenu:
-              case NotificationAllowedButtonType.FooterAlly:
-              case NotificationAllowedButtonType.FooterQuest:
-              case NotificationAllowedButtonType.FooterBattle:
-              case NotificationAllowedButtonType.FooterCard:
-                posY -= footerTargetOffestY;
-                break;
-              default:
-                break;
-            }
-
-            Badge.Register( targetButton );
-            Badge.SetText( targetButton, text );
-            Badge.SetPosition( targetButton, new Vector2( posX, posY ) );
-          }
-          else
-            Badge.Unregister( targetButton );
-        }
-        break;
-        case HoverElementType.Alert:
-        {
-          if ( active )
-          {
-            float posX = 0;
-            float posY = 0;
-            // Alerts on the global menu, card pack, shop and footer buttons are raised by 8 units
-            // from the origin.
-            float footerTargetOffestY = 8f;
-            switch ( target )
-            {
-              case NotificationAllowedButtonType.HeaderGlobalMenu:
-              case NotificationAllowedButtonType.HeaderCardPack:
-              case NotificationAllowedButtonType.HeaderShop:
-              case NotificationAllowedButtonType.FooterAlly:
-              case NotificationAllowedButtonType.FooterQuest:
-              case NotificationAllowedButtonType.FooterBattle:
-              case NotificationAllowedButtonType.FooterCard:
-                posY += footerTargetOffestY;
-                break;
-              default:
-                break;
-            }
-            Alert.Register( targetButton );
-            Alert.SetPosition( targetButton, new Vector2( posX, posY ) );
-          }
-          else
-            Alert.Unregister( targetButton );
-        }
-        break;
-        case HoverElementType.Lock:
-        {
-          if ( active )
-          {
-            // Header and footer buttons get a lock without the overlay. All menu buttons get it
-            // with the overlay.
-            bool overlay = true;
-            switch ( target )
-            {
-              case NotificationAllowedButtonType.HeaderGlobalMenu:
-              case NotificationAllowedButtonType.HeaderCardPack:
-              case NotificationAllowedButtonType.HeaderShop:
-              case NotificationAllowedButtonType.HeaderInbox:
-              case NotificationAllowedButtonType.HeaderGoals:
-              case NotificationAllowedButtonType.FooterAlly:
-              case NotificationAllowedButtonType.FooterQuest:
-              case NotificationAllowedButtonType.FooterBattle:
-              case NotificationAllowedButtonType.FooterCard:
-                overlay = false;
-                break;
-              default:
-                break;
-            }
-            Lock.Register( targetButton );
-            Lock.SetText( targetButton, text );
-            Lock.SetPosition( targetButton, Vector2.zero );
-            Lock.SetOverlay( targetButton, overlay );
-          }
-          else
-            Lock.Unregister( targetButton );
-        }
-        break;
-      }
-
     }
 
     /**
@@ -1501,7 +1294,7 @@ namespace JALVABEX.App
         return;
 
       if ( IsAvailable )
-        ToggleMenu( MenuType.Otherwise );
+        ToggleMenu( MenuType.Deactive );
 
       // Any held scene load is released first, so it cannot block the Opening load.
       FinishLoadingScene();
@@ -1515,15 +1308,32 @@ namespace JALVABEX.App
     /// <summary>
     /// to clear all cached files and user setting informations
     /// </summary>
-    public static void ClearCache()
+    /// <param name="confirm">
+    /// true asks first with the confirmation dialog (Cancel / OK) and clears only on OK. The title,
+    /// the settings screen and the page's web.clearcache have confirmed already and pass false.
+    /// </param>
+    public static void ClearCache( bool confirm )
     {
+      if ( confirm )
+      {
+        AlertDialog dialog = AlertDialog.Create();
+        dialog.Title = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_CLEAR_CACHE" );
+        dialog.Detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_DIALOG_CONFIRMATION_DETAIL" );
+        dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings( true, Localization.StringConsts.Cancel, null, "se_sys_menu_entr" );
+        dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings( false, string.Empty, null, "se_sys_menu_entr" );
+        dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings( true, Localization.StringConsts.OK, () => { ClearCache( false ); }, "se_sys_menu_entr" );
+        dialog.CancelMode = Dialog.CancelModeType.Dismiss;
+        dialog.Show();
+        return;
+      }
+
       UnityEngine.Resources.UnloadUnusedAssets();
 
       if ( WebView != null )
         WebView.ClearCache();
 
-      SystemData.ResetSettingValues();
-      MaintenanceManager.ClearCache();
+      // The hardware acceleration flag is the one setting reset here.
+      SystemData.UseHardwareAccelerated = false;
       Dictionary<string, object> param = new Dictionary<string, object>();
       param.Add( "isCacheDelete", true );
       LoadScene( "Opening", param, true, false );
@@ -1535,7 +1345,7 @@ namespace JALVABEX.App
       if ( !IsAvailable || IsErrorOccurred )
         return;
       NetworkManager.ResetAllRequest();
-      AssetBundleManager.ResetAllRequest();
+      AssetBundleManager.ReleaseAll();
       controller.StopCoroutine( "checkWebViewTimeout" );
       // The loading state is forced back to Running, so the Opening load that follows the error
       // dialog is accepted.
@@ -1544,11 +1354,9 @@ namespace JALVABEX.App
 
       clearUnusedDialogs();
       ClearContent();
-      ToggleMenu( MenuType.Otherwise );
+      ToggleMenu( MenuType.Deactive );
       if ( WebView != null )
         WebView.StopLoading();
-      if ( SwfCamera != null )
-        SwfCamera.ClearSwf();
       ContentVisible = false;
 
       if ( errorDialog == null )
@@ -1562,17 +1370,17 @@ namespace JALVABEX.App
       switch ( error )
       {
         case ErrorType.NetworkCommunication:
-          detail = Localization.GetValue( "UNITY_CLIENT_ERROR_NETWORK_COMMUNICATION" );
+          detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_ERROR_NETWORK_COMMUNICATION" );
           break;
         case ErrorType.NetworkTimeOut:
-          detail = Localization.GetValue( "UNITY_CLIENT_ERROR_NETWORK_TIMEOUT" );
+          detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_ERROR_NETWORK_TIMEOUT" );
           break;
         case ErrorType.IOFileNotFound:
-          detail = Localization.GetValue( "UNITY_CLIENT_ERROR_IO_FILE_NOT_FOUND" );
+          detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_ERROR_IO_FILE_NOT_FOUND" );
           break;
         case ErrorType.Unknown:
         default:
-          detail = Localization.GetValue( "UNITY_CLIENT_ERROR_NETWORK_UNKNOWN" );
+          detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_ERROR_NETWORK_UNKNOWN" );
           break;
       }
       // Extra error details are shown only in debug builds.
@@ -1614,7 +1422,7 @@ namespace JALVABEX.App
         quitDialog = AlertDialog.Create();
         quitDialog.CancelMode = Dialog.CancelModeType.Dismiss;
         quitDialog.CloseButtonEnabled = false;
-        quitDialog.Detail = Localization.GetValue( "UNITY_CLIENT_DIALOG_QUIT_DETAIL" );
+        quitDialog.Detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_DIALOG_QUIT_DETAIL" );
         quitDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings(
           true,
           Localization.StringConsts.Yes,
@@ -1646,7 +1454,7 @@ namespace JALVABEX.App
         toHomeDialog = AlertDialog.Create();
         toHomeDialog.CancelMode = Dialog.CancelModeType.Dismiss;
         toHomeDialog.CloseButtonEnabled = false;
-        toHomeDialog.Detail = Localization.GetValue( "UNITY_CLIENT_DIALOG_RETURN_TO_HOME_DETAIL" );
+        toHomeDialog.Detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_DIALOG_RETURN_TO_HOME_DETAIL" );
         toHomeDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings(
           true,
           Localization.StringConsts.Yes,
@@ -1654,7 +1462,7 @@ namespace JALVABEX.App
           {
             // Any held scene load is released before going home through the web view.
             FinishLoadingScene();
-            LoadUrl( NetworkManager.GetUri( NetworkManager.GetContentUrl( "home::home" ), null, false ), null, true );
+            LoadUrl( NetworkManager.GetUri( "home/home", null, false ), null, true );
           },
           "se_sys_menu_entr" );
         toHomeDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings( true, Localization.StringConsts.No, null, "se_sys_menu_entr" );
@@ -1693,18 +1501,14 @@ namespace JALVABEX.App
       ContentLoadingState = ContentLoadingStateType.Loading;
       ContentVisible = false;
       Controller.eventSystem.enabled = false;
-      // While the Opening scene's splash is still running, no spinner is shown and none is hidden
-      // at the end. The same condition guards EndProcessing below, so the show and hide calls stay
-      // paired.
-      if ( Scene != "Opening" || OpeningManager.HasSplashFinished )
-      {
-        StartProcessing();
+      // The splash is a prefab of its own that runs before the Opening scene (see EntryPoint), so
+      // every scene load shows the spinner, and EndProcessing below hides it.
+      StartProcessing();
 
-        // The spinner must be fully shown (Busy) before the old content is destroyed, so the swap
-        // happens behind it.
-        while ( ProcessingState != Dialog.StateType.Busy )
-          yield return 0;
-      }
+      // The spinner must be fully shown (Busy) before the old content is destroyed, so the swap
+      // happens behind it.
+      while ( ProcessingState != Dialog.StateType.Busy )
+        yield return 0;
 
       // The previous scene's moved children are destroyed before the new scene loads.
       foreach ( GameObject item in contentChildren )
@@ -1736,8 +1540,7 @@ namespace JALVABEX.App
 
         Controller.eventSystem.enabled = true;
         ContentLoadingState = ContentLoadingStateType.Running;
-        if ( Scene != "Opening" || OpeningManager.HasSplashFinished )
-          EndProcessing();
+        EndProcessing();
         ContentVisible = true;
         OnError( ErrorType.IOFileNotFound );
       }
@@ -1751,38 +1554,7 @@ namespace JALVABEX.App
       if ( newSceneCanvas != null )
       {
         contentChildren.Clear();
-        // Children are taken from the last index each time because re-parenting removes them from
-        // this canvas. The loop ends when the canvas is empty.
-        while ( newSceneCanvas.transform.childCount != 0 )
-        {
-          Transform child = newSceneCanvas.transform.GetChild( newSceneCanvas.transform.childCount - 1 );
-          contentChildren.Add( child.gameObject );
-          RectTransform rectTransform = child.GetComponent<RectTransform>();
-          // SetParent keeps world placement and so rewrites local values. Restoring the saved
-          // local position, scale and rotation keeps the layout the scene authored, now relative
-          // to the content area.
-          Vector3 savedPosition = child.localPosition;
-          Vector3 savedScale = child.localScale;
-          Quaternion savedRotation = child.localRotation;
-          child.SetParent( GameObjects.CONTENT.transform );
-          child.localPosition = savedPosition;
-          child.localScale = savedScale;
-          child.localRotation = savedRotation;
-          // A root child named "Content" is stretched to fill the content area, whatever offsets
-          // it had in its own scene.
-          if ( rectTransform != null && child.name == "Content" )
-            rectTransform.offsetMin = rectTransform.offsetMax = Vector2.zero;
-        }
-        // A camera-space scene canvas passes its camera settings to the main canvas before it is
-        // destroyed. Overlay canvases leave the reset overlay settings in place.
-        if ( newSceneCanvas.renderMode == RenderMode.ScreenSpaceCamera )
-        {
-          Canvas.renderMode = newSceneCanvas.renderMode;
-          Canvas.worldCamera = newSceneCanvas.worldCamera;
-          Canvas.planeDistance = newSceneCanvas.planeDistance;
-          Canvas.pixelPerfect = newSceneCanvas.pixelPerfect;
-          Canvas.sortingOrder = newSceneCanvas.sortingOrder;
-        }
+        moveCanvasChildrenIntoContent( newSceneCanvas );
         Destroy( newSceneCanvas.gameObject );
       }
       // The loaded scene may bring its own EventSystem. Only the controller's one is kept, so
@@ -1804,8 +1576,7 @@ namespace JALVABEX.App
       Debug.Log( "読み込み完了." );
 
       ContentLoadingState = ContentLoadingStateType.Running;
-      if ( Scene != "Opening" || OpeningManager.HasSplashFinished )
-        EndProcessing();
+      EndProcessing();
       ContentVisible = true;
     }
 
@@ -1835,29 +1606,7 @@ namespace JALVABEX.App
       if ( newSceneCanvas != null )
       {
         contentChildren.Clear();
-        while ( newSceneCanvas.transform.childCount != 0 )
-        {
-          Transform child = newSceneCanvas.transform.GetChild( newSceneCanvas.transform.childCount - 1 );
-          contentChildren.Add( child.gameObject );
-          RectTransform rectTransform = child.GetComponent<RectTransform>();
-          Vector3 savedPosition = child.localPosition;
-          Vector3 savedScale = child.localScale;
-          Quaternion savedRotation = child.localRotation;
-          child.SetParent( GameObjects.CONTENT.transform );
-          child.localPosition = savedPosition;
-          child.localScale = savedScale;
-          child.localRotation = savedRotation;
-          if ( rectTransform != null && child.name == "Content" )
-            rectTransform.offsetMin = rectTransform.offsetMax = Vector2.zero;
-        }
-        if ( newSceneCanvas.renderMode == RenderMode.ScreenSpaceCamera )
-        {
-          Canvas.renderMode = newSceneCanvas.renderMode;
-          Canvas.worldCamera = newSceneCanvas.worldCamera;
-          Canvas.planeDistance = newSceneCanvas.planeDistance;
-          Canvas.pixelPerfect = newSceneCanvas.pixelPerfect;
-          Canvas.sortingOrder = newSceneCanvas.sortingOrder;
-        }
+        moveCanvasChildrenIntoContent( newSceneCanvas );
         Destroy( newSceneCanvas.gameObject );
       }
 
@@ -1865,6 +1614,88 @@ namespace JALVABEX.App
       ContentLoadingState = ContentLoadingStateType.Running;
       EndProcessing();
       ContentVisible = true;
+    }
+
+    /*
+     * Description
+     * Load's path for a prefab that is not in Resources: the deployment manager downloads its
+     * asset bundle, ends the spinner and instantiates it, and its canvas is then moved into the
+     * content area as waitForLoading does. A failed download goes to OnError, which ends the wait.
+     */
+    private static IEnumerator waitForDeployment( string resource )
+    {
+      // As in waitForLoading, the empty-content scene load started by ClearContent goes first.
+      yield return 0;
+
+      ControllerDeploymentAssetBundleManager manager
+        = ControllerDeploymentAssetBundleManagerBase<ControllerDeploymentAssetBundleManager>.GetInstance<ControllerDeploymentAssetBundleManager>();
+      bool isLoaded = false;
+      Action onLoaded = () => { isLoaded = true; };
+      manager.OnObjectWasLoaded += onLoaded;
+      manager.Load( resource );
+      while ( !isLoaded && ContentLoadingState == ContentLoadingStateType.Loading )
+        yield return 0;
+      manager.OnObjectWasLoaded -= onLoaded;
+      if ( !isLoaded )
+        yield break;
+
+      Canvas newSceneCanvas = findAppropriateCanvas();
+      if ( newSceneCanvas != null )
+      {
+        contentChildren.Clear();
+        moveCanvasChildrenIntoContent( newSceneCanvas );
+        Destroy( newSceneCanvas.gameObject );
+      }
+      ContentLoadingState = ContentLoadingStateType.Running;
+      ContentVisible = true;
+    }
+
+    private static IEnumerator waitForRunning( Action load )
+    {
+      while ( ContentLoadingState != ContentLoadingStateType.Running )
+        yield return 0;
+      load();
+    }
+
+    /*
+     * Description
+     * Moves the children of a newly loaded canvas under the content area (they are destroyed with
+     * the content), and gives the main canvas the camera settings of a camera-space canvas.
+     */
+    private static void moveCanvasChildrenIntoContent( Canvas newSceneCanvas )
+    {
+      // Children are taken from the last index each time because re-parenting removes them from
+      // this canvas. The loop ends when the canvas is empty.
+      while ( newSceneCanvas.transform.childCount != 0 )
+      {
+        Transform child = newSceneCanvas.transform.GetChild( newSceneCanvas.transform.childCount - 1 );
+        contentChildren.Add( child.gameObject );
+        RectTransform rectTransform = child.GetComponent<RectTransform>();
+        // SetParent keeps world placement and so rewrites local values. Restoring the saved
+        // local position, scale and rotation keeps the layout the scene authored, now relative
+        // to the content area.
+        Vector3 savedPosition = child.localPosition;
+        Vector3 savedScale = child.localScale;
+        Quaternion savedRotation = child.localRotation;
+        child.SetParent( GameObjects.CONTENT.transform );
+        child.localPosition = savedPosition;
+        child.localScale = savedScale;
+        child.localRotation = savedRotation;
+        // A root child named "Content" is stretched to fill the content area, whatever offsets
+        // it had in its own scene.
+        if ( rectTransform != null && child.name == "Content" )
+          rectTransform.offsetMin = rectTransform.offsetMax = Vector2.zero;
+      }
+      // A camera-space canvas passes its camera settings to the main canvas. Overlay canvases
+      // leave the reset overlay settings in place.
+      if ( newSceneCanvas.renderMode == RenderMode.ScreenSpaceCamera )
+      {
+        Canvas.renderMode = newSceneCanvas.renderMode;
+        Canvas.worldCamera = newSceneCanvas.worldCamera;
+        Canvas.planeDistance = newSceneCanvas.planeDistance;
+        Canvas.pixelPerfect = newSceneCanvas.pixelPerfect;
+        Canvas.sortingOrder = newSceneCanvas.sortingOrder;
+      }
     }
 
     private static void refreshButtonImageSprite( Button button, Sprite sprite )
@@ -1913,7 +1744,7 @@ namespace JALVABEX.App
 
       // Inbox and Goals are refreshed only for the slim header, because the normal header may not
       // contain them.
-      if ( Header == HeaderType.Slim )
+      if ( HeaderLayout == HeaderType.Slim )
       {
         refreshButtonImageSprite( Buttons.BUTTON_INBOX, Buttons.BUTTON_INBOX.spriteState.highlightedSprite );
         refreshButtonImageSprite( Buttons.BUTTON_GOALS, Buttons.BUTTON_GOALS.spriteState.highlightedSprite );
@@ -1964,13 +1795,13 @@ namespace JALVABEX.App
 
     private static void setDeviceType()
     {
-      Header = HeaderType.Normal;
+      HeaderLayout = HeaderType.Normal;
       float dpi = Screen.dpi;
 
       // A wide aspect ratio alone selects the slim header. When Screen.dpi reports 0 (unknown),
       // the size test is skipped and the header stays Normal.
       if ( CanvasUtil.AspectRatio > 0.75 )
-        Header = HeaderType.Slim;
+        HeaderLayout = HeaderType.Slim;
       else if ( dpi > 0f )
       {
         float widthPixels = Screen.width;
@@ -1986,7 +1817,7 @@ namespace JALVABEX.App
         // example (64) passes and counts as a tablet, so it gets the slim header.
         bool isTablet = diagonalSizeInches >= ( THRESHOLD_TABLET_INCH * 6.9f );
         if ( isTablet )
-          Header = HeaderType.Slim;
+          HeaderLayout = HeaderType.Slim;
       }
     }
 
@@ -2045,15 +1876,17 @@ namespace JALVABEX.App
       // The header and footer prefabs depend on the header type, so setDeviceType must run before
       // this.
       GameObject headerInstance
-        = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.HEADER[Header] ) ) as GameObject;
+        = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.HEADER[HeaderLayout] ) ) as GameObject;
       GameObject footerInstance
-        = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.FOOTER[Header] ) ) as GameObject;
+        = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.FOOTER[HeaderLayout] ) ) as GameObject;
       headerInstance.name = NAME_HEADER;
       footerInstance.name = NAME_FOOTER;
       GameObjects.FOOTER = footerInstance;
       RectTransforms.FOOTER = GameObjects.FOOTER.GetComponent<RectTransform>();
       GameObjects.HEADER = headerInstance;
       RectTransforms.HEADER = GameObjects.HEADER.GetComponent<RectTransform>();
+      Header = GameObjects.HEADER.GetComponent<SlidableHeaderAndFooter>();
+      Footer = GameObjects.FOOTER.GetComponent<SlidableHeaderAndFooter>();
       RectTransforms.HEADER.SetParent( RectTransforms.LAYER_MAIN );
       RectTransforms.HEADER.localScale = Vector3.one;
       // The header and footer start parked off-screen. UnspreadContentArea brings them in.
@@ -2076,7 +1909,7 @@ namespace JALVABEX.App
       // The menu panes are inset by the header and footer heights, so they sit between the bars.
       RectTransforms.MENU_GLOBAL.offsetMax = new Vector2( RectTransforms.MENU_GLOBAL.offsetMax.x, -RectTransforms.HEADER.rect.height );
       RectTransforms.MENU_GLOBAL.offsetMin = new Vector2( RectTransforms.MENU_GLOBAL.offsetMin.x, RectTransforms.FOOTER.rect.height );
-      GameObjects.MENU_GLOBAL_CONTENT = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_GLOBAL_CONTENT[Header] ) ) as GameObject;
+      GameObjects.MENU_GLOBAL_CONTENT = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_GLOBAL_CONTENT[HeaderLayout] ) ) as GameObject;
       GameObjects.MENU_GLOBAL_CONTENT.name = NAME_MENU_GLOBAL_CONTENT;
       RectTransforms.MENU_GLOBAL_CONTENT = GameObjects.MENU_GLOBAL_CONTENT.GetComponent<RectTransform>();
       RectTransforms.MENU_GLOBAL_CONTENT.SetParent( RectTransforms.MENU_GLOBAL );
@@ -2092,25 +1925,25 @@ namespace JALVABEX.App
       RectTransforms.MENU_SIDE = GameObjects.MENU_SIDE.GetComponent<RectTransform>();
       RectTransforms.MENU_SIDE.offsetMax = new Vector2( RectTransforms.MENU_SIDE.offsetMax.x, -RectTransforms.HEADER.rect.height );
       RectTransforms.MENU_SIDE.offsetMin = new Vector2( RectTransforms.MENU_SIDE.offsetMin.x, RectTransforms.FOOTER.rect.height );
-      GameObjects.MENU_ALLY = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_ALLY[Header] ) ) as GameObject;
+      GameObjects.MENU_ALLY = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_ALLY[HeaderLayout] ) ) as GameObject;
       GameObjects.MENU_ALLY.name = NAME_MENU_ALLY;
       RectTransforms.MENU_ALLY = GameObjects.MENU_ALLY.GetComponent<RectTransform>();
       RectTransforms.MENU_ALLY.SetParent( RectTransforms.MENU_SIDE );
       RectTransforms.MENU_ALLY.localScale = Vector3.one;
       RectTransforms.MENU_ALLY.offsetMin = RectTransforms.MENU_ALLY.offsetMax = Vector2.zero;
-      GameObjects.MENU_QUEST = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_QUEST[Header] ) ) as GameObject;
+      GameObjects.MENU_QUEST = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_QUEST[HeaderLayout] ) ) as GameObject;
       GameObjects.MENU_QUEST.name = NAME_MENU_QUEST;
       RectTransforms.MENU_QUEST = GameObjects.MENU_QUEST.GetComponent<RectTransform>();
       RectTransforms.MENU_QUEST.SetParent( RectTransforms.MENU_SIDE );
       RectTransforms.MENU_QUEST.localScale = Vector3.one;
       RectTransforms.MENU_QUEST.offsetMin = RectTransforms.MENU_QUEST.offsetMax = Vector2.zero;
-      GameObjects.MENU_BATTLE = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_BATTLE[Header] ) ) as GameObject;
+      GameObjects.MENU_BATTLE = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_BATTLE[HeaderLayout] ) ) as GameObject;
       GameObjects.MENU_BATTLE.name = NAME_MENU_BATTLE;
       RectTransforms.MENU_BATTLE = GameObjects.MENU_BATTLE.GetComponent<RectTransform>();
       RectTransforms.MENU_BATTLE.SetParent( RectTransforms.MENU_SIDE );
       RectTransforms.MENU_BATTLE.localScale = Vector3.one;
       RectTransforms.MENU_BATTLE.offsetMin = RectTransforms.MENU_BATTLE.offsetMax = Vector2.zero;
-      GameObjects.MENU_CARD = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_CARD[Header] ) ) as GameObject;
+      GameObjects.MENU_CARD = Instantiate( UnityEngine.Resources.Load<GameObject>( Resources.MENU_CARD[HeaderLayout] ) ) as GameObject;
       GameObjects.MENU_CARD.name = NAME_MENU_CARD;
       RectTransforms.MENU_CARD = GameObjects.MENU_CARD.GetComponent<RectTransform>();
       RectTransforms.MENU_CARD.SetParent( RectTransforms.MENU_SIDE );
@@ -2128,7 +1961,7 @@ namespace JALVABEX.App
       Buttons.BUTTON_MENU_GLOBAL.onClick.AddListener( () =>
      {
        ToggleMenu( MenuType.Global );
-       DNSound.PlayWithName( "se_sys_tap", -1, 100, false, false );
+       AudioManager.Play( "se_sys_tap" );
      } );
 
       GameObjects.BUTTON_HOME = GameObject.Find( Locations.BUTTON_HOME );
@@ -2165,7 +1998,7 @@ namespace JALVABEX.App
       Buttons.BUTTON_MENU_ALLY.onClick.AddListener( () =>
      {
        ToggleMenu( MenuType.Ally );
-       DNSound.PlayWithName( "se_sys_tap", -1, 100, false, false );
+       AudioManager.Play( "se_sys_tap" );
      } );
 
       GameObjects.BUTTON_MENU_QUEST = GameObject.Find( Locations.BUTTON_MENU_QUEST );
@@ -2174,7 +2007,7 @@ namespace JALVABEX.App
       Buttons.BUTTON_MENU_QUEST.onClick.AddListener( () =>
      {
        ToggleMenu( MenuType.Quest );
-       DNSound.PlayWithName( "se_sys_tap", -1, 100, false, false );
+       AudioManager.Play( "se_sys_tap" );
      } );
 
       GameObjects.BUTTON_MENU_BATTLE = GameObject.Find( Locations.BUTTON_MENU_BATTLE );
@@ -2183,7 +2016,7 @@ namespace JALVABEX.App
       Buttons.BUTTON_MENU_BATTLE.onClick.AddListener( () =>
      {
        ToggleMenu( MenuType.Battle );
-       DNSound.PlayWithName( "se_sys_tap", -1, 100, false, false );
+       AudioManager.Play( "se_sys_tap" );
      } );
 
       GameObjects.BUTTON_MENU_CARD = GameObject.Find( Locations.BUTTON_MENU_CARD );
@@ -2192,7 +2025,7 @@ namespace JALVABEX.App
       Buttons.BUTTON_MENU_CARD.onClick.AddListener( () =>
      {
        ToggleMenu( MenuType.Card );
-       DNSound.PlayWithName( "se_sys_tap", -1, 100, false, false );
+       AudioManager.Play( "se_sys_tap" );
      } );
 
       GameObjects.LAYER_SYSTEM_OVERLAY_TOP = GameObject.Find( Locations.LAYER_SYSTEM_OVERLAY_TOP );
@@ -2285,7 +2118,6 @@ namespace JALVABEX.App
       eventSystem = GameObjects.EVENT_SYSTEM.GetComponent<EventSystem>();
       Canvas = GameObjects.CANVAS_MAIN.GetComponent<Canvas>();
       textTips = GameObjects.CONTENT_OVERLAY_TIPS.GetComponent<Text>();
-      SwfCamera = GameObjects.CANVAS_MAIN.GetComponent<SwfCamera>();
       animatorLayerSystemOverlayTop = GameObjects.LAYER_SYSTEM_OVERLAY_TOP.GetComponent<Animator>();
       animatorOverlay = GameObjects.CONTENT_OVERLAY.GetComponent<Animator>();
       buttonOtherGame = GameObjects.OTHER_GAME.GetComponent<Button>();
@@ -2390,7 +2222,7 @@ namespace JALVABEX.App
       getAndSetAllUnityObjectsInController();
       // The drag threshold scales with the UI scale. For example, a scale of 1.5 gives
       // FloorToInt(30) = 30 pixels.
-      eventSystem.pixelDragThreshold = Mathf.FloorToInt( DEFAULT_PIXEL_DRAG_THRESHOLD * CanvasUtil.ScaleFactor );
+      eventSystem.pixelDragThreshold = Mathf.FloorToInt( DEFAULT_PIXEL_DRAG_THRESHOLD * CanvasUtil.DefaultScaleFactor );
       SetDebugButtonsActived( false );
       SetGlobalMenuBanner( null, null );
 
@@ -2431,7 +2263,7 @@ namespace JALVABEX.App
        * Description
        * To init sounds.
        */
-      initDNSound();
+      initSound();
 
       /*
        * Description
@@ -2467,7 +2299,7 @@ namespace JALVABEX.App
       GameObjects.MENU_BATTLE.SetActive( false );
       GameObjects.MENU_CARD.SetActive( false );
 
-      // The controller starts Running, so the first LoadScene in Start is accepted.
+      // The controller starts Running, so the first load (EntryPoint's splash) is accepted.
       ContentVisible = true;
       ContentAreaSpreadState = ContentAreaSpreadStateType.Idle;
       ContentLoadingState = ContentLoadingStateType.Running;
@@ -2478,7 +2310,8 @@ namespace JALVABEX.App
       // Menu show and close events are forwarded to the web view.
       OnFooterMenuShow = OnGlobalMenuShow = () => { WebView.OnMenuShow(); };
       OnFooterMenuClosed = OnGlobalMenuClosed = () => { WebView.OnMenuClosed(); };
-      LoadScene( "Opening", null, false, false );
+      // The first content is not loaded here: EntryPoint loads the splash, which hands on to the
+      // Opening scene when it ends.
     }
 
     /*
@@ -2492,8 +2325,8 @@ namespace JALVABEX.App
         onBackPressed();
 
       // Any open menu is closed while the spinner is active.
-      if ( globalSpinnerDialog.State != Dialog.StateType.Idle && menuType != MenuType.Otherwise )
-        ToggleMenu( MenuType.Otherwise );
+      if ( globalSpinnerDialog.State != Dialog.StateType.Idle && menuType != MenuType.Deactive )
+        ToggleMenu( MenuType.Deactive );
 
       if ( paneContentDestinedPosition != RectTransforms.PANE_CONTENT.anchoredPosition.x )
       {
@@ -2503,7 +2336,7 @@ namespace JALVABEX.App
         // example, x = 318.5 with a target of 320 snaps.
         if ( Mathf.Abs( x - paneContentDestinedPosition ) <= EPSILON_PANE_CONTENT_DISTANCE_FROM_DESINETION )
         {
-          if ( paneContentDestinedPosition == 0f && menuType == MenuType.Otherwise )
+          if ( paneContentDestinedPosition == 0f && menuType == MenuType.Deactive )
           {
             GameObjects.MENU_GLOBAL.SetActive( false );
             GameObjects.MENU_ALLY.SetActive( false );
@@ -2539,7 +2372,7 @@ namespace JALVABEX.App
           }
           else if ( paneContentDestinedPosition == -320f )
           {
-            if ( menuType != MenuType.Otherwise && menuType != MenuType.Global )
+            if ( menuType != MenuType.Deactive && menuType != MenuType.Global )
             {
               GameObjects.MENU_GLOBAL.SetActive( false );
               if ( OnFooterMenuShown != null )
@@ -2576,11 +2409,10 @@ namespace JALVABEX.App
       if ( WebView != null )
         return;
 
-      WebView = GameObjects.CANVAS_MAIN.AddComponent<SWFCWebView>();
+      WebView = GameObjects.CANVAS_MAIN.AddComponent<SwfcWebView>();
       webViewCorners = new Vector3[4];
       // The user agent carries the version, operating system and device model in brackets.
-      string UA = "SWFC-U/w/" + SystemData.GetVersionName() + "/[" + SystemInfo.operatingSystem + "]/[" + SystemInfo.deviceModel + "]";
-      WebView.Init( CustomSchemeEventHandler.OnReceivedMessage, UA, SystemData.UseHardwareAccelerated );
+      WebView.Init( CustomSchemeEventHandler.OnReceivedMessage, NetworkManagerSecured.Instance.WebViewUserAgent, SystemData.UseHardwareAccelerated );
       WebView.OnUrlChanged = ( url ) =>
       {
         // URL changes are ignored unless Web content is active.
@@ -2603,6 +2435,7 @@ namespace JALVABEX.App
           toggleShortCutButton( ShortCutType.Shop );
         else
           toggleShortCutButton( ShortCutType.Otherwise );
+        ButtonSettingShortcut.OnUrlChanged( url );
         #endregion
 
         string query = uri.Query;
@@ -2638,7 +2471,7 @@ namespace JALVABEX.App
           // The bars are shown or hidden at once when the keyboard closes or opens, and any menu
           // is closed.
           UnspreadContentArea( false );
-          ToggleMenu( MenuType.Otherwise );
+          ToggleMenu( MenuType.Deactive );
         }
       };
       WebView.OnKeyboardVisible = () =>
@@ -2646,7 +2479,7 @@ namespace JALVABEX.App
         if ( Content == ContentType.Web )
         {
           SpreadContentArea( false );
-          ToggleMenu( MenuType.Otherwise );
+          ToggleMenu( MenuType.Deactive );
         }
       };
       WebView.OnProgressChanged = ( progress ) =>
@@ -2679,7 +2512,7 @@ namespace JALVABEX.App
 
     private static bool isContentHost( Uri uri )
     {
-      Uri contentUri = new Uri( NetworkManager.GetUri( NetworkManager.GetContentUrl( "home::home" ), null, false ) );
+      Uri contentUri = new Uri( NetworkManager.GetUri( "home/home", null, false ) );
       return string.Equals( uri.Host, contentUri.Host, StringComparison.OrdinalIgnoreCase );
     }
 
@@ -2750,9 +2583,6 @@ namespace JALVABEX.App
           case ContentType.Web:
             ContentVisible = true;
             break;
-          case ContentType.Swf:
-            SwfCamera.PlaySwf();
-            break;
         }
       };
     }
@@ -2760,21 +2590,15 @@ namespace JALVABEX.App
 
     private void OnApplicationPause( bool state )
     {
-      if ( state )
-      {
-        DNSound.Suspend();
-      }
-      else
-      {
-        DNSound.Resume();
-        SoundAssetBundleManager.SetSoundSetting();
-      }
+      // The engine pauses the audio itself while the application is paused. On resume the saved
+      // volumes are applied again.
+      if ( !state )
+        AudioHelper.ApplyMasterVolumeFromSystemData();
     }
 
     private void OnApplicationQuit()
     {
-      DNSound.UnloadAll();
-      DNSound.End();
+      AudioManager.Terminate();
       PurchaseManager.Dealloc();
     }
     private void OnDestroy()

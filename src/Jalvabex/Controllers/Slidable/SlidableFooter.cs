@@ -164,7 +164,7 @@ namespace Jalvabex.Controllers.Slidable
 			// assumes the footer holds at least four button settings.
 			if (isLegionMember && prevChatState != ChatManager.ShouldStopCheck)
 			{
-				this.Controller.Footer.ButtonSettings[3].Warning = ChatManager.ShouldStopCheck;
+				Controller.Footer.ButtonSettings[3].Warning = ChatManager.ShouldStopCheck;
 			}
 
 			bool interactable = isLegionMember && !isSendingMessage;

@@ -87,11 +87,11 @@ namespace Jalvabex.Controllers.Slidable
 				{
 					// A closing footer gives its space back to content, an opening one takes it;
 					// this runs every frame until the base state leaves Closing or Opening.
-					this.Controller.SetContentArea(includeFooter: true, ignore: false);
+					Controller.SetContentArea(includeFooter: true, ignore: false);
 				}
 				else
 				{
-					this.Controller.SetContentArea(includeFooter: false, ignore: false);
+					Controller.SetContentArea(includeFooter: false, ignore: false);
 				}
 			}
 			else
