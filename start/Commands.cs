@@ -22,7 +22,6 @@ namespace GameStart
 		public void Attach()
 		{
 			Host.SceneLoaded += name => output.WriteLine("[scene] " + name);
-			Scenes.Unknown += name => output.WriteLine("[scene] no builder for '" + name + "': empty scene");
 			WebView.UrlLoaded += url => output.WriteLine("[page] " + url);
 			Host.Logged += (type, message) =>
 			{

@@ -30,6 +30,7 @@ namespace GameStart
 			Host.DataRoot = dataDir;
 			Host.ResourcesRoot = ResourcesRoot;
 			Host.SceneBuilder = Scenes.Build;
+			Host.SceneExists = Scenes.Exists;
 			var (prefix, dir) = ServerAddress();
 			Server = new GameServer.Server(prefix, dir);
 			if (serverUp) Server.Start();

@@ -32,12 +32,11 @@ namespace GameStart
 			return map;
 		}
 
-		public static event Action<string> Unknown;
+		public static bool Exists(string name) { return builders.ContainsKey(name); }
 
 		public static void Build(string name)
 		{
 			if (builders.TryGetValue(name, out var build)) build();
-			else Unknown?.Invoke(name);
 		}
 
 		/// <summary>A scene's canvas: the program moves its children under the Controller's content area.</summary>

@@ -610,8 +610,16 @@ namespace UnityEngine.StandIn
 		// ---------------------------------------------------------------- frames
 		static readonly List<(string name, bool additive, AsyncOperation op)> pendingScenes = new List<(string, bool, AsyncOperation)>();
 
+		/// <summary>Whether the build holds a scene of that name (the start's builder knows it). Unset: every name.</summary>
+		public static Func<string, bool> SceneExists;
+
 		internal static AsyncOperation RequestScene(string name, bool additive)
 		{
+			if (SceneExists != null && !SceneExists(name))
+			{
+				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				return null;
+			}
 			var op = new AsyncOperation();
 			op.progressValue = 0.9f;
 			pendingScenes.Add((name, additive, op));
