@@ -47,6 +47,7 @@ public class BattleResult : MonoBehaviour {
 	// バトル結果の初期化
 	public void Initialize(string parameter) {
 		Jalvabex.Controllers.Controller.SetContentArea(true, true);
+		paramsDic = MiniJSON.Json.Deserialize(parameter) as IDictionary;
 
 		// Every set* method below indexes paramsDic, so nothing is filled in while it is null. The
 		// content area is still set up above.

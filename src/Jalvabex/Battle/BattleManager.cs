@@ -2324,6 +2324,7 @@ namespace Jalvabex.Battle
                                     
 
                                     directionDic["BattleStart"].SetActive(true);
+                                    ShowBattleStrength();
                                     BattleUtil.PlaySound("se_forcebattle_start", BattleUtil.SOUND_TYPE.OTHER, false);
 
                                     StartCoroutine(BattleUtil.CallMethodAsync(new BattleDefine.BattleMethod(() =>
