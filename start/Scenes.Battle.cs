@@ -1,4 +1,5 @@
 using Jalvabex.Battle;
+using Jalvabex.Tutorial;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -13,7 +14,7 @@ namespace GameStart
 	public static partial class Scenes
 	{
 		[Scene("Battle")]
-		static void Battle()
+		static void BattleScene()
 		{
 			// The 3D field: the camera with the background, the camera's target, the card groups, the effect pool.
 			Host.MakeSceneObject("Main Camera/Background");
@@ -29,6 +30,9 @@ namespace GameStart
 			battle.AddComponent<BattleCardGenerator>();
 			battle.AddComponent<BattleAssetBundleLoader>();
 			var manager = battle.AddComponent<BattleManager>();
+			// BattleManager adds its helpers at run time, with empty fields; a plain child of the name keeps the blank
+			// filling of placeholders from giving the network manager's BMgr field a second battle manager.
+			new GameObject("BMgr").transform.SetParent(battle.transform, false);
 			manager.bindFlag = false;
 			// The banners and the result page start hidden.
 			foreach (var banner in new[] { manager.battleStartObj, manager.youWinObj, manager.youLoseObj, manager.drawObj, manager.newRecordObj, manager.timesUpObj, manager.resultPageObj })
@@ -41,6 +45,21 @@ namespace GameStart
 			manager.replayButton.GetComponent<Button>().onClick.AddListener(manager.ReplayStart);
 			Host.MakeSceneObject("NameAlly/Text", battle.transform);
 			Host.MakeSceneObject("NameEnemy/Text", battle.transform);
+		}
+
+		[Scene("Tutorial")]
+		static void TutorialScene()
+		{
+			// The story screen; the panels the code finds by name (card detail, win, formation) are the prefab's names.
+			var content = Host.MakeSceneObject("Content", Canvas().transform);
+			var tutorial = content.AddComponent<Tutorial>();
+			tutorial.CardDetailObj = Host.MakeSceneObject("CardDetail", content.transform);
+			tutorial.WinBattleObj = Host.MakeSceneObject("WinBattle", content.transform);
+			tutorial.PrepareBattlePanelObj = Host.MakeSceneObject("PrepareBattle", content.transform);
+			// What starts hidden: the panels, the name entry, the story button and the troopers.
+			foreach (var hidden in new[] { tutorial.CardDetailObj, tutorial.WinBattleObj, tutorial.PrepareBattlePanelObj, tutorial.InputDialogObj,
+				tutorial.DialogButtonObj, tutorial.TroopersLeft, tutorial.TroopersCenter, tutorial.TroopersRight })
+				hidden.SetActive(false);
 		}
 	}
 }
