@@ -19,19 +19,22 @@ namespace GameStart
 
 		public Commands(TextWriter output) { this.output = output; }
 
+		/// <summary>Print every log line, not only errors.</summary>
+		public bool Verbose;
+
 		public void Attach()
 		{
 			Host.SceneLoaded += name => output.WriteLine("[scene] " + name);
 			WebView.UrlLoaded += url => output.WriteLine("[page] " + url);
 			Host.Logged += (type, message) =>
 			{
-				if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) output.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
+				if (Verbose || type == LogType.Error || type == LogType.Exception || type == LogType.Assert) output.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
 			};
 		}
 
 		public void Loop(TextReader input)
 		{
-			Host.RunUntil(() => false, 120);
+			Frames(120);
 			output.WriteLine("ready: type 'help'");
 			string line;
 			while (!Host.QuitRequested && (line = input.ReadLine()) != null)
@@ -51,27 +54,27 @@ namespace GameStart
 					output.WriteLine("press PATH | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
-					Host.RunFrames(int.TryParse(arg, out var n) ? n : 30);
+					Frames(int.TryParse(arg, out var n) ? n : 30);
 					break;
 				case "show":
 					Show();
 					break;
 				case "press":
 					Report(Press(arg));
-					Host.RunFrames(30);
+					Frames(30);
 					break;
 				case "type":
 					var typed = arg.Split(new[] { ' ' }, 2);
 					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
-					Host.RunFrames(10);
+					Frames(10);
 					break;
 				case "link":
 					Report(Link(arg));
-					Host.RunFrames(60);
+					Frames(60);
 					break;
 				case "back":
 					Input.Press(KeyCode.Escape);
-					Host.RunFrames(30);
+					Frames(30);
 					break;
 				case "quit":
 					return false;
@@ -80,6 +83,16 @@ namespace GameStart
 					break;
 			}
 			return true;
+		}
+
+		/// <summary>Frames at a person's pace: the network has time to answer (about 2 ms a frame).</summary>
+		static void Frames(int n)
+		{
+			for (int i = 0; i < n && !Host.QuitRequested; i++)
+			{
+				Host.Step();
+				System.Threading.Thread.Sleep(2);
+			}
 		}
 
 		void Report(string error) { if (error != null) output.WriteLine(error); }

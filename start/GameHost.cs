@@ -31,6 +31,7 @@ namespace GameStart
 			Host.ResourcesRoot = ResourcesRoot;
 			Host.SceneBuilder = Scenes.Build;
 			Host.SceneExists = Scenes.Exists;
+			Host.PrefabBuilder = Scenes.BuildPrefab;
 			var (prefix, dir) = ServerAddress();
 			Server = new GameServer.Server(prefix, dir);
 			if (serverUp) Server.Start();

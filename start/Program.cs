@@ -11,7 +11,7 @@ namespace GameStart
 			string data = Path.Combine(Directory.GetCurrentDirectory(), "run", "device");
 			for (int i = 0; i < args.Length; i++)
 				if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
-			var console = new Commands(Console.Out);
+			var console = new Commands(Console.Out) { Verbose = Array.IndexOf(args, "--verbose") >= 0 };
 			console.Attach();
 			GameHost.Prepare(data);
 			GameHost.Server.OnRequest += request => Console.WriteLine("[request] " + request);

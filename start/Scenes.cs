@@ -18,8 +18,32 @@ namespace GameStart
 		public SceneAttribute(string name) { Name = name; }
 	}
 
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	sealed class PrefabAttribute : Attribute
+	{
+		public readonly string Path;
+		public PrefabAttribute(string path) { Path = path; }
+	}
+
 	public static partial class Scenes
 	{
+		// Prefabs whose root component runs by itself: static methods marked [Prefab("Resources/path")] taking the blank root.
+		static readonly Dictionary<string, Action<GameObject>> prefabs = DiscoverPrefabs();
+
+		static Dictionary<string, Action<GameObject>> DiscoverPrefabs()
+		{
+			var map = new Dictionary<string, Action<GameObject>>();
+			foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				foreach (PrefabAttribute a in m.GetCustomAttributes(typeof(PrefabAttribute), false))
+					map[a.Path] = (Action<GameObject>)m.CreateDelegate(typeof(Action<GameObject>));
+			return map;
+		}
+
+		public static void BuildPrefab(string path, GameObject root)
+		{
+			if (prefabs.TryGetValue(path, out var build)) build(root);
+		}
+
 		// Each part's scenes sit in their own file (Scenes.<Part>.cs) as static methods marked [Scene("Name")].
 		static readonly Dictionary<string, Action> builders = Discover();
 

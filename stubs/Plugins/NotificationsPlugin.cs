@@ -44,10 +44,6 @@ public abstract class NotificationsPlugin
 	}
 }
 
-public class SwfcNotificationsPlugin : NotificationsPlugin
-{
-}
-
 public class JalvabexNotificationsPlugin : NotificationsPlugin
 {
 }

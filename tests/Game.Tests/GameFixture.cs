@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using GameStart;
 using UnityEngine.StandIn;
 using Xunit;
@@ -18,11 +22,54 @@ namespace Game.Tests
 
 		protected static bool RunUntil(Func<bool> condition, int maxFrames = 3000) { return Host.RunUntil(condition, maxFrames); }
 
+		/// <summary>Whether an active object ends with that path (as the start's press command finds it).</summary>
+		protected static bool Active(string path) { return Commands.FindActive(path) != null; }
+
+		/// <summary>The text shown by the active object at that path.</summary>
+		protected static string TextAt(string path)
+		{
+			var go = Commands.FindActive(path);
+			var texts = go == null ? null : go.GetComponents<UnityEngine.UI.Text>();
+			return texts == null || texts.Length == 0 ? null : texts[0].text;
+		}
+
 		public void Dispose()
 		{
 			GameHost.Shutdown();
 			Host.Reset();
 			try { Directory.Delete(DataDir, true); } catch (IOException) { }
+		}
+
+		/// <summary>
+		/// Runs the calling test in a fresh load context of the program (its own static state, as a fresh process
+		/// would have), and says so: a test begins with <c>if (Isolated()) return;</c>.
+		/// </summary>
+		protected bool Isolated([CallerMemberName] string test = null)
+		{
+			if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default) return false;
+			var context = new FreshProcess();
+			try
+			{
+				var type = context.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+				var instance = Activator.CreateInstance(type);
+				try { type.GetMethod(test).Invoke(instance, null); }
+				catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+				finally { ((IDisposable)instance).Dispose(); }
+			}
+			finally { context.Unload(); }
+			return true;
+		}
+
+		/// <summary>The program's own assemblies loaded anew; the framework and the test tools are shared.</summary>
+		sealed class FreshProcess : AssemblyLoadContext
+		{
+			static readonly string[] own = { "UnityEngine", "Plugins", "Game", "GameServer", "Start", "Game.Tests" };
+			public FreshProcess() : base(isCollectible: true) { }
+			protected override Assembly Load(AssemblyName name)
+			{
+				if (Array.IndexOf(own, name.Name) < 0) return null;
+				return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+			}
 		}
 	}
 }

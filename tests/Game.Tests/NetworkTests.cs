@@ -9,6 +9,7 @@ namespace Game.Tests
 		[Fact]
 		public void SecuredRequestReachesTheServerThroughFrames()
 		{
+			if (Isolated()) return;
 			Prepare();
 			string body = null;
 			var manager = NetworkManagerSecured.Instance;

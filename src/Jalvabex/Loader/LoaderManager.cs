@@ -114,7 +114,6 @@ namespace Jalvabex.Loader
 
       AudioManager.StopAll(-1);
       AssetBundleManager.ReleaseAll();
-      StartCoroutine(InitCheck.Check());
 
       rectTransformProgress.sizeDelta = new Vector2(progressInitialNum, rectTransformProgress.rect.height);
       // The screen stays awake during downloads; it goes back to the system setting 30 s after
@@ -159,6 +158,9 @@ namespace Jalvabex.Loader
 
         isCacheClear = false;
       }
+
+      // The download check starts after any cache clear, so the clear cannot delete what it saves.
+      StartCoroutine(InitCheck.Check());
     }
 
     private void Update()

@@ -18,6 +18,8 @@ namespace UnityEngine.StandIn
 
 		/// <summary>Builds a scene by name: makes its root objects and the component that runs it. Set by the start.</summary>
 		public static Action<string> SceneBuilder;
+		/// <summary>Puts on a prefab's blank root the component the code says it holds (by Resources path). Set by the start.</summary>
+		public static Action<string, GameObject> PrefabBuilder;
 		public static string CurrentScene { get; private set; } = "";
 		public static readonly List<string> LoadedScenes = new List<string>();
 		public static event Action<string> SceneLoaded;

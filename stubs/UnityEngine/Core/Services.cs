@@ -307,7 +307,11 @@ namespace UnityEngine
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				if (!prefabs.TryGetValue(path, out var prefab) || !prefab) prefabs[path] = prefab = Host.MakePlaceholder(name);
+				if (!prefabs.TryGetValue(path, out var prefab) || !prefab)
+				{
+					prefabs[path] = prefab = Host.MakePlaceholder(name);
+					Host.PrefabBuilder?.Invoke(path, (GameObject)prefab);
+				}
 				if (typeof(Component).IsAssignableFrom(type)) return ((GameObject)prefab).GetComponent(type);
 				return prefab;
 			}

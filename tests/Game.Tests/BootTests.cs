@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using GameStart;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class BootTests : GameTest
+	{
+		[Fact]
+		public void BootFetchesTheCheckAndShowsTheTitle()
+		{
+			if (Isolated()) return;
+			Prepare();
+			var requests = new List<string>();
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			GameHost.Start();
+			// A fresh device downloads its assets once in the Loader, whose Next shows when it is done.
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
+			// CONTINUE follows NEW half a second later.
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
+			Assert.True(Active("Title/gameObjectButtonSetting"));
+			Assert.True(Active("Title/ButtonClearCache"));
+			Assert.False(Active("Title/gameObjectButtonStart"));
+			lock (requests) Assert.Contains(requests, r => r.Contains("/api/init/check_unity"));
+		}
+
+		[Fact]
+		public void CheckErrorDialogRetriesTheCheck()
+		{
+			if (Isolated()) return;
+			Boot(serverUp: false);
+			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive")));
+			Assert.Equal("Retry", TextAt("Buttons/ButtonPositive/Label"));
+			Assert.False(Active("Title/gameObjectButtonNew"));
+			GameHost.Server.Start();
+			Commands.Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+		}
+	}
+}
