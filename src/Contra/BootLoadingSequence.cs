@@ -57,14 +57,14 @@ public class BootLoadingSequence : ContraSequenceBase {
         UpdateLoadingUI();
 
         LORBERIA.ResourceManager.ErrorCode code = m_resourceManager.DownloadErrorCode;
-        // Any non-success code stops every pending download and reports CONNECTION for
-        // ConnectionError, TIMEOUT for all others; this check runs before IsDone so a failed batch
+        // Any non-success code stops every pending download and reports CONNECTION_FAILED for
+        // ConnectionError, DOWNLOAD_FAILED for all others; this check runs before IsDone so a failed batch
         // never advances.
-        if (code != LORBERIA.ResourceManager.ErrorCode.Success) {
+        if (code != LORBERIA.ResourceManager.ErrorCode.NoError) {
             m_resourceManager.StopAllDownload();
 
             ContraGameEngine engine = ContraGameEngine.GetCommonWork().GameEngine;
-            ContraError.NETWORK error = (code == LORBERIA.ResourceManager.ErrorCode.ConnectionError) ? ContraError.NETWORK.CONNECTION : ContraError.NETWORK.TIMEOUT;
+            ContraError.NETWORK error = (code == LORBERIA.ResourceManager.ErrorCode.ConnectionError) ? ContraError.NETWORK.CONNECTION_FAILED : ContraError.NETWORK.DOWNLOAD_FAILED;
             engine.CallbackError(error.ToString());
             return;
         }

@@ -28,13 +28,13 @@ public class BootSequence : ContraSequenceBase {
 
     public override void OnUpdate() {
         LORBERIA.ResourceManager.ErrorCode code = m_resourceManager.DownloadErrorCode;
-        // Network failures stop all downloads and report CONNECTION or TIMEOUT before any
+        // Network failures stop all downloads and report CONNECTION_FAILED or DOWNLOAD_FAILED before any
         // completion check.
-        if (code != LORBERIA.ResourceManager.ErrorCode.Success) {
+        if (code != LORBERIA.ResourceManager.ErrorCode.NoError) {
             m_resourceManager.StopAllDownload();
 
             ContraGameEngine engine = ContraGameEngine.GetCommonWork().GameEngine;
-            ContraError.NETWORK error = (code == LORBERIA.ResourceManager.ErrorCode.ConnectionError) ? ContraError.NETWORK.CONNECTION : ContraError.NETWORK.TIMEOUT;
+            ContraError.NETWORK error = (code == LORBERIA.ResourceManager.ErrorCode.ConnectionError) ? ContraError.NETWORK.CONNECTION_FAILED : ContraError.NETWORK.DOWNLOAD_FAILED;
             engine.CallbackError(error.ToString());
             return;
         }

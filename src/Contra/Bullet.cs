@@ -184,7 +184,7 @@ namespace Contra {
 			}
 		}
 
-        public static Bullet CreateBullet(GameUnit owner, ContraType.BULLET_TYPE type, Vector3 position, int pow)
+        public static Bullet CreateBullet(GameUnit owner, ContraType.BULLET_TYPE type, Vector3 position, int pow = 1)
 		{
 			if (pow <= 0) {
 				pow = 1;
@@ -231,7 +231,7 @@ namespace Contra {
 			return bullet;
 		}
 
-        public static Status GetStatus (ContraType.BULLET_TYPE type, int pow)
+        public static Status GetStatus (ContraType.BULLET_TYPE type, int pow = 1)
 		{
 			if (pow <= 0) {
 				pow = 1;

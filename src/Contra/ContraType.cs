@@ -3947,6 +3947,7 @@ namespace Contra
             VIERTICAL,
             HORIZONTAL,
             AREA3D,
+            UNKNOWN = DEFAULT,	// Player's name for DEFAULT
         }
 
 
@@ -4030,6 +4031,10 @@ namespace Contra
             BACKGROUND,
             FOREGROUND,
             
+            // Names other files use for UNKNOWN (no type given).
+            NONE = UNKNOWN,
+            INVALID = UNKNOWN,
+            DEFAULT = UNKNOWN,
         }
 
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using LORBERIA;
-using ContraType;
+using static Contra.ContraType;
 
 namespace Contra
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using LORBERIA;
-using ContraType;
-using LabelAttribute = SoundSelector.LabelAttribute;
+using static Contra.ContraType;
+using LabelAttribute = Contra.SoundSelector.LabelAttribute;
 
 namespace Contra
 {

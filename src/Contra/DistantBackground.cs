@@ -28,7 +28,7 @@ namespace Contra
 		/// </summary>
 		public Rect GetUnitGraphics2DBoundsDistant(Rect targetRect, Rect viewRect)
 		{
-			Rect rect = GetUnitGraphics2DBounds(flip: false);
+			Rect rect = GetUnitGraphics2DBounds(false);
 			Vector2 size = new Vector2(viewRect.width / 2f, viewRect.height / 2f);
 			viewRect.center = new Vector2(targetRect.min.x + size.x, viewRect.center.y);
 			Vector3 distantPosition = GetDistantPosition(viewRect, base.transform.position);

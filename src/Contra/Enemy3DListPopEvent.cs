@@ -117,7 +117,7 @@ namespace Contra {
 		protected override void OnEventBomb() {
 			// Player collision is switched off before the base bomb handling runs, so the player
 			// takes no hits while the wave is cleared.
-			CharacterCommon com = ContraGameEngine.GetCommonWork();
+			CommonWork com = ContraGameEngine.GetCommonWork();
 			Player player = com.Player;
 			if (player != null) {
 				player.GetMainBody().SetCollisionEnable(false);

@@ -64,7 +64,7 @@ namespace Contra {
 				// With m_startOnGround, popping waits until the player first lands inside the
 				// area. After that, being airborne no longer pauses it.
 				if (!m_isGrounded && m_startOnGround) {
-					CharacterCommon com = ContraGameEngine.GetCommonWork();
+					CommonWork com = ContraGameEngine.GetCommonWork();
 					Player player = com.Player;
 					if (!player.GetPlayerStatus().isGround) {
 						return;

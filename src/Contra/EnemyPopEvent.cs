@@ -141,7 +141,7 @@ namespace Contra {
 			// Non-horizontal events follow the player and return the origin when there is no
 			// player. Horizontal ones use the game camera centre.
 			if (!IsHorizontal()) {
-				CharacterCommon com = ContraGameEngine.GetCommonWork();
+				CommonWork com = ContraGameEngine.GetCommonWork();
 				Player player = com.Player;
 				if (player == null) {
 					return Vector3.zero;

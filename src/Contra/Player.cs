@@ -458,7 +458,7 @@ namespace Contra
 
 
 		//!< \brief ヒットポイント回復
-		public virtual bool HealHitPoint(int point)
+		public virtual bool HealHitPoint(int point = 1)
 		{
 			bool isMax = m_charaStatus.mainBody.IsHitPointMax();
 			if (isMax == false) {
@@ -1771,6 +1771,7 @@ namespace Contra
 			NORMAL = 1,
 			SPREAD,
 			MACHINEGUN,
+			NONE = UNKNOWN,	// Player3D's name for UNKNOWN
 		};
 
 
@@ -1839,6 +1840,7 @@ namespace Contra
 			INITIALIZE = 0,
 			INIT_INPUT,
 			INPUT,
+			CONTROL,	// Player3D's input tasks (its INPUT clears, CONTROL sets, STATE reads)
 			STATE,
 			SET_AIR,
 			ADD_FORCE,
@@ -1854,7 +1856,17 @@ namespace Contra
 			ADJUST_POSITION,
 			SHADOW,
 			RESET_AIM,
-			MAX_NUM
+			MAX_NUM,
+
+			// Player3D's names for these categories
+			FIXED = ADD_FORCE,
+			STOP = STOP_MOVE,
+			JUMP_BARRIER = BARRIER_NO_EFFECT,
+			ACTION = ATTACK,
+			ADDDAMAGE = FALLOUT_CHECK,
+			TIMEUP = TIMEUP_CHECK,
+			ANIMATION = CHANGE_ANIM,
+			MAX = MAX_NUM,
 		};
 
 		protected const float JUMP_POW_FREE = 5.0f;	//!< 入力フリー時のジャンプ値

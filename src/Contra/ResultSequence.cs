@@ -337,12 +337,12 @@ namespace Contra
 			if (isStageClear) {
 				// ステージスコアをクリア状態にする
 				if (!saveData.HasGameKey(clearKey)) {
-					saveData.SetGameKey(clearKey);
+					saveData.SetGameKey(clearKey, false);
 					isUpdateData = true;
 				}
 				// 次のステージを選択肢に出す
 				if (stageNumber < 4 && !saveData.HasGameKey(unLockKey)) {
-					saveData.SetGameKey(unLockKey);
+					saveData.SetGameKey(unLockKey, false);
 					isUpdateData = true;
 				}
 				// ノーマルをクリアした場合はハードが選択肢になる

@@ -1,7 +1,7 @@
 using UnityEngine;
 using LORBERIA;
 using UnityEngine.UI;
-using ContraType;
+using static Contra.ContraType;
 
 namespace Contra
 {

@@ -410,7 +410,7 @@ namespace Contra
 
 
             Vector3 groundPos = Vector3.zero;
-            bool isGround = GetGroundPosition( out groundPos, 0f );
+            bool isGround = GetGroundPosition( ref groundPos, 0f );
 
             if ( isGround == true ) {
                 groundPos.Set( groundPos.x, groundPos.y + 0.1f, groundPos.z );
@@ -852,9 +852,9 @@ namespace Contra
 
 
 				Vector3 groundPos = Vector3.zero;
-				bool isGround = player.GetGroundPosition( out groundPos, 0f );
+				bool isGround = player.GetGroundPosition( ref groundPos, 0f );
 
-				if ( isGround == true && IsUtility.IsOtherGrenade( groundPos ) == false )
+				if ( isGround == true && IsUtility.IsOtherGrenade( groundPos, 1.0f ) == false )
 				{
 					ExecuteAttack( groundPos );
 				}
