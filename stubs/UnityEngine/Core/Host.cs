@@ -681,6 +681,7 @@ namespace UnityEngine.StandIn
 			}
 			RunMessage("FixedUpdate");
 			RunMessage("Update");
+			Animator.SendDueEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			RunMessage("LateUpdate");

@@ -79,7 +79,14 @@ namespace UnityEngine
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Host.FindObjects(type, false).ToArray(); }
+		// As in Unity, the array's element type is the type asked for, so it casts to that array type.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = Host.FindObjects(type, false);
+			var array = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+			for (int i = 0; i < found.Count; i++) array[i] = found[i];
+			return array;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindObjects(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Host.FindObjects(type, true).ToArray(); }
 

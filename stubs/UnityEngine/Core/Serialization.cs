@@ -197,6 +197,8 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		internal static object ConvertValue(JsonElement v, Type t) { return Convert(v, t); }
+
 		static object Convert(JsonElement v, Type t)
 		{
 			if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
@@ -214,7 +216,7 @@ namespace UnityEngine.StandIn
 				foreach (var x in items) list.Add(x);
 				return list;
 			}
-			if (typeof(Object).IsAssignableFrom(t)) return v.ValueKind == JsonValueKind.String ? Resources.Load(v.GetString(), t) : null;
+			if (typeof(Object).IsAssignableFrom(t)) return v.ValueKind == JsonValueKind.String ? Host.PrefabObject(v.GetString(), t) ?? Resources.Load(v.GetString(), t) : null;
 			var obj = t.IsValueType ? Activator.CreateInstance(t) : New(t);
 			if (t.IsValueType)
 			{

@@ -133,6 +133,10 @@ namespace UnityEngine
 			if (name == "escape") return KeyCode.Escape;
 			if (name == "return" || name == "enter") return KeyCode.Return;
 			if (name == "space") return KeyCode.Space;
+			if (name == "left") return KeyCode.LeftArrow;
+			if (name == "right") return KeyCode.RightArrow;
+			if (name == "up") return KeyCode.UpArrow;
+			if (name == "down") return KeyCode.DownArrow;
 			return Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
 		}
 
@@ -303,6 +307,11 @@ namespace UnityEngine
 				if (asset && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))) return LoadScriptable(file, type, name);
 				if (!asset && (type == typeof(Object) || type == typeof(TextAsset)) && textExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
 					return new TextAsset(File.ReadAllBytes(file)) { name = name };
+				if (file.EndsWith(".prefab") && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+				{
+					if (!prefabs.TryGetValue(path, out var data) || !data) prefabs[path] = data = Host.LoadPrefab(file, name);
+					return typeof(Component).IsAssignableFrom(type) ? ((GameObject)data).GetComponent(type) : data;
+				}
 			}
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))

@@ -1,4 +1,5 @@
-// Part of the engine stand-in: Animator and AnimatorStateInfo; parameters are kept, a played state is finished at once.
+// Part of the engine stand-in: Animator and AnimatorStateInfo; parameters are kept, a played state is finished at once;
+// the animation events of its clips (prefab data) are sent to the object when their state has run their time.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -54,9 +55,66 @@ namespace UnityEngine
         [NonSerialized] private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         private int highestLayer;
 
+        /// <summary>
+        /// Stand-in only: the animation events of the controller's clips, as prefab data. An event of state "" belongs to
+        /// the entry state, which starts when the animator is enabled; another state starts when it is played or when a
+        /// trigger of its name is set. Once the state has run the event's time (game seconds), the function is sent to the
+        /// object as an animation event is (SendMessage with the string parameter).
+        /// </summary>
+        [Serializable]
+        public class ClipEvent
+        {
+            public string state = "";
+            public float time;
+            public string functionName = "";
+            public string stringParameter;
+        }
+
+        public List<ClipEvent> clipEvents = new List<ClipEvent>();
+        [NonSerialized] private readonly List<(ClipEvent ev, float at)> pendingEvents = new List<(ClipEvent, float)>();
+        [NonSerialized] private static readonly List<Animator> withEvents = new List<Animator>();
+
         public Animator()
         {
             speed = 1f;
+        }
+
+        private void OnEnable()
+        {
+            StartEvents("");
+        }
+
+        private void OnDisable()
+        {
+            pendingEvents.Clear();
+        }
+
+        private void StartEvents(string state)
+        {
+            if (clipEvents == null) return;
+            foreach (var ev in clipEvents)
+                if (ev.state == state) pendingEvents.Add((ev, Time.time + ev.time));
+            if (pendingEvents.Count > 0 && !withEvents.Contains(this)) withEvents.Add(this);
+        }
+
+        /// <summary>Sends the events whose time has come (called once a frame by the host, after Update).</summary>
+        internal static void SendDueEvents()
+        {
+            foreach (var animator in withEvents.ToArray())
+            {
+                if (animator == null || !animator.enabled || !animator.gameObject.activeInHierarchy)
+                {
+                    if (animator == null || animator.pendingEvents.Count == 0) withEvents.Remove(animator);
+                    continue;
+                }
+                foreach (var pending in animator.pendingEvents.ToArray())
+                {
+                    if (Time.time < pending.at) continue;
+                    animator.pendingEvents.Remove(pending);
+                    animator.gameObject.SendMessage(pending.ev.functionName, pending.ev.stringParameter, SendMessageOptions.DontRequireReceiver);
+                }
+                if (animator.pendingEvents.Count == 0) withEvents.Remove(animator);
+            }
         }
 
         public float speed { get; set; }
@@ -99,6 +157,7 @@ namespace UnityEngine
                 fullPath = LayerName(layer) + "." + stateName;
             states[layer] = new LayerState { fullPath = StringToHash(fullPath), shortName = StringToHash(shortName) };
             if (layer > highestLayer) highestLayer = layer;
+            StartEvents(shortName);
         }
 
         public void CrossFade(string stateName, float transitionDuration)
@@ -150,7 +209,7 @@ namespace UnityEngine
         public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
         public int GetInteger(int id) { int v; ints.TryGetValue(id, out v); return v; }
 
-        public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
+        public void SetTrigger(string name) { bools[StringToHash(name)] = true; StartEvents(name); }
         public void SetTrigger(int id) { bools[id] = true; }
 
         private static string LayerName(int layer)

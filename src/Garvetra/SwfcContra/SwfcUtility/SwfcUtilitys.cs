@@ -42,7 +42,7 @@ namespace Garvetra.SwfcContra.SwfcUtility {
       get {
         // The environment is detected by whether the host controller type exists in the loaded
         // assemblies, and this lookup runs on every access.
-        System.Type typeSwfcController = System.Type.GetType("Swfc.Controllers.Controller", false);
+        System.Type typeSwfcController = System.Type.GetType("Jalvabex.Controllers.Controller", false);
         return typeSwfcController != null ? RuntimeEnvironment.Swfc : RuntimeEnvironment.ContraStandalone;
       }
     }
