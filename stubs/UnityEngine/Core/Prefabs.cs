@@ -15,7 +15,7 @@ namespace UnityEngine.StandIn
 		/// <summary>
 		/// Reads a prefab file. Each object: "name", "active" (default true), "rect" (a RectTransform; children inherit it),
 		/// "placeholder" (blank content below it is made on demand), "position"/"rotation"/"scale" (local, [x,y,z]),
-		/// "layer", "tag", "components" ([{"type": full type name, field or property: value, ...}]) and "children".
+		/// "layer", "tag", "components" ([{"$type": full type name, field or property: value, ...}]) and "children".
 		/// A field naming an object inside the prefab takes "./path/from/root" (the root itself is ".").
 		/// </summary>
 		internal static GameObject LoadPrefab(string file, string name)
@@ -52,8 +52,8 @@ namespace UnityEngine.StandIn
 			if (json.TryGetProperty("components", out var comps))
 				foreach (var c in comps.EnumerateArray())
 				{
-					var type = FindType(c.GetProperty("type").GetString());
-					if (type == null) { Debug.LogError("Prefab " + name + ": no type " + c.GetProperty("type").GetString()); continue; }
+					var type = FindType(c.GetProperty("$type").GetString());
+					if (type == null) { Debug.LogError("Prefab " + name + ": no type " + c.GetProperty("$type").GetString()); continue; }
 					var comp = go.GetComponent(type) is Component existing && existing.GetType() == type ? existing : AddComponent(go, type, false);
 					if (comp != null) values.Add((comp, c));
 				}
@@ -67,7 +67,7 @@ namespace UnityEngine.StandIn
 			SerializedData.FromJson(comp, json);
 			foreach (var prop in json.EnumerateObject())
 			{
-				if (prop.Name == "type") continue;
+				if (prop.Name == "$type") continue;
 				var pi = comp.GetType().GetProperty(prop.Name, BindingFlags.Instance | BindingFlags.Public);
 				if (pi == null || !pi.CanWrite || pi.GetIndexParameters().Length > 0) continue;
 				try { pi.SetValue(comp, SerializedData.ConvertValue(prop.Value, pi.PropertyType)); }
