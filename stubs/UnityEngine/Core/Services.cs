@@ -307,6 +307,12 @@ namespace UnityEngine
 				if (asset && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))) return LoadScriptable(file, type, name);
 				if (!asset && (type == typeof(Object) || type == typeof(TextAsset)) && textExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
 					return new TextAsset(File.ReadAllBytes(file)) { name = name };
+				if ((file.EndsWith(".png") || file.EndsWith(".jpg")) && (type == typeof(Object) || typeof(Texture).IsAssignableFrom(type)))
+				{
+					var texKey = "Texture:" + path;
+					if (!prefabs.TryGetValue(texKey, out var tex) || !tex) { var t = new Texture2D(2, 2) { name = name }; t.LoadImage(File.ReadAllBytes(file)); prefabs[texKey] = tex = t; }
+					return tex;
+				}
 				if (file.EndsWith(".prefab") && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 				{
 					if (!prefabs.TryGetValue(path, out var data) || !data) prefabs[path] = data = Host.LoadPrefab(file, name);
