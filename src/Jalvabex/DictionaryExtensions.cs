@@ -14,5 +14,13 @@ namespace Jalvabex
 		{
 			return dictionary.ContainsKey(key) && dictionary[key] != null;
 		}
+
+		/// <summary>
+		/// キーがあれば値を置き換え、なければ追加する
+		/// </summary>
+		public static void AddOrSetValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+		{
+			dictionary[key] = value;
+		}
 	}
 }
