@@ -49,8 +49,13 @@ namespace Game.Tests
 			if (saved != null) { saved(SaveData.Instance); SaveData.Instance.Save(); }
 		}
 
+		/// <summary>
+		/// Starts the mini-game with the parameters the V3 launcher builds from the page's contra_game_params
+		/// (an empty bundle URL: the game's own Resources fallback). The host has booted its sound module.
+		/// </summary>
 		void StartGame()
 		{
+			USnd.AudioManager.Initialize();
 			var param = new ContraGameParam { gameTitle = "ContraGame" };
 			param.externalParam["EXTERNAL_APP_USER_ID"] = "1001";
 			param.externalParam["EXTERNAL_APP_USER_NAME"] = "Tester";
