@@ -691,6 +691,7 @@ namespace UnityEngine.StandIn
 			}
 			RunMessage("FixedUpdate");
 			RunMessage("Update");
+			Animator.SendDueEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			RunMessage("LateUpdate");
