@@ -133,6 +133,10 @@ namespace UnityEngine
 			if (name == "escape") return KeyCode.Escape;
 			if (name == "return" || name == "enter") return KeyCode.Return;
 			if (name == "space") return KeyCode.Space;
+			if (name == "left") return KeyCode.LeftArrow;
+			if (name == "right") return KeyCode.RightArrow;
+			if (name == "up") return KeyCode.UpArrow;
+			if (name == "down") return KeyCode.DownArrow;
 			return Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
 		}
 
@@ -286,7 +290,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
-		static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif" };
 
 		internal static void Forget() { prefabs.Clear(); }
 
@@ -304,14 +307,26 @@ namespace UnityEngine
 				if (asset && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))) return LoadScriptable(file, type, name);
 				if (!asset && (type == typeof(Object) || type == typeof(TextAsset)) && textExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
 					return new TextAsset(File.ReadAllBytes(file)) { name = name };
-				// An image file is a texture (blank: art is not drawn), also when loaded without a type.
-				if (!asset && (type == typeof(Object) || type.IsAssignableFrom(typeof(Texture2D))) && imageExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
-					type = typeof(Texture2D);
+				if ((file.EndsWith(".png") || file.EndsWith(".jpg")) && (type == typeof(Object) || typeof(Texture).IsAssignableFrom(type)))
+				{
+					var texKey = "Texture:" + path;
+					if (!prefabs.TryGetValue(texKey, out var tex) || !tex) { var t = new Texture2D(2, 2) { name = name }; t.LoadImage(File.ReadAllBytes(file)); prefabs[texKey] = tex = t; }
+					return tex;
+				}
+				if (file.EndsWith(".prefab") && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+				{
+					if (!prefabs.TryGetValue(path, out var data) || !data) prefabs[path] = data = Host.LoadPrefab(file, name);
+					return typeof(Component).IsAssignableFrom(type) ? ((GameObject)data).GetComponent(type) : data;
+				}
 			}
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				if (!prefabs.TryGetValue(path, out var prefab) || !prefab) prefabs[path] = prefab = Host.MakePlaceholder(name);
+				if (!prefabs.TryGetValue(path, out var prefab) || !prefab)
+				{
+					prefabs[path] = prefab = Host.MakePlaceholder(name);
+					Host.PrefabBuilder?.Invoke(path, (GameObject)prefab);
+				}
 				if (typeof(Component).IsAssignableFrom(type)) return ((GameObject)prefab).GetComponent(type);
 				return prefab;
 			}
