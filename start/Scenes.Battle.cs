@@ -56,6 +56,8 @@ namespace GameStart
 			tutorial.CardDetailObj = Host.MakeSceneObject("CardDetail", content.transform);
 			tutorial.WinBattleObj = Host.MakeSceneObject("WinBattle", content.transform);
 			tutorial.PrepareBattlePanelObj = Host.MakeSceneObject("PrepareBattle", content.transform);
+			// The call sign entry's field.
+			tutorial.InputDialogObj.transform.Find("InputField").gameObject.AddComponent<InputField>();
 			// What starts hidden: the panels, the name entry, the story button and the troopers.
 			foreach (var hidden in new[] { tutorial.CardDetailObj, tutorial.WinBattleObj, tutorial.PrepareBattlePanelObj, tutorial.InputDialogObj,
 				tutorial.DialogButtonObj, tutorial.TroopersLeft, tutorial.TroopersCenter, tutorial.TroopersRight })

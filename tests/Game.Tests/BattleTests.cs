@@ -29,23 +29,52 @@ namespace Game.Tests
 		static BattleManager Manager { get { return UnityEngine.Object.FindObjectOfType<BattleManager>(); } }
 
 		WebView view;
+		BattleManager opened;
+		readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
 
-		/// <summary>Boots, then the page's link; true once the battle's manager runs.</summary>
+		bool Requested(string path)
+		{
+			lock (requests) return requests.Exists(r => r.Contains(path));
+		}
+
+		/// <summary>Boots a fresh device to the title (through the first download), as a person starts.</summary>
+		void BootToTitle()
+		{
+			Boot();
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")
+				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running));
+			view = UnityEngine.Object.FindObjectOfType<WebView>();
+		}
+
+		/// <summary>The page's link (after booting, the first time); true once the battle's manager runs.</summary>
 		bool Open(string link)
 		{
 			if (view == null)
 			{
-				Boot();
-				Assert.True(RunUntil(() => (view = UnityEngine.Object.FindObjectOfType<WebView>()) != null));
+				BootToTitle();
 			}
+			// The previous battle's content may linger (hidden) for a frame while the new scene loads.
+			var before = opened;
 			view.SendMessageFromPage(link);
-			return RunUntil(() => Manager != null, 300);
+			return RunUntil(() => (opened = Manager) != null && opened != before, 300);
 		}
 
-		/// <summary>True once the web view shows a page whose address starts so.</summary>
+		/// <summary>True once the battle has left for the web view's page whose address starts so.</summary>
 		bool ShowsPage(string start)
 		{
-			return RunUntil(() => (view.CurrentUrl ?? "").StartsWith(start), 600);
+			return RunUntil(() => (view.CurrentUrl ?? "").StartsWith(start) && Manager == null
+				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running, 600);
+		}
+
+		/// <summary>A dialog's button pressed once the dialog has opened (a person waits for it to show).</summary>
+		static void PressOnceShown(string path)
+		{
+			Assert.True(RunUntil(() => Active(path)));
+			Host.RunFrames(15);
+			Assert.Null(Commands.Press(path));
 		}
 
 		static void Tap()
@@ -57,8 +86,9 @@ namespace Game.Tests
 		[Fact]
 		public void BattlePlaysToTheResultAndNextGoesToTheCallbackPage()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
-			var manager = Manager;
+			var manager = opened;
 			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
 			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
 			Assert.True(strength.activeInHierarchy);
@@ -73,8 +103,9 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayPlaysTheFightAgainFromItsStart()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
-			var manager = Manager;
+			var manager = opened;
 			// The strength display hides when the first turn starts; the replay is asked for during the turns.
 			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
 			Assert.True(RunUntil(() => strength.activeSelf));
@@ -89,16 +120,20 @@ namespace Game.Tests
 		[Fact]
 		public void SpeedSliderSetsTheBattleSpeedAndTheNextBattleKeepsItButNotAPause()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
-			Manager.speedSlider.value = 2f;
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
+			opened.speedSlider.value = 2f;
 			Assert.Equal(2, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
+			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
+			Assert.True(ShowsPage(Callback));
 			Assert.True(Open(FightLink(f => f["variable"]["callback"] = Callback + "?again=1")));
-			RunUntil(() => Manager.battleStartObj.activeSelf);
-			Assert.Equal(2f, Manager.speedSlider.value);
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
+			Assert.Equal(2f, opened.speedSlider.value);
 			// A pause (3) is stored while it lasts, and as normal speed once the battle is left.
-			Manager.speedSlider.value = 3f;
+			opened.speedSlider.value = 3f;
 			Assert.Equal(3, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
-			Assert.Null(Commands.Press(Host.PathOf(Manager.skipButton.gameObject)));
+			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
 			Assert.True(ShowsPage(Callback + "?again=1"));
 			Assert.Equal(0, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
 		}
@@ -106,6 +141,7 @@ namespace Game.Tests
 		[Fact]
 		public void FightWithoutItsVariablePartStopsInReadingIt()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink(f => f.Remove("variable"))));
 			Assert.False(RunUntil(() => Manager.battleStartObj.activeSelf, 300));
 			Assert.Contains(Host.Errors, e => e.Contains("NullReferenceException") && e.Contains("InitializeJson"));
@@ -114,8 +150,7 @@ namespace Game.Tests
 
 		Jalvabex.Tutorial.Tutorial OpenTutorial(int page)
 		{
-			Boot();
-			Assert.True(RunUntil(() => (view = UnityEngine.Object.FindObjectOfType<WebView>()) != null));
+			BootToTitle();
 			SystemData.SetUserId("1001");
 			view.SendMessageFromPage("dciapp://local.open/?path=" + Uri.EscapeDataString("tutorial/index.html?p=" + page + "&name=prologue"));
 			Jalvabex.Tutorial.Tutorial tutorial = null;
@@ -126,6 +161,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialRunsFromItsPageThroughTheBattleAndBack()
 		{
+			if (Isolated()) return;
 			// Page 9 maps to step 6, so the prologue resumes after the card pack: the new card's detail.
 			var tutorial = OpenTutorial(9);
 			Assert.True(RunUntil(() => tutorial.CardDetailObj.activeSelf));
@@ -145,16 +181,42 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialFromItsFirstPageTellsTheStoryUpToTheCardPack()
 		{
+			if (Isolated()) return;
 			// Page 0 starts the prologue from the beginning: its movies, then the story taps up to the pack's button.
 			var tutorial = OpenTutorial(0);
 			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
-			var requests = new System.Collections.Generic.List<string>();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			Assert.Null(Commands.Press(Host.PathOf(tutorial.DialogButtonObj)));
 			// The pack is drawn on the server, then its animation (a tween) takes the content area.
-			Assert.True(RunUntil(() => { lock (requests) return requests.Exists(r => r.Contains("gacha/tutorial/gacha")); }));
+			Assert.True(RunUntil(() => Requested("gacha/tutorial/gacha")));
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>() == null));
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Jalvabex.Tween.TweenManager>());
+		}
+
+		[Fact]
+		public void CallSignTheServerRefusesComesBackWithItsReasonAndATakenOneGoesOn()
+		{
+			if (Isolated()) return;
+			// Page 16 maps to step 28: the second battle is recorded (two requests), then a tap opens the call sign entry.
+			var tutorial = OpenTutorial(16);
+			Assert.True(RunUntil(() => Requested("battle/battle_do") && Requested("tutorial/battle_win")));
+			Host.RunFrames(30);
+			Assert.True(RunUntil(() => { Tap(); return tutorial.InputDialogObj.activeSelf; }, 300));
+			var entry = Host.PathOf(tutorial.InputDialogObj);
+			Assert.Null(Commands.Type(entry + "/InputField", "A name far too long"));
+			Assert.Null(Commands.Press(entry + "/RegisterButton"));
+			PressOnceShown("Buttons/ButtonNegative");
+			// Refused: the confirmation comes back with the server's reason, its confirm button off.
+			Assert.True(RunUntil(() => (TextAt("AlertDialogContent(Clone)/Detail") ?? "").Contains("This call sign cannot be used.")));
+			Assert.False(Active("Buttons/ButtonNegative"));
+			Assert.StartsWith("'A name far too long'", TextAt("AlertDialogContent(Clone)/Detail"));
+			PressOnceShown("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => Jalvabex.Controllers.Controller.GetTopDialog() == null));
+			Assert.Null(Commands.Type(entry + "/InputField", "Rook"));
+			Assert.Null(Commands.Press(entry + "/RegisterButton"));
+			PressOnceShown("Buttons/ButtonNegative");
+			// Taken: the call sign is kept and the story goes on with it.
+			Assert.True(RunUntil(() => SystemData.GetPrologueCallSign() == "Rook" && tutorial.DialogObj.activeSelf));
+			Assert.False(tutorial.InputDialogObj.activeSelf);
 		}
 	}
 }
