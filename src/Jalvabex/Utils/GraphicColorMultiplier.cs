@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Color = UnityEngine.Color;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvabex.Consts;
