@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Jalvabex.WarshipCombat;
 using UnityEngine;
@@ -23,6 +24,12 @@ namespace GameStart
 					FillSettings(settings, Host.MakeSceneObject(f.Name, manager.transform).transform);
 			// The common dialog's buttons are copies of its button template, label and all.
 			manager.DialogCommon.GameObjectLoopChild = manager.DialogCommon.ButtonSetting.GameObjectButton;
+			// The combat log's next and previous buttons hide with their objects.
+			manager.DialogCombatLog.ButtonNext = manager.DialogCombatLog.GameObjectNextButton.GetComponent<Button>();
+			manager.DialogCombatLog.ButtonPrev = manager.DialogCombatLog.GameObjectPrevButton.GetComponent<Button>();
+			// A hangar row shows its craft's thumbnail.
+			Host.MakeSceneObject("ThumbWrapper/Thumb", manager.DialogVehicle.GameObjectLoopChild.transform).AddComponent<Image>();
+			BattlePrefab();
 		}
 
 		/// <summary>
@@ -32,6 +39,45 @@ namespace GameStart
 		static void WarshipCombatBattle()
 		{
 			Host.MakeSceneObject("WarshipCombatBattleReplay").AddComponent<WarshipCombatBattleReplay>();
+			BattlePrefab();
+		}
+
+		/// <summary>The battle prefab both scenes make a copy of gets its content when a copy wakes.</summary>
+		static void BattlePrefab()
+		{
+			Resources.Load<GameObject>("Prefab/WarshipCombat/Battle/WarshipCombatBattle").GetComponent<WarshipCombatBattlePrefab>();
+		}
+
+		/// <summary>
+		/// The battle prefab's part that its file would hold: the camera's effects for both sides (AnimWithCam,
+		/// which both ships use), and the listeners of its Skip and layout buttons.
+		/// </summary>
+		sealed class WarshipCombatBattlePrefab : MonoBehaviour
+		{
+			void Awake()
+			{
+				var game = GetComponent<WarshipCombatBattleGameManager>();
+				var ui = GetComponent<WarshipCombatBattleUiManager>();
+				var effects = GetComponent<WarshipCombatBattleTurnAction>().CameraAnim.GetComponent<AnimWithCam>();
+				effects.player = new AnimWithCam.Player[2];
+				effects.BgSpeedStar = new[] { effects.transform.Find("BgSpeedStar1").GetComponent<ParticleSystem>(), effects.transform.Find("BgSpeedStar2").GetComponent<ParticleSystem>() };
+				for (int i = 0; i < 2; i++)
+				{
+					object side = new AnimWithCam.Player();
+					foreach (var f in typeof(AnimWithCam.Player).GetFields())
+					{
+						var path = "Player" + (i + 1) + "/" + f.Name;
+						if (f.FieldType == typeof(ParticleSystem)) f.SetValue(side, effects.transform.Find(path).GetComponent<ParticleSystem>());
+						else if (f.FieldType == typeof(ParticleSystem[])) f.SetValue(side, new[] { 0, 1, 2 }.Select(n => effects.transform.Find(path + n).GetComponent<ParticleSystem>()).ToArray());
+						else f.SetValue(side, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+					}
+					effects.player[i] = (AnimWithCam.Player)side;
+				}
+				game.player.animationController = effects;
+				game.enemy.animationController = effects;
+				game.SkipButton.onClick.AddListener(game.Skip);
+				transform.Find("SwitchToggle").GetComponent<Button>().onClick.AddListener(ui.SwitchUnderPanel);
+			}
 		}
 
 		/// <summary>

@@ -356,6 +356,7 @@ namespace GameServer
 			state["power_resource_rest_cnt"] = state["power_resource_max_cnt"].DeepClone();
 			state["turn_sally_vehicle_num"] = 0;
 			state["action_result_charge_info"] = data["turn_charge_info"].DeepClone();
+			warshipHistory("Turn " + (turn + 1) + " began.");
 			return json(new JsonObject { ["code"] = 200, ["is_turn_begin"] = true });
 		}
 

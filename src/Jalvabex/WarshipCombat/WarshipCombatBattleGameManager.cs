@@ -70,6 +70,7 @@ namespace Jalvabex.WarshipCombat
         private void Update()
         {
             if (!isGameStart) return;
+            Execute();
         }
 
         public void Execute()

@@ -151,7 +151,7 @@ namespace Jalvabex.WarshipCombat
 				sceneParams = (string)Controller.SceneParams["json"];
 			}
 
-			if (!sceneParams.Equals(string.Empty))
+			if (!string.IsNullOrEmpty(sceneParams))
 			{
 				IDictionary allDic = null;
 
