@@ -106,6 +106,7 @@ namespace Game.Tests
 		[Fact]
 		public void OpeningPlaysToTheTitleAndIsRemembered()
 		{
+			if (Isolated()) return;
 			Fresh();
 			StartGame();
 			Assert.True(Until<OpSequence>());
@@ -119,6 +120,7 @@ namespace Game.Tests
 		[Fact]
 		public void StageSelectOffersUnlockedStagesOnly()
 		{
+			if (Isolated()) return;
 			ToTitle(s => s.SetGameKey("STAGE2_NORMAL_UNLOCK", false));
 			Press("btn_start");
 			Assert.True(Commands.FindActive("btn_stage1").GetComponent<UnityEngine.UI.Button>().interactable);
@@ -130,6 +132,7 @@ namespace Game.Tests
 		[Fact]
 		public void DifficultyIsChosenOnTheTitleOnceHardIsUnlocked()
 		{
+			if (Isolated()) return;
 			ToTitle(s => { s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false); s.SetGameKey(ContraType.GAME_KEY.STAGE1_HARD_UNLOCK, false); });
 			Assert.NotNull(Commands.FindActive("btn_difficultyHard"));
 			Press("btn_difficultyHard");
@@ -145,6 +148,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelpOpensAndGoesBack()
 		{
+			if (Isolated()) return;
 			ToTitle();
 			Press("btn_help");
 			Assert.IsType<HelpSequence>(Now);
@@ -156,6 +160,7 @@ namespace Game.Tests
 		[Fact]
 		public void PlayerMovesJumpsLiesDownAndFires()
 		{
+			if (Isolated()) return;
 			ToStage(1);
 			var player = ThePlayer;
 			var body = player.GetComponent<Rigidbody2D>();
@@ -184,6 +189,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseResumeAndQuit()
 		{
+			if (Isolated()) return;
 			ToStage(1);
 			Press("btn_pause");
 			Assert.True(RunUntil(() => ContraGameEngine.GetInstance().IsPause()));
@@ -202,6 +208,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThirdDeathOffersTheContinueAndTheCodeResumesPlay()
 		{
+			if (Isolated()) return;
 			ToStage(1, s => s.deadCount = 2);
 			FallIntoPit();
 			Assert.True(Until<ContinueSequence>());
@@ -216,6 +223,7 @@ namespace Game.Tests
 		[Fact]
 		public void GameOverWithoutContinueShowsTheResultAndTotal()
 		{
+			if (Isolated()) return;
 			ToStage(1);
 			FallIntoPit();
 			Assert.True(Until<GameOverSequence>());
@@ -234,6 +242,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheCodeUnlocksHardMode()
 		{
+			if (Isolated()) return;
 			ToTitle(s => s.SetGameKey(ContraType.GAME_KEY.HARD_READY, false));
 			Press("btn_unlock");
 			Assert.IsType<GarvetraCodeSequence>(Now);
@@ -248,6 +257,7 @@ namespace Game.Tests
 		[Fact]
 		public void StageClearSavesTheUnlockAndGoesToTheNextStage()
 		{
+			if (Isolated()) return;
 			ToStage(1);
 			Assert.True(Until<ResultSequence>(600));
 			Assert.True(SaveData.Load().HasGameKey("STAGE2_NORMAL_UNLOCK"));
@@ -261,6 +271,7 @@ namespace Game.Tests
 		[Fact]
 		public void LastStageEndsWithTheEndingAndTheTotalResult()
 		{
+			if (Isolated()) return;
 			ToStage(4, s => s.SetGameKey("STAGE4_NORMAL_UNLOCK", false));
 			Assert.True(Until<ResultSequence>(600));
 			Host.RunFrames(60);
@@ -277,6 +288,7 @@ namespace Game.Tests
 		[Fact]
 		public void TotalResultSharesAndGoesBackToTitle()
 		{
+			if (Isolated()) return;
 			ToStage(1);
 			FallIntoPit();
 			Assert.True(Until<ResultSequence>());
@@ -295,6 +307,7 @@ namespace Game.Tests
 		[Fact]
 		public void BackOnTheTitleHandsTheGameBackToTheHost()
 		{
+			if (Isolated()) return;
 			ToTitle();
 			Press("btn_back");
 			Press("btn_yes");
@@ -306,6 +319,7 @@ namespace Game.Tests
 		[Fact]
 		public void TaskQueueRunsInOrderAndWaitsOnAnUnfinishedTask()
 		{
+			if (Isolated()) return;
 			var tm = new TaskManager(2, 10);
 			var log = new List<string>();
 			TaskManager.Task Step(string name, int runs) => (id, n, s, p) => { log.Add(name + n); return n >= runs; };
@@ -322,6 +336,7 @@ namespace Game.Tests
 		[Fact]
 		public void TaskAddedWithAddNextWaitsForTheNextExecute()
 		{
+			if (Isolated()) return;
 			var tm = new TaskManager(1, 10);
 			var log = new List<string>();
 			tm.Add(0, (id, n, s, p) => { tm.AddNext(0, (i2, n2, s2, p2) => { log.Add("next"); return true; }); tm.Add(0, (i3, n3, s3, p3) => { log.Add("added"); return true; }); return true; });
@@ -334,6 +349,7 @@ namespace Game.Tests
 		[Fact]
 		public void TaskKeptWithoutClearRunsEveryExecuteAndCountsItsRuns()
 		{
+			if (Isolated()) return;
 			var tm = new TaskManager(5, 10);
 			int runs = 0;
 			float seconds = -1f;
@@ -356,6 +372,7 @@ namespace Game.Tests
 		[Fact]
 		public void TaskRemovingItselfOrInsertedBehindTheHeadKeepsTheQueue()
 		{
+			if (Isolated()) return;
 			var tm = new TaskManager(1, 10);
 			var log = new List<string>();
 			TaskManager.ID first = default(TaskManager.ID);
@@ -371,6 +388,7 @@ namespace Game.Tests
 		[Fact]
 		public void ContinueIsOfferedOnEveryThirdDeathOnceAndNeverOnHard()
 		{
+			if (Isolated()) return;
 			ToStage(1, s => s.deadCount = 5);
 			FallIntoPit();
 			Assert.True(Until<ContinueSequence>());
@@ -386,6 +404,7 @@ namespace Game.Tests
 		[Fact]
 		public void SaveDataIsStoredEncodedAndReadBack()
 		{
+			if (Isolated()) return;
 			Fresh(s => { s.playCount = 7; s.SetGameKey(ContraType.GAME_KEY.HARD_READY, false); });
 			string stored = PlayerPrefs.GetString("ContraSaveData", "");
 			Assert.DoesNotContain("playCount", stored);

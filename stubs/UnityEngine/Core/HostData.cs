@@ -47,6 +47,12 @@ namespace UnityEngine.StandIn
 				yield return Path.Combine(path, Path.GetFileNameWithoutExtension(f)).Replace('\\', '/');
 		}
 
+		/// <summary>The assemblies loaded beside the engine (its own load context), where type names are looked up.</summary>
+		internal static IEnumerable<System.Reflection.Assembly> Assemblies()
+		{
+			return System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies;
+		}
+
 		internal static void WakeAsset(ScriptableObject so)
 		{
 			foreach (var name in new[] { "Awake", "OnEnable" })

@@ -94,7 +94,7 @@ namespace UnityEngine.StandIn
 
 		static Type FindType(string fullName)
 		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (var asm in Host.Assemblies())
 			{
 				var t = asm.GetType(fullName);
 				if (t != null) return t;

@@ -261,7 +261,7 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(string className)
 		{
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (var a in Host.Assemblies())
 				foreach (var t in a.GetTypes()) if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
 			return null;
 		}
@@ -341,7 +341,7 @@ namespace UnityEngine
 			var root = doc.RootElement;
 			if (root.TryGetProperty("$type", out var tn))
 			{
-				foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (var a in Host.Assemblies())
 				{
 					var t = a.GetType(tn.GetString());
 					if (t != null && type.IsAssignableFrom(t)) { type = t; break; }
