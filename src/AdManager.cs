@@ -15,7 +15,22 @@ public class AdManager : MonoBehaviour {
 	// AppsFlyerのデベロッパキーを入力（Android, iOS）
 	private const string APPSFLYER_DEVELOPERKEY = "YOUR_APPSFLYER_DEV_KEY";
 
+	/// <summary>Whether the ad SDK's offer wall and rewarded video have started; their init events set these.</summary>
+	public static bool IsOfferwallInitSuccess { get; set; }
+	public static bool IsRewardedVideoInitSuccess { get; set; }
+
 	void Start () {
+	}
+
+	/// <summary>An ad has opened: the game's sound is silenced while it plays.</summary>
+	public static void BeginAdvertise() {
+		USnd.AudioManager.SetMasterVolume("BGM", 0);
+		USnd.AudioManager.SetMasterVolume("SE", 0);
+	}
+
+	/// <summary>The ad has closed: the player's sound settings apply again.</summary>
+	public static void EndAdvertise() {
+		Jalvabex.Core.AudioHelper.ApplyMasterVolumeFromSystemData();
 	}
 
 	/// アプリが非アクティブになる時はtrue, アクティブになる時はfalse

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalvabex.Consts;
 using Jalvabex.Core;
+using Color = UnityEngine.Color;
 
 
 namespace Jalvabex.Utils {
