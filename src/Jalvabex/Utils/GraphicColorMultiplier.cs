@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Color = UnityEngine.Color;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvabex.Consts;
 using Jalvabex.Core;
+using Color = UnityEngine.Color;
 
 
 namespace Jalvabex.Utils {
