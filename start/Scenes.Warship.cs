@@ -29,7 +29,6 @@ namespace GameStart
 			manager.DialogCombatLog.ButtonPrev = manager.DialogCombatLog.GameObjectPrevButton.GetComponent<Button>();
 			// A hangar row shows its craft's thumbnail.
 			Host.MakeSceneObject("ThumbWrapper/Thumb", manager.DialogVehicle.GameObjectLoopChild.transform).AddComponent<Image>();
-			BattlePrefab();
 		}
 
 		/// <summary>
@@ -39,20 +38,20 @@ namespace GameStart
 		static void WarshipCombatBattle()
 		{
 			Host.MakeSceneObject("WarshipCombatBattleReplay").AddComponent<WarshipCombatBattleReplay>();
-			BattlePrefab();
 		}
 
-		/// <summary>The battle prefab both scenes make a copy of gets its content when a copy wakes.</summary>
-		static void BattlePrefab()
+		/// <summary>The battle both scenes make a copy of: each copy gets the prefab's content when it wakes.</summary>
+		[Prefab("Prefab/WarshipCombat/Battle/WarshipCombatBattle")]
+		static void WarshipCombatBattlePrefab(GameObject root)
 		{
-			Resources.Load<GameObject>("Prefab/WarshipCombat/Battle/WarshipCombatBattle").GetComponent<WarshipCombatBattlePrefab>();
+			root.AddComponent<WarshipCombatBattleContent>();
 		}
 
 		/// <summary>
 		/// The battle prefab's part that its file would hold: the camera's effects for both sides (AnimWithCam,
 		/// which both ships use), and the listeners of its Skip and layout buttons.
 		/// </summary>
-		sealed class WarshipCombatBattlePrefab : MonoBehaviour
+		sealed class WarshipCombatBattleContent : MonoBehaviour
 		{
 			void Awake()
 			{

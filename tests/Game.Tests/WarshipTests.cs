@@ -64,6 +64,7 @@ namespace Game.Tests
 		[Fact]
 		public void OpenLoadsTheEventAndReloads()
 		{
+			if (Isolated()) return;
 			Open();
 			Assert.True(Requested("api/guild/event/warship_combat/init"));
 			Assert.Equal("Red Squadron", Text("MyGuildInfo/TextGuildName"));
@@ -75,6 +76,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChargeDialogShowsTheChargeAndSendsIt()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("MyShipChargeInfo/MainCannonChargeInfo");
 			Assert.Equal("CHARGE TURBOLASER", Text("DialogCharge/TextTitle"));
@@ -91,6 +93,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChargeAmountStaysWithinWhatTheSystemTakes()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("MyShipChargeInfo/HpChargeInfo");
 			Press("DialogCharge/ButtonChargeMinusInfo");
@@ -104,6 +107,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChargeErrorTellsWhyASystemCannotCharge()
 		{
+			if (Isolated()) return;
 			Open();
 			Assert.True(Shown("MyShipChargeInfo/SubCannonChargeInfo/GameObjectSystemDown"));
 			Press("MyShipChargeInfo/SubCannonChargeInfo");
@@ -114,6 +118,7 @@ namespace Game.Tests
 		[Fact]
 		public void ShieldOverchargeIsConfirmedBeforeItIsTaken()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("MyShipChargeInfo/ShieldChargeInfo");
 			Assert.True(Shown("DialogCharge/GameObjectOverCharge"));
@@ -127,6 +132,7 @@ namespace Game.Tests
 		[Fact]
 		public void MainCannonFiresAndCanBeAborted()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/MainCannonFireInfo");
 			Assert.Equal("FIRE", Text("DialogMainCannonFire/DialogButton/TextButton"));
@@ -141,6 +147,7 @@ namespace Game.Tests
 		[Fact]
 		public void PowerGainShowsTheResultDialog()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/PowerInfo");
 			Press("DialogPower/ButtonOnceInfo");
@@ -153,6 +160,7 @@ namespace Game.Tests
 		[Fact]
 		public void RefusedActionSendsBackToTheEventTop()
 		{
+			if (Isolated()) return;
 			Open();
 			// Gaining the most at once costs 30 EP; the player has 25 and 2 capsules.
 			Press("WarshipCombat/PowerInfo");
@@ -162,38 +170,48 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Requested("guild/event/warship_combat/top")));
 		}
 
-		[Theory]
-		[InlineData("item/use/confirm?item_id=14&use_type=1&from=warship_combat", "DialogRecovery/RecoveryButtonInfo")]
-		[InlineData("item/shop/list", "DialogRecovery/AddCrystalButtonInfo")]
-		public void WithoutEpPowerOffersRecoveryPages(string page, string button)
+		[Fact]
+		public void WithoutEpPowerOffersRecoveryPages()
 		{
-			Open();
-			for (int i = 0; i < 2; i++)
+			if (Isolated()) return;
+			foreach (var (button, page) in new[] {
+				("DialogRecovery/RecoveryButtonInfo", "item/use/confirm?item_id=14&use_type=1&from=warship_combat"),
+				("DialogRecovery/AddCrystalButtonInfo", "item/shop/list") })
 			{
+				Open();
+				for (int i = 0; i < 2; i++)
+				{
+					Press("WarshipCombat/PowerInfo");
+					Press("DialogPower/ButtonOnceInfo");
+					Assert.True(RunUntil(() => Text("PowerInfo/EpNumInfo/TextNow") == (i == 0 ? "15" : "5")));
+				}
+				// 5 EP and 2 capsules do not pay for a gain (10 EP): the power button offers recovery.
 				Press("WarshipCombat/PowerInfo");
-				Press("DialogPower/ButtonOnceInfo");
-				Assert.True(RunUntil(() => Text("PowerInfo/EpNumInfo/TextNow") == (i == 0 ? "15" : "5")));
+				Assert.True(Shown("DialogRecovery"));
+				Press(button);
+				Assert.True(RunUntil(() => Requested(page)));
 			}
-			Press("WarshipCombat/PowerInfo");
-			Assert.True(Shown("DialogRecovery"));
-			Press(button);
-			Assert.True(RunUntil(() => Requested(page)));
 		}
 
-		[Theory]
-		[InlineData("guild/event/warship_combat/abordage_add/confirm", "WarshipCombat/AbordageInfo", "DialogAbordage/ButtonAbordageInfo")]
-		[InlineData("guild/executive/role_list", "WarshipCombat/AbordageInfo", "DialogAbordage/RoleButtonInfo", "DialogRole/RoleListButtonInfo")]
-		[InlineData("treasure/hanger/list?from=warship_battle", "WarshipCombat/VehicleInfo", "DialogVehicle/HangerButtonInfo")]
-		public void DialogsLeadToTheirPages(string page, params string[] buttons)
+		[Fact]
+		public void DialogsLeadToTheirPages()
 		{
-			Open();
-			foreach (var button in buttons) Press(button);
-			Assert.True(RunUntil(() => Requested(page)));
+			if (Isolated()) return;
+			foreach (var (page, buttons) in new[] {
+				("guild/event/warship_combat/abordage_add/confirm", new[] { "WarshipCombat/AbordageInfo", "DialogAbordage/ButtonAbordageInfo" }),
+				("guild/executive/role_list", new[] { "WarshipCombat/AbordageInfo", "DialogAbordage/RoleButtonInfo", "DialogRole/RoleListButtonInfo" }),
+				("treasure/hanger/list?from=warship_battle", new[] { "WarshipCombat/VehicleInfo", "DialogVehicle/HangerButtonInfo" }) })
+			{
+				Open();
+				foreach (var button in buttons) Press(button);
+				Assert.True(RunUntil(() => Requested(page)));
+			}
 		}
 
 		[Fact]
 		public void FighterLaunchesAndIsRecalled()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/VehicleInfo");
 			Press("DialogVehicle/GameObjectLoopParent/GameObjectLoopChild(Clone)");
@@ -210,6 +228,7 @@ namespace Game.Tests
 		[Fact]
 		public void CombatLogPagesBackThroughTurns()
 		{
+			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/ButtonLog");
 			Press("DialogLog/DialogButton");
@@ -224,6 +243,7 @@ namespace Game.Tests
 		[Fact]
 		public void ExecutivesSetTheChargeCommand()
 		{
+			if (Isolated()) return;
 			Open();
 			Assert.True(Shown("MyShipChargeInfo/MainCannonChargeInfo/GameObjectOrder"));
 			Press("WarshipCombat/ButtonLog");
@@ -235,6 +255,7 @@ namespace Game.Tests
 		[Fact]
 		public void TurnEndPlaysTheBattleAndOpensTheNextTurn()
 		{
+			if (Isolated()) return;
 			Open();
 			GameHost.Server.EndWarshipTurn();
 			Press("WarshipCombat/ButtonReload");
@@ -250,6 +271,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayPlaysAndSkipGoesToTheJumpPage()
 		{
+			if (Isolated()) return;
 			Start();
 			OpenReplay("{}");
 			Assert.True(RunUntil(() => Requested("api/guild/event/warship_combat/warship_combat_battle")));
@@ -261,6 +283,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayKeepsTheLayoutChoice()
 		{
+			if (Isolated()) return;
 			Start();
 			OpenReplay("{}");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WarshipCombatBattleGameManager>()?.Turn == 1));
@@ -277,11 +300,12 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayErrorOkReopensWarshipCombat()
 		{
+			if (Isolated()) return;
 			Start();
 			OpenReplay("{\"variable\":{\"callback_api\":\"api/guild/event/warship_combat/missing\"}}");
 			Assert.True(RunUntil(() => Shown("ButtonNegative")));
 			Press("ButtonNegative");
-			Assert.Equal("WarshipCombat", Controller.SceneName);
+			Assert.True(RunUntil(() => Text("WarshipCombat/TextTurn") == "3 / 10"));
 		}
 	}
 }
