@@ -26,21 +26,13 @@ namespace Game.Tests
 		{
 			Start();
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=WarshipCombat"));
-			Assert.True(RunUntil(() => Text("WarshipCombat/TextTurn") == "3 / 10"));
+			Assert.True(RunUntil(() => TextAt("WarshipCombat/TextTurn") == "3 / 10"));
 		}
 
 		void OpenReplay(string pageParams)
 		{
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=WarshipCombatBattle&params=" + pageParams));
 		}
-
-		static string Text(string path)
-		{
-			var go = Commands.FindActive(path);
-			return go == null ? null : go.GetComponent<Text>().text;
-		}
-
-		static bool Shown(string path) { return Commands.FindActive(path) != null; }
 
 		static void Press(string path)
 		{
@@ -67,8 +59,8 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Open();
 			Assert.True(Requested("api/guild/event/warship_combat/init"));
-			Assert.Equal("Red Squadron", Text("MyGuildInfo/TextGuildName"));
-			Assert.Equal("1", Text("TextTurnRestTime/TextMin"));
+			Assert.Equal("Red Squadron", TextAt("MyGuildInfo/TextGuildName"));
+			Assert.Equal("1", TextAt("TextTurnRestTime/TextMin"));
 			Press("WarshipCombat/ButtonReload");
 			Assert.True(RunUntil(() => Requested("api/guild/event/warship_combat/reload")));
 		}
@@ -79,15 +71,15 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Open();
 			Press("MyShipChargeInfo/MainCannonChargeInfo");
-			Assert.Equal("CHARGE TURBOLASER", Text("DialogCharge/TextTitle"));
-			Assert.Equal("120", Text("DialogCharge/ChargeNumInfo/TextNow"));
+			Assert.Equal("CHARGE TURBOLASER", TextAt("DialogCharge/TextTitle"));
+			Assert.Equal("120", TextAt("DialogCharge/ChargeNumInfo/TextNow"));
 			Press("DialogCharge/ButtonChargePlusInfo");
-			Assert.Equal("130", Text("DialogCharge/ChargeNumInfo/TextNow"));
-			Assert.Equal("100", Text("DialogCharge/TextAfterPower"));
+			Assert.Equal("130", TextAt("DialogCharge/ChargeNumInfo/TextNow"));
+			Assert.Equal("100", TextAt("DialogCharge/TextAfterPower"));
 			Press("DialogCharge/ButtonChargeInfo");
-			Assert.True(RunUntil(() => Text("MyShipChargeInfo/MainCannonChargeInfo/ChargeNumInfo/TextNow") == "130"));
-			Assert.Equal("100", Text("PowerInfo/ChargeState/ChargeNumInfo/TextNow"));
-			Assert.False(Shown("DialogCharge"));
+			Assert.True(RunUntil(() => TextAt("MyShipChargeInfo/MainCannonChargeInfo/ChargeNumInfo/TextNow") == "130"));
+			Assert.Equal("100", TextAt("PowerInfo/ChargeState/ChargeNumInfo/TextNow"));
+			Assert.False(Active("DialogCharge"));
 		}
 
 		[Fact]
@@ -97,11 +89,11 @@ namespace Game.Tests
 			Open();
 			Press("MyShipChargeInfo/HpChargeInfo");
 			Press("DialogCharge/ButtonChargeMinusInfo");
-			Assert.Equal("10", Text("DialogCharge/TextChargePowerL"));
+			Assert.Equal("10", TextAt("DialogCharge/TextChargePowerL"));
 			for (int i = 0; i < 8; i++) Press("DialogCharge/ButtonChargePlusInfo");
 			// The hull takes 60 more this turn (charge_rest), less than the 120 power cells on hand.
-			Assert.Equal("60", Text("DialogCharge/TextChargePowerL"));
-			Assert.True(Shown("DialogCharge/ButtonChargePlusInfo/GameObjectDisable"));
+			Assert.Equal("60", TextAt("DialogCharge/TextChargePowerL"));
+			Assert.True(Active("DialogCharge/ButtonChargePlusInfo/GameObjectDisable"));
 		}
 
 		[Fact]
@@ -109,10 +101,10 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			Open();
-			Assert.True(Shown("MyShipChargeInfo/SubCannonChargeInfo/GameObjectSystemDown"));
+			Assert.True(Active("MyShipChargeInfo/SubCannonChargeInfo/GameObjectSystemDown"));
 			Press("MyShipChargeInfo/SubCannonChargeInfo");
-			Assert.False(Shown("DialogCharge"));
-			Assert.Equal("The laser cannons are down and cannot be charged.", Text("DialogCommon/TextDescription"));
+			Assert.False(Active("DialogCharge"));
+			Assert.Equal("The laser cannons are down and cannot be charged.", TextAt("DialogCommon/TextDescription"));
 		}
 
 		[Fact]
@@ -121,12 +113,12 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Open();
 			Press("MyShipChargeInfo/ShieldChargeInfo");
-			Assert.True(Shown("DialogCharge/GameObjectOverCharge"));
+			Assert.True(Active("DialogCharge/GameObjectOverCharge"));
 			Press("DialogCharge/ButtonChargeInfo");
-			Assert.True(RunUntil(() => Text("DialogCommon/TextDescription") == "The shield charge goes over the maximum (105). Overcharges left: 2. Charge anyway?"));
-			Assert.Equal("95", Text("MyShipChargeInfo/ShieldChargeInfo/ChargeNumInfo/TextNow"));
+			Assert.True(RunUntil(() => TextAt("DialogCommon/TextDescription") == "The shield charge goes over the maximum (105). Overcharges left: 2. Charge anyway?"));
+			Assert.Equal("95", TextAt("MyShipChargeInfo/ShieldChargeInfo/ChargeNumInfo/TextNow"));
 			PressCommonButton(1);
-			Assert.True(RunUntil(() => Text("MyShipChargeInfo/ShieldChargeInfo/ChargeNumInfo/TextNow") == "105"));
+			Assert.True(RunUntil(() => TextAt("MyShipChargeInfo/ShieldChargeInfo/ChargeNumInfo/TextNow") == "105"));
 		}
 
 		[Fact]
@@ -135,12 +127,12 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/MainCannonFireInfo");
-			Assert.Equal("FIRE", Text("DialogMainCannonFire/DialogButton/TextButton"));
+			Assert.Equal("FIRE", TextAt("DialogMainCannonFire/DialogButton/TextButton"));
 			Press("DialogMainCannonFire/DialogButton");
-			Assert.True(RunUntil(() => Text("MainCannonFireInfo/TextState") == "ABORT DISCHARGE"));
+			Assert.True(RunUntil(() => TextAt("MainCannonFireInfo/TextState") == "ABORT DISCHARGE"));
 			Press("WarshipCombat/MainCannonFireInfo");
 			Press("DialogMainCannonFire/DialogButton");
-			Assert.True(RunUntil(() => Text("MainCannonFireInfo/TextState") == "Fire Turbolaser"));
+			Assert.True(RunUntil(() => TextAt("MainCannonFireInfo/TextState") == "Fire Turbolaser"));
 			Assert.Equal(2, requests.Count(r => r.Contains("/warship_combat/main_cannon")));
 		}
 
@@ -151,10 +143,10 @@ namespace Game.Tests
 			Open();
 			Press("WarshipCombat/PowerInfo");
 			Press("DialogPower/ButtonOnceInfo");
-			Assert.True(RunUntil(() => Shown("DialogPowerResult")));
-			Assert.Equal("+50", Text("DialogPowerResult/TextAddPowerNum"));
-			Assert.Equal("-10", Text("DialogPowerResult/TextSubEpNum"));
-			Assert.Equal("170", Text("PowerInfo/ChargeState/ChargeNumInfo/TextNow"));
+			Assert.True(RunUntil(() => Active("DialogPowerResult")));
+			Assert.Equal("+50", TextAt("DialogPowerResult/TextAddPowerNum"));
+			Assert.Equal("-10", TextAt("DialogPowerResult/TextSubEpNum"));
+			Assert.Equal("170", TextAt("PowerInfo/ChargeState/ChargeNumInfo/TextNow"));
 		}
 
 		[Fact]
@@ -165,7 +157,7 @@ namespace Game.Tests
 			// Gaining the most at once costs 30 EP; the player has 25 and 2 capsules.
 			Press("WarshipCombat/PowerInfo");
 			Press("DialogPower/ButtonMaxInfo");
-			Assert.True(RunUntil(() => Text("DialogCommon/TextDescription") == "An error occurred."));
+			Assert.True(RunUntil(() => TextAt("DialogCommon/TextDescription") == "An error occurred."));
 			PressCommonButton(0);
 			Assert.True(RunUntil(() => Requested("guild/event/warship_combat/top")));
 		}
@@ -183,11 +175,11 @@ namespace Game.Tests
 				{
 					Press("WarshipCombat/PowerInfo");
 					Press("DialogPower/ButtonOnceInfo");
-					Assert.True(RunUntil(() => Text("PowerInfo/EpNumInfo/TextNow") == (i == 0 ? "15" : "5")));
+					Assert.True(RunUntil(() => TextAt("PowerInfo/EpNumInfo/TextNow") == (i == 0 ? "15" : "5")));
 				}
 				// 5 EP and 2 capsules do not pay for a gain (10 EP): the power button offers recovery.
 				Press("WarshipCombat/PowerInfo");
-				Assert.True(Shown("DialogRecovery"));
+				Assert.True(Active("DialogRecovery"));
 				Press(button);
 				Assert.True(RunUntil(() => Requested(page)));
 			}
@@ -216,12 +208,12 @@ namespace Game.Tests
 			Press("WarshipCombat/VehicleInfo");
 			Press("DialogVehicle/GameObjectLoopParent/GameObjectLoopChild(Clone)");
 			Press("DialogVehicle/SallyButtonInfo");
-			Assert.True(RunUntil(() => Text("VehicleInfo/VehicleSallyNumInfo/TextNow") == "1"));
-			Assert.Equal("Launched", Text("VehicleInfo/TextState"));
+			Assert.True(RunUntil(() => TextAt("VehicleInfo/VehicleSallyNumInfo/TextNow") == "1"));
+			Assert.Equal("Launched", TextAt("VehicleInfo/TextState"));
 			Press("WarshipCombat/VehicleInfo");
-			Assert.Equal("RECALL", Text("DialogVehicle/SallyButtonInfo/TextButton"));
+			Assert.Equal("RECALL", TextAt("DialogVehicle/SallyButtonInfo/TextButton"));
 			Press("DialogVehicle/SallyButtonInfo");
-			Assert.True(RunUntil(() => Text("VehicleInfo/VehicleSallyNumInfo/TextNow") == "0"));
+			Assert.True(RunUntil(() => TextAt("VehicleInfo/VehicleSallyNumInfo/TextNow") == "0"));
 			Assert.True(Requested("api/guild/event/warship_combat/sally_cancel"));
 		}
 
@@ -232,12 +224,12 @@ namespace Game.Tests
 			Open();
 			Press("WarshipCombat/ButtonLog");
 			Press("DialogLog/DialogButton");
-			Assert.Equal("2 / 10", Text("DialogCombatLog/TextTurn"));
-			Assert.False(Shown("DialogCombatLog/GameObjectNextButton"));
+			Assert.Equal("2 / 10", TextAt("DialogCombatLog/TextTurn"));
+			Assert.False(Active("DialogCombatLog/GameObjectNextButton"));
 			Press("DialogCombatLog/GameObjectPrevButton");
-			Assert.True(RunUntil(() => Text("DialogCombatLog/TextTurn") == "1 / 10"));
-			Assert.True(Shown("DialogCombatLog/GameObjectNextButton"));
-			Assert.False(Shown("DialogCombatLog/GameObjectPrevButton"));
+			Assert.True(RunUntil(() => TextAt("DialogCombatLog/TextTurn") == "1 / 10"));
+			Assert.True(Active("DialogCombatLog/GameObjectNextButton"));
+			Assert.False(Active("DialogCombatLog/GameObjectPrevButton"));
 		}
 
 		[Fact]
@@ -245,11 +237,11 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			Open();
-			Assert.True(Shown("MyShipChargeInfo/MainCannonChargeInfo/GameObjectOrder"));
+			Assert.True(Active("MyShipChargeInfo/MainCannonChargeInfo/GameObjectOrder"));
 			Press("WarshipCombat/ButtonLog");
 			Press("DialogLog/ChargeCommandShipChargeInfo/ShieldChargeInfo");
-			Assert.True(RunUntil(() => Shown("MyShipChargeInfo/ShieldChargeInfo/GameObjectOrder")));
-			Assert.False(Shown("MyShipChargeInfo/MainCannonChargeInfo/GameObjectOrder"));
+			Assert.True(RunUntil(() => Active("MyShipChargeInfo/ShieldChargeInfo/GameObjectOrder")));
+			Assert.False(Active("MyShipChargeInfo/MainCannonChargeInfo/GameObjectOrder"));
 		}
 
 		[Fact]
@@ -259,12 +251,12 @@ namespace Game.Tests
 			Open();
 			GameHost.Server.EndWarshipTurn();
 			Press("WarshipCombat/ButtonReload");
-			Assert.True(RunUntil(() => Shown("DialogNextTurn")));
+			Assert.True(RunUntil(() => Active("DialogNextTurn")));
 			RunUntil(() => false, 30);
 			Press("DialogNextTurn/ButtonNextInfo");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WarshipCombatBattleManager>() != null));
 			Assert.True(Requested("api/guild/event/warship_combat/turn_end"));
-			Assert.True(RunUntil(() => Text("WarshipCombat/TextTurn") == "4 / 10", 6000));
+			Assert.True(RunUntil(() => TextAt("WarshipCombat/TextTurn") == "4 / 10", 6000));
 			Assert.Null(Object.FindObjectOfType<WarshipCombatBattleManager>());
 		}
 
@@ -303,9 +295,9 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Start();
 			OpenReplay("{\"variable\":{\"callback_api\":\"api/guild/event/warship_combat/missing\"}}");
-			Assert.True(RunUntil(() => Shown("ButtonNegative")));
+			Assert.True(RunUntil(() => Active("ButtonNegative")));
 			Press("ButtonNegative");
-			Assert.True(RunUntil(() => Text("WarshipCombat/TextTurn") == "3 / 10"));
+			Assert.True(RunUntil(() => TextAt("WarshipCombat/TextTurn") == "3 / 10"));
 		}
 	}
 }
