@@ -57,7 +57,7 @@ namespace Jalvabex.DeckEdit {
 		/// 追従カードをセットする
 		/// </summary>
 		/// <param name="card">カード</param>
-		public void SetCard (DeckEditCard card, int stackNum = 1) {
+		public void SetCard (DeckEditCard card = null, int stackNum = 1) {
 			bool isEmpty = card == null;
 			FollowImage.enabled = isEmpty == false;
 			AtkText.enabled = isEmpty == false;

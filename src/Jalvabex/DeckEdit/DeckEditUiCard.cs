@@ -299,7 +299,7 @@ namespace Jalvabex.DeckEdit
             if (placedBlockList == null || placedBlockList.Count <= 0 ||
                 card.CheckBitFlag(DeckEditCard.BitFlag.Support) ||
                 card.CheckBitFlag(DeckEditCard.BitFlag.PlacementRestrict) ||
-                (card.CheckBitFlag(DeckEditCard.BitFlag.Pilot) && card.CardTypeData == DeckEditCardManager.CardType.Unit)
+                (card.CheckBitFlag(DeckEditCard.BitFlag.Pilot) && card.CardTypeData == DeckEditCardManager.CardType.Character)
                 )
             {
                 return false;

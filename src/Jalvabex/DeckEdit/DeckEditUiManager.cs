@@ -1729,6 +1729,7 @@ namespace Jalvabex.DeckEdit
 						card.Value.InfoSupportObject.SetActive(false);
 						break;
 					case CardInfoSupportPattern.Race:
+					{
 						cnt = 3;
 
 						card.Value.InfoSupportObject.SetActive(true);
@@ -1746,6 +1747,7 @@ namespace Jalvabex.DeckEdit
 							card.Value.InfoSupportIcon[i].gameObject.SetActive(true);
 						}
 						break;
+					}
 					case CardInfoSupportPattern.All:
 						cnt = 8;
 

@@ -319,7 +319,7 @@ namespace Jalvabex.Formation
 				block_deck = FormationManager.blockDeckFormationBlockDic[this.name];
 				block_block = GameObject.Find("Grid/Block1_1/" + name).GetComponent<FormationBlock>();
 				// 主パイロットが変更されたとき、キック
-				if (formationCard != null && formationCard.size.Equals(FormationDefine.Size.NONE))
+				if (formationCard != null && formationCard.size.Equals(FormationDefine.CardSize._11))
 				{
 					FormationManager.SetInstalledCard(formationCard, null);
 				}
@@ -646,9 +646,9 @@ namespace Jalvabex.Formation
                     }
 					SetCollisionBlockImage(this, null);
 					formationCard = null;
-					// A size other than NONE means a vehicle, so its footprint flags are cleared
+					// A size other than _11 means a vehicle, so its footprint flags are cleared
 					// as well.
-					if (!block.formationCard.size.Equals(FormationDefine.Size.NONE))
+					if (!block.formationCard.size.Equals(FormationDefine.CardSize._11))
 					{
 						PilotObj.SetActive(false);
 						FormationManager.SetVehicleFlag(block, block.formationCard, -1);
@@ -786,12 +786,12 @@ namespace Jalvabex.Formation
 						}
 
 						// カードがユニットの場合
-						if (formationCard.size.Equals(FormationDefine.Size.NONE))
+						if (formationCard.size.Equals(FormationDefine.CardSize._11))
 						{
 							FormationCard temp_fc = null;
 							Sprite tempSprite = null;
 							// カードの交差が場合
-							if (block_collision.formationCard != null && block_collision.formationCard.size.Equals(FormationDefine.Size.NONE))
+							if (block_collision.formationCard != null && block_collision.formationCard.size.Equals(FormationDefine.CardSize._11))
 							{
 								temp_fc = block_collision.formationCard;
 								tempSprite = block_collision.cardImage.sprite;

@@ -522,7 +522,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 
 	//カードブロックを取得し格納する
 	void InitializeBlockDic() {
-		for (int i = 0;i < (int)FormationDefine.CardSize.Max;i++) {
+		for (int i = 0;i < (int)FormationDefine.CardSize.LENGTH;i++) {
 			blockDic.Add((FormationDefine.CardSize)i,new BlockList());
 			Transform blockPanel_t = GameObject.Find("Grid/Block" + GetCollisionBlockParentPath((FormationDefine.CardSize)i)).transform;
 			for (int j = 0;j < blockPanel_t.childCount;j++) {
@@ -560,7 +560,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 
 	//すべてのブロックを消去
 	void ClearAllBlock() {
-		for (int i = 0;i < (int)FormationDefine.CardSize.Max;i++) {
+		for (int i = 0;i < (int)FormationDefine.CardSize.LENGTH;i++) {
 			Transform blockPanel_t = GameObject.Find("Grid/Block" + GetCollisionBlockParentPath((FormationDefine.CardSize)i)).transform;
 			for (int j = 0;j < blockPanel_t.childCount;j++) {
 				FormationBlock fb = blockPanel_t.GetChild(j).GetComponent<FormationBlock>();
@@ -1012,7 +1012,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 	//カード情報パラメータ表示テキスト編集
 	public void DisplayCardInfoText() {
 		cardInfoDisplay++;
-		if (cardInfoDisplay >= FormationDefine.CardInfoDisplay.Max) {
+		if (cardInfoDisplay >= FormationDefine.CardInfoDisplay.LENGTH) {
 			cardInfoDisplay = FormationDefine.CardInfoDisplay.NONE;
 		}
 		Debug.Log("disp card " + cardInfoDisplay);
