@@ -74,9 +74,8 @@ namespace Jalvabex.DeckEdit
         public void Initialize()
         {
             int toggleNum = Core.SystemData.GetDeckSortStatus();
-            // A stored value equal to Length still passes this check and is used as an index into
-            // sortToggles.
-            if (toggleNum > (int)SortType.Length)
+            // A stored value of Length or more is not a sort type, so it falls back to Recent.
+            if (toggleNum >= (int)SortType.Length)
                 toggleNum = (int)SortType.Recent;
             sortToggles[toggleNum].isOn = true;
 
