@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using Jalvabex.Apps;
+using Jalvabex.DeckEdit;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The deck editor's scene (DeckEdit, run by DeckEditManager and its sub-managers): the prefab's part that
+	/// the code reads by count or by name (the block grids, the deck slots, the arrays the managers index) and
+	/// the buttons and toggles the prefab wires to the managers' methods. Everything else is blank.
+	/// </summary>
+	public static partial class Scenes
+	{
+		// Anchor cells (1..18, rows of 6) where a card of each size fits, in CardSize order.
+		static readonly int[][] deckEditAnchors =
+		{
+			Range(1, 18),
+			Range(1, 12),
+			Join(Range(1, 5), Range(7, 11), Range(13, 17)),
+			Join(Range(1, 5), Range(7, 11)),
+			Range(1, 5),
+			Join(Range(1, 4), Range(7, 10)),
+		};
+
+		[Scene("DeckEdit")]
+		static void DeckEdit()
+		{
+			// The managers without a screen of their own.
+			var hub = Host.MakeSceneObject("DeckEditManager");
+			hub.AddComponent<DeckEditManager>();
+			hub.AddComponent<DeckEditParams>();
+			hub.AddComponent<DeckEditNetworkManager>();
+			var deck = hub.AddComponent<DeckEditDeckManager>();
+			var ability = hub.AddComponent<DeckEditAbilityManager>();
+			var blocks = hub.AddComponent<DeckEditBlockManager>();
+			SetField(deck, "EditDeckList", new List<DeckEditDeck>(Many<DeckEditDeck>(hub.transform, "Slots/Slot", 18, (d, i) => d.Index = i)));
+			ability.AbilityList = new List<DeckEditAbility>(Many<DeckEditAbility>(hub.transform, "Abilities/Ability", 7, null));
+
+			var root = Host.MakeSceneObject("DeckEdit", Canvas().transform);
+			var ui = root.AddComponent<DeckEditUiManager>();
+			var classify = root.AddComponent<DeckEditClassifyManager>();
+
+			// The deck grid: one layer of blocks per card size, and the support deck's grid.
+			var grid = Host.MakeSceneObject("Deck/Grid", root.transform);
+			var parents = new RectTransform[7];
+			string[] sizeNames = { "1_1", "1_2", "2_1", "2_2", "2_3", "3_2" };
+			for (int s = 0; s < sizeNames.Length; s++)
+			{
+				var layer = Host.MakeSceneObject("Block" + sizeNames[s], grid.transform);
+				parents[s] = (RectTransform)layer.transform;
+				foreach (int cell in deckEditAnchors[s])
+					Host.MakeSceneObject("Block" + cell, layer.transform).AddComponent<DeckEditBlock>().Index = cell;
+			}
+			var supportDeck = Host.MakeSceneObject("SupportDeck", root.transform);
+			var supportGrid = Host.MakeSceneObject("Grid", supportDeck.transform);
+			Many<DeckEditBlock>(supportGrid.transform, "Block", 7, (b, i) => b.Index = i);
+			supportDeck.SetActive(false);
+			parents[6] = (RectTransform)supportGrid.transform;
+			blocks.GridRectTr = (RectTransform)grid.transform;
+			blocks.SupportGridRectTr = (RectTransform)supportGrid.transform;
+			blocks.FocusSprites = new Sprite[3];
+			SetField(ui, "DeckObj", grid.transform.parent.gameObject);
+			SetField(ui, "SupportDeckObj", supportDeck);
+			ui.BlockParents = parents;
+
+			// The card list: the cards (made from the card prefab) sit under its content; taps reach the card manager.
+			var list = Host.MakeSceneObject("CardList", root.transform);
+			var cards = list.AddComponent<DeckEditCardManager>();
+			var content = (RectTransform)Host.MakeSceneObject("Content", list.transform).transform;
+			var cardPrefab = Host.MakePlaceholder("Card");
+			cardPrefab.AddComponent<DeckEditCard>();
+			SetField(cards, "prefabCard", cardPrefab);
+			SetField(cards, "cardListRectTr", content);
+			classify.cardListContentRectTr = content;
+			ui.CardListContentRectTr = content;
+			classify.invisibleRectTr = (RectTransform)Host.MakeSceneObject("Invisible", root.transform).transform;
+
+			// The card detail panels (character, stack, vehicle).
+			ui.EditUiCard = new DeckEditUiCard[3];
+			string[] infoNames = { "CharacterInfo", "StackInfo", "VehicleInfo" };
+			for (int i = 0; i < 3; i++)
+			{
+				var info = Host.MakeSceneObject(infoNames[i], root.transform).AddComponent<DeckEditUiCard>();
+				info.RaceImages = Many<Image>(info.transform, "Race/Image", 10, null);
+				info.ButtonClose.onClick.AddListener(info.UiClose);
+				ui.EditUiCard[i] = info;
+			}
+
+			ui.RarityTexture = new Sprite[8];
+			ui.RaceTexture = new Sprite[24];
+
+			// Templates and assignments.
+			var templates = Host.MakeSceneObject("TemplateList", root.transform).transform;
+			ui.TemplateSwitchButtons = Many<Button>(templates, "Switch", 6, null);
+			ui.TemplateSwitchButtonLabels = Many<Text>(templates, "Switch", 6, null, "/Label");
+			ui.TemplateCopyButtons = Many<Button>(templates, "Copy", 6, null);
+			ui.TemplateCopyButtonImages = Many<Image>(templates, "Copy", 6, null);
+			ui.TemplateCopyButtonLabels = Many<Text>(templates, "Copy", 6, null, "/Label");
+			Host.MakeSceneObject("Close", templates).AddComponent<Button>().onClick.AddListener(ui.UiTemplateListClose);
+			ui.AssimentToggles = Many<Toggle>(ui.AssignmentObj.transform, "Toggle", 3, null);
+			var assignment = ui.AssignmentDialog.transform;
+			ui.AssignmentDialogToggles = Many<Toggle>(assignment, "Toggle", 3, (t, i) => t.onValueChanged.AddListener(on => ui.SetAssignmentTemp(i - 1)));
+			ui.AssignmentDialogIconText = Many<Text>(assignment, "Toggle", 3, null, "/Icon");
+			ui.AssignmentDialogNowText = Many<Text>(assignment, "Toggle", 3, null, "/Now");
+			ui.AssignmentButton.onClick.AddListener(ui.AssignmentDialog.Show);
+
+			// Support abilities: the rows, and the detail dialog with its race icons and level table.
+			ui.AbilityListObj = new DeckEditUiManager.AbilityList[7];
+			for (int i = 0; i < ui.AbilityListObj.Length; i++)
+			{
+				var row = Host.MakeSceneObject("Abilities/Ability" + (i + 1), root.transform).transform;
+				int index = i;
+				var button = row.gameObject.AddComponent<Button>();
+				button.onClick.AddListener(() => ui.UiAbilityDetail(index));
+				var races = new DeckEditUiManager.AbilityList.AbilityRaceDisplaySet[4];
+				for (int r = 0; r < races.Length; r++)
+				{
+					races[r].RaceIcon = Host.MakeSceneObject("Races/Race" + (r + 1) + "/Icon", row).AddComponent<Image>();
+					races[r].ValueText = Host.MakeSceneObject("Races/Race" + (r + 1) + "/Value", row).AddComponent<Text>();
+				}
+				ui.AbilityListObj[i] = new DeckEditUiManager.AbilityList
+				{
+					Obj = row.gameObject,
+					DetaliObj = Host.MakeSceneObject("Detail", row),
+					LayerObj = Host.MakeSceneObject("Layer", row),
+					LayerAnimator = Host.MakeSceneObject("Layer", row).AddComponent<Animator>(),
+					AbilityButton = button,
+					AbilityText = Host.MakeSceneObject("Name", row).AddComponent<Text>(),
+					AbilityTextLv = Host.MakeSceneObject("Lv", row).AddComponent<Text>(),
+					AbilityNeedText = Host.MakeSceneObject("Need", row).AddComponent<Text>(),
+					CardImages = Many<Image>(row, "Card", 7, null),
+					AbilityRaceDisplay = races,
+				};
+			}
+			var detail = ui.AbilityDetailDialog.transform;
+			ui.AbilityDetailDialogIconList = new DeckEditUiManager.AbilityDetailIconObj[24];
+			for (int r = 0; r < ui.AbilityDetailDialogIconList.Length; r++)
+			{
+				var icon = Host.MakeSceneObject("Races/Race" + r, detail);
+				int race = 1 << r;
+				icon.AddComponent<Button>().onClick.AddListener(() => ui.UiAbilityRaceSelect(race));
+				ui.AbilityDetailDialogIconList[r] = new DeckEditUiManager.AbilityDetailIconObj { IconObj = icon, RaceValueText = Host.MakeSceneObject("Value", icon.transform).AddComponent<Text>() };
+			}
+			var table = new DeckEditUiManager.AbilityDetailTable
+			{
+				Obj = Host.MakeSceneObject("Table", detail),
+				Tpl = new DeckEditUiManager.AbilityDetailTable.AbilityDetailTableTpl[5],
+				TitleLvText = Host.MakeSceneObject("Table/TitleLv", detail).AddComponent<Text>(),
+				TitleRaceStrengthText = Host.MakeSceneObject("Table/TitleRace", detail).AddComponent<Text>(),
+				TitleEffectStrengthText = Host.MakeSceneObject("Table/TitleEffect", detail).AddComponent<Text>(),
+				NeedRaceSentenceText = Host.MakeSceneObject("Table/NeedRace", detail).AddComponent<Text>(),
+			};
+			for (int i = 0; i < table.Tpl.Length; i++)
+			{
+				var line = Host.MakeSceneObject("Table/Lv" + (i + 1), detail).transform;
+				table.Tpl[i] = new DeckEditUiManager.AbilityDetailTable.AbilityDetailTableTpl
+				{
+					Obj = line.gameObject,
+					ReachImageObj = new[] { Host.MakeSceneObject("Reach", line) },
+					LvText = Host.MakeSceneObject("Lv", line).AddComponent<Text>(),
+					RaceStrengthText = Host.MakeSceneObject("Race", line).AddComponent<Text>(),
+					EffectStrengthText = Host.MakeSceneObject("Effect", line).AddComponent<Text>(),
+				};
+			}
+			ui.AbilityDetailDialogTable = table;
+
+			// Sort, filter and card type: toggles in their dialogs' toggle groups, each sorting when turned on.
+			SetField(classify, "cardTypeToggles", Toggles(ui.CardTypeDialog.transform, "Type", Names("Toggle", 1, 3), classify));
+			var filters = Toggles(ui.FilterDialog.transform, "Filter", Join2(Names("Side/Toggle", 1, 4), Names("Other/Toggle", 5, 10)), classify);
+			SetField(classify, "filterToggles", filters);
+			SetField(classify, "sortToggles", Toggles(ui.SortDialog.transform, "Sort", Names("Toggle", 1, 21), classify));
+			SetField(classify, "raceToggles", Many<Toggle>(ui.FilterDialog.transform, "Race/Toggle", 24, null));
+			var logic = Toggles(ui.FilterDialog.transform, "RaceLogic", new[] { "Or", "And" }, null);
+			SetField(classify, "raceLogicToggleOr", logic[0]);
+			SetField(classify, "raceLogicToggleAnd", logic[1]);
+			logic[0].isOn = true;
+			classify.DefaultSupportFilterTypeList = new List<DeckEditClassifyManager.FilterType>
+			{
+				DeckEditClassifyManager.FilterType.All, DeckEditClassifyManager.FilterType.Light, DeckEditClassifyManager.FilterType.Dark,
+				DeckEditClassifyManager.FilterType.Neutral, DeckEditClassifyManager.FilterType.SupportAbility,
+			};
+			var filter = ui.FilterDialog.transform;
+			Host.MakeSceneObject("RaceAll", filter).AddComponent<Button>().onClick.AddListener(() => classify.SelectRaceAll(true));
+			Host.MakeSceneObject("RaceClear", filter).AddComponent<Button>().onClick.AddListener(() => classify.SelectRaceAll(false));
+			Host.MakeSceneObject("RaceDecide", filter).AddComponent<Button>().onClick.AddListener(() => classify.SortWithToggle(true));
+			ui.CardTypeButton.onClick.AddListener(ui.CardTypeDialog.Show);
+			ui.FilterButton.onClick.AddListener(ui.FilterDialog.Show);
+			Host.MakeSceneObject("SortButton", root.transform).AddComponent<Button>().onClick.AddListener(ui.SortDialog.Show);
+			ui.FilterResetButton.onClick.AddListener(ui.UiFilterReset);
+			ui.ButtonCancel.onClick.AddListener(ui.UiCancel);
+		}
+
+		/// <summary>Toggles under one toggle group (as the prefab groups them); with a classify manager each sorts when turned on.</summary>
+		static Toggle[] Toggles(Transform parent, string groupPath, string[] names, DeckEditClassifyManager classify)
+		{
+			var group = Host.MakeSceneObject(groupPath, parent).GetComponent<ToggleGroup>();
+			var toggles = new Toggle[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				toggles[i] = Host.MakeSceneObject(names[i], group.transform).GetComponent<Toggle>();
+				toggles[i].group = group;
+				if (classify != null) toggles[i].onValueChanged.AddListener(classify.SortWithToggle);
+			}
+			return toggles;
+		}
+
+		static string[] Names(string prefix, int from, int to)
+		{
+			var names = new string[to - from + 1];
+			for (int i = 0; i < names.Length; i++) names[i] = prefix + (from + i);
+			return names;
+		}
+
+		static string[] Join2(string[] a, string[] b)
+		{
+			var all = new List<string>(a);
+			all.AddRange(b);
+			return all.ToArray();
+		}
+
+		/// <summary>n blank children (path + 1..n + suffix) each with a T; init gets each and its number.</summary>
+		static T[] Many<T>(Transform parent, string path, int n, System.Action<T, int> init, string suffix = "") where T : Component
+		{
+			var items = new T[n];
+			for (int i = 0; i < n; i++)
+			{
+				items[i] = Host.MakeSceneObject(path + (i + 1) + suffix, parent).GetComponent<T>();
+				init?.Invoke(items[i], i + 1);
+			}
+			return items;
+		}
+
+		static int[] Range(int from, int to)
+		{
+			var cells = new int[to - from + 1];
+			for (int i = 0; i < cells.Length; i++) cells[i] = from + i;
+			return cells;
+		}
+
+		static int[] Join(params int[][] parts)
+		{
+			var all = new List<int>();
+			foreach (var p in parts) all.AddRange(p);
+			return all.ToArray();
+		}
+
+		/// <summary>A private serialized field, set as the prefab sets it.</summary>
+		static void SetField(object target, string name, object value)
+		{
+			target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+		}
+	}
+}
