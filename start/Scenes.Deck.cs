@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Jalvabex.Apps;
 using Jalvabex.DeckEdit;
+using Jalvabex.Formation;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -8,9 +9,10 @@ using UnityEngine.UI;
 namespace GameStart
 {
 	/// <summary>
-	/// The deck editor's scene (DeckEdit, run by DeckEditManager and its sub-managers): the prefab's part that
-	/// the code reads by count or by name (the block grids, the deck slots, the arrays the managers index) and
-	/// the buttons and toggles the prefab wires to the managers' methods. Everything else is blank.
+	/// The deck editor's scene (DeckEdit, run by DeckEditManager and its sub-managers) and the formation screen's
+	/// (Formation, run by FormationManager): the prefab's part that the code reads by count or by name (the block
+	/// grids, the deck slots, the arrays the managers index, the objects found by name) and the buttons and toggles
+	/// the prefab wires to the managers' methods. Everything else is blank.
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -193,10 +195,58 @@ namespace GameStart
 			ui.ButtonCancel.onClick.AddListener(ui.UiCancel);
 		}
 
+		[Scene("Formation")]
+		static void Formation()
+		{
+			// The screen finds its parts by name (GameObject.Find); blocks and toggles are counted and indexed.
+			var root = Host.MakeSceneObject("Formation", Canvas().transform);
+			var fm = root.AddComponent<FormationManager>();
+			foreach (var path in new[] { "Header", "CardListSelectBox", "Content/NoCard", "Content/Invisible", "Content/LayerAll", "CardList/Content", "FingerFollowObject", "CharacterInfo", "VehicleInfo", "StackInfo" })
+				Host.MakeSceneObject(path, root.transform);
+			var grid = Host.MakeSceneObject("Grid", root.transform).transform;
+			Many<FormationBlock>(grid, "Deck/Block", 18, null);
+			string[] sizeNames = { "1_1", "1_2", "2_1", "2_2", "2_3", "3_2" };
+			for (int s = 0; s < sizeNames.Length; s++)
+				foreach (int cell in deckEditAnchors[s])
+					Host.MakeSceneObject("Block" + sizeNames[s] + "/Block" + cell, grid).AddComponent<FormationBlock>();
+
+			// The windows' toggles (one group each); the type and filter toggles sort when turned on, as the prefab wires them.
+			var sortWindow = Host.MakeSceneObject("SortWindow/ButtonWrap/ButtonContent", root.transform).transform;
+			Toggles(sortWindow, "", Join2(new[] { "Recent/Toggle0" }, Names("Other/Toggle", 1, 16)), null);
+			var filterWindow = Host.MakeSceneObject("FilterWindow/ButtonWrap/ButtonContent", root.transform).transform;
+			foreach (var t in Toggles(filterWindow, "", Join2(Join2(new[] { "FilterAll/Toggle" }, Names("FilterAttribute/Toggle", 0, 2)), Names("FilterOther/Toggle", 0, 4)), null))
+				t.onValueChanged.AddListener(on => { if (on) fm.SortWithToggle(); });
+			foreach (var t in Toggles(Host.MakeSceneObject("TypeWindow/ButtonWrap/ButtonContent", root.transform).transform, "CardTypeToggle", Names("Toggle", 0, 2), null))
+				t.onValueChanged.AddListener(on => { if (on) fm.SortWithToggle(); });
+			var wraps = Host.MakeSceneObject("CardListSelectBox/SortFilterWrap", root.transform).transform;
+			Host.MakeSceneObject("TypeWrap", wraps).AddComponent<Toggle>().onValueChanged.AddListener(on => fm.SetToggleTypeList());
+			Host.MakeSceneObject("SortWrap", wraps).AddComponent<Toggle>().onValueChanged.AddListener(on => fm.SetToggleSortList());
+			Host.MakeSceneObject("FilterWrap", wraps).AddComponent<Toggle>().onValueChanged.AddListener(on => fm.SetToggleFilterList());
+			Host.MakeSceneObject("CardListSelectBox/Info", root.transform).AddComponent<Button>().onClick.AddListener(fm.DisplayCardInfoText);
+
+			// The footer and the dialogs.
+			Host.MakeSceneObject("Footer/Save", root.transform).AddComponent<Button>().onClick.AddListener(() => fm.SetVisibilitySaveDialog(1));
+			Host.MakeSceneObject("Footer/Load", root.transform).AddComponent<Button>().onClick.AddListener(() => fm.SetVisibilityLoadDialog(1));
+			Host.MakeSceneObject("Footer/Cancel", root.transform).AddComponent<Button>().onClick.AddListener(() => fm.SetVisibilityCautionDialog(7));
+			foreach (var name in new[] { "SaveDialog", "LoadDialog", "SaveDialog2", "LoadDialog2", "TemplateDialog", "TemplateListDialog", "CautionDialog", "ErrorDialog" })
+				Host.MakeSceneObject(name, root.transform).AddComponent<Dialog>();
+			fm.saveButton = Host.MakeSceneObject("SaveDialog/SaveButton", root.transform).AddComponent<Button>();
+			Host.MakeSceneObject("TemplateDialog/InputField", root.transform).AddComponent<InputField>();
+			Many<Toggle>(Host.MakeSceneObject("TemplateListDialog/TemplateList/Content", root.transform).transform, "Template", 6, null);
+			Host.MakeSceneObject("LoadDialog2/ButtonTemplateList", root.transform).AddComponent<Button>().onClick.AddListener(fm.ShowTemplateList);
+
+			// The card prefab: its image shows the empty thumbnail until the card's own image is loaded.
+			var card = (GameObject)Resources.Load("Prefab/Formation/Card");
+			var empty = Resources.Load<Texture2D>(FormationDefine.TIME_OUT_TEXTURE);
+			var sprite = Sprite.Create(empty, new Rect(0, 0, empty.width, empty.height), Vector2.zero);
+			sprite.name = "ThumbCardEmpty";
+			card.transform.FindChild("CardImage").GetComponent<Image>().sprite = sprite;
+		}
+
 		/// <summary>Toggles under one toggle group (as the prefab groups them); with a classify manager each sorts when turned on.</summary>
 		static Toggle[] Toggles(Transform parent, string groupPath, string[] names, DeckEditClassifyManager classify)
 		{
-			var group = Host.MakeSceneObject(groupPath, parent).GetComponent<ToggleGroup>();
+			var group = (groupPath == "" ? parent.gameObject : Host.MakeSceneObject(groupPath, parent)).GetComponent<ToggleGroup>();
 			var toggles = new Toggle[names.Length];
 			for (int i = 0; i < names.Length; i++)
 			{
