@@ -18,6 +18,8 @@ namespace UnityEngine.StandIn
 
 		/// <summary>Builds a scene by name: makes its root objects and the component that runs it. Set by the start.</summary>
 		public static Action<string> SceneBuilder;
+		/// <summary>Puts on a prefab's blank root the component the code says it holds (by Resources path). Set by the start.</summary>
+		public static Action<string, GameObject> PrefabBuilder;
 		public static string CurrentScene { get; private set; } = "";
 		public static readonly List<string> LoadedScenes = new List<string>();
 		public static event Action<string> SceneLoaded;
@@ -610,8 +612,16 @@ namespace UnityEngine.StandIn
 		// ---------------------------------------------------------------- frames
 		static readonly List<(string name, bool additive, AsyncOperation op)> pendingScenes = new List<(string, bool, AsyncOperation)>();
 
+		/// <summary>Whether the build holds a scene of that name (the start's builder knows it). Unset: every name.</summary>
+		public static Func<string, bool> SceneExists;
+
 		internal static AsyncOperation RequestScene(string name, bool additive)
 		{
+			if (SceneExists != null && !SceneExists(name))
+			{
+				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				return null;
+			}
 			var op = new AsyncOperation();
 			op.progressValue = 0.9f;
 			pendingScenes.Add((name, additive, op));
@@ -681,6 +691,7 @@ namespace UnityEngine.StandIn
 			}
 			RunMessage("FixedUpdate");
 			RunMessage("Update");
+			Animator.SendDueEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			RunMessage("LateUpdate");
