@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Jalvabex.Apps;
 using Jalvabex.DeckEdit;
 using Jalvabex.Formation;
@@ -11,13 +12,14 @@ namespace GameStart
 	/// <summary>
 	/// The deck editor's scene (DeckEdit, run by DeckEditManager and its sub-managers) and the formation screen's
 	/// (Formation, run by FormationManager): the prefab's part that the code reads by count or by name (the block
-	/// grids, the deck slots, the arrays the managers index, the objects found by name) and the buttons and toggles
-	/// the prefab wires to the managers' methods. Everything else is blank.
+	/// grids, the deck slots, the arrays the managers index, the objects found by name), the references the prefab
+	/// leaves empty, and the buttons and toggles the prefab wires to the managers' methods. Everything else is blank.
 	/// </summary>
 	public static partial class Scenes
 	{
-		// Anchor cells (1..18, rows of 6) where a card of each size fits, in CardSize order.
-		static readonly int[][] deckEditAnchors =
+		// Anchor cells (1..18, rows of 6) where a card of each size fits, in card size order (1x1, 1x2, 2x1, 2x2, 2x3, 3x2).
+		static readonly string[] deckSizeNames = { "1_1", "1_2", "2_1", "2_2", "2_3", "3_2" };
+		static readonly int[][] deckAnchors =
 		{
 			Range(1, 18),
 			Range(1, 12),
@@ -30,7 +32,7 @@ namespace GameStart
 		[Scene("DeckEdit")]
 		static void DeckEdit()
 		{
-			// The managers without a screen of their own.
+			// The managers without a screen of their own; the deck's 18 slots hold no card yet.
 			var hub = Host.MakeSceneObject("DeckEditManager");
 			hub.AddComponent<DeckEditManager>();
 			hub.AddComponent<DeckEditParams>();
@@ -38,22 +40,29 @@ namespace GameStart
 			var deck = hub.AddComponent<DeckEditDeckManager>();
 			var ability = hub.AddComponent<DeckEditAbilityManager>();
 			var blocks = hub.AddComponent<DeckEditBlockManager>();
-			SetField(deck, "EditDeckList", new List<DeckEditDeck>(Many<DeckEditDeck>(hub.transform, "Slots/Slot", 18, (d, i) => d.Index = i)));
+			Set(deck, "EditDeckList", new List<DeckEditDeck>(Many<DeckEditDeck>(hub.transform, "Slots/Slot", 18, (d, i) => { d.Index = i; Unset(d, "EditCard"); })));
 			ability.AbilityList = new List<DeckEditAbility>(Many<DeckEditAbility>(hub.transform, "Abilities/Ability", 7, null));
 
 			var root = Host.MakeSceneObject("DeckEdit", Canvas().transform);
 			var ui = root.AddComponent<DeckEditUiManager>();
 			var classify = root.AddComponent<DeckEditClassifyManager>();
+			// The dialogs' parts sit in their dialogs.
+			string[] dialogs = { "SaveDialog", "SaveSupportDialog", "MenuDialog", "MenuSupportDialog", "AssignmentDialog", "CautionDialog", "ErrorDialog", "AbilityDetailDialog" };
+			for (int i = root.transform.childCount - 1; i >= 0; i--)
+			{
+				var part = root.transform.GetChild(i);
+				foreach (var dialog in dialogs)
+					if (part.name.StartsWith(dialog) && part.name != dialog) part.SetParent(root.transform.Find(dialog), false);
+			}
 
-			// The deck grid: one layer of blocks per card size, and the support deck's grid.
+			// The deck grid: one layer of blocks per card size (the layers in card size order, then the support deck's).
 			var grid = Host.MakeSceneObject("Deck/Grid", root.transform);
 			var parents = new RectTransform[7];
-			string[] sizeNames = { "1_1", "1_2", "2_1", "2_2", "2_3", "3_2" };
-			for (int s = 0; s < sizeNames.Length; s++)
+			for (int s = 0; s < deckSizeNames.Length; s++)
 			{
-				var layer = Host.MakeSceneObject("Block" + sizeNames[s], grid.transform);
+				var layer = Host.MakeSceneObject("Block" + deckSizeNames[s], grid.transform);
 				parents[s] = (RectTransform)layer.transform;
-				foreach (int cell in deckEditAnchors[s])
+				foreach (int cell in deckAnchors[s])
 					Host.MakeSceneObject("Block" + cell, layer.transform).AddComponent<DeckEditBlock>().Index = cell;
 			}
 			var supportDeck = Host.MakeSceneObject("SupportDeck", root.transform);
@@ -61,24 +70,25 @@ namespace GameStart
 			Many<DeckEditBlock>(supportGrid.transform, "Block", 7, (b, i) => b.Index = i);
 			supportDeck.SetActive(false);
 			parents[6] = (RectTransform)supportGrid.transform;
-			blocks.GridRectTr = (RectTransform)grid.transform;
-			blocks.SupportGridRectTr = (RectTransform)supportGrid.transform;
+			Set(blocks, "GridRectTr", grid.transform);
+			Set(blocks, "SupportGridRectTr", supportGrid.transform);
 			blocks.FocusSprites = new Sprite[3];
-			SetField(ui, "DeckObj", grid.transform.parent.gameObject);
-			SetField(ui, "SupportDeckObj", supportDeck);
+			Set(ui, "DeckObj", grid.transform.parent.gameObject);
+			Set(ui, "SupportDeckObj", supportDeck);
 			ui.BlockParents = parents;
 
-			// The card list: the cards (made from the card prefab) sit under its content; taps reach the card manager.
+			// The card list: the cards (made from the card prefab) sit under its content; a tap on a card reaches the card manager.
 			var list = Host.MakeSceneObject("CardList", root.transform);
 			var cards = list.AddComponent<DeckEditCardManager>();
-			var content = (RectTransform)Host.MakeSceneObject("Content", list.transform).transform;
+			Unset(cards, "SelectedCard", "TouchedCard");
+			var content = Host.MakeSceneObject("Content", list.transform).transform;
 			var cardPrefab = Host.MakePlaceholder("Card");
 			cardPrefab.AddComponent<DeckEditCard>();
-			SetField(cards, "prefabCard", cardPrefab);
-			SetField(cards, "cardListRectTr", content);
-			classify.cardListContentRectTr = content;
-			ui.CardListContentRectTr = content;
-			classify.invisibleRectTr = (RectTransform)Host.MakeSceneObject("Invisible", root.transform).transform;
+			Set(cards, "prefabCard", cardPrefab);
+			Set(cards, "cardListRectTr", content);
+			Set(classify, "cardListContentRectTr", content);
+			Set(ui, "CardListContentRectTr", content);
+			Set(classify, "invisibleRectTr", Host.MakeSceneObject("Invisible", root.transform).transform);
 
 			// The card detail panels (character, stack, vehicle).
 			ui.EditUiCard = new DeckEditUiCard[3];
@@ -95,7 +105,7 @@ namespace GameStart
 			ui.RaceTexture = new Sprite[24];
 
 			// Templates and assignments.
-			var templates = Host.MakeSceneObject("TemplateList", root.transform).transform;
+			var templates = ui.TemplateListWindowAnim.transform;
 			ui.TemplateSwitchButtons = Many<Button>(templates, "Switch", 6, null);
 			ui.TemplateSwitchButtonLabels = Many<Text>(templates, "Switch", 6, null, "/Label");
 			ui.TemplateCopyButtons = Many<Button>(templates, "Copy", 6, null);
@@ -113,7 +123,7 @@ namespace GameStart
 			ui.AbilityListObj = new DeckEditUiManager.AbilityList[7];
 			for (int i = 0; i < ui.AbilityListObj.Length; i++)
 			{
-				var row = Host.MakeSceneObject("Abilities/Ability" + (i + 1), root.transform).transform;
+				var row = Host.MakeSceneObject("Abilities/Ability" + (i + 1), supportDeck.transform).transform;
 				int index = i;
 				var button = row.gameObject.AddComponent<Button>();
 				button.onClick.AddListener(() => ui.UiAbilityDetail(index));
@@ -170,14 +180,13 @@ namespace GameStart
 			ui.AbilityDetailDialogTable = table;
 
 			// Sort, filter and card type: toggles in their dialogs' toggle groups, each sorting when turned on.
-			SetField(classify, "cardTypeToggles", Toggles(ui.CardTypeDialog.transform, "Type", Names("Toggle", 1, 3), classify));
-			var filters = Toggles(ui.FilterDialog.transform, "Filter", Join2(Names("Side/Toggle", 1, 4), Names("Other/Toggle", 5, 10)), classify);
-			SetField(classify, "filterToggles", filters);
-			SetField(classify, "sortToggles", Toggles(ui.SortDialog.transform, "Sort", Names("Toggle", 1, 21), classify));
-			SetField(classify, "raceToggles", Many<Toggle>(ui.FilterDialog.transform, "Race/Toggle", 24, null));
+			Set(classify, "cardTypeToggles", Toggles(ui.CardTypeDialog.transform, "Type", Names("Toggle", 1, 3), classify.SortWithToggle));
+			Set(classify, "filterToggles", Toggles(ui.FilterDialog.transform, "Filter", Join(Names("Side/Toggle", 1, 4), Names("Other/Toggle", 5, 10)), classify.SortWithToggle));
+			Set(classify, "sortToggles", Toggles(ui.SortDialog.transform, "Sort", Names("Toggle", 1, 21), classify.SortWithToggle));
+			Set(classify, "raceToggles", Many<Toggle>(ui.FilterDialog.transform, "Race/Toggle", 24, null));
 			var logic = Toggles(ui.FilterDialog.transform, "RaceLogic", new[] { "Or", "And" }, null);
-			SetField(classify, "raceLogicToggleOr", logic[0]);
-			SetField(classify, "raceLogicToggleAnd", logic[1]);
+			Set(classify, "raceLogicToggleOr", logic[0]);
+			Set(classify, "raceLogicToggleAnd", logic[1]);
 			logic[0].isOn = true;
 			classify.DefaultSupportFilterTypeList = new List<DeckEditClassifyManager.FilterType>
 			{
@@ -198,26 +207,24 @@ namespace GameStart
 		[Scene("Formation")]
 		static void Formation()
 		{
-			// The screen finds its parts by name (GameObject.Find); blocks and toggles are counted and indexed.
+			// The screen finds its parts by name (GameObject.Find); its blocks and toggles are counted and indexed.
 			var root = Host.MakeSceneObject("Formation", Canvas().transform);
 			var fm = root.AddComponent<FormationManager>();
-			foreach (var path in new[] { "Header", "CardListSelectBox", "Content/NoCard", "Content/Invisible", "Content/LayerAll", "CardList/Content", "FingerFollowObject", "CharacterInfo", "VehicleInfo", "StackInfo" })
+			foreach (var path in new[] { "Header", "CardListSelectBox", "Content/NoCard", "Content/Invisible", "CardList/Content", "FingerFollowObject", "CharacterInfo", "VehicleInfo", "StackInfo", "Footer" })
 				Host.MakeSceneObject(path, root.transform);
+			// The deck's blocks, then one layer of blocks per card size; a block's references are set by its Initialize.
 			var grid = Host.MakeSceneObject("Grid", root.transform).transform;
-			Many<FormationBlock>(grid, "Deck/Block", 18, null);
-			string[] sizeNames = { "1_1", "1_2", "2_1", "2_2", "2_3", "3_2" };
-			for (int s = 0; s < sizeNames.Length; s++)
-				foreach (int cell in deckEditAnchors[s])
-					Host.MakeSceneObject("Block" + sizeNames[s] + "/Block" + cell, grid).AddComponent<FormationBlock>();
+			string[] blockFields = { "formationCard", "focusImage", "cardImage", "leaderObj", "tapText", "RangeText", "StackText", "EventPObj", "PilotObj" };
+			Many<FormationBlock>(grid, "Deck/Block", 18, (b, i) => Unset(b, blockFields));
+			for (int s = 0; s < deckSizeNames.Length; s++)
+				foreach (int cell in deckAnchors[s])
+					Unset(Host.MakeSceneObject("Block" + deckSizeNames[s] + "/Block" + cell, grid).AddComponent<FormationBlock>(), blockFields);
 
-			// The windows' toggles (one group each); the type and filter toggles sort when turned on, as the prefab wires them.
-			var sortWindow = Host.MakeSceneObject("SortWindow/ButtonWrap/ButtonContent", root.transform).transform;
-			Toggles(sortWindow, "", Join2(new[] { "Recent/Toggle0" }, Names("Other/Toggle", 1, 16)), null);
-			var filterWindow = Host.MakeSceneObject("FilterWindow/ButtonWrap/ButtonContent", root.transform).transform;
-			foreach (var t in Toggles(filterWindow, "", Join2(Join2(new[] { "FilterAll/Toggle" }, Names("FilterAttribute/Toggle", 0, 2)), Names("FilterOther/Toggle", 0, 4)), null))
-				t.onValueChanged.AddListener(on => { if (on) fm.SortWithToggle(); });
-			foreach (var t in Toggles(Host.MakeSceneObject("TypeWindow/ButtonWrap/ButtonContent", root.transform).transform, "CardTypeToggle", Names("Toggle", 0, 2), null))
-				t.onValueChanged.AddListener(on => { if (on) fm.SortWithToggle(); });
+			// The windows' toggles, one group each; the type and filter toggles sort when turned on, as the prefab wires them.
+			UnityEngine.Events.UnityAction<bool> sort = on => { if (on) fm.SortWithToggle(); };
+			Toggles(Host.MakeSceneObject("SortWindow/ButtonWrap", root.transform).transform, "ButtonContent", Join(new[] { "Recent/Toggle0" }, Names("Other/Toggle", 1, 16)), null);
+			Toggles(Host.MakeSceneObject("FilterWindow/ButtonWrap", root.transform).transform, "ButtonContent", Join(new[] { "FilterAll/Toggle" }, Names("FilterAttribute/Toggle", 0, 2), Names("FilterOther/Toggle", 0, 4)), sort);
+			Toggles(Host.MakeSceneObject("TypeWindow/ButtonWrap/ButtonContent", root.transform).transform, "CardTypeToggle", Names("Toggle", 0, 2), sort);
 			var wraps = Host.MakeSceneObject("CardListSelectBox/SortFilterWrap", root.transform).transform;
 			Host.MakeSceneObject("TypeWrap", wraps).AddComponent<Toggle>().onValueChanged.AddListener(on => fm.SetToggleTypeList());
 			Host.MakeSceneObject("SortWrap", wraps).AddComponent<Toggle>().onValueChanged.AddListener(on => fm.SetToggleSortList());
@@ -230,45 +237,35 @@ namespace GameStart
 			Host.MakeSceneObject("Footer/Cancel", root.transform).AddComponent<Button>().onClick.AddListener(() => fm.SetVisibilityCautionDialog(7));
 			foreach (var name in new[] { "SaveDialog", "LoadDialog", "SaveDialog2", "LoadDialog2", "TemplateDialog", "TemplateListDialog", "CautionDialog", "ErrorDialog" })
 				Host.MakeSceneObject(name, root.transform).AddComponent<Dialog>();
-			fm.saveButton = Host.MakeSceneObject("SaveDialog/SaveButton", root.transform).AddComponent<Button>();
+			Set(fm, "saveButton", Host.MakeSceneObject("SaveDialog/SaveButton", root.transform).AddComponent<Button>());
 			Host.MakeSceneObject("TemplateDialog/InputField", root.transform).AddComponent<InputField>();
 			Many<Toggle>(Host.MakeSceneObject("TemplateListDialog/TemplateList/Content", root.transform).transform, "Template", 6, null);
 			Host.MakeSceneObject("LoadDialog2/ButtonTemplateList", root.transform).AddComponent<Button>().onClick.AddListener(fm.ShowTemplateList);
+		}
 
-			// The card prefab: its image shows the empty thumbnail until the card's own image is loaded.
-			var card = (GameObject)Resources.Load("Prefab/Formation/Card");
+		/// <summary>The formation screen's card: its image shows the empty thumbnail until the card's own image is loaded; it is on no block yet.</summary>
+		[Prefab("Prefab/Formation/Card")]
+		static void FormationCardPrefab(GameObject root)
+		{
+			Unset(root.AddComponent<FormationCard>(), "installedBlock", "InfoText", "cardImage", "ForeGroundImage", "ForeGroundText", "EventPObj", "PilotObj", "StackObj");
 			var empty = Resources.Load<Texture2D>(FormationDefine.TIME_OUT_TEXTURE);
 			var sprite = Sprite.Create(empty, new Rect(0, 0, empty.width, empty.height), Vector2.zero);
 			sprite.name = "ThumbCardEmpty";
-			card.transform.FindChild("CardImage").GetComponent<Image>().sprite = sprite;
+			root.transform.Find("CardImage").GetComponent<Image>().sprite = sprite;
 		}
 
-		/// <summary>Toggles under one toggle group (as the prefab groups them); with a classify manager each sorts when turned on.</summary>
-		static Toggle[] Toggles(Transform parent, string groupPath, string[] names, DeckEditClassifyManager classify)
+		/// <summary>Toggles under one toggle group (as the prefab groups them), each calling onChange when it changes.</summary>
+		static Toggle[] Toggles(Transform parent, string groupPath, string[] names, UnityEngine.Events.UnityAction<bool> onChange)
 		{
-			var group = (groupPath == "" ? parent.gameObject : Host.MakeSceneObject(groupPath, parent)).GetComponent<ToggleGroup>();
+			var group = Host.MakeSceneObject(groupPath, parent).GetComponent<ToggleGroup>();
 			var toggles = new Toggle[names.Length];
 			for (int i = 0; i < names.Length; i++)
 			{
 				toggles[i] = Host.MakeSceneObject(names[i], group.transform).GetComponent<Toggle>();
 				toggles[i].group = group;
-				if (classify != null) toggles[i].onValueChanged.AddListener(classify.SortWithToggle);
+				if (onChange != null) toggles[i].onValueChanged.AddListener(onChange);
 			}
 			return toggles;
-		}
-
-		static string[] Names(string prefix, int from, int to)
-		{
-			var names = new string[to - from + 1];
-			for (int i = 0; i < names.Length; i++) names[i] = prefix + (from + i);
-			return names;
-		}
-
-		static string[] Join2(string[] a, string[] b)
-		{
-			var all = new List<string>(a);
-			all.AddRange(b);
-			return all.ToArray();
 		}
 
 		/// <summary>n blank children (path + 1..n + suffix) each with a T; init gets each and its number.</summary>
@@ -283,6 +280,13 @@ namespace GameStart
 			return items;
 		}
 
+		static string[] Names(string prefix, int from, int to)
+		{
+			var names = new string[to - from + 1];
+			for (int i = 0; i < names.Length; i++) names[i] = prefix + (from + i);
+			return names;
+		}
+
 		static int[] Range(int from, int to)
 		{
 			var cells = new int[to - from + 1];
@@ -290,17 +294,28 @@ namespace GameStart
 			return cells;
 		}
 
-		static int[] Join(params int[][] parts)
+		static T[] Join<T>(params T[][] parts)
 		{
-			var all = new List<int>();
+			var all = new List<T>();
 			foreach (var p in parts) all.AddRange(p);
 			return all.ToArray();
 		}
 
-		/// <summary>A private serialized field, set as the prefab sets it.</summary>
-		static void SetField(object target, string name, object value)
+		/// <summary>A serialized field set as the prefab sets it; the blank object the blank fill gave it goes.</summary>
+		static void Set(Component owner, string field, object value)
 		{
-			target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+			var f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			var blank = f.GetValue(owner) as Object;
+			f.SetValue(owner, value);
+			var go = blank is Component c ? c.gameObject : blank as GameObject;
+			var kept = value is Component k ? k.gameObject : value as GameObject;
+			if (go != null && go != kept && go.transform.parent == owner.transform) Object.DestroyImmediate(go);
+		}
+
+		/// <summary>References the prefab leaves empty (the code sets them): null, not blank.</summary>
+		static void Unset(Component owner, params string[] fields)
+		{
+			foreach (var field in fields) Set(owner, field, null);
 		}
 	}
 }

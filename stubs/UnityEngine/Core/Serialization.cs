@@ -88,18 +88,27 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// How many blank fills are under way: a blank made for a field is itself filled, so references that go round
+		// (a block's card whose block is that block) stop after a few levels.
+		[ThreadStatic] static int fillDepth;
+
 		/// <summary>A component made on a placeholder gets blank objects in its null serialized Object fields.</summary>
 		internal static void FillBlanks(Component comp, int depth)
 		{
-			if (depth > 3) return;
-			foreach (var f in SerializedFields(comp.GetType()))
+			if (depth + fillDepth > 3) return;
+			fillDepth++;
+			try
 			{
-				if (f.DeclaringType.Assembly == engine || !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
-				var cur = f.GetValue(comp) as Object;
-				if (cur) continue;
-				var blank = Blank(f.FieldType, f.Name, comp.gameObjectRef);
-				if (blank != null) f.SetValue(comp, blank);
+				foreach (var f in SerializedFields(comp.GetType()))
+				{
+					if (f.DeclaringType.Assembly == engine || !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+					var cur = f.GetValue(comp) as Object;
+					if (cur) continue;
+					var blank = Blank(f.FieldType, f.Name, comp.gameObjectRef);
+					if (blank != null) f.SetValue(comp, blank);
+				}
 			}
+			finally { fillDepth--; }
 		}
 
 		internal static Object Blank(Type type, string name, GameObject owner)
