@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -51,7 +52,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -97,11 +98,38 @@ namespace GameStart
 
 		void Report(string error) { if (error != null) output.WriteLine(error); }
 
+		/// <summary>The visible object whose path ends with the given one; "PATH#n" picks the n-th of objects named alike.</summary>
 		public static GameObject FindActive(string path)
 		{
-			foreach (var go in Host.ActiveObjects())
-				if (Host.PathOf(go) == path || Host.PathOf(go).EndsWith("/" + path)) return go;
+			int n = 1, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
+			foreach (var go in Visible())
+				if ((Host.PathOf(go) == path || Host.PathOf(go).EndsWith("/" + path)) && --n <= 0) return go;
 			return null;
+		}
+
+		/// <summary>
+		/// The active objects a person sees: a dialog that has hidden itself stays active, parked in the Controller's
+		/// overlay layer (its animation made it invisible), so its objects are left out.
+		/// </summary>
+		public static List<GameObject> Visible()
+		{
+			var hidden = new HashSet<GameObject>();
+			foreach (var dialog in UnityEngine.Object.FindObjectsOfType<Jalvabex.Apps.Dialog>())
+			{
+				if (dialog.State != Jalvabex.Apps.Dialog.StateType.Idle) continue;
+				var t = dialog.transform;
+				while (t.parent != null && !t.parent.name.StartsWith("_LayerSystemOverlay")) t = t.parent;
+				hidden.Add(t.gameObject);
+			}
+			var list = new List<GameObject>();
+			foreach (var go in Host.ActiveObjects())
+			{
+				bool seen = true;
+				for (var t = go.transform; t != null && seen; t = t.parent) seen = !hidden.Contains(t.gameObject);
+				if (seen) list.Add(go);
+			}
+			return list;
 		}
 
 		/// <summary>A click on the object at the path, as the event system delivers it.</summary>
@@ -138,7 +166,7 @@ namespace GameStart
 
 		void Show()
 		{
-			foreach (var go in Host.ActiveObjects())
+			foreach (var go in Visible())
 			{
 				var line = new StringBuilder(Host.PathOf(go));
 				var text = go.GetComponents<Text>().FirstOrDefault();

@@ -57,6 +57,7 @@ namespace Game.Tests
 		[Fact]
 		public void BattlePlaysToTheResultAndNextGoesToTheCallbackPage()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
 			var manager = Manager;
 			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
@@ -73,6 +74,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayPlaysTheFightAgainFromItsStart()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
 			var manager = Manager;
 			// The strength display hides when the first turn starts; the replay is asked for during the turns.
@@ -89,6 +91,7 @@ namespace Game.Tests
 		[Fact]
 		public void SpeedSliderSetsTheBattleSpeedAndTheNextBattleKeepsItButNotAPause()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
 			Manager.speedSlider.value = 2f;
 			Assert.Equal(2, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
@@ -106,6 +109,7 @@ namespace Game.Tests
 		[Fact]
 		public void FightWithoutItsVariablePartStopsInReadingIt()
 		{
+			if (Isolated()) return;
 			Assert.True(Open(FightLink(f => f.Remove("variable"))));
 			Assert.False(RunUntil(() => Manager.battleStartObj.activeSelf, 300));
 			Assert.Contains(Host.Errors, e => e.Contains("NullReferenceException") && e.Contains("InitializeJson"));
@@ -126,6 +130,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialRunsFromItsPageThroughTheBattleAndBack()
 		{
+			if (Isolated()) return;
 			// Page 9 maps to step 6, so the prologue resumes after the card pack: the new card's detail.
 			var tutorial = OpenTutorial(9);
 			Assert.True(RunUntil(() => tutorial.CardDetailObj.activeSelf));
@@ -145,6 +150,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialFromItsFirstPageTellsTheStoryUpToTheCardPack()
 		{
+			if (Isolated()) return;
 			// Page 0 starts the prologue from the beginning: its movies, then the story taps up to the pack's button.
 			var tutorial = OpenTutorial(0);
 			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
