@@ -52,7 +52,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH[#n] | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -72,6 +72,22 @@ namespace GameStart
 				case "link":
 					Report(Link(arg));
 					Frames(60);
+					break;
+				case "tap":
+					Input.Press(KeyCode.Mouse0);
+					Frames(10);
+					break;
+				case "key":
+					var held = arg.Split(' ');
+					if (!Enum.TryParse(held[0], true, out KeyCode key)) { output.WriteLine("no key " + held[0]); break; }
+					int frames = held.Length > 1 && int.TryParse(held[1], out var f) ? f : 1;
+					Input.Hold(key, frames);
+					Frames(frames + 1);
+					break;
+				case "slide":
+					var slid = arg.Split(' ');
+					Report(slid.Length == 2 && float.TryParse(slid[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? Slide(slid[0], v) : "slide PATH VALUE");
+					Frames(10);
 					break;
 				case "back":
 					Input.Press(KeyCode.Escape);
@@ -138,9 +154,21 @@ namespace GameStart
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
 			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+			return null;
+		}
+
+		/// <summary>A slider moved to a value by a person's finger.</summary>
+		public static string Slide(string path, float value)
+		{
+			var go = FindActive(path);
+			var slider = go == null ? null : go.GetComponents<Slider>().FirstOrDefault();
+			if (slider == null) return "no active slider at " + path;
+			slider.value = value;
 			return null;
 		}
 

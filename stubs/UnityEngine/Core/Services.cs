@@ -140,18 +140,24 @@ namespace UnityEngine
 			return Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
 		}
 
+		static readonly Dictionary<KeyCode, int> holding = new Dictionary<KeyCode, int>();
+
 		/// <summary>Stand-in only: a key (or mouse button) pressed and released over the next two frames, as a person would.</summary>
-		public static void Press(KeyCode key) { queued.Add(key); }
+		public static void Press(KeyCode key) { Hold(key, 1); }
+		/// <summary>Stand-in only: a key (or mouse button) held down for the next frames, then released.</summary>
+		public static void Hold(KeyCode key, int frames) { queued.Add(key); holding[key] = Math.Max(1, frames); }
 		internal static void BeginFrame()
 		{
 			down.Clear();
 			foreach (var k in up) held.Remove(k);
 			up.Clear();
-			foreach (var k in held) up.Add(k);
+			foreach (var k in held)
+				if (!holding.TryGetValue(k, out var n) || --n <= 0) { up.Add(k); holding.Remove(k); }
+				else holding[k] = n;
 			foreach (var k in queued) { down.Add(k); held.Add(k); }
 			queued.Clear();
 		}
-		internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); queued.Clear(); }
+		internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); queued.Clear(); holding.Clear(); }
 	}
 
 	public static class SystemInfo
