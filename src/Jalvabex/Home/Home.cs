@@ -408,10 +408,10 @@ namespace Jalvabex.Home
                 if (infoDict.Contains("force_pt"))
                 {
                     forcePoint = Convert.ToInt32(infoDict["force_pt"]);
-                    // A force point of exactly 0 counts as Bright. Only negative values select
+                    // A force point of exactly 0 counts as Light. Only negative values select
                     // Dark.
                     bool isBrightForce = forcePoint >= 0;
-                    SystemData.Force = isBrightForce ? Consts.Force.ForceType.Bright : Consts.Force.ForceType.Dark;
+                    SystemData.Force = isBrightForce ? Consts.Force.ForceType.Light : Consts.Force.ForceType.Dark;
                 }
             }
         }
@@ -1121,7 +1121,7 @@ namespace Jalvabex.Home
                 text.text = Convert.ToString(bannerDict["message"]);
                 // The text is forced to opaque white. The prefab colour may differ until a message
                 // arrives.
-                text.color = new Color(1, 1, 1, 1);
+                text.color = new UnityEngine.Color(1, 1, 1, 1);
             }
             
             HomeBannerManager.SetBannerDetail(bannerDict as Dictionary<string, object>, text);

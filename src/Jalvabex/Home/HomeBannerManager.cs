@@ -64,7 +64,7 @@ namespace Jalvabex.Home
           }
           catch (Exception e)
           {
-            global::Debug.LogException(e);
+            UnityEngine.Debug.LogException(e);
           }
         }
       }

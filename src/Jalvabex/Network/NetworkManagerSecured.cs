@@ -285,6 +285,10 @@ namespace Jalvabex.Network {
 			return Request(url, autoRelease, post, null, null, null, timeOut);
 		}
 
+		public int Request(string url, Action<int, WWW> onSuccess) {
+			return Request(url, true, null, onSuccess, null, null, DefaultTimeOut);
+		}
+
 		public int Request(string url, Action<int, WWW> onSuccess, Action<int> onError, Action<int> onTimeOut) {
 			return Request(url, true, null, onSuccess, onError, onTimeOut, DefaultTimeOut);
 		}

@@ -134,7 +134,7 @@ namespace Jalvabex.Shop
 			string uri = NetworkManager.GetUri(JSON_URL, JSON_URL_PARAMS);
 
 			// HTTPリクエストを許可
-			NetworkManager.RequestHttp("shop_top", uri, null, timeout: 30);
+			NetworkManager.RequestHttp("shop_top", uri, null, timeOut: 30);
 			isAvaillable = true;
 
 		}
@@ -209,9 +209,9 @@ namespace Jalvabex.Shop
 				SendAgeVerification2DataAD (AGE_ID.Over_18);
 			};
 
-			av1Dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_15_Under"], av1u15Act, seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
-			av1Dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_18_Under"], av1u18Act, seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
-			av1Dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_18_Older"], av1o18Act, seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
+			av1Dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_15_Under"], av1u15Act, cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
+			av1Dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_18_Under"], av1u18Act, cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
+			av1Dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Age_Verification_18_Older"], av1o18Act, cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
 
 			av2Dialog.Detail = jsonData ["Age_Verification_Details_Text"].ToString ().Replace("<br>", string.Empty);
 
@@ -230,23 +230,23 @@ namespace Jalvabex.Shop
 				});
 			};
 
-			av2Dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], send, seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
-			av2Dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, seKey: "se_sys_menu_entr");
-			av2Dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Cancel_Button_Label"], seKey: "se_sys_menu_entr");
+			av2Dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], send, cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
+			av2Dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, cueID: "se_sys_menu_entr");
+			av2Dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Cancel_Button_Label"], cueID: "se_sys_menu_entr");
 			av2Dialog.CloseButtonEnabled = true;
 
 			// 購入確認画面
-			confirmDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
-			confirmDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, seKey: "se_sys_menu_entr");
-			confirmDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Cancel_Button_Label"], seKey: "se_sys_menu_entr");
+			confirmDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
+			confirmDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, cueID: "se_sys_menu_entr");
+			confirmDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["Cancel_Button_Label"], cueID: "se_sys_menu_entr");
 
 			limitOverDialog.Detail = (string)jsonData ["Age_Verification_Cannnot_Purchase_Label_Text"];
 			System.Action close = () => {
 				limitOverDialog.Hide ();
 			};
-			limitOverDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], close, seKey: "se_sys_menu_entr", textColor: new Color32 (116, 255, 21, 255));
-			limitOverDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, seKey: "se_sys_menu_entr");
-			limitOverDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, seKey: "se_sys_menu_entr");
+			limitOverDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (true, (string)jsonData ["OK_Button_Label"], close, cueID: "se_sys_menu_entr", color: new Color32 (116, 255, 21, 255));
+			limitOverDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, cueID: "se_sys_menu_entr");
+			limitOverDialog.NegativeButtonSettings = new AlertDialog.ButtonSettings (false, string.Empty, null, cueID: "se_sys_menu_entr");
 		}
 
 		/// <summary>
@@ -344,7 +344,7 @@ namespace Jalvabex.Shop
 			};
 			// This keeps the Enabled flag and label set in initDialog and replaces only the
 			// action, so the purchase always goes to the pack chosen most recently.
-			confirmDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (confirmDialog.PositiveButtonSettings.Enabled, confirmDialog.PositiveButtonSettings.Label, action, seKey: "se_sys_menu_entr");
+			confirmDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings (confirmDialog.PositiveButtonSettings.Enabled, confirmDialog.PositiveButtonSettings.Label, action, cueID: "se_sys_menu_entr");
 		}
 
 		private void characterInstantiate()
@@ -401,10 +401,10 @@ namespace Jalvabex.Shop
 				bgClass = bgClass.Remove (0, 8);
 				// Request keys "chara{i}" and "crystal{i}" are matched by index in LoadImage, so
 				// they must stay in step with charaPath.
-				NetworkManager.RequestHttp ("chara" + i, uri + "shop/" + BG_LIST_PATH + bgClass + ".png", null, timeout: 30);
+				NetworkManager.RequestHttp ("chara" + i, uri + "shop/" + BG_LIST_PATH + bgClass + ".png", null, timeOut: 30);
 
 				// クリスタル
-				NetworkManager.RequestHttp ("crystal" + i, uri + Element ["image_url"] + "_s.png", null, timeout: 30);
+				NetworkManager.RequestHttp ("crystal" + i, uri + Element ["image_url"] + "_s.png", null, timeOut: 30);
 				i += 1;
 			}
 			StartCoroutine (LoadImage ());
@@ -495,7 +495,7 @@ namespace Jalvabex.Shop
 
 			confirmDialog.PositiveButtonSettings
 			= new AlertDialog.ButtonSettings
-			(confirmDialog.PositiveButtonSettings.Enabled, confirmDialog.PositiveButtonSettings.Label, seKey: "se_sys_menu_entr");
+			(confirmDialog.PositiveButtonSettings.Enabled, confirmDialog.PositiveButtonSettings.Label, cueID: "se_sys_menu_entr");
 			SendConfirmDataAD(id);
 
 

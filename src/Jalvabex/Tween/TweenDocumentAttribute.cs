@@ -21,5 +21,9 @@ namespace Jalvabex.Tween {
 			get { return document; }
 			set { document = value; }
 		}
+
+		public string Title { get; set; }
+
+		public string Description { get; set; }
 	}
 }
