@@ -610,6 +610,12 @@ namespace Jalvabex.Home
                         newsTransform.localScale = Vector3.one;
                         newsTransform.localPosition = Vector3.zero;
                         newsElement.Texts[0].text = headline;
+                        // The row opens its own link (the link was read and dropped before).
+                        Button newsButton = newsElement.GetComponent<Button>();
+                        if (newsButton != null)
+                        {
+                            newsButton.onClick.AddListener(() => Controller.LoadUrl(link, null, true));
+                        }
                         newsNum++;
                     }
                 }
