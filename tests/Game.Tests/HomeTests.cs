@@ -9,6 +9,9 @@ namespace Game.Tests
 		const string OpenHome = "dciapp://unity.open/?scene=Home&params=";
 		/// <summary>The buttons of the dialog shown (a hidden one waits on the bottom layer until the next scene).</summary>
 		const string Shown = "_LayerSystemOverlayTop/Dialog(Clone)/Frame/ContentRoot/AlertDialogContent(Clone)/Buttons/";
+		const string ShownTitle = "_LayerSystemOverlayTop/Dialog(Clone)/Frame/Title";
+		const string ShownDetail = "_LayerSystemOverlayTop/Dialog(Clone)/Frame/ContentRoot/AlertDialogContent(Clone)/Detail";
+		const string OpenShop = "dciapp://unity.open/?scene=ShopTop&params=";
 
 		/// <summary>Boots to the title, as a person does before a page opens a screen.</summary>
 		protected void ToTitle(List<string> pages)
@@ -61,8 +64,61 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Active(Shown + "ButtonNegative")));
 			GameHost.Server.Start();
 			Commands.Press(Shown + "ButtonNegative");
-			// The title has finished loading when CONTINUE shows (after NEW): a page may open a screen then.
-			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
+		}
+
+		/// <summary>Opens the shop and answers the age question (Under 15: a monthly limit of 5000, 4000 spent).</summary>
+		void ShopWithAge(List<string> pages)
+		{
+			ToTitle(pages);
+			Commands.Link(OpenShop);
+			Assert.True(RunUntil(() => Active("chare1/Buy")));
+			Assert.Equal("Small Pack", TextAt("chare1/Text_Title"));
+			Commands.Press("chare1/Buy");
+			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Age Verification"));
+			Commands.Press(Shown + "ButtonPositive");
+			Assert.True(RunUntil(() => TextAt(ShownDetail) == "Under 15: up to 5000 a month."));
+			Commands.Press(Shown + "ButtonPositive");
+		}
+
+		[Fact]
+		public void ShopAsksTheAgeThenBuysThroughTheStore()
+		{
+			if (Isolated()) return;
+			var pages = new List<string>();
+			var requests = new List<string>();
+			ShopWithAge(pages);
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
+			Assert.Equal("Proceed to Small Pack?", TextAt(ShownDetail));
+			// The store answers unpaid: nothing is sent to the server.
+			Commands.Press(Shown + "ButtonPositive");
+			RunUntil(() => false, 200);
+			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("accept_signature"));
+
+			IabPlugin.SetNextPurchaseResultForTest("{\"article_id\":\"1\",\"price\":\"0.99\",\"encode\":\"{}\",\"signature\":\"c2ln\",\"productId\":\"crystal_pack_a\"}");
+			Commands.Press("chare1/Buy");
+			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
+			Commands.Press(Shown + "ButtonPositive");
+			Assert.True(RunUntil(() => pages.Exists(p => p.Contains("/item/shop/result_crystal.php?article_id=1"))));
+			lock (requests) Assert.Contains(requests, r => r.Contains("/shop/accept_signature"));
+		}
+
+		[Fact]
+		public void ShopRefusesAPackOverTheAgeLimitAndItsLinksOpenTheirPages()
+		{
+			if (Isolated()) return;
+			var pages = new List<string>();
+			ShopWithAge(pages);
+			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
+			Commands.Press(Shown + "ButtonNegative");
+			// 1200 more on top of 4000 spent goes over the 5000 limit.
+			Commands.Press("chare2/Buy");
+			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Limit Reached"));
+			Assert.Equal("This purchase is over your monthly limit.", TextAt(ShownDetail));
+			Commands.Press(Shown + "ButtonPositive");
+			Commands.Press("ShopList/historyObj");
+			Assert.True(RunUntil(() => pages.Exists(p => p.Contains("/item/shop/buy_history"))));
 		}
 	}
 }
