@@ -120,5 +120,31 @@ namespace Game.Tests
 			Commands.Press("ShopList/historyObj");
 			Assert.True(RunUntil(() => pages.Exists(p => p.Contains("/item/shop/buy_history"))));
 		}
+
+		[Fact]
+		public void CardPackTweenGoesCardByCardThenBackToThePage()
+		{
+			if (Isolated()) return;
+			var pages = new List<string>();
+			var requests = new List<string>();
+			ToTitle(pages);
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			var tween = "{\"variable\":{\"card_num\":\"2\",\"card_rare_1\":\"2\",\"card_rare_2\":\"3\",\"callback\":\"dciapp://unity.open/?scene=Home&params=\"},"
+				+ "\"image\":{\"card_img_id[0]\":\"http://127.0.0.1:18480/app/img/card/1_l.png\"},\"tweenBehaviourAssetBundlePath\":\"Tween/Gacha/Gacha/Main\"}";
+			Commands.Link("dciapp://tweenc.open/?params=" + System.Uri.EscapeDataString(tween));
+			Assert.True(RunUntil(() => Active("tween@gacha@gacha@main(Clone)/buttonSkip")));
+			// The manager reports the tween loaded on the frame after it is made.
+			RunUntil(() => false, 5);
+			lock (requests) Assert.Contains(requests, r => r.Contains("/img/card/1_l.png"));
+			Commands.Press("buttonSkip");
+			Assert.Equal("1", TextAt("textCurrentCardIndex"));
+			Assert.False(Active("buttonNext"));
+			Commands.Press("buttonSkip");
+			Assert.Equal("2", TextAt("textCurrentCardIndex"));
+			Assert.True(Active("buttonNext"));
+			Assert.False(Active("buttonSkip"));
+			Commands.Press("buttonNext");
+			Assert.True(RunUntil(() => TextAt("Home/TextPlayerCallsign") == "Pilot"));
+		}
 	}
 }

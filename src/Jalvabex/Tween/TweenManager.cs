@@ -124,6 +124,53 @@ namespace Jalvabex.Tween {
 		}
 
 		/// <summary>
+		/// Reads the page's tween parameters: "variable" (the keyed values the tween reads, such as
+		/// card_num and callback), "image" (key -> image url, loaded into textures) and
+		/// "tweenBehaviourAssetBundlePath" (the tween's bundle, which the base loads and
+		/// instantiates). Example: {"variable":{"card_num":"1","callback":"dciapp://..."},
+		/// "image":{"card_img_id[0]":"http://.../1_l.png"},"tweenBehaviourAssetBundlePath":"Tween/Gacha/Gacha/Main"}.
+		/// </summary>
+		protected override IEnumerator loadCoroutine(string json) {
+			Dictionary<string, object> parameters = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
+			if (parameters == null || !(parameters.ContainsKey("tweenBehaviourAssetBundlePath"))) {
+				onError();
+				yield break;
+			}
+
+			variables = new Dictionary<string, object>();
+			textures = new Dictionary<string, UnityEngine.Object>();
+			pathAndTexturePairs = new Dictionary<string, UnityEngine.Object>();
+
+			Dictionary<string, object> variable = parameters.ContainsKey("variable") ? parameters["variable"] as Dictionary<string, object> : null;
+			if (variable != null) {
+				foreach (KeyValuePair<string, object> pair in variable) {
+					variables[pair.Key] = pair.Value;
+				}
+			}
+
+			// One request per distinct url: keys that share an image share its texture.
+			Dictionary<string, object> images = parameters.ContainsKey("image") ? parameters["image"] as Dictionary<string, object> : null;
+			if (images != null) {
+				foreach (KeyValuePair<string, object> pair in images) {
+					string url = System.Convert.ToString(pair.Value);
+					if (!pathAndTexturePairs.ContainsKey(url)) {
+						getTextureWorker = getTextureCoroutine(url);
+						yield return StartCoroutine(getTextureWorker);
+						getTextureWorker = null;
+						pathAndTexturePairs[url] = tmpTexture;
+					}
+					textures[pair.Key] = pathAndTexturePairs[url];
+				}
+			}
+
+			path = System.Convert.ToString(parameters["tweenBehaviourAssetBundlePath"]);
+			yield return StartCoroutine(base.loadCoroutine(path.ToLower()));
+			if (state == StateType.Processing) {
+				OnTweenObjectWasLoaded();
+			}
+		}
+
+		/// <summary>
 		/// Returns null when no variables are loaded or the key is absent.
 		/// </summary>
 		public object GetObject(string key) {

@@ -133,6 +133,8 @@ namespace UnityEngine
             else if (made == typeof(GameObject))
             {
                 asset = StandIn.Host.MakePlaceholder(shortName);
+                // The host fills a bundle prefab whose root component runs by itself, as it does a Resources prefab.
+                StandIn.Host.PrefabBuilder?.Invoke("AssetBundle/" + shortName, (GameObject)asset);
             }
             else if (typeof(Component).IsAssignableFrom(made))
             {
