@@ -145,6 +145,9 @@ namespace Game.Tests
 			Assert.False(Active("buttonSkip"));
 			Commands.Press("buttonNext");
 			Assert.True(RunUntil(() => TextAt("Home/TextPlayerCallsign") == "Pilot"));
+			// The next pack plays too (the manager starts each tween afresh).
+			Commands.Link("dciapp://tweenc.open/?params=" + System.Uri.EscapeDataString(tween));
+			Assert.True(RunUntil(() => Active("tween@gacha@gacha@main(Clone)/buttonSkip")));
 		}
 	}
 }

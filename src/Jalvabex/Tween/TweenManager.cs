@@ -112,12 +112,12 @@ namespace Jalvabex.Tween {
 		}
 
 		/// <summary>
-		/// Restarting stops an older load, so only one load runs at a time.
+		/// Restarting stops an older load, so only one load runs at a time. The previous tween's
+		/// state is cleared first (nothing else clears it, and a manager left Processing refuses
+		/// the next bundle).
 		/// </summary>
 		public override void Load(string json) {
-			if (loadWorker != null) {
-				StopCoroutine(loadWorker);
-			}
+			Clear();
 
 			loadWorker = loadCoroutine(json);
 			StartCoroutine(loadWorker);
