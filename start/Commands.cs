@@ -121,6 +121,14 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			var field = go == null ? null : go.GetComponents<InputField>().FirstOrDefault();
+			if (field == null && go != null && go.transform is RectTransform rect)
+			{
+				// No input field: the immediate-mode field a script draws over this object's screen rect takes the text.
+				var corners = new Vector3[4];
+				rect.GetWorldCorners(corners);
+				Host.TypeIntoGui(new Rect(corners[0].x, Screen.height - corners[2].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y), text);
+				return null;
+			}
 			if (field == null) return "no active input field at " + path;
 			field.text = text;
 			field.onEndEdit.Invoke(text);

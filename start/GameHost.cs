@@ -34,6 +34,8 @@ namespace GameStart
 			Host.PrefabBuilder = Scenes.BuildPrefab;
 			var (prefix, dir) = ServerAddress();
 			Server = new GameServer.Server(prefix, dir);
+			// The server's accounts outlive a restart of the start: they sit beside the device's data.
+			Server.AccountsFile = Path.Combine(dataDir, "server", "accounts.json");
 			if (serverUp) Server.Start();
 		}
 

@@ -53,6 +53,7 @@ namespace GameStart
 			Wire(title, "ButtonClearCache", title.ShowClearCacheDialog);
 			Wire(title, "ButtonUserPolicy", title.JumpToUserPolicy);
 			Wire(title, "ButtonForm", title.JumpToForm);
+			ContinueDialog(title);
 		}
 
 		/// <summary>The download screen: its Next button shows once the loader reports it has completed.</summary>

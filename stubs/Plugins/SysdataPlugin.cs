@@ -94,8 +94,11 @@ public class SysdataPlugin
 	public bool VerifyPackageName1() { return true; }
 	public bool VerifyPackageName2(string packageName) { return true; }
 
+	/// <summary>Test-only: the serial of another login holding this device (0: none, the default).</summary>
+	public long Serial;
+
 	/// <summary>0: no other login holds this device.</summary>
-	public long GetSerial() { return 0; }
+	public long GetSerial() { return Serial; }
 
 	public bool GetRootDevice() { return false; }
 

@@ -677,7 +677,7 @@ namespace UnityEngine.StandIn
 					CallMessage(mb, message);
 		}
 
-		/// <summary>Runs one frame: scene loads, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>Runs one frame: scene loads, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameSeconds);
@@ -695,6 +695,8 @@ namespace UnityEngine.StandIn
 			RunInvokes();
 			RunCoroutines(false);
 			RunMessage("LateUpdate");
+			RunMessage("OnGUI");
+			GUI.EndFrame();
 			RunCoroutines(true);
 			RunDestroys();
 		}

@@ -88,9 +88,35 @@ namespace UnityEngine
         public TextClipping clipping { get; set; }
     }
 
-    // Controls draw nothing: a button is never pressed and a field returns its text unchanged.
+    // Controls draw nothing: a button is never pressed; a field returns its text unchanged, or the text a person
+    // typed into it (the field drawn at that screen rect) since the last frame.
     public static class GUI
     {
+        static readonly System.Collections.Generic.List<(Rect position, string text)> typed = new System.Collections.Generic.List<(Rect, string)>();
+
+        internal static void Type(Rect position, string text)
+        {
+            typed.Add((position, text));
+        }
+
+        // Typing that no field drawn this frame took is lost, as keys nobody reads are.
+        internal static void EndFrame()
+        {
+            typed.Clear();
+        }
+
+        static string Typed(Rect position, string text)
+        {
+            for (int i = 0; i < typed.Count; i++)
+            {
+                if (!typed[i].position.Equals(position)) continue;
+                text = typed[i].text;
+                typed.RemoveAt(i);
+                break;
+            }
+            return text;
+        }
+
         public static Matrix4x4 matrix { get; set; }
 
         public static void Label(Rect position, string text, GUIStyle style)
@@ -104,17 +130,34 @@ namespace UnityEngine
 
         public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
         {
-            return text;
+            return Limit(Typed(position, text), maxLength);
         }
 
         public static string TextArea(Rect position, string text, int maxLength, GUIStyle style)
         {
-            return text;
+            return Limit(Typed(position, text), maxLength);
         }
 
         public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style)
         {
-            return password;
+            return Typed(position, password);
+        }
+
+        static string Limit(string text, int maxLength)
+        {
+            return text != null && maxLength > 0 && text.Length > maxLength ? text.Substring(0, maxLength) : text;
+        }
+    }
+
+    namespace StandIn
+    {
+        public static partial class Host
+        {
+            /// <summary>A person types into the immediate-mode field drawn over that screen rect; the next OnGUI's field takes it.</summary>
+            public static void TypeIntoGui(Rect position, string text)
+            {
+                GUI.Type(position, text);
+            }
         }
     }
 
