@@ -32,13 +32,12 @@ namespace GameStart
 			ok.onClick.AddListener(dialog.Hide);
 		}
 
-		/// <summary>The maintenance prefab: a canvas whose child runs it, with its back button to the title.</summary>
+		/// <summary>The maintenance prefab: a canvas whose child runs it (Back goes to the title).</summary>
 		[Prefab("Prefab/Maintenance/MaintenanceManager")]
 		static void Maintenance(GameObject root)
 		{
 			root.AddComponent<Canvas>();
-			var manager = root.transform.Find("Maintenance").gameObject.AddComponent<MaintenanceManager>();
-			Wire(manager, "ButtonBack", manager.LoadOpening);
+			root.transform.Find("Maintenance").gameObject.AddComponent<MaintenanceManager>();
 		}
 
 		/// <summary>
