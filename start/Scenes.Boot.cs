@@ -61,6 +61,8 @@ namespace GameStart
 		static void Loader()
 		{
 			var loader = Canvas().transform.Find("Loader").gameObject.AddComponent<LoaderManager>();
+			// Its news starts when the loader calls Process (after the loader's error listener is in place), not by itself.
+			typeof(Jalvabex.News.NewsManager).GetField("processOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loader.GetComponent<Jalvabex.News.NewsManager>(), false);
 			var next = loader.transform.Find("buttonNext").gameObject;
 			next.SetActive(false);
 			var completed = (UnityEngine.Events.UnityEvent)typeof(LoaderManager).GetField("onCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);

@@ -214,8 +214,8 @@ namespace Game.Tests
 			SysdataPlugin.Instance.SetToken(DemoToken);
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Assert.True(RunUntil(() => Host.ActiveObjects().Exists(go => go.name == "textTitle" && go.GetComponent<UnityEngine.UI.Text>().text == "Welcome, pilot")));
 			Assert.True(Requested("/api/init/check_unity") && Requested("&l=1") && Requested("/api/news/getNewsJson"));
-			Assert.True(RunUntil(() => TextAt("elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "data", "checkFile.json")));
 			Assert.Equal(100, PlayerPrefs.GetInt("assetver"));
 			Commands.Press("Loader/buttonNext");
