@@ -172,18 +172,11 @@ namespace GameStart
 			return null;
 		}
 
-		/// <summary>Typing into a field: its text changes, then editing ends, as a person's typing does (a slider takes the number).</summary>
+		/// <summary>Typing into a field: its text changes, then editing ends, as a person's typing does.</summary>
 		public static string Type(string path, string text)
 		{
 			var go = FindActive(path);
 			var field = go == null ? null : go.GetComponents<InputField>().FirstOrDefault();
-			var slider = go == null ? null : go.GetComponents<Slider>().FirstOrDefault();
-			if (field == null && slider != null && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
-			{
-				// A slider takes the value typed (as a person drags it there).
-				slider.value = value;
-				return null;
-			}
 			if (field == null && go != null && go.transform is RectTransform rect)
 			{
 				// No input field: the immediate-mode field a script draws over this object's screen rect takes the text.

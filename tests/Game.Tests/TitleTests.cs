@@ -181,7 +181,7 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Active("SettingManager(Clone)/graphic/toggleGPU") && !Active("pushNotification/buttonMain")));
 			Commands.Press("graphic/toggleGPU");
 			Assert.True(SystemData.UseHardwareAccelerated);
-			Commands.Type("sound/bgm/slider", "0.5");
+			Commands.Slide("sound/bgm/slider", 0.5f);
 			Assert.Equal(0.5f, SystemData.GetBgmVolume());
 			Assert.Equal("50 %", TextAt("sound/bgm/text"));
 			Commands.Press("sound/toggleOff");
