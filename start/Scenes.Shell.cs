@@ -31,6 +31,7 @@ namespace GameStart
 				MenuButton(root, "_ButtonMenuAlly", Jalvabex.Controllers.Controller.MenuType.Ally),
 				root.transform.Find("_ButtonChat").gameObject.AddComponent<ButtonSettingChat>(),
 			});
+			root.transform.Find("_ChatWindow").gameObject.AddComponent<SlidableChatWindow>();
 		}
 
 		static ButtonSettingMenu MenuButton(GameObject root, string path, Jalvabex.Controllers.Controller.MenuType menu)
