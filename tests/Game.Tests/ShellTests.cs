@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using GameStart;
+using Jalvabex.Apps;
+using Jalvabex.Chats;
+using Jalvabex.Controllers;
+using Jalvabex.Controllers.ButtonSetting;
+using Jalvabex.Core;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ShellTests : GameTest
+	{
+		readonly List<string> pages = new List<string>();
+		readonly List<string> requests = new List<string>();
+
+		/// <summary>A new player signed up from the title, on the first page, with the header and footer shown as a page asks.</summary>
+		void SignUp()
+		{
+			Prepare();
+			WebView.UrlLoaded += url => pages.Add(url);
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			GameHost.Start();
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
+			Commands.Press("Title/gameObjectButtonNew");
+			Assert.True(RunUntil(() => Loaded("content_viewer/initialize")));
+			Commands.Link("dciapp://menu.show/");
+			Assert.True(RunUntil(() => Active("_Header/_ButtonMenuGlobal")));
+			Settle();
+		}
+
+		/// <summary>Until the load has finished and the spinner is gone, as a person waits before the next input.</summary>
+		static void Settle()
+		{
+			Assert.True(RunUntil(() => Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running && Controller.ProcessingState == Dialog.StateType.Idle));
+		}
+
+		bool Loaded(string page) { return pages.Exists(p => p.Contains("/app/" + page)); }
+
+		bool Requested(string path) { lock (requests) return requests.Exists(r => r.Contains(path)); }
+
+		/// <summary>A click, then frames at a person's pace (as the start's press command runs them).</summary>
+		static void Press(string path)
+		{
+			Assert.Null(Commands.Press(path));
+			RunUntil(() => false, 60);
+		}
+
+		static void Back() { Input.Press(KeyCode.Escape); Host.RunFrames(2); }
+
+		[Fact]
+		public void MenusOpenCloseAndLoadTheirPages()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Press("_Header/_ButtonMenuGlobal");
+			Assert.True(RunUntil(() => Active("_MenuGlobal/_MenuGlobalContent/ButtonWrapper/ButtonSettings")));
+			Press("_Header/_ButtonMenuGlobal");
+			Assert.True(RunUntil(() => !Active("_MenuGlobal")));
+			Press("_Footer/_ButtonMenuAlly");
+			Assert.True(RunUntil(() => Active("_MenuAlly/ButtonWrapper/ButtonLegion")));
+			var ally = Commands.FindActive("_Footer/_ButtonMenuAlly").GetComponent<ButtonSettingMenu>();
+			Assert.True(ally.IsSelected);
+			Press("_MenuAlly/ButtonWrapper/ButtonLegion");
+			Assert.True(RunUntil(() => Loaded("guild/guild/top")));
+			Assert.True(RunUntil(() => !Active("_MenuAlly")));
+			Assert.False(ally.IsSelected);
+		}
+
+		[Fact]
+		public void PageMessagesLoadScenesAndPages()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://unity.open/?scene=EmptyContent&params=%7B%22stage%22%3A3%7D");
+			Assert.True(RunUntil(() => Controller.SceneName == "EmptyContent"));
+			Settle();
+			Assert.Equal("{\"stage\":3}", Controller.SceneParams["json"]);
+			Commands.Link("dciapp://app.home/");
+			Assert.True(RunUntil(() => Loaded("home/home")));
+			Commands.Link("dciapp://page.error/?error=error/error");
+			Assert.True(RunUntil(() => pages.Exists(p => p.Contains("/app/error/error") && p.Contains("sub_ln="))));
+			Commands.Link("dciapp://game.openurl/?url=" + Uri.EscapeDataString(NetworkManager.GetBaseServer() + "event/top"));
+			Assert.True(RunUntil(() => Loaded("event/top")));
+			Commands.Link("dciapp://menu.hide/");
+			Assert.True(RunUntil(() => !Active("_Header/_ButtonMenuGlobal")));
+			Commands.Link("dciapp://menu.unlock/");
+			Assert.True(RunUntil(() => Active("_Header/_ButtonMenuGlobal")));
+			Commands.Link("dciapp://app.check/");
+			Assert.True(RunUntil(() => Active("Title/textAppInfo")));
+			Assert.True(SystemData.NeedUpdate);
+		}
+
+		[Fact]
+		public void PageMessagesKeepTheirValues()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://session.start/?id=abc123");
+			Assert.Equal("abc123", NetworkManager.SessionID);
+			Commands.Link("dciapp://set.currency/?cur=EUR");
+			Assert.Equal("EUR", SystemData.GetInitialCurrency());
+			Commands.Link("dciapp://clear.currency/");
+			Assert.Equal(string.Empty, SystemData.GetInitialCurrency());
+			Commands.Link("dciapp://clipboard.copy/?value=ally%20code");
+			Assert.Equal("ally code", SysdataPlugin.Instance.Clipboard);
+			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70&is_executive_user=true");
+			Assert.True(ChatManager.IsLegionMember && ChatManager.IsExecutiveUser && !ChatManager.ShouldStopCheck);
+			Assert.Equal("70", ChatManager.LegionGroupID);
+			Commands.Link("dciapp://guild.setInfo/?gid=0");
+			Assert.True(ChatManager.ShouldStopCheck);
+		}
+
+		[Fact]
+		public void LocalPushMessagesReachTheNotifications()
+		{
+			if (Isolated()) return;
+			SignUp();
+			var plugin = NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>();
+			Commands.Link("dciapp://localpush.regist_all/?array=" + Uri.EscapeDataString("[{message:Stamina full,sec:[60,120]}]"));
+			Assert.Equal(2, plugin.LocalNotifications.Count);
+			Assert.Equal(new KeyValuePair<int, string>(120, "Stamina full"), plugin.LocalNotifications[1]);
+			Commands.Link("dciapp://localpush.regist/?id=9&sec=30&message=Raid");
+			Commands.Link("dciapp://localpush.remove/?id=0");
+			Assert.Equal(new[] { 1, 9 }, new List<int>(plugin.LocalNotifications.Keys).ToArray());
+			Commands.Link("dciapp://localpush.remove_all/");
+			Assert.Empty(plugin.LocalNotifications);
+		}
+
+		[Fact]
+		public void UnknownMessageIsIgnoredAndQuitAsksFirst()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://no.such/?x=1");
+			Commands.Link("dciapp://gmenu.toggle/");
+			Commands.Link("dciapp://app.quitDialog/");
+			Assert.True(RunUntil(() => TextAt("Buttons/ButtonNegative/Label") == "Yes"));
+			Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => !Active("Buttons/ButtonNegative")));
+			Assert.False(Host.QuitRequested);
+			Commands.Link("dciapp://app.quit/");
+			Assert.True(Host.QuitRequested);
+		}
+
+		[Fact]
+		public void BackCancelsDialogThenClosesMenuThenAsksToGoHome()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://app.quitDialog/");
+			Assert.True(RunUntil(() => Active("Buttons/ButtonNegative")));
+			Back();
+			Assert.True(RunUntil(() => !Active("Buttons/ButtonNegative")));
+			Press("_Footer/_ButtonMenuCard");
+			Assert.True(RunUntil(() => Active("_MenuCard")));
+			Back();
+			Assert.True(RunUntil(() => !Active("_MenuCard")));
+			// A page handles Back itself; a native scene without a handler asks to go home.
+			Back();
+			Assert.False(Active("Buttons/ButtonNegative"));
+			Commands.Link("dciapp://unity.open/?scene=EmptyContent");
+			Settle();
+			Back();
+			Assert.True(RunUntil(() => Active("Buttons/ButtonNegative")));
+			Press("Buttons/ButtonNegative");
+			Assert.True(RunUntil(() => Loaded("home/home")));
+		}
+
+		[Fact]
+		public void PageErrorShowsTheErrorDialogAndOkGoesToTheTitle()
+		{
+			if (Isolated()) return;
+			SignUp();
+			GameHost.Server.Stop();
+			Commands.Link("dciapp://app.home/");
+			Assert.True(RunUntil(() => TextAt("Buttons/ButtonPositive/Label") == "OK"));
+			Assert.True(Controller.IsErrorOccurred);
+			GameHost.Server.Start();
+			Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => Active("Title/textAppInfo")));
+			Assert.False(Controller.IsErrorOccurred);
+		}
+
+		[Fact]
+		public void LegionChatPollsAndShowsMessages()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70&is_executive_user=false");
+			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/2/textMessage") == "Ready for the event."));
+			Assert.True(Requested("/api/guild/check_chat_update") && Requested("/unity/chat/reload_do"));
+			string error = "pending";
+			ChatManager.Write("On my way", SubmitType.Important, InputType.Normal, (ok, e) => error = ok ? null : e);
+			Assert.True(RunUntil(() => error != "pending"));
+			Assert.Null(error);
+			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/3/textMessage") == "On my way"));
+		}
+
+		[Fact]
+		public void GlobalMenuNewsShowsTheServerNews()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Press("_Header/_ButtonMenuGlobal");
+			Assert.True(RunUntil(() => Active("ButtonWrapper/ButtonNews")));
+			Press("ButtonWrapper/ButtonNews");
+			Assert.True(RunUntil(() => TextAt("GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
+			Assert.True(Requested("/api/news/getNewsJson"));
+		}
+	}
+}
