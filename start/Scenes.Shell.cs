@@ -31,7 +31,11 @@ namespace GameStart
 				MenuButton(root, "_ButtonMenuAlly", Jalvabex.Controllers.Controller.MenuType.Ally),
 				root.transform.Find("_ButtonChat").gameObject.AddComponent<ButtonSettingChat>(),
 			});
-			root.transform.Find("_ChatWindow").gameObject.AddComponent<SlidableChatWindow>();
+			// The legion chat window over the footer, with its own footer (input); the chat button opens it, its close button closes it.
+			var chat = root.transform.Find("_ChatWindow").gameObject.AddComponent<SlidableChatWindow>();
+			Prefab<FixedPhrasesDialog>(chat.transform.Find("Footer").gameObject.AddComponent<SlidableFooter>(), "prefabFixedPhrasesDialog", "FixedPhrasesDialog");
+			Call(root.transform.Find("_ButtonChat"), chat, "Open");
+			Call(chat.transform.Find("ButtonClose"), chat, "Close");
 		}
 
 		static ButtonSettingMenu MenuButton(GameObject root, string path, Jalvabex.Controllers.Controller.MenuType menu)
@@ -46,15 +50,12 @@ namespace GameStart
 		static void MenuGlobal(GameObject root)
 		{
 			var menu = root.AddComponent<GlobalMenu>();
-			Call(menu, "ButtonWrapper/ButtonNews", "OpenNews");
-			Call(menu, "ButtonWrapper/ButtonAdmin", "OpenAdmin");
-			// The news dialog is a prefab of its own (not a child of the menu).
-			Object.DestroyImmediate(((Component)GetField(menu, "prefabNews")).gameObject);
-			var news = Host.MakePlaceholder("GlobalNews");
+			Call(root.transform.Find("ButtonWrapper/ButtonNews"), menu, "OpenNews");
+			Call(root.transform.Find("ButtonWrapper/ButtonAdmin"), menu, "OpenAdmin");
+			var news = Prefab<Jalvabex.Apps.Dialog>(menu, "prefabNews", "GlobalNews").gameObject;
 			news.AddComponent<GlobalNews>();
 			news.transform.Find("Admin").gameObject.AddComponent<NewsManager>();
 			news.transform.Find("News").gameObject.AddComponent<PlayerUpdateManager>();
-			SetField(menu, "prefabNews", news.GetComponent<Jalvabex.Apps.Dialog>());
 			Pages(root, "ButtonWrapper/ButtonInbox", "gift/get/list", "ButtonWrapper/ButtonGoals", "mission/list", "ButtonWrapper/ButtonSettings", "setting/setting");
 		}
 
@@ -93,11 +94,20 @@ namespace GameStart
 				root.transform.Find(pairs[i]).gameObject.AddComponent<PageLink>().page = pairs[i + 1];
 		}
 
-		static void Call(Component target, string path, string method)
+		static void Call(Transform button, Component target, string method)
 		{
-			var call = target.transform.Find(path).gameObject.AddComponent<PersistentCall>();
+			var call = button.gameObject.AddComponent<PersistentCall>();
 			call.target = target;
 			call.method = method;
+		}
+
+		/// <summary>A prefab that a serialized field names: a blank prefab of its own, not a child of the owner's object.</summary>
+		static T Prefab<T>(Component owner, string field, string name) where T : Component
+		{
+			Object.DestroyImmediate(((Component)GetField(owner, field)).gameObject);
+			var prefab = Host.MakePlaceholder(name).GetComponent<T>();
+			SetField(owner, field, prefab);
+			return prefab;
 		}
 
 		static object GetField(object owner, string name)

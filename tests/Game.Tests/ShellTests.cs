@@ -203,6 +203,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StoppedChatWarnsOnTheChatButtonUntilPressed()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70");
+			Assert.True(RunUntil(() => Active("_ChatWindow/scrollRect/Viewport/Content/1")));
+			var chat = Controller.Footer.ButtonSettings[3];
+			Assert.False(chat.Warning);
+			GameHost.Server.Stop();
+			Assert.True(RunUntil(() => chat.Warning, 10000));
+			GameHost.Server.Start();
+			Press("_Footer/_ButtonChat");
+			Assert.False(ChatManager.ShouldStopCheck);
+			Assert.True(RunUntil(() => !chat.Warning));
+			Press("_ChatWindow/ButtonClose");
+			Assert.True(RunUntil(() => !Active("_ChatWindow")));
+		}
+
+		[Fact]
 		public void GlobalMenuNewsShowsTheServerNews()
 		{
 			if (Isolated()) return;
