@@ -117,6 +117,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PageMessagesForTipsMaintenanceLoginAndCache()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://loading.tips/?tips=Charge%20your%20shields");
+			Assert.Equal("Charge your shields", Commands.FindActive("_CanvasMain").transform.Find("_Layers/_LayerMain/_PaneContent/_ContentOverlay/_BackgroundStar/_Tips/_TipsDetail").GetComponent<UnityEngine.UI.Text>().text);
+			Commands.Link("dciapp://page.maintenance/?limit=3");
+			Assert.True(RunUntil(() => Active("MaintenanceManager(Clone)")));
+			Settle();
+			pages.Clear();
+			Commands.Link("dciapp://login.authorize/");
+			Assert.True(RunUntil(() => Loaded("content_viewer/initialize")));
+			Settle();
+			pages.Clear();
+			Commands.Link("dciapp://trans.success/?target_unique_cd=" + SystemData.GetUserId() + "&new_token=" + SystemData.GetUserToken());
+			Assert.True(RunUntil(() => Loaded("content_viewer/initialize")));
+			Settle();
+			Commands.Link("dciapp://trans.transitionData/?target_unique_cd=nobody&password=wrong");
+			Assert.True(RunUntil(() => Requested("/api/trans/transitionData") && Active("Buttons/ButtonPositive")));
+			Press("Buttons/ButtonPositive");
+			Settle();
+			Commands.Link("dciapp://web.clearcache/");
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+		}
+
+		[Fact]
 		public void LocalPushMessagesReachTheNotifications()
 		{
 			if (Isolated()) return;
