@@ -199,14 +199,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PageErrorShowsTheErrorDialogAndOkGoesToTheTitle()
+		public void ErrorsShowTheirDialogAndOkGoesToTheTitle()
 		{
 			if (Isolated()) return;
 			SignUp();
+			Commands.Link("dciapp://unity.open/?scene=NoSuchScene");
+			Assert.True(RunUntil(() => TextAt("AlertDialogContent(Clone)/Detail") == "A required file was not found."));
+			Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => Active("Title/textAppInfo")));
+			Settle();
 			GameHost.Server.Stop();
 			Commands.Link("dciapp://app.home/");
 			Assert.True(RunUntil(() => TextAt("Buttons/ButtonPositive/Label") == "OK"));
 			Assert.True(Controller.IsErrorOccurred);
+			Assert.NotEqual("A required file was not found.", TextAt("AlertDialogContent(Clone)/Detail"));
+			// Nothing loads while the error is shown.
+			Commands.Link("dciapp://page.title/");
+			Assert.NotEqual("Opening", Controller.SceneName);
 			GameHost.Server.Start();
 			Press("Buttons/ButtonPositive");
 			Assert.True(RunUntil(() => Active("Title/textAppInfo")));
