@@ -199,6 +199,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BackInASceneWithAHandlerLeavesItToTheScene()
+		{
+			if (Isolated()) return;
+			Boot();
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Settle();
+			Back();
+			RunUntil(() => false, 60);
+			Assert.False(Active("Buttons/ButtonNegative"));
+			Assert.True(Active("Loader/buttonNext"));
+		}
+
+		[Fact]
 		public void ErrorsShowTheirDialogAndOkGoesToTheTitle()
 		{
 			if (Isolated()) return;
@@ -230,10 +243,17 @@ namespace Game.Tests
 			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70&is_executive_user=false");
 			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/2/textMessage") == "Ready for the event."));
 			Assert.True(Requested("/api/guild/check_chat_update") && Requested("/unity/chat/reload_do"));
+			// A message that comes while the window is closed puts a badge on the chat button; the button opens the window and clears it.
+			Press("_ChatWindow/ButtonClose");
+			Assert.True(RunUntil(() => !Active("_ChatWindow")));
 			string error = "pending";
 			ChatManager.Write("On my way", SubmitType.Important, InputType.Normal, (ok, e) => error = ok ? null : e);
 			Assert.True(RunUntil(() => error != "pending"));
 			Assert.Null(error);
+			var chat = Controller.Footer.ButtonSettings[3];
+			Assert.True(RunUntil(() => chat.Notification));
+			Press("_Footer/_ButtonChat");
+			Assert.False(chat.Notification);
 			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/3/textMessage") == "On my way"));
 		}
 
@@ -252,8 +272,6 @@ namespace Game.Tests
 			Press("_Footer/_ButtonChat");
 			Assert.False(ChatManager.ShouldStopCheck);
 			Assert.True(RunUntil(() => !chat.Warning));
-			Press("_ChatWindow/ButtonClose");
-			Assert.True(RunUntil(() => !Active("_ChatWindow")));
 		}
 
 		[Fact]
