@@ -5,6 +5,7 @@ using Jalvabex.Controllers.Slidable;
 using Jalvabex.Core;
 using Jalvabex.News;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -55,7 +56,8 @@ namespace GameStart
 			var news = Prefab<Jalvabex.Apps.Dialog>(menu, "prefabNews", "GlobalNews").gameObject;
 			news.AddComponent<GlobalNews>();
 			news.transform.Find("Admin").gameObject.AddComponent<NewsManager>();
-			news.transform.Find("News").gameObject.AddComponent<PlayerUpdateManager>();
+			var updates = news.transform.Find("News").gameObject.AddComponent<PlayerUpdateManager>();
+			Call(updates.transform, updates, "OnErrorDialog").onEvent = "OnErrorWithLoading";
 			Pages(root, "ButtonWrapper/ButtonInbox", "gift/get/list", "ButtonWrapper/ButtonGoals", "mission/list", "ButtonWrapper/ButtonSettings", "setting/setting");
 		}
 
@@ -94,11 +96,12 @@ namespace GameStart
 				root.transform.Find(pairs[i]).gameObject.AddComponent<PageLink>().page = pairs[i + 1];
 		}
 
-		static void Call(Transform button, Component target, string method)
+		static PersistentCall Call(Transform button, Component target, string method)
 		{
 			var call = button.gameObject.AddComponent<PersistentCall>();
 			call.target = target;
 			call.method = method;
+			return call;
 		}
 
 		/// <summary>A prefab that a serialized field names: a blank prefab of its own, not a child of the owner's object.</summary>
@@ -121,13 +124,19 @@ namespace GameStart
 		}
 	}
 
-	/// <summary>A prefab button's persistent call of a method of its prefab (Instantiate keeps it, as it keeps the prefab's listeners).</summary>
+	/// <summary>A prefab's persistent call of a method of its prefab, on a button's click or on the target's event named (Instantiate keeps it, as it keeps the prefab's listeners).</summary>
 	public class PersistentCall : MonoBehaviour
 	{
 		[SerializeField] internal Component target;
 		[SerializeField] internal string method;
+		[SerializeField] internal string onEvent;
 
-		void Awake() { GetComponent<Button>().onClick.AddListener(() => target.GetType().GetMethod(method).Invoke(target, null)); }
+		void Awake()
+		{
+			UnityAction call = () => target.GetType().GetMethod(method).Invoke(target, null);
+			if (string.IsNullOrEmpty(onEvent)) GetComponent<Button>().onClick.AddListener(call);
+			else ((UnityEvent)target.GetType().GetProperty(onEvent).GetValue(target)).AddListener(call);
+		}
 	}
 
 	/// <summary>A prefab menu button's persistent LoadURL call: it loads its content page in the web view.</summary>

@@ -284,6 +284,25 @@ namespace Game.Tests
 			Press("ButtonWrapper/ButtonNews");
 			Assert.True(RunUntil(() => TextAt("GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
 			Assert.True(Requested("/api/news/getNewsJson"));
+			Assert.True(RunUntil(() => Requested("/api/news/getPlayerUpdateJson")));
+		}
+
+		[Fact]
+		public void PlayerUpdatesThatFailToLoadGoHome()
+		{
+			if (Isolated()) return;
+			SignUp();
+			GameHost.Server.Stop();
+			Press("_Header/_ButtonMenuGlobal");
+			Press("ButtonWrapper/ButtonNews");
+			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive"), 6000));
+			Assert.Equal("Could not connect to the network.", TextAt("AlertDialogContent(Clone)/Detail"));
+			Assert.True(RunUntil(() => Controller.GetTopDialog().State == Dialog.StateType.Busy));
+			// The Controller names the scene it loads in its log (the Home scene is another part's).
+			bool home = false;
+			Host.Logged += (type, message) => home |= message.Contains("scene\"Home\"") || message.Contains("scene \"Home\"");
+			Assert.Null(Commands.Press("Buttons/ButtonPositive"));
+			Assert.True(RunUntil(() => home));
 		}
 	}
 }
