@@ -94,6 +94,11 @@ namespace Game.Tests
 			Commands.Link("dciapp://app.check/");
 			Assert.True(RunUntil(() => Active("Title/textAppInfo")));
 			Assert.True(SystemData.NeedUpdate);
+			Settle();
+			// A tutorial page's number maps to the tutorial step the scene starts at (pages 11 to 13: step 15).
+			Commands.Link("dciapp://local.open/?path=" + Uri.EscapeDataString("tutorial/page.html?p=12&name=guide"));
+			Assert.Equal("Tutorial", Controller.SceneName);
+			Assert.Equal("15", Controller.SceneParams["json"]);
 		}
 
 		[Fact]
@@ -163,8 +168,13 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			SignUp();
+			// Unknown hosts, a message that is no URI and one without its values are dropped (the last two with their exception logged).
 			Commands.Link("dciapp://no.such/?x=1");
 			Commands.Link("dciapp://gmenu.toggle/");
+			Commands.Link("no uri at all");
+			Commands.Link("dciapp://localpush.regist/");
+			Assert.Empty(NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().LocalNotifications);
+			Assert.True(Active("_Header/_ButtonMenuGlobal"));
 			Commands.Link("dciapp://app.quitDialog/");
 			Assert.True(RunUntil(() => TextAt("Buttons/ButtonNegative/Label") == "Yes"));
 			Press("Buttons/ButtonPositive");
