@@ -40,6 +40,7 @@ namespace GameStart
 			var deck = hub.AddComponent<DeckEditDeckManager>();
 			var ability = hub.AddComponent<DeckEditAbilityManager>();
 			var blocks = hub.AddComponent<DeckEditBlockManager>();
+			Unset(blocks, "SelectedBlock");
 			Set(deck, "EditDeckList", new List<DeckEditDeck>(Many<DeckEditDeck>(hub.transform, "Slots/Slot", 18, (d, i) => { d.Index = i; Unset(d, "EditCard"); })));
 			ability.AbilityList = new List<DeckEditAbility>(Many<DeckEditAbility>(hub.transform, "Abilities/Ability", 7, null));
 
@@ -97,6 +98,8 @@ namespace GameStart
 			{
 				var info = Host.MakeSceneObject(infoNames[i], root.transform).AddComponent<DeckEditUiCard>();
 				info.RaceImages = Many<Image>(info.transform, "Race/Image", 10, null);
+				Set(info, "SkillName", Host.MakeSceneObject("Skill/SkillName", info.transform).AddComponent<Text>());
+				Set(info, "AbilityName", Host.MakeSceneObject("Ability/AbilityName", info.transform).AddComponent<Text>());
 				info.ButtonClose.onClick.AddListener(info.UiClose);
 				ui.EditUiCard[i] = info;
 			}
