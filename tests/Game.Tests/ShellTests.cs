@@ -129,7 +129,7 @@ namespace Game.Tests
 			Commands.Link("dciapp://loading.tips/?tips=Charge%20your%20shields");
 			Assert.Equal("Charge your shields", Commands.FindActive("_CanvasMain").transform.Find("_Layers/_LayerMain/_PaneContent/_ContentOverlay/_BackgroundStar/_Tips/_TipsDetail").GetComponent<UnityEngine.UI.Text>().text);
 			Commands.Link("dciapp://page.maintenance/?limit=3");
-			Assert.True(RunUntil(() => Active("MaintenanceManager(Clone)")));
+			Assert.True(RunUntil(() => Active("_Content/Maintenance")));
 			Settle();
 			pages.Clear();
 			Commands.Link("dciapp://login.authorize/");
