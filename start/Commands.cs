@@ -153,12 +153,19 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
-			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+			var hit = new RaycastResult { gameObject = go };
+			var data = new PointerEventData(EventSystem.current)
+			{
+				button = PointerEventData.InputButton.Left, pointerCurrentRaycast = hit, pointerPressRaycast = hit, eligibleForClick = true, clickCount = 1
+			};
+			// As the event system delivers a touch: enter, press down to the nearest handler up the parents, release
+			// there, a click if that same object is the nearest click handler, and exit.
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+			var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+			data.pointerPress = pressed;
+			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
 			return null;
 		}
 
