@@ -52,7 +52,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH[#n] | type PATH TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | keyboard TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -68,6 +68,12 @@ namespace GameStart
 					var typed = arg.Split(new[] { ' ' }, 2);
 					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
 					Frames(10);
+					break;
+				case "keyboard":
+					var keyboard = UnityEngine.Object.FindObjectOfType<InputPlugin>();
+					if (keyboard == null) output.WriteLine("no keyboard open");
+					else keyboard.Submit(arg);
+					Frames(30);
 					break;
 				case "link":
 					Report(Link(arg));
