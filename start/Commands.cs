@@ -70,9 +70,7 @@ namespace GameStart
 					Frames(10);
 					break;
 				case "keyboard":
-					var keyboard = UnityEngine.Object.FindObjectOfType<InputPlugin>();
-					if (keyboard == null) output.WriteLine("no keyboard open");
-					else keyboard.Submit(arg);
+					Report(Keyboard(arg));
 					Frames(30);
 					break;
 				case "link":
@@ -172,6 +170,15 @@ namespace GameStart
 			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
 			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+			return null;
+		}
+
+		/// <summary>Text typed on the native keyboard the program opened, and Done.</summary>
+		public static string Keyboard(string text)
+		{
+			var keyboard = UnityEngine.Object.FindObjectOfType<InputPlugin>();
+			if (keyboard == null) return "no keyboard open";
+			keyboard.Submit(text);
 			return null;
 		}
 

@@ -253,6 +253,10 @@ namespace Game.Tests
 			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70&is_executive_user=false");
 			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/2/textMessage") == "Ready for the event."));
 			Assert.True(Requested("/api/guild/check_chat_update") && Requested("/unity/chat/reload_do"));
+			// A person writes through the native keyboard the input button opens.
+			Press("_ChatWindow/Footer/inputAndSubmitForAndroid");
+			Assert.Null(Commands.Keyboard("Copy that"));
+			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/3/textMessage") == "Copy that"));
 			// A message that comes while the window is closed puts a badge on the chat button; the button opens the window and clears it.
 			Press("_ChatWindow/ButtonClose");
 			Assert.True(RunUntil(() => !Active("_ChatWindow")));
@@ -264,7 +268,7 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => chat.Notification));
 			Press("_Footer/_ButtonChat");
 			Assert.False(chat.Notification);
-			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/3/textMessage") == "On my way"));
+			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/4/textMessage") == "On my way"));
 		}
 
 		[Fact]
