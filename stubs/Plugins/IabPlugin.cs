@@ -17,7 +17,7 @@ public class IabPlugin
 
 	// Return codes the program reads (Jalvabex.Core.PurchaseManager.CallBack).
 	const long RESULT_OK = 0;
-	const long RESULT_USER_CANCELED = 1;
+	const long RESULT_BILLING_ERROR = 1001;
 	const long RESULT_PURCHASED = 1701;
 
 	static GameObject callbackObject;
@@ -63,13 +63,13 @@ public class IabPlugin
 		return string.Empty;
 	}
 
-	/// <summary>Reports the purchase as cancelled by the user, unless a test set a result.</summary>
+	/// <summary>Reports the purchase as not paid (a billing error), unless a test set a result.</summary>
 	public static void Purchase(string itemCode)
 	{
 		ReplyPurchase("Purchase", RESULT_PURCHASED);
 	}
 
-	/// <summary>Reports the purchase as cancelled by the user, unless a test set a result.</summary>
+	/// <summary>Reports the purchase as not paid (a billing error), unless a test set a result.</summary>
 	public static void BuyItem(string itemCode)
 	{
 		ReplyPurchase("BuyItem", RESULT_OK);
@@ -104,7 +104,7 @@ public class IabPlugin
 		if (result != null) {
 			Reply(function, purchasedCode, result);
 		} else {
-			Reply(function, RESULT_USER_CANCELED, string.Empty);
+			Reply(function, RESULT_BILLING_ERROR, string.Empty);
 		}
 	}
 

@@ -91,10 +91,11 @@ namespace Game.Tests
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
 			Assert.Equal("Proceed to Small Pack?", TextAt(ShownDetail));
-			// The store answers unpaid: nothing is sent to the server.
+			// The store answers unpaid: the code's own failure dialog, and nothing is sent to the server.
 			Commands.Press(Shown + "ButtonPositive");
-			RunUntil(() => false, 200);
+			Assert.True(RunUntil(() => TextAt(ShownDetail) == "The purchase could not be completed."));
 			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("accept_signature"));
+			Commands.Press(Shown + "ButtonPositive");
 
 			IabPlugin.SetNextPurchaseResultForTest("{\"article_id\":\"1\",\"price\":\"0.99\",\"encode\":\"{}\",\"signature\":\"c2ln\",\"productId\":\"crystal_pack_a\"}");
 			Commands.Press("chare1/Buy");
