@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-namespace JALVABEX.Battle
+namespace Jalvabex.Battle
 {
     /// <summary>
     /// Packs the Simple Image textures under this object into one atlas at Awake and points each

@@ -1,4 +1,4 @@
-namespace JALVABEX.Card
+namespace Jalvabex.Card
 {
 	public static class CardListManager
 	{

@@ -4,10 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using JALVABEX.Core;
-using JALVABEX.AssetBundle;
+using Jalvabex.Core;
+using Jalvabex.AssetBundles;
 
-namespace JALVABEX.Card
+namespace Jalvabex.Card
 {
 		/// <summary>
 		/// 売却画面
@@ -222,11 +222,11 @@ namespace JALVABEX.Card
 										// handlers unlock whether or not the list loaded.
 										isInitialize = false;
 
-								} else if (JALVABEX.Core.NetworkManager.CheckWwwAccessMode ("cardsell") == JALVABEX.Core.NetworkConst.Status.Error) {
+								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.Error) {
 										Debug.LogError ("Failed to download asset bundle file list.");
-								} else if (JALVABEX.Core.NetworkManager.CheckWwwAccessMode ("cardsell") == JALVABEX.Core.NetworkConst.Status.TimeOut) {
+								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.TimeOut) {
 										Debug.LogError ("Connection timeout occurred while downloading asset bundle file list.");
-								} else if (JALVABEX.Core.NetworkManager.CheckWwwAccessMode ("cardsell") == JALVABEX.Core.NetworkConst.Status.Access) {
+								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.Access) {
 										Debug.Log ("Connecting...");
 								}
 						}
@@ -245,10 +245,10 @@ namespace JALVABEX.Card
 								+ "&attribute=" + filterCode
 								+ "&sort=" + sortCode; 
 				
-						Debug.Log (JALVABEX.Core.NetworkManager.GetUri (apipath));
+						Debug.Log (NetworkManager.GetUri (apipath));
 						// The request key "cardsell" must match the key that Update polls and
 						// resets.
-						JALVABEX.Core.NetworkManager.RequestHttp ("cardsell", JALVABEX.Core.NetworkManager.GetUri (apipath), null, 60);
+						NetworkManager.RequestHttp ("cardsell", NetworkManager.GetUri (apipath), null, 60);
                
 						isAccess = true;
 
@@ -400,7 +400,7 @@ namespace JALVABEX.Card
 			// For example, a thumb value of X becomes "img/X_m.png" before it is resolved to a
 			// bundle file.
 			string path = "img/" + ((Dictionary<string, object>)cardData)["thumb"].ToString () + "_m.png";
-							string filename = AssetBundleManager.GetFilenameByPath (path);
+							string filename = AssetBundleManager.GetFilenameByUrl (path);
 							string uri = AssetBundleManager.BaseUrl + AssetBundleManager.GetPathByFilename (filename);
 			
 									// The card serial is the download key, so two cards that share
@@ -415,10 +415,10 @@ namespace JALVABEX.Card
 				StartCoroutine (AssetBundleManager.Request (serial, url));
 				// This waits one frame at a time until the request for this serial leaves the
 				// Access state.
-				while (AssetBundleManager.CheckWwwAccessMode (serial) == AssetBundleConst.Status.Access) {
+				while (AssetBundleManager.GetStatus (serial) == AssetBundleManager.Status.Access) {
 						yield return null;
 				}
-				if (AssetBundleManager.CheckWwwAccessMode (serial) == AssetBundleConst.Status.Finished) {
+				if (AssetBundleManager.GetStatus (serial) == AssetBundleManager.Status.Finished) {
 						UnityEngine.AssetBundle ab = AssetBundleManager.GetAssetBundle (serial);
 
 						Texture2D tex = ab.mainAsset as Texture2D;
@@ -429,12 +429,12 @@ namespace JALVABEX.Card
 			
 				} else {
 						// This status is looked up by url, but the request was keyed by serial.
-						Debug.LogWarning ("Failed to download. " + url + " mode:" + AssetBundleManager.CheckWwwAccessMode (url) + "");
+						Debug.LogWarning ("Failed to download. " + url + " mode:" + AssetBundleManager.GetStatus (url) + "");
 			
 				}
 				// The serial slot is reset after both success and failure, so it can be requested
 				// again.
-				AssetBundleManager.ResetRequest (serial);
+				AssetBundleManager.Release (serial);
 		
 		}
 

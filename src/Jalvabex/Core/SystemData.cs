@@ -169,6 +169,7 @@ namespace Jalvabex.Core {
         /// SystemDataに保存する際のPlayerPrefsキー（アセット）
         /// </summary>
         private const string SYSDATA_CARDLIST = "SYSDATA_CARDLIST";
+        private const string SYSDATA_CARDSELL_LIST = "SYSDATA_CARDSELL_LIST";
 
         static Dictionary<string, object> cachedList;
 
@@ -1200,6 +1201,19 @@ namespace Jalvabex.Core {
 		public static string GetCardListCsv()
 		{
 			return getStringValue(SYSDATA_CARDLIST);
+		}
+
+		/// <summary>
+		/// 売却画面の種類・絞込・並び順 (type,filter,sort)
+		/// </summary>
+		public static void SetCardSellList(string value)
+		{
+			setStringValue(SYSDATA_CARDSELL_LIST, value);
+		}
+
+		public static string GetCardSellList()
+		{
+			return getStringValue(SYSDATA_CARDSELL_LIST);
 		}
 
         //---- 値を設定

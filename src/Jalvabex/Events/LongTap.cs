@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace JALVABEX.Events
+namespace Jalvabex.Events
 {
 	/// <summary>
 	/// Fires OnLongTap after duration seconds of holding, then every repeatDuration while held if

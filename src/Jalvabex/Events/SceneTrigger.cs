@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.Events;
-using JALVABEX.App;
+using Jalvabex.Controllers;
 
-namespace JALVABEX.Events {
+namespace Jalvabex.Events {
   /// <summary>
   /// Relays controller menu callbacks to inspector-configured events. The hookup is made only when
   /// Controller.IsAvailable is true at Awake; otherwise the menu events never fire and only OnStart

@@ -1,6 +1,6 @@
 #region Namespaces
 
-using JALVABEX.Core;
+using Jalvabex.Core;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -9,7 +9,7 @@ using UnityEngine.UI;
 #endregion
 
 
-namespace JALVABEX.Maintenance
+namespace Jalvabex.Maintenance
 {
     /// <summary>
     /// Maintenance news element.<br />

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 #endregion
 
 
-namespace JALVABEX.Maintenance
+namespace Jalvabex.Maintenance
 {
     /// <summary>
     /// Scrollbar animation controller.<br />

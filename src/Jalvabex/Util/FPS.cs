@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace JALVABEX.Util
+namespace Jalvabex.Utils
 {
 	public class FPS : MonoBehaviour
 	{

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using JALVABEX.Const;
+using Jalvabex.Consts;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace JALVABEX.Util
+namespace Jalvabex.Utils
 {
 	[ExecuteInEditMode]
 	[RequireComponent (typeof (Graphic))]
@@ -12,7 +12,7 @@ namespace JALVABEX.Util
 		#region members: SerializeField
 
 		[SerializeField]
-		private	Force.ForceType	force = JALVABEX.Const.Force.ForceType.Light;
+		private	Force.ForceType	force = Jalvabex.Consts.Force.ForceType.Light;
 
 		#endregion
 	
@@ -39,7 +39,7 @@ namespace JALVABEX.Util
 			set {
 				this.force    = value;
 				// This setter reads graphic, so it works only after Awake has set it.
-				this.graphic.color = Const.Color.Color32s[this.force];
+				this.graphic.color = Consts.Color.Color32s[this.force];
 			}
 		}
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace JALVABEX.Util
+namespace Jalvabex.Utils
 {
 	public class OutlineEx : Outline
 	{
