@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameStart;
+using Jalvabex.Card;
+using Jalvabex.Controllers;
+using Jalvabex.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The card-selling list a page opens.</summary>
+	public class RestTests : GameTest
+	{
+		readonly List<string> requests = new List<string>();
+
+		void Start()
+		{
+			Boot();
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			Assert.True(RunUntil(() => Controller.IsAvailable && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
+		}
+
+		static Transform List() { return GameObject.Find("CardListSmallContent").transform; }
+
+		static string[] Names()
+		{
+			var list = List();
+			return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).Find("SortTargetNum").GetComponent<Text>().text).ToArray();
+		}
+
+		string LastListRequest()
+		{
+			lock (requests) return requests.LastOrDefault(r => r.Contains("multiple_selling/list"));
+		}
+
+		[Fact]
+		public void CardSellListsTheCardsAndKeepsTheChosenFilter()
+		{
+			if (Isolated()) return;
+			Start();
+			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
+			Assert.True(RunUntil(() => GameObject.Find("CardListSmallContent") != null && Names().Length == 2));
+			Assert.Equal(new[] { "Scout pilot", "Patrol craft" }, Names());
+			Assert.Equal("3", List().GetChild(0).Find("Level/Num").GetComponent<Text>().text);
+			Assert.Contains("type=1&attribute=1&sort=7", LastListRequest());
+			Assert.Equal("1,1,7", SystemData.GetCardSellList());
+
+			// A filter tap reloads the list with it and saves it; the same filter again does nothing.
+			var sell = UnityEngine.Object.FindObjectOfType<CardSell>();
+			sell.tapFilter(3);
+			Assert.True(RunUntil(() => LastListRequest().Contains("attribute=3")));
+			Assert.Equal("1,3,7", SystemData.GetCardSellList());
+			int count;
+			lock (requests) count = requests.Count(r => r.Contains("multiple_selling/list"));
+			sell.tapFilter(3);
+			RunUntil(() => false, 20);
+			lock (requests) Assert.Equal(count, requests.Count(r => r.Contains("multiple_selling/list")));
+		}
+
+		[Fact]
+		public void CardSellReadsTheSavedChoiceAndResetsABadOne()
+		{
+			if (Isolated()) return;
+			Start();
+			SystemData.SetCardSellList("2,3,5");
+			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
+			Assert.True(RunUntil(() => LastListRequest() != null));
+			Assert.Contains("type=2&attribute=3&sort=5", LastListRequest());
+
+			// A saved choice that does not parse is saved again with the defaults.
+			SystemData.SetCardSellList("x,1,1");
+			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
+			Assert.True(RunUntil(() => SystemData.GetCardSellList() == "1,1,7"));
+		}
+	}
+}
