@@ -66,7 +66,7 @@ namespace Game.Tests
 			Start();
 			SystemData.SetCardSellList("2,3,5");
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
-			Assert.True(RunUntil(() => LastListRequest() != null));
+			Assert.True(RunUntil(() => GameObject.Find("CardListSmallContent") != null && Names().Length == 2));
 			Assert.Contains("type=2&attribute=3&sort=5", LastListRequest());
 
 			// A saved choice that does not parse is saved again with the defaults.
