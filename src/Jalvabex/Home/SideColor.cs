@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using JALVABEX.Core;
+using Jalvabex.Core;
 
-namespace JALVABEX.Home {
+namespace Jalvabex.Home {
 	/// <summary>
 	/// Tints an Image, or failing that a Renderer's material, with the colour of the side that is
 	/// currently chosen.
@@ -58,9 +58,9 @@ namespace JALVABEX.Home {
 		private void changeColor() {
 			Color color = new Color();
 			if (side == SideType.Light) {
-				color = JALVABEXCommon.Colors.LIGHT_SIDE;
+				color = SWFCCommon.Colors.LIGHT_SIDE;
 			} else if (side == SideType.Dark) {
-				color = JALVABEXCommon.Colors.DARK_SIDE;
+				color = SWFCCommon.Colors.DARK_SIDE;
 			}
 
 			if (image != null) {
