@@ -52,7 +52,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH[#n] | type PATH TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | keyboard TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -68,6 +68,12 @@ namespace GameStart
 					var typed = arg.Split(new[] { ' ' }, 2);
 					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
 					Frames(10);
+					break;
+				case "keyboard":
+					var keyboard = UnityEngine.Object.FindObjectOfType<InputPlugin>();
+					if (keyboard == null) output.WriteLine("no keyboard open");
+					else keyboard.Submit(arg);
+					Frames(30);
 					break;
 				case "link":
 					Report(Link(arg));
@@ -153,12 +159,19 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
-			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+			var hit = new RaycastResult { gameObject = go };
+			var data = new PointerEventData(EventSystem.current)
+			{
+				button = PointerEventData.InputButton.Left, pointerCurrentRaycast = hit, pointerPressRaycast = hit, eligibleForClick = true, clickCount = 1
+			};
+			// As the event system delivers a touch: enter, press down to the nearest handler up the parents, release
+			// there, a click if that same object is the nearest click handler, and exit.
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+			var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+			data.pointerPress = pressed;
+			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
 			return null;
 		}
 
