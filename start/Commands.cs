@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -49,7 +50,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH | type PATH TEXT | drag FROM TO | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Host.RunFrames(int.TryParse(arg, out var n) ? n : 30);
@@ -65,6 +66,11 @@ namespace GameStart
 					var typed = arg.Split(new[] { ' ' }, 2);
 					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
 					Host.RunFrames(10);
+					break;
+				case "drag":
+					var ends = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					Report(ends.Length == 2 ? Drag(ends[0], ends[1]) : "drag FROM TO: each a PATH or x,y on the screen");
+					Host.RunFrames(30);
 					break;
 				case "link":
 					Report(Link(arg));
@@ -113,6 +119,39 @@ namespace GameStart
 			field.text = text;
 			field.onEndEdit.Invoke(text);
 			return null;
+		}
+
+		/// <summary>
+		/// A finger (mouse button 0) put down at one point, moved to the other over frames, rested and lifted.
+		/// A point is x,y in screen pixels or an object's path (where the main camera shows it).
+		/// </summary>
+		public static string Drag(string from, string to)
+		{
+			Vector3? a = ScreenPoint(from), b = ScreenPoint(to);
+			if (a == null || b == null) return "no point at " + (a == null ? from : to);
+			Input.mousePosition = a.Value;
+			Input.Hold(KeyCode.Mouse0);
+			Host.RunFrames(1);
+			for (int i = 1; i <= 20; i++)
+			{
+				Input.mousePosition = Vector3.Lerp(a.Value, b.Value, i / 20f);
+				Host.RunFrames(1);
+			}
+			Host.RunFrames(20);
+			Input.Release(KeyCode.Mouse0);
+			Host.RunFrames(1);
+			return null;
+		}
+
+		static Vector3? ScreenPoint(string point)
+		{
+			var xy = point.Split(',');
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) return new Vector3(x, y, 0f);
+			var go = FindActive(point);
+			if (go == null || Camera.main == null) return null;
+			var p = Camera.main.WorldToScreenPoint(go.transform.position);
+			return new Vector3(p.x, p.y, 0f);
 		}
 
 		/// <summary>A page's message to the program: the web view hands it over as the page would.</summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 
-namespace JALVABEX.Quest
+namespace Jalvabex.Quest
 {
 	public class QuestBackground : MonoBehaviour
 	{
@@ -15,13 +15,13 @@ namespace JALVABEX.Quest
 		[SerializeField]
 		Texture defaultTexture;
 
-		Const.Planet.PlanetType planet;
+		Consts.Planet.PlanetType planet;
 		#endregion Field
 
 		#region Property
 		public int Planet
 		{
-			set { planet = ( Const.Planet.PlanetType )value; }
+			set { planet = ( Consts.Planet.PlanetType )value; }
 		}
 
 		public bool ForceDownload
@@ -44,19 +44,14 @@ namespace JALVABEX.Quest
 		/// otherwise the Path URL is fetched, and a failed fetch or unset Path falls back to
 		/// defaultTexture.
 		/// </summary>
-		public static IEnumerator ApplyBackgroundTexture( QuestManager mgr )
+		public static IEnumerator ApplyBackgroundTexture()
 		{
-			if( mgr == null )
-			{
-				yield break;
-			}
-
             Texture texture = null;
 
-			if( Const.Planet.TexturePath.ContainsKey( instance.planet ) && ( !instance.ForceDownload ) )
+			if( Consts.Planet.TexturePath.ContainsKey( instance.planet ) && ( !instance.ForceDownload ) )
 			{
 				// プラネット指定
-				texture = Resources.Load<Texture>( Const.Planet.TexturePath[instance.planet] );
+				texture = Resources.Load<Texture>( Consts.Planet.TexturePath[instance.planet] );
 
             } else if( !string.IsNullOrEmpty( instance.Path ) )
             {
@@ -68,11 +63,11 @@ namespace JALVABEX.Quest
                 while ( true )
                 {
                     var status = Core.NetworkManager.CheckWwwAccessMode( instance.Path );
-                    if ( status == Core.NetworkConst.Status.Finished )
+                    if ( status == Core.NetworkManager.Status.Finished )
                     {
                         texture = Core.NetworkManager.GetWwwData( instance.Path ).texture;
                         break;
-                    } else if ( status != Core.NetworkConst.Status.Access )
+                    } else if ( status != Core.NetworkManager.Status.Access )
                     {
                         texture = null;
                         break;
@@ -108,7 +103,7 @@ namespace JALVABEX.Quest
 
 			instance = this;
 
-			planet = Const.Planet.PlanetType.Undefined;
+			planet = Consts.Planet.PlanetType.Undefined;
 		}
 
 		void Start()

@@ -130,6 +130,16 @@ namespace Jalvabex.Quest {
 			public int Opportunity { get; set; }
 
 			/// <summary>
+			/// Opportunity の値
+			/// </summary>
+			public static class _Opportunity {
+				/// <summary>
+				/// 戦闘開始時(配置時)
+				/// </summary>
+				public const int battle_start = 0;
+			}
+
+			/// <summary>
 			/// 発動優先度
 			/// </summary>
 			public int Priority { get; set; }
@@ -1718,7 +1728,7 @@ namespace Jalvabex.Quest {
 			else {
 
 				// ダメージを与えるキャラクターを決める
-				var dstChar = (Owner == QuestGameManager.Instance.Player) ?
+				QuestCharacter dstChar = (Owner == QuestGameManager.Instance.Player) ?
 					QuestGameManager.Instance.Enemy : QuestGameManager.Instance.Player;
 
 				// 攻撃側キャラクターからのダメージ計算式･･･レアリティ別係数 * (1 + 0.1 * 進化数)

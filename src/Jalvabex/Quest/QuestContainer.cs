@@ -180,7 +180,7 @@ namespace Jalvabex.Quest
 			// テレメトリ追加.
             QuestPlayLog log = QuestGameManager.Instance.PlayLog;
             // Telemetry is sent only when the limit check passes.
-            log.Pool(QuestPlayLog.LogLevel.NORMAL, new Dictionary<string, string>()
+            log.Pool(QuestPlayLog.LogLevel.Reward, new Dictionary<string, string>()
             {
                 { "i", "ct" },
                 { "r", ((int)rarity).ToString() },

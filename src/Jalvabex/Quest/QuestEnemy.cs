@@ -69,7 +69,7 @@ namespace Jalvabex.Quest
 
                 base.Life = life;
 
-                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Debug, new Dictionary<string, string>() {
+                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Life, new Dictionary<string, string>() {
                     { "i", "le" },
                     { "l", base.Life.ToString("f1") }
                 });

@@ -494,7 +494,7 @@ namespace Jalvabex.Quest
                         // away.
                         resumePlaySaveTimer = (int)Stage.StageElapsedTime;
 
-                        Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Error, new Dictionary<string, string>() {
+                        Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System, new Dictionary<string, string>() {
                             { "i", "gr" }
                         });
                     }
@@ -510,7 +510,7 @@ namespace Jalvabex.Quest
                 {
                     QuestSound.PlaySound(getBGM());
                     
-                    Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Error, new Dictionary<string, string>() {
+                    Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System, new Dictionary<string, string>() {
                         { "i", "gs" }
                     });
                 }

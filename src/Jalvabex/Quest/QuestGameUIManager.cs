@@ -638,7 +638,7 @@ namespace Jalvabex.Quest
                                     Destroy(activePanels[i].gameObject);
                                 }
 
-                                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Info, new Dictionary<string, string>
+                                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System, new Dictionary<string, string>
                                     {
                                         { "i", "rt" }
                                     });

@@ -181,7 +181,7 @@ namespace Jalvabex.Quest
 				base.Life = lifePlayer;
 
 				QuestPlayLog PlayLog = QuestGameManager.Instance.PlayLog;
-				PlayLog.Pool(QuestPlayLog.LogLevel.Warning, new Dictionary<string, string>(){
+				PlayLog.Pool(QuestPlayLog.LogLevel.Life, new Dictionary<string, string>(){
 					{"i", "lm"},
 					{"l", base.Life.ToString("f1")},
 				});

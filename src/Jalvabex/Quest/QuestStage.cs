@@ -239,7 +239,7 @@ namespace Jalvabex.Quest
                         // The environment tick count is passed as the seed for the drop roll.
                         QuestContainer.Rarity rarity = QuestGameManager.Instance.Container.Prob(card, Environment.TickCount);
 
-                        if (rarity != QuestContainer.Rarity.None)
+                        if (rarity != QuestContainer.Rarity.Invalid)
                         {
                             int point = QuestGameManager.Instance.Container.Pool(rarity);
 
@@ -257,13 +257,13 @@ namespace Jalvabex.Quest
                         }
 
                         QuestSound.PlaySound("se_battle_boss_gun_fire_p");
-                        QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Debug,
+                        QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Card,
                             new Dictionary<string, string>() { { "i", "cde" }, { "s", card.CardSerial } });
                     }
                     else
                     {
                         QuestSound.PlaySound("se_fusion_finish");
-                        QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Debug,
+                        QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Card,
                             new Dictionary<string, string>() { { "i", "cdm" }, { "s", card.CardSerial } });
                     }
 
@@ -626,7 +626,7 @@ namespace Jalvabex.Quest
 
             this.PutCount[key] = value;
 
-            QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Info, new Dictionary<string, string>() {
+            QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Put, new Dictionary<string, string>() {
                     { "i", "cp" },
                     { "s", card.CardSerial },
                     { "r", key },
@@ -818,21 +818,21 @@ namespace Jalvabex.Quest
             if (QuestGameManager.Instance.Player.Life <= 0 && QuestGameManager.Instance.Enemy.Life <= 0 && Time >= 0)
             {
                 QuestGameManager.Instance.BattleState = QuestGameManager.BattleStateType.Draw;
-                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Fire,
+                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System,
                     new Dictionary<string, string>() { { "i", "ge" }, { "s", ((int)QuestGameManager.Instance.BattleState).ToString() } });
                 return;
             }
             else if (QuestGameManager.Instance.Enemy.Life <= 0 && Time >= 0)
             {
                 QuestGameManager.Instance.BattleState = QuestGameManager.BattleStateType.Win;
-                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Fire,
+                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System,
                     new Dictionary<string, string>() { { "i", "ge" }, { "s", ((int)QuestGameManager.Instance.BattleState).ToString() } });
                 return;
             }
             else if (QuestGameManager.Instance.Player.Life <= 0 || Time < 0)
             {
                 QuestGameManager.Instance.BattleState = QuestGameManager.BattleStateType.Lose;
-                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.Fire,
+                QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System,
                     new Dictionary<string, string>() { { "i", "ge" }, { "s", ((int)QuestGameManager.Instance.BattleState).ToString() } });
                 return;
             }

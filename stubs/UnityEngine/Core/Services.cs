@@ -105,6 +105,7 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly List<KeyCode> queued = new List<KeyCode>();
+		static readonly HashSet<KeyCode> holding = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
@@ -138,16 +139,21 @@ namespace UnityEngine
 
 		/// <summary>Stand-in only: a key (or mouse button) pressed and released over the next two frames, as a person would.</summary>
 		public static void Press(KeyCode key) { queued.Add(key); }
+		/// <summary>Stand-in only: a key (or mouse button) pressed next frame and held until <see cref="Release"/> (a drag).</summary>
+		public static void Hold(KeyCode key) { queued.Add(key); holding.Add(key); }
+		/// <summary>Stand-in only: a held key is let go next frame.</summary>
+		public static void Release(KeyCode key) { holding.Remove(key); }
 		internal static void BeginFrame()
 		{
 			down.Clear();
-			foreach (var k in up) held.Remove(k);
 			up.Clear();
-			foreach (var k in held) up.Add(k);
+			// As in Unity, a key is no longer held in the frame it goes up.
+			foreach (var k in held) if (!holding.Contains(k)) up.Add(k);
+			held.ExceptWith(up);
 			foreach (var k in queued) { down.Add(k); held.Add(k); }
 			queued.Clear();
 		}
-		internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); queued.Clear(); }
+		internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); queued.Clear(); holding.Clear(); }
 	}
 
 	public static class SystemInfo

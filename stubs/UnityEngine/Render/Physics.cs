@@ -1,4 +1,4 @@
-// Part of the engine stand-in: 3D physics types; colliders keep values, no ray ever hits.
+// Part of the engine stand-in: 3D physics types; colliders keep values, a ray hits the box colliders of active objects.
 
 namespace UnityEngine
 {
@@ -26,6 +26,18 @@ namespace UnityEngine
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
+            float distance;
+            if (!enabled || !gameObject.activeInHierarchy || !Cast(ray, out distance) || distance > maxDistance)
+                return false;
+            hitInfo.m_Collider = this;
+            hitInfo.m_Point = ray.GetPoint(distance);
+            return true;
+        }
+
+        // Distance along the ray to the collider's surface; plain colliders are never hit.
+        internal virtual bool Cast(Ray ray, out float distance)
+        {
+            distance = 0f;
             return false;
         }
     }
@@ -34,6 +46,36 @@ namespace UnityEngine
     {
         public BoxCollider()
         {
+            size = Vector3.one;
+        }
+
+        public Vector3 center { get; set; }
+
+        public Vector3 size { get; set; }
+
+        // The ray in the box's own space (scale and rotation of its transform), then the slab test.
+        internal override bool Cast(Ray ray, out float distance)
+        {
+            distance = 0f;
+            Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
+            Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - transform.InverseTransformPoint(ray.origin);
+            float[] os = { origin.x, origin.y, origin.z }, ds = { direction.x, direction.y, direction.z }, ss = { size.x, size.y, size.z };
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float o = os[axis], d = ds[axis], half = Mathf.Abs(ss[axis]) * 0.5f;
+                if (Mathf.Abs(d) < 1e-8f)
+                {
+                    if (o < -half || o > half) return false;
+                    continue;
+                }
+                float t1 = (-half - o) / d, t2 = (half - o) / d;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            if (far < 0f || near > far) return false;
+            distance = near >= 0f ? near : 0f;
+            return true;
         }
     }
 
@@ -41,14 +83,24 @@ namespace UnityEngine
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity);
         }
 
+        // The nearest hit among the enabled colliders of active objects.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            return false;
+            Ray ray = new Ray(origin, direction);
+            bool any = false;
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                RaycastHit hit;
+                if (!collider.Raycast(ray, out hit, maxDistance)) continue;
+                if (any && Vector3.Distance(origin, hit.point) >= Vector3.Distance(origin, hitInfo.point)) continue;
+                hitInfo = hit;
+                any = true;
+            }
+            return any;
         }
     }
 }
