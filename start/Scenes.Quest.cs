@@ -2,6 +2,7 @@ using System.Reflection;
 using Jalvabex.Quest;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace GameStart
 {
@@ -12,7 +13,8 @@ namespace GameStart
 		/// its serialized parts are blank children named after their fields (stage, player, enemy,
 		/// uiManager, background). The scene file's layout is written here: the board's cell anchors
 		/// (stage/transformAnchorCellParent/LINE/ROW, 5 lines of 3 lanes), the hand and deck anchors and
-		/// the player's camera that looks at them, the HUD's info-panel anchors, and the QuestGameData asset.
+		/// the player's camera that looks at them, the HUD's info-panel anchors and timer groups, and the
+		/// QuestGameData asset.
 		/// Screen (720 x 1280): the hand runs along y = 384 px from x = 104 to 616 px, lane ROW's entry (line 0) is at
 		/// x = 168 + 192 * ROW, y = 640 px, and each line is 128 px further up.
 		/// </summary>
@@ -39,12 +41,22 @@ namespace GameStart
 
 			foreach (var anchor in new[] { "Start", "0", "1", "2", "End" })
 				Host.MakeSceneObject("Quest/uiManager/transformPanelAnchorsParent/" + anchor);
+			// The two timers sit in their own HUD groups, which the manager shows and hides.
+			var ui = Host.MakeSceneObject("Quest/uiManager").AddComponent<QuestGameUIManager>();
+			Set(ui, "textTime", Host.MakeSceneObject("Quest/uiManager/hudTime/textTime").AddComponent<Text>());
+			Set(ui, "textElapsedTime", Host.MakeSceneObject("Quest/uiManager/hudElapsedTime/textElapsedTime").AddComponent<Text>());
 
 			var manager = Host.MakeSceneObject("Quest").AddComponent<QuestGameManager>();
 			// The asset holds the values the editor gave it when it was made (QuestGameData.Reset).
 			var data = ScriptableObject.CreateInstance<QuestGameData>();
 			typeof(QuestGameData).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(data, null);
-			typeof(QuestGameManager).GetField("gameData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, data);
+			Set(manager, "gameData", data);
+		}
+
+		/// <summary>A serialized reference the scene file holds.</summary>
+		static void Set(Object target, string field, Object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 }

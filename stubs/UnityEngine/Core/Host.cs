@@ -397,7 +397,7 @@ namespace UnityEngine.StandIn
 		{
 			while (!c.Done)
 			{
-				if (c.stack.Count == 0) { Finish(c); return; }
+				if (c.stack.Count == 0) { Finish(c); ResumeWaiters(c); return; }
 				var top = c.stack.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }
@@ -425,6 +425,13 @@ namespace UnityEngine.StandIn
 		{
 			c.Done = true;
 			c.Owner?.coroutines.Remove(c);
+		}
+
+		// As in Unity, a coroutine that waits on one that has run to its end (yield return StartCoroutine) goes on at once.
+		static void ResumeWaiters(Coroutine c)
+		{
+			foreach (var w in running.ToArray())
+				if (w.Waiting == c && !w.Done && w.Owner != null && !w.Owner.destroyed && w.Owner.gameObjectRef.activeInHierarchy) Advance(w);
 		}
 
 		static bool Ready(Coroutine c, bool endOfFrame)

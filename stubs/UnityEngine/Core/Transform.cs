@@ -109,7 +109,12 @@ namespace UnityEngine
 			if (before != after) Host.ActiveChanged(gameObjectRef, after);
 		}
 
-		public Transform GetChild(int index) { return children[index]; }
+		public Transform GetChild(int index)
+		{
+			// A placeholder (unwritten prefab content) has the blank children asked for.
+			if (gameObjectRef.IsPlaceholder) while (index >= children.Count && index >= 0) Host.FindChild(this, "Child" + children.Count);
+			return children[index];
+		}
 		[Obsolete] public int GetChildCount() { return children.Count; }
 		public Transform Find(string n) { return Host.FindChild(this, n); }
 		[Obsolete] public Transform FindChild(string n) { return Find(n); }
