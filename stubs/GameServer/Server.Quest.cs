@@ -12,6 +12,7 @@ namespace GameServer
 		// quest left in the middle is opened again with them (and the client's saved resume data fits).
 		private string questHash;
 		private string questKey;
+		private string questDone;
 
 		/// <summary>
 		/// The quest's whole set-up: Data/quest.json with this quest's hash, resume key and result URL
@@ -57,9 +58,11 @@ namespace GameServer
 		[Route("quest/line/result")]
 		private Reply questResult(Request request)
 		{
+			// The client may send the same result again while its page changes.
 			var hash = field(request, "h");
-			var known = hash.Length > 0 && hash == questHash;
-			if (known) {
+			var known = hash.Length > 0 && (hash == questHash || hash == questDone);
+			if (hash.Length > 0 && hash == questHash) {
+				questDone = questHash;
 				questHash = null;
 				questKey = null;
 			}
