@@ -135,7 +135,7 @@ namespace GameStart
 
 		/// <summary>
 		/// A finger (mouse button 0) put down at one point, moved to the other over frames, rested and lifted.
-		/// A point is x,y in screen pixels or an object's path (where the main camera shows it).
+		/// A point is x,y in screen pixels or an object's path (where the front main camera shows it).
 		/// </summary>
 		public static string Drag(string from, string to)
 		{
@@ -161,8 +161,9 @@ namespace GameStart
 			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
 				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) return new Vector3(x, y, 0f);
 			var go = FindActive(point);
-			if (go == null || Camera.main == null) return null;
-			var p = Camera.main.WorldToScreenPoint(go.transform.position);
+			var camera = Camera.allCameras.LastOrDefault(c => c.CompareTag("MainCamera"));
+			if (go == null || camera == null) return null;
+			var p = camera.WorldToScreenPoint(go.transform.position);
 			return new Vector3(p.x, p.y, 0f);
 		}
 

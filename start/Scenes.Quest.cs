@@ -34,6 +34,7 @@ namespace GameStart
 			camera.orthographicSize = 200f;
 			camera.transform.position = new Vector3(0f, 100f, -100f);
 			camera.gameObject.tag = "MainCamera";
+			camera.depth = 1f;
 			Host.MakeSceneObject("Quest/player/transformAnchorHandMin").transform.position = new Vector3(-80f, 20f, 0f);
 			Host.MakeSceneObject("Quest/player/transformAnchorHandMax").transform.position = new Vector3(80f, 20f, 0f);
 			Host.MakeSceneObject("Quest/player/transformAnchorDeck").transform.position = new Vector3(110f, -60f, 0f);
