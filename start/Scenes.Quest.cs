@@ -53,11 +53,5 @@ namespace GameStart
 			typeof(QuestGameData).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(data, null);
 			Set(manager, "gameData", data);
 		}
-
-		/// <summary>A serialized reference the scene file holds.</summary>
-		static void Set(Object target, string field, Object value)
-		{
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-		}
 	}
 }
