@@ -53,7 +53,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH[#n] | type PATH TEXT | drag FROM TO | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | drag FROM TO | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -78,6 +78,22 @@ namespace GameStart
 				case "link":
 					Report(Link(arg));
 					Frames(60);
+					break;
+				case "tap":
+					Input.Press(KeyCode.Mouse0);
+					Frames(10);
+					break;
+				case "key":
+					var held = arg.Split(' ');
+					if (!Enum.TryParse(held[0], true, out KeyCode key)) { output.WriteLine("no key " + held[0]); break; }
+					int frames = held.Length > 1 && int.TryParse(held[1], out var f) ? f : 1;
+					Input.Hold(key, frames);
+					Frames(frames + 1);
+					break;
+				case "slide":
+					var slid = arg.Split(' ');
+					Report(slid.Length == 2 && float.TryParse(slid[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? Slide(slid[0], v) : "slide PATH VALUE");
+					Frames(10);
 					break;
 				case "back":
 					Input.Press(KeyCode.Escape);
@@ -144,9 +160,21 @@ namespace GameStart
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
 			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+			return null;
+		}
+
+		/// <summary>A slider moved to a value by a person's finger.</summary>
+		public static string Slide(string path, float value)
+		{
+			var go = FindActive(path);
+			var slider = go == null ? null : go.GetComponents<Slider>().FirstOrDefault();
+			if (slider == null) return "no active slider at " + path;
+			slider.value = value;
 			return null;
 		}
 
@@ -155,6 +183,14 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			var field = go == null ? null : go.GetComponents<InputField>().FirstOrDefault();
+			if (field == null && go != null && go.transform is RectTransform rect)
+			{
+				// No input field: the immediate-mode field a script draws over this object's screen rect takes the text.
+				var corners = new Vector3[4];
+				rect.GetWorldCorners(corners);
+				Host.TypeIntoGui(new Rect(corners[0].x, Screen.height - corners[2].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y), text);
+				return null;
+			}
 			if (field == null) return "no active input field at " + path;
 			field.text = text;
 			field.onEndEdit.Invoke(text);
@@ -170,16 +206,14 @@ namespace GameStart
 			Vector3? a = ScreenPoint(from), b = ScreenPoint(to);
 			if (a == null || b == null) return "no point at " + (a == null ? from : to);
 			Input.mousePosition = a.Value;
-			Input.Hold(KeyCode.Mouse0);
+			Input.Hold(KeyCode.Mouse0, 41);
 			Frames(1);
 			for (int i = 1; i <= 20; i++)
 			{
 				Input.mousePosition = Vector3.Lerp(a.Value, b.Value, i / 20f);
 				Frames(1);
 			}
-			Frames(20);
-			Input.Release(KeyCode.Mouse0);
-			Frames(1);
+			Frames(21);
 			return null;
 		}
 

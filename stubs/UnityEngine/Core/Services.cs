@@ -105,7 +105,6 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly List<KeyCode> queued = new List<KeyCode>();
-		static readonly HashSet<KeyCode> holding = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
@@ -141,18 +140,20 @@ namespace UnityEngine
 			return Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
 		}
 
+		static readonly Dictionary<KeyCode, int> holding = new Dictionary<KeyCode, int>();
+
 		/// <summary>Stand-in only: a key (or mouse button) pressed and released over the next two frames, as a person would.</summary>
-		public static void Press(KeyCode key) { queued.Add(key); }
-		/// <summary>Stand-in only: a key (or mouse button) pressed next frame and held until <see cref="Release"/> (a drag).</summary>
-		public static void Hold(KeyCode key) { queued.Add(key); holding.Add(key); }
-		/// <summary>Stand-in only: a held key is let go next frame.</summary>
-		public static void Release(KeyCode key) { holding.Remove(key); }
+		public static void Press(KeyCode key) { Hold(key, 1); }
+		/// <summary>Stand-in only: a key (or mouse button) held down for the next frames, then released.</summary>
+		public static void Hold(KeyCode key, int frames) { queued.Add(key); holding[key] = Math.Max(1, frames); }
 		internal static void BeginFrame()
 		{
 			down.Clear();
 			up.Clear();
+			foreach (var k in held)
+				if (!holding.TryGetValue(k, out var n) || --n <= 0) { up.Add(k); holding.Remove(k); }
+				else holding[k] = n;
 			// As in Unity, a key is no longer held in the frame it goes up.
-			foreach (var k in held) if (!holding.Contains(k)) up.Add(k);
 			held.ExceptWith(up);
 			foreach (var k in queued) { down.Add(k); held.Add(k); }
 			queued.Clear();
