@@ -149,11 +149,12 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			down.Clear();
-			foreach (var k in up) held.Remove(k);
 			up.Clear();
 			foreach (var k in held)
 				if (!holding.TryGetValue(k, out var n) || --n <= 0) { up.Add(k); holding.Remove(k); }
 				else holding[k] = n;
+			// As in Unity, a key is no longer held in the frame it goes up.
+			held.ExceptWith(up);
 			foreach (var k in queued) { down.Add(k); held.Add(k); }
 			queued.Clear();
 		}
