@@ -179,7 +179,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TutorialFromItsFirstPageTellsTheStoryUpToTheCardPack()
+		public void TutorialFromItsFirstPageRunsThroughTheCardPackAndBack()
 		{
 			if (Isolated()) return;
 			// Page 0 starts the prologue from the beginning: its movies, then the story taps up to the pack's button.
@@ -190,6 +190,12 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Requested("gacha/tutorial/gacha")));
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>() == null));
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Jalvabex.Tween.TweenManager>());
+			// Skip through the animation; its end returns to the tutorial, at the new card's detail.
+			Assert.True(RunUntil(() => Active("buttonSkip")));
+			Commands.Press("buttonSkip");
+			Assert.True(RunUntil(() => { Commands.Press("buttonSkip"); return Active("buttonNext"); }, 300));
+			Commands.Press("buttonNext");
+			Assert.True(RunUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>()) != null && tutorial.CardDetailObj.activeSelf));
 		}
 
 		[Fact]
