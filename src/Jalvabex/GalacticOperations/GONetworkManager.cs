@@ -259,7 +259,7 @@ namespace Jalvabex.GalacticOperations
 				// attack fields.
 				attackPattern = AttackPattern.None;
 				var message = "";
-				if (isError(www, out message))
+				if (isError(www, ref message))
 				{
 					Debug.Log("FINISHED BUT ERROR");
 					//　エラー処理
@@ -466,7 +466,7 @@ namespace Jalvabex.GalacticOperations
 			{
 				Debug.Log("map status Finished");
 				var message = "";
-				if (isError(www, out message))
+				if (isError(www, ref message))
 				{
 					Debug.Log("FINISHED BUT ERROR");
 					//　エラー処理

@@ -2,6 +2,7 @@ using Jalvabex.MapBase;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using UnityEngine;
 
 namespace Jalvabex.GalacticOperations
 {

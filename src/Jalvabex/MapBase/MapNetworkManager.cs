@@ -250,7 +250,7 @@ namespace Jalvabex.MapBase {
 		{
 			StartCoroutine(CallbackNoActionEvent(new UnityAction(()=>{
 				Debug.Log("<color=lime>CallbackPopupPositive</color>");
-				Controller.LoadUrl(urlDic["callback_popup_negative"]);
+				Controller.LoadUrl(urlDic["callback_popup_positive"]);
 			}),()=>{
 				CallbackPopupPositive();
 			}));
@@ -316,7 +316,7 @@ namespace Jalvabex.MapBase {
 			{
 				mapManager.MapUiManager.Error(
 					new UnityAction(()=>{
-						CallbackNoCommunication(urlDic["callback_event_end"]);
+						CallbackNoCommunication("callback_event_end");
 					}),
 					null,
 					(MapUtil.CheckKey("ui_event_end_text")) ? dic["ui_event_end_text"].ToString() : string.Empty,
