@@ -270,7 +270,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -336,7 +336,7 @@ namespace Jalvabex.GalacticOperations
 					},
 					() =>
 					{
-						CallbackNoCommunication(urlDic["callback_ui_left"]);
+						CallbackNoCommunication("callback_ui_left");
 					},
 
 					UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -364,7 +364,7 @@ namespace Jalvabex.GalacticOperations
 					},
 					() =>
 					{
-						CallbackNoCommunication(urlDic["callback_ui_left"]);
+						CallbackNoCommunication("callback_ui_left");
 					},
 
 					UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -477,7 +477,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -511,7 +511,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -538,7 +538,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
