@@ -88,17 +88,35 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		/// <summary>A component made on a placeholder gets blank objects in its null serialized Object fields.</summary>
+		/// <summary>
+		/// A component made on a placeholder gets blank objects in its null serialized Object fields, also those
+		/// inside its serializable classes and structs (a blank child "field/inner" of the component's object).
+		/// </summary>
 		internal static void FillBlanks(Component comp, int depth)
 		{
+			FillBlanks(comp, comp.gameObjectRef, "", depth);
+		}
+
+		static void FillBlanks(object target, GameObject owner, string prefix, int depth)
+		{
 			if (depth > 3) return;
-			foreach (var f in SerializedFields(comp.GetType()))
+			foreach (var f in SerializedFields(target.GetType()))
 			{
-				if (f.DeclaringType.Assembly == engine || !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
-				var cur = f.GetValue(comp) as Object;
+				if (f.DeclaringType.Assembly == engine) continue;
+				if (!typeof(Object).IsAssignableFrom(f.FieldType))
+				{
+					var t = f.FieldType;
+					if (t.Assembly == engine || t.IsPrimitive || t.IsEnum || t == typeof(string) || Element(t) != null) continue;
+					var inner = f.GetValue(target);
+					if (inner == null) continue;
+					FillBlanks(inner, owner, prefix + f.Name + "/", depth + 1);
+					if (t.IsValueType) f.SetValue(target, inner);
+					continue;
+				}
+				var cur = f.GetValue(target) as Object;
 				if (cur) continue;
-				var blank = Blank(f.FieldType, f.Name, comp.gameObjectRef);
-				if (blank != null) f.SetValue(comp, blank);
+				var blank = Blank(f.FieldType, prefix + f.Name, owner);
+				if (blank != null) f.SetValue(target, blank);
 			}
 		}
 
