@@ -51,6 +51,7 @@ namespace UnityEngine.StandIn
 
 		static bool Serializable(Type t)
 		{
+			if (t.IsArray && t.GetArrayRank() != 1) return false; // Unity serializes no multidimensional array
 			var e = Element(t);
 			if (e != null) return Element(e) == null && Serializable(e);
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;

@@ -286,6 +286,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+		static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg", ".psd", ".tga" };
 
 		internal static void Forget() { prefabs.Clear(); }
 
@@ -303,6 +304,8 @@ namespace UnityEngine
 				if (asset && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))) return LoadScriptable(file, type, name);
 				if (!asset && (type == typeof(Object) || type == typeof(TextAsset)) && textExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
 					return new TextAsset(File.ReadAllBytes(file)) { name = name };
+				// An image file is a texture (kept blank: nothing is drawn), also for a load that names no type.
+				if (type == typeof(Object) && imageExtensions.Contains(Path.GetExtension(file).ToLowerInvariant())) type = typeof(Texture2D);
 			}
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
