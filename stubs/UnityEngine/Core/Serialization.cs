@@ -184,7 +184,7 @@ namespace UnityEngine.StandIn
 			if (v == null) return null;
 			var t = v.GetType();
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-			if (t.IsValueType || v is string) return v;
+			if (v is string || (t.IsValueType && (engineField || t.IsPrimitive || t.IsEnum || t.Assembly == engine || !t.IsDefined(typeof(SerializableAttribute), false)))) return v;
 			if (v is Array arr)
 			{
 				var copy = (Array)arr.Clone();
