@@ -28,7 +28,7 @@ public class MapController : MonoBehaviour
         Rogue
     }
 
-    void Start()
+    IEnumerator Start()
     {
         var nextUrl = (string)Controller.SceneParams["json"];
 
@@ -40,8 +40,10 @@ public class MapController : MonoBehaviour
         {
             Debug.Log("allDic is null");
 
+            // A page is loaded only once this scene has finished loading.
+            while (Controller.ContentLoadingState != Controller.ContentLoadingStateType.Running) yield return null;
             Controller.LoadUrl(NetworkManager.GetUri("home/home"), null, true);
-            return;
+            yield break;
         }
 
         IDictionary variableDic = (IDictionary)allDic["variable"];
@@ -50,8 +52,9 @@ public class MapController : MonoBehaviour
         {
             Debug.Log("variableDic is null");
 
+            while (Controller.ContentLoadingState != Controller.ContentLoadingStateType.Running) yield return null;
             Controller.LoadUrl(NetworkManager.GetUri("home/home"), null, true);
-            return;
+            yield break;
         }
 
         if (variableDic.Contains("event_type"))
@@ -67,7 +70,7 @@ public class MapController : MonoBehaviour
             Debug.LogError("event_type is missing!!");
             // With no event type the scene stays empty and does not navigate away, unlike the null
             // cases above.
-            return;
+            yield break;
         }
 
         Controller.OnBackPressed += () =>
