@@ -89,18 +89,25 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// How many blank fills are under way: a blank made for a field is itself filled, so references that go round
+		// (a block's card whose block is that block) stop after a few levels.
+		[ThreadStatic] static int fillDepth;
+
 		/// <summary>
 		/// A component made on a placeholder gets blank objects in its null serialized Object fields, also those
 		/// inside its serializable classes and structs (a blank child "field/inner" of the component's object).
 		/// </summary>
 		internal static void FillBlanks(Component comp, int depth)
 		{
-			FillBlanks(comp, comp.gameObjectRef, "", depth);
+			if (depth + fillDepth > 3) return;
+			fillDepth++;
+			try { FillBlanks(comp, comp.gameObjectRef, "", 0); }
+			finally { fillDepth--; }
 		}
 
-		static void FillBlanks(object target, GameObject owner, string prefix, int depth)
+		static void FillBlanks(object target, GameObject owner, string prefix, int nesting)
 		{
-			if (depth > 3) return;
+			if (nesting > 3) return;
 			foreach (var f in SerializedFields(target.GetType()))
 			{
 				if (f.DeclaringType.Assembly == engine) continue;
@@ -110,7 +117,7 @@ namespace UnityEngine.StandIn
 					if (t.Assembly == engine || t.IsPrimitive || t.IsEnum || t == typeof(string) || Element(t) != null) continue;
 					var inner = f.GetValue(target);
 					if (inner == null) continue;
-					FillBlanks(inner, owner, prefix + f.Name + "/", depth + 1);
+					FillBlanks(inner, owner, prefix + f.Name + "/", nesting + 1);
 					if (t.IsValueType) f.SetValue(target, inner);
 					continue;
 				}
