@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -51,7 +52,7 @@ namespace GameStart
 			switch (parts[0])
 			{
 				case "help":
-					output.WriteLine("press PATH | type PATH TEXT | link dciapp://... | back | frames N | show | quit");
+					output.WriteLine("press PATH[#n] | type PATH TEXT | keyboard TEXT | slide PATH VALUE | tap | key NAME [FRAMES] | link dciapp://... | back | frames N | show | quit");
 					break;
 				case "frames":
 					Frames(int.TryParse(arg, out var n) ? n : 30);
@@ -68,9 +69,29 @@ namespace GameStart
 					Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
 					Frames(10);
 					break;
+				case "keyboard":
+					Report(Keyboard(arg));
+					Frames(30);
+					break;
 				case "link":
 					Report(Link(arg));
 					Frames(60);
+					break;
+				case "tap":
+					Input.Press(KeyCode.Mouse0);
+					Frames(10);
+					break;
+				case "key":
+					var held = arg.Split(' ');
+					if (!Enum.TryParse(held[0], true, out KeyCode key)) { output.WriteLine("no key " + held[0]); break; }
+					int frames = held.Length > 1 && int.TryParse(held[1], out var f) ? f : 1;
+					Input.Hold(key, frames);
+					Frames(frames + 1);
+					break;
+				case "slide":
+					var slid = arg.Split(' ');
+					Report(slid.Length == 2 && float.TryParse(slid[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? Slide(slid[0], v) : "slide PATH VALUE");
+					Frames(10);
 					break;
 				case "back":
 					Input.Press(KeyCode.Escape);
@@ -97,11 +118,38 @@ namespace GameStart
 
 		void Report(string error) { if (error != null) output.WriteLine(error); }
 
+		/// <summary>The visible object whose path ends with the given one; "PATH#n" picks the n-th of objects named alike.</summary>
 		public static GameObject FindActive(string path)
 		{
-			foreach (var go in Host.ActiveObjects())
-				if (Host.PathOf(go) == path || Host.PathOf(go).EndsWith("/" + path)) return go;
+			int n = 1, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
+			foreach (var go in Visible())
+				if ((Host.PathOf(go) == path || Host.PathOf(go).EndsWith("/" + path)) && --n <= 0) return go;
 			return null;
+		}
+
+		/// <summary>
+		/// The active objects a person sees: a dialog that has hidden itself stays active, parked in the Controller's
+		/// overlay layer (its animation made it invisible), so its objects are left out.
+		/// </summary>
+		public static List<GameObject> Visible()
+		{
+			var hidden = new HashSet<GameObject>();
+			foreach (var dialog in UnityEngine.Object.FindObjectsOfType<Jalvabex.Apps.Dialog>())
+			{
+				if (dialog.State != Jalvabex.Apps.Dialog.StateType.Idle) continue;
+				var t = dialog.transform;
+				while (t.parent != null && !t.parent.name.StartsWith("_LayerSystemOverlay")) t = t.parent;
+				hidden.Add(t.gameObject);
+			}
+			var list = new List<GameObject>();
+			foreach (var go in Host.ActiveObjects())
+			{
+				bool seen = true;
+				for (var t = go.transform; t != null && seen; t = t.parent) seen = !hidden.Contains(t.gameObject);
+				if (seen) list.Add(go);
+			}
+			return list;
 		}
 
 		/// <summary>A click on the object at the path, as the event system delivers it.</summary>
@@ -109,10 +157,38 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
-			var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+			var hit = new RaycastResult { gameObject = go };
+			var data = new PointerEventData(EventSystem.current)
+			{
+				button = PointerEventData.InputButton.Left, pointerCurrentRaycast = hit, pointerPressRaycast = hit, eligibleForClick = true, clickCount = 1
+			};
+			// As the event system delivers a touch: enter, press down to the nearest handler up the parents, release
+			// there, a click if that same object is the nearest click handler, and exit.
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+			var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+			data.pointerPress = pressed;
+			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+			return null;
+		}
+
+		/// <summary>Text typed on the native keyboard the program opened, and Done.</summary>
+		public static string Keyboard(string text)
+		{
+			var keyboard = UnityEngine.Object.FindObjectOfType<InputPlugin>();
+			if (keyboard == null) return "no keyboard open";
+			keyboard.Submit(text);
+			return null;
+		}
+
+		/// <summary>A slider moved to a value by a person's finger.</summary>
+		public static string Slide(string path, float value)
+		{
+			var go = FindActive(path);
+			var slider = go == null ? null : go.GetComponents<Slider>().FirstOrDefault();
+			if (slider == null) return "no active slider at " + path;
+			slider.value = value;
 			return null;
 		}
 
@@ -121,6 +197,14 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			var field = go == null ? null : go.GetComponents<InputField>().FirstOrDefault();
+			if (field == null && go != null && go.transform is RectTransform rect)
+			{
+				// No input field: the immediate-mode field a script draws over this object's screen rect takes the text.
+				var corners = new Vector3[4];
+				rect.GetWorldCorners(corners);
+				Host.TypeIntoGui(new Rect(corners[0].x, Screen.height - corners[2].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y), text);
+				return null;
+			}
 			if (field == null) return "no active input field at " + path;
 			field.text = text;
 			field.onEndEdit.Invoke(text);
@@ -138,7 +222,7 @@ namespace GameStart
 
 		void Show()
 		{
-			foreach (var go in Host.ActiveObjects())
+			foreach (var go in Visible())
 			{
 				var line = new StringBuilder(Host.PathOf(go));
 				var text = go.GetComponents<Text>().FirstOrDefault();

@@ -53,6 +53,7 @@ namespace GameStart
 			Wire(title, "ButtonClearCache", title.ShowClearCacheDialog);
 			Wire(title, "ButtonUserPolicy", title.JumpToUserPolicy);
 			Wire(title, "ButtonForm", title.JumpToForm);
+			ContinueDialog(title);
 		}
 
 		/// <summary>The download screen: its Next button shows once the loader reports it has completed.</summary>
@@ -60,6 +61,8 @@ namespace GameStart
 		static void Loader()
 		{
 			var loader = Canvas().transform.Find("Loader").gameObject.AddComponent<LoaderManager>();
+			// Its news starts when the loader calls Process (after the loader's error listener is in place), not by itself.
+			typeof(Jalvabex.News.NewsManager).GetField("processOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loader.GetComponent<Jalvabex.News.NewsManager>(), false);
 			var next = loader.transform.Find("buttonNext").gameObject;
 			next.SetActive(false);
 			var completed = (UnityEngine.Events.UnityEvent)typeof(LoaderManager).GetField("onCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);

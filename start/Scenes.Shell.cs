@@ -1,0 +1,149 @@
+using System.Reflection;
+using Jalvabex.Controllers;
+using Jalvabex.Controllers.ButtonSetting;
+using Jalvabex.Controllers.Slidable;
+using Jalvabex.Core;
+using Jalvabex.News;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace GameStart
+{
+	public static partial class Scenes
+	{
+		/// <summary>The header: a bar whose buttons the Controller finds and wires itself.</summary>
+		[Prefab("Prefab/Controller/_HeaderNormal")]
+		[Prefab("Prefab/Controller/_HeaderSlim")]
+		static void Header(GameObject root)
+		{
+			root.AddComponent<SlidableHeaderAndFooter>();
+		}
+
+		/// <summary>The footer: its button settings in the order Home reads them (quest, card, ally, chat).</summary>
+		[Prefab("Prefab/Controller/_FooterNormal")]
+		[Prefab("Prefab/Controller/_FooterSlim")]
+		static void Footer(GameObject root)
+		{
+			SetField(root.AddComponent<SlidableHeaderAndFooter>(), "buttonSettings", new ButtonSettingBase[] {
+				MenuButton(root, "_ButtonMenuQuest", Jalvabex.Controllers.Controller.MenuType.Quest),
+				MenuButton(root, "_ButtonMenuCard", Jalvabex.Controllers.Controller.MenuType.Card),
+				MenuButton(root, "_ButtonMenuAlly", Jalvabex.Controllers.Controller.MenuType.Ally),
+				root.transform.Find("_ButtonChat").gameObject.AddComponent<ButtonSettingChat>(),
+			});
+			// The legion chat window over the footer, with its own footer (input); the chat button opens it, its close button closes it.
+			var chat = root.transform.Find("_ChatWindow").gameObject.AddComponent<SlidableChatWindow>();
+			Prefab<FixedPhrasesDialog>(chat.transform.Find("Footer").gameObject.AddComponent<SlidableFooter>(), "prefabFixedPhrasesDialog", "FixedPhrasesDialog");
+			Call(root.transform.Find("_ButtonChat"), chat, "Open");
+			Call(chat.transform.Find("ButtonClose"), chat, "Close");
+		}
+
+		static ButtonSettingMenu MenuButton(GameObject root, string path, Jalvabex.Controllers.Controller.MenuType menu)
+		{
+			var button = root.transform.Find(path).gameObject.AddComponent<ButtonSettingMenu>();
+			SetField(button, "matchingMenu", menu);
+			return button;
+		}
+
+		/// <summary>The global menu: its News and Admin buttons open the news dialog; its page buttons load their pages.</summary>
+		[Prefab("Prefab/Controller/_MenuGlobalContent")]
+		static void MenuGlobal(GameObject root)
+		{
+			var menu = root.AddComponent<GlobalMenu>();
+			Call(root.transform.Find("ButtonWrapper/ButtonNews"), menu, "OpenNews");
+			Call(root.transform.Find("ButtonWrapper/ButtonAdmin"), menu, "OpenAdmin");
+			var news = Prefab<Jalvabex.Apps.Dialog>(menu, "prefabNews", "GlobalNews").gameObject;
+			news.AddComponent<GlobalNews>();
+			news.transform.Find("Admin").gameObject.AddComponent<NewsManager>();
+			var updates = news.transform.Find("News").gameObject.AddComponent<PlayerUpdateManager>();
+			Call(updates.transform, updates, "OnErrorDialog").onEvent = "OnErrorWithLoading";
+			Pages(root, "ButtonWrapper/ButtonInbox", "gift/get/list", "ButtonWrapper/ButtonGoals", "mission/list", "ButtonWrapper/ButtonSettings", "setting/setting");
+		}
+
+		[Prefab("Prefab/Controller/_MenuAlly")]
+		static void MenuAlly(GameObject root)
+		{
+			root.AddComponent<SlidableMenu>();
+			Pages(root, "ButtonWrapper/ButtonLegion", "guild/guild/top", "ButtonWrapper/FourthRow/ButtonAllyList", "ally/ally/list");
+		}
+
+		[Prefab("Prefab/Controller/_MenuQuest")]
+		static void MenuQuest(GameObject root)
+		{
+			root.AddComponent<SlidableMenu>();
+			Pages(root, "ButtonWrapper/ButtonQuestNormal", "quest/quest/list");
+		}
+
+		[Prefab("Prefab/Controller/_MenuBattle")]
+		static void MenuBattle(GameObject root)
+		{
+			root.AddComponent<SlidableMenu>();
+			Pages(root, "ButtonWrapper/ButtonBattle", "battle/entrance", "ButtonWrapper/SecondRow/ButtonBattleRanking", "battle_ranking/entrance/entrance");
+		}
+
+		[Prefab("Prefab/Controller/_MenuCard")]
+		static void MenuCard(GameObject root)
+		{
+			root.AddComponent<SlidableMenu>();
+			Pages(root, "ButtonWrapper/FirstRow/ButtonCardPack", "gacha/gacha/list", "ButtonWrapper/FourthRow/ButtonCardBinder", "card/card/list");
+		}
+
+		/// <summary>Menu buttons that load a content page (path, page, path, page, ...), as their persistent LoadURL listeners do.</summary>
+		static void Pages(GameObject root, params string[] pairs)
+		{
+			for (int i = 0; i < pairs.Length; i += 2)
+				root.transform.Find(pairs[i]).gameObject.AddComponent<PageLink>().page = pairs[i + 1];
+		}
+
+		static PersistentCall Call(Transform button, Component target, string method)
+		{
+			var call = button.gameObject.AddComponent<PersistentCall>();
+			call.target = target;
+			call.method = method;
+			return call;
+		}
+
+		/// <summary>A prefab that a serialized field names: a blank prefab of its own, not a child of the owner's object.</summary>
+		static T Prefab<T>(Component owner, string field, string name) where T : Component
+		{
+			Object.DestroyImmediate(((Component)GetField(owner, field)).gameObject);
+			var prefab = Host.MakePlaceholder(name).GetComponent<T>();
+			SetField(owner, field, prefab);
+			return prefab;
+		}
+
+		static object GetField(object owner, string name)
+		{
+			return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		static void SetField(object owner, string name, object value)
+		{
+			owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+		}
+	}
+
+	/// <summary>A prefab's persistent call of a method of its prefab, on a button's click or on the target's event named (Instantiate keeps it, as it keeps the prefab's listeners).</summary>
+	public class PersistentCall : MonoBehaviour
+	{
+		[SerializeField] internal Component target;
+		[SerializeField] internal string method;
+		[SerializeField] internal string onEvent;
+
+		void Awake()
+		{
+			UnityAction call = () => target.GetType().GetMethod(method).Invoke(target, null);
+			if (string.IsNullOrEmpty(onEvent)) GetComponent<Button>().onClick.AddListener(call);
+			else ((UnityEvent)target.GetType().GetProperty(onEvent).GetValue(target)).AddListener(call);
+		}
+	}
+
+	/// <summary>A prefab menu button's persistent LoadURL call: it loads its content page in the web view.</summary>
+	public class PageLink : MonoBehaviour
+	{
+		[SerializeField] internal string page;
+
+		void Awake() { GetComponent<Button>().onClick.AddListener(() => Controller.LoadUrl(NetworkManager.GetUri(page), null, true)); }
+	}
+}

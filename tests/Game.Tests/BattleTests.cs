@@ -1,0 +1,222 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using GameStart;
+using Jalvabex.Battle;
+using Jalvabex.Core;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The battle replay a page opens (Battle) and the prologue (Tutorial) with its own battles, through the start's
+	/// links, presses and taps. The fight is the server's sample (Data/battle_fight.json).
+	/// </summary>
+	public class BattleTests : GameTest
+	{
+		const string Callback = "http://127.0.0.1:18480/app/battle/result";
+
+		static string FightLink(Action<JsonObject> edit = null)
+		{
+			var fight = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "battle_fight.json"))).AsObject();
+			edit?.Invoke(fight);
+			return "dciapp://unity.open/?scene=Battle&params=" + Uri.EscapeDataString(fight.ToJsonString());
+		}
+
+		static BattleManager Manager { get { return UnityEngine.Object.FindObjectOfType<BattleManager>(); } }
+
+		WebView view;
+		BattleManager opened;
+		readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+
+		bool Requested(string path)
+		{
+			lock (requests) return requests.Exists(r => r.Contains(path));
+		}
+
+		/// <summary>Boots a fresh device to the title (through the first download), as a person starts.</summary>
+		void BootToTitle()
+		{
+			Boot();
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")
+				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running));
+			view = UnityEngine.Object.FindObjectOfType<WebView>();
+		}
+
+		/// <summary>The page's link (after booting, the first time); true once the battle's manager runs.</summary>
+		bool Open(string link)
+		{
+			if (view == null)
+			{
+				BootToTitle();
+			}
+			// The previous battle's content may linger (hidden) for a frame while the new scene loads.
+			var before = opened;
+			view.SendMessageFromPage(link);
+			return RunUntil(() => (opened = Manager) != null && opened != before, 300);
+		}
+
+		/// <summary>True once the battle has left for the web view's page whose address starts so.</summary>
+		bool ShowsPage(string start)
+		{
+			return RunUntil(() => (view.CurrentUrl ?? "").StartsWith(start) && Manager == null
+				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running, 600);
+		}
+
+		/// <summary>A dialog's button pressed once the dialog has opened (a person waits for it to show).</summary>
+		static void PressOnceShown(string path)
+		{
+			Assert.True(RunUntil(() => Active(path)));
+			Host.RunFrames(15);
+			Assert.Null(Commands.Press(path));
+		}
+
+		static void Tap()
+		{
+			Input.Press(KeyCode.Mouse0);
+			Host.RunFrames(3);
+		}
+
+		[Fact]
+		public void BattlePlaysToTheResultAndNextGoesToTheCallbackPage()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink()));
+			var manager = opened;
+			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
+			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+			Assert.True(strength.activeInHierarchy);
+			Assert.Equal("1200", strength.transform.FindChild("Text").GetComponent<Text>().text);
+			Assert.True(RunUntil(() => manager.youWinObj.activeSelf));
+			Assert.True(RunUntil(() => manager.skipScreenButton.gameObject.activeSelf));
+			Assert.Equal("Next", manager.skipButton.transform.parent.FindChild("Frame/Fill/Label").GetComponent<Text>().text);
+			Assert.Null(Commands.Press(Host.PathOf(manager.skipScreenButton.gameObject)));
+			Assert.True(ShowsPage(Callback));
+		}
+
+		[Fact]
+		public void ReplayPlaysTheFightAgainFromItsStart()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink()));
+			var manager = opened;
+			// The strength display hides when the first turn starts; the replay is asked for during the turns.
+			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
+			Assert.True(RunUntil(() => strength.activeSelf));
+			Assert.True(RunUntil(() => !strength.activeSelf));
+			Assert.Null(Commands.Press(Host.PathOf(manager.replayButton)));
+			// The replay waits for the next turn, rebuilds the field and plays the opening again.
+			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+			Assert.False(manager.youWinObj.activeSelf);
+			Assert.True(RunUntil(() => manager.youWinObj.activeSelf));
+		}
+
+		[Fact]
+		public void SpeedSliderSetsTheBattleSpeedAndTheNextBattleKeepsItButNotAPause()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink()));
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
+			opened.speedSlider.value = 2f;
+			Assert.Equal(2, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
+			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
+			Assert.True(ShowsPage(Callback));
+			Assert.True(Open(FightLink(f => f["variable"]["callback"] = Callback + "?again=1")));
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
+			Assert.Equal(2f, opened.speedSlider.value);
+			// A pause (3) is stored while it lasts, and as normal speed once the battle is left.
+			opened.speedSlider.value = 3f;
+			Assert.Equal(3, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
+			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
+			Assert.True(ShowsPage(Callback + "?again=1"));
+			Assert.Equal(0, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
+		}
+
+		[Fact]
+		public void FightWithoutItsVariablePartStopsInReadingIt()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink(f => f.Remove("variable"))));
+			Assert.False(RunUntil(() => Manager.battleStartObj.activeSelf, 300));
+			Assert.Contains(Host.Errors, e => e.Contains("NullReferenceException") && e.Contains("InitializeJson"));
+			Assert.Null(Manager.Deck);
+		}
+
+		Jalvabex.Tutorial.Tutorial OpenTutorial(int page)
+		{
+			BootToTitle();
+			SystemData.SetUserId("1001");
+			view.SendMessageFromPage("dciapp://local.open/?path=" + Uri.EscapeDataString("tutorial/index.html?p=" + page + "&name=prologue"));
+			Jalvabex.Tutorial.Tutorial tutorial = null;
+			Assert.True(RunUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>()) != null));
+			return tutorial;
+		}
+
+		[Fact]
+		public void TutorialRunsFromItsPageThroughTheBattleAndBack()
+		{
+			if (Isolated()) return;
+			// Page 9 maps to step 6, so the prologue resumes after the card pack: the new card's detail.
+			var tutorial = OpenTutorial(9);
+			Assert.True(RunUntil(() => tutorial.CardDetailObj.activeSelf));
+			Assert.Equal("Heavy Trooper", tutorial.CardDetailObj.transform.FindChild("Content/Panel/Title/Text").GetComponent<Text>().text);
+			Assert.Null(Commands.Press(Host.PathOf(tutorial.CardDetailObj) + "/Content/NextButtonTop"));
+			// Story taps up to the battle button, and the tutorial battle.
+			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
+			Assert.Null(Commands.Press(Host.PathOf(tutorial.DialogButtonObj)));
+			Assert.True(RunUntil(() => Manager != null && Manager.youWinObj.activeSelf));
+			Assert.True(RunUntil(() => Manager.skipScreenButton.gameObject.activeSelf));
+			Assert.Null(Commands.Press(Host.PathOf(Manager.skipScreenButton.gameObject)));
+			// Back in the prologue at the step after the battle: the win screen.
+			Assert.True(RunUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>()) != null && tutorial.WinBattleObj.activeSelf));
+			Assert.Equal("Battle result", tutorial.WinBattleObj.transform.FindChild("Content/Panel/BattleResults/Text").GetComponent<Text>().text);
+		}
+
+		[Fact]
+		public void TutorialFromItsFirstPageTellsTheStoryUpToTheCardPack()
+		{
+			if (Isolated()) return;
+			// Page 0 starts the prologue from the beginning: its movies, then the story taps up to the pack's button.
+			var tutorial = OpenTutorial(0);
+			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
+			Assert.Null(Commands.Press(Host.PathOf(tutorial.DialogButtonObj)));
+			// The pack is drawn on the server, then its animation (a tween) takes the content area.
+			Assert.True(RunUntil(() => Requested("gacha/tutorial/gacha")));
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>() == null));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Jalvabex.Tween.TweenManager>());
+		}
+
+		[Fact]
+		public void CallSignTheServerRefusesComesBackWithItsReasonAndATakenOneGoesOn()
+		{
+			if (Isolated()) return;
+			// Page 16 maps to step 28: the second battle is recorded (two requests), then a tap opens the call sign entry.
+			var tutorial = OpenTutorial(16);
+			Assert.True(RunUntil(() => Requested("battle/battle_do") && Requested("tutorial/battle_win")));
+			Host.RunFrames(30);
+			Assert.True(RunUntil(() => { Tap(); return tutorial.InputDialogObj.activeSelf; }, 300));
+			var entry = Host.PathOf(tutorial.InputDialogObj);
+			Assert.Null(Commands.Type(entry + "/InputField", "A name far too long"));
+			Assert.Null(Commands.Press(entry + "/RegisterButton"));
+			PressOnceShown("Buttons/ButtonNegative");
+			// Refused: the confirmation comes back with the server's reason, its confirm button off.
+			Assert.True(RunUntil(() => (TextAt("AlertDialogContent(Clone)/Detail") ?? "").Contains("This call sign cannot be used.")));
+			Assert.False(Active("Buttons/ButtonNegative"));
+			Assert.StartsWith("'A name far too long'", TextAt("AlertDialogContent(Clone)/Detail"));
+			PressOnceShown("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => Jalvabex.Controllers.Controller.GetTopDialog() == null));
+			Assert.Null(Commands.Type(entry + "/InputField", "Rook"));
+			Assert.Null(Commands.Press(entry + "/RegisterButton"));
+			PressOnceShown("Buttons/ButtonNegative");
+			// Taken: the call sign is kept and the story goes on with it.
+			Assert.True(RunUntil(() => SystemData.GetPrologueCallSign() == "Rook" && tutorial.DialogObj.activeSelf));
+			Assert.False(tutorial.InputDialogObj.activeSelf);
+		}
+	}
+}
