@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Card = Jalvabex.MapBase.MapCard<Jalvabex.GalacticOperations.GOManager>;
 using Piece = MapPiece<Jalvabex.GalacticOperations.GOManager>;
 using Obj = Jalvabex.MapBase.MapObj<Jalvabex.GalacticOperations.GOManager>;
 
@@ -12,6 +11,8 @@ using Point = Jalvabex.MapBase.MapUtil.Point;
 
 namespace Jalvabex.GalacticOperations
 {
+    // Inside the namespace, so it wins over the namespace Jalvabex.Card.
+    using Card = Jalvabex.MapBase.MapCard<Jalvabex.GalacticOperations.GOManager>;
     /// <summary>
     /// Player piece for the map event: moves across the grid, pays HpPlayNum per step, picks up
     /// items, meets traders, attacks adjacent enemies and takes its state from server replies.
