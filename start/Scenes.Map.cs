@@ -1,4 +1,6 @@
 // The scene pages open for the quest map and Galactic Operations: MapController and its event prefabs.
+using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -22,6 +24,7 @@ namespace GameStart
 			quest.GetComponent<QuestMapParams>().Canvas = NoticeCanvas(quest);
 			quest.AddComponent<QuestMapCalls>();
 			var questUi = quest.transform.Find("Canvas/Content").gameObject.AddComponent<QuestMapUiManager>();
+			Panels(questUi);
 			foreach (var b in new QuestMapUiManager.BattleUi[] { questUi.enemyInfo, questUi.bossInfo, questUi.bountyBossInfo })
 				Group(b.ButtonJump, b.ButtonNormal, b.ButtonMax, b.BpGaugeFill);
 			// The encounter panels' skip toggles are the map's battle-skip toggles.
@@ -33,9 +36,32 @@ namespace GameStart
 			operations.GetComponent<GOParams>().Canvas = NoticeCanvas(operations);
 			operations.AddComponent<OperationsCalls>();
 			var operationsUi = operations.transform.Find("Canvas/Content").gameObject.AddComponent<GOUiManager>();
+			Panels(operationsUi);
 			operationsUi.EnemyBattleSkipToggle = Same(operationsUi.EnemyBattleSkipToggle, operationsUi.enemyInfo.ToggleSkip);
 			Group(operationsUi.enemyInfo.ButtonJump, operationsUi.enemyInfo.ButtonNormal, operationsUi.enemyInfo.ButtonMax, operationsUi.enemyInfo.BpGaugeFill);
 			controller.EventPrefabArray = new[] { quest, operations, quest, quest, quest, quest, quest };
+		}
+
+		/// <summary>
+		/// The UI manager's panels (serializable classes and structs of UI parts) hold blank parts, each a child of
+		/// the panel's object: "enemyInfo/ButtonBattle".
+		/// </summary>
+		static void Panels(Component ui)
+		{
+			foreach (var f in ui.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				var panel = f.GetValue(ui);
+				if (panel == null || !f.FieldType.IsDefined(typeof(SerializableAttribute), false)) continue;
+				var node = ui.transform.Find(f.Name);
+				foreach (var part in f.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (part.GetValue(panel) as UnityEngine.Object) continue;
+					var go = node.Find(part.Name).gameObject;
+					if (part.FieldType == typeof(GameObject)) part.SetValue(panel, go);
+					else if (typeof(Component).IsAssignableFrom(part.FieldType)) part.SetValue(panel, go.GetComponent(part.FieldType));
+				}
+				f.SetValue(ui, panel);
+			}
 		}
 
 		/// <summary>
@@ -60,7 +86,7 @@ namespace GameStart
 		/// <summary>One part the prefab refers to from two fields: the blank made for the first goes.</summary>
 		static T Same<T>(T blank, T part) where T : Component
 		{
-			Object.DestroyImmediate(blank.gameObject);
+			UnityEngine.Object.DestroyImmediate(blank.gameObject);
 			return part;
 		}
 

@@ -93,39 +93,23 @@ namespace UnityEngine.StandIn
 		// (a block's card whose block is that block) stop after a few levels.
 		[ThreadStatic] static int fillDepth;
 
-		/// <summary>
-		/// A component made on a placeholder gets blank objects in its null serialized Object fields, also those
-		/// inside its serializable classes and structs (a blank child "field/inner" of the component's object).
-		/// </summary>
+		/// <summary>A component made on a placeholder gets blank objects in its null serialized Object fields.</summary>
 		internal static void FillBlanks(Component comp, int depth)
 		{
 			if (depth + fillDepth > 3) return;
 			fillDepth++;
-			try { FillBlanks(comp, comp.gameObjectRef, "", 0); }
-			finally { fillDepth--; }
-		}
-
-		static void FillBlanks(object target, GameObject owner, string prefix, int nesting)
-		{
-			if (nesting > 3) return;
-			foreach (var f in SerializedFields(target.GetType()))
+			try
 			{
-				if (f.DeclaringType.Assembly == engine) continue;
-				if (!typeof(Object).IsAssignableFrom(f.FieldType))
+				foreach (var f in SerializedFields(comp.GetType()))
 				{
-					var t = f.FieldType;
-					if (t.Assembly == engine || t.IsPrimitive || t.IsEnum || t == typeof(string) || Element(t) != null) continue;
-					var inner = f.GetValue(target);
-					if (inner == null) continue;
-					FillBlanks(inner, owner, prefix + f.Name + "/", nesting + 1);
-					if (t.IsValueType) f.SetValue(target, inner);
-					continue;
+					if (f.DeclaringType.Assembly == engine || !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+					var cur = f.GetValue(comp) as Object;
+					if (cur) continue;
+					var blank = Blank(f.FieldType, f.Name, comp.gameObjectRef);
+					if (blank != null) f.SetValue(comp, blank);
 				}
-				var cur = f.GetValue(target) as Object;
-				if (cur) continue;
-				var blank = Blank(f.FieldType, prefix + f.Name, owner);
-				if (blank != null) f.SetValue(target, blank);
 			}
+			finally { fillDepth--; }
 		}
 
 		internal static Object Blank(Type type, string name, GameObject owner)
