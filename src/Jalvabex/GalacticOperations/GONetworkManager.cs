@@ -259,7 +259,7 @@ namespace Jalvabex.GalacticOperations
 				// attack fields.
 				attackPattern = AttackPattern.None;
 				var message = "";
-				if (isError(www, out message))
+				if (isError(www, ref message))
 				{
 					Debug.Log("FINISHED BUT ERROR");
 					//　エラー処理
@@ -270,7 +270,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -336,7 +336,7 @@ namespace Jalvabex.GalacticOperations
 					},
 					() =>
 					{
-						CallbackNoCommunication(urlDic["callback_ui_left"]);
+						CallbackNoCommunication("callback_ui_left");
 					},
 
 					UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -364,7 +364,7 @@ namespace Jalvabex.GalacticOperations
 					},
 					() =>
 					{
-						CallbackNoCommunication(urlDic["callback_ui_left"]);
+						CallbackNoCommunication("callback_ui_left");
 					},
 
 					UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -466,7 +466,7 @@ namespace Jalvabex.GalacticOperations
 			{
 				Debug.Log("map status Finished");
 				var message = "";
-				if (isError(www, out message))
+				if (isError(www, ref message))
 				{
 					Debug.Log("FINISHED BUT ERROR");
 					//　エラー処理
@@ -477,7 +477,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -511,7 +511,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()
@@ -538,7 +538,7 @@ namespace Jalvabex.GalacticOperations
 						},
 						() =>
 						{
-							CallbackNoCommunication(urlDic["callback_ui_left"]);
+							CallbackNoCommunication("callback_ui_left");
 						},
 
 						UG.CheckKey("ui_retry") ? variableDic["ui_retry"].ToString()

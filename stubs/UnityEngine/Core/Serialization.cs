@@ -51,6 +51,7 @@ namespace UnityEngine.StandIn
 
 		static bool Serializable(Type t)
 		{
+			if (t.IsArray && t.GetArrayRank() != 1) return false; // Unity serializes no multidimensional array
 			var e = Element(t);
 			if (e != null) return Element(e) == null && Serializable(e);
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
@@ -174,7 +175,7 @@ namespace UnityEngine.StandIn
 			if (v == null) return null;
 			var t = v.GetType();
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-			if (t.IsValueType || v is string) return v;
+			if (v is string || (t.IsValueType && (engineField || t.IsPrimitive || t.IsEnum || t.Assembly == engine || !t.IsDefined(typeof(SerializableAttribute), false)))) return v;
 			if (v is Array arr)
 			{
 				var copy = (Array)arr.Clone();
