@@ -163,6 +163,13 @@ namespace GameStart
 		{
 			var go = FindActive(path);
 			if (go == null) return "no active object at " + path;
+			Press(go);
+			return null;
+		}
+
+		/// <summary>A touch on the object, as the event system delivers it.</summary>
+		public static void Press(GameObject go)
+		{
 			var hit = new RaycastResult { gameObject = go };
 			var data = new PointerEventData(EventSystem.current)
 			{
@@ -176,7 +183,6 @@ namespace GameStart
 			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
 			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
-			return null;
 		}
 
 		/// <summary>Text typed on the native keyboard the program opened, and Done.</summary>

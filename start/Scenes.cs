@@ -12,32 +12,22 @@ namespace GameStart
 	/// component that the code says runs it. What a scene file would hold besides is blank placeholder content.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	sealed class SceneAttribute : Attribute
+	abstract class BuilderAttribute : Attribute
 	{
 		public readonly string Name;
-		public SceneAttribute(string name) { Name = name; }
+		protected BuilderAttribute(string name) { Name = name; }
 	}
 
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	sealed class PrefabAttribute : Attribute
-	{
-		public readonly string Path;
-		public PrefabAttribute(string path) { Path = path; }
-	}
+	/// <summary>Builds the scene of that name.</summary>
+	sealed class SceneAttribute : BuilderAttribute { public SceneAttribute(string name) : base(name) { } }
+
+	/// <summary>Puts its content on the blank root of the prefab at that Resources path.</summary>
+	sealed class PrefabAttribute : BuilderAttribute { public PrefabAttribute(string path) : base(path) { } }
 
 	public static partial class Scenes
 	{
 		// Prefabs whose root component runs by itself: static methods marked [Prefab("Resources/path")] taking the blank root.
-		static readonly Dictionary<string, Action<GameObject>> prefabs = DiscoverPrefabs();
-
-		static Dictionary<string, Action<GameObject>> DiscoverPrefabs()
-		{
-			var map = new Dictionary<string, Action<GameObject>>();
-			foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-				foreach (PrefabAttribute a in m.GetCustomAttributes(typeof(PrefabAttribute), false))
-					map[a.Path] = (Action<GameObject>)m.CreateDelegate(typeof(Action<GameObject>));
-			return map;
-		}
+		static readonly Dictionary<string, Action<GameObject>> prefabs = Discover<PrefabAttribute, Action<GameObject>>();
 
 		public static void BuildPrefab(string path, GameObject root)
 		{
@@ -45,14 +35,14 @@ namespace GameStart
 		}
 
 		// Each part's scenes sit in their own file (Scenes.<Part>.cs) as static methods marked [Scene("Name")].
-		static readonly Dictionary<string, Action> builders = Discover();
+		static readonly Dictionary<string, Action> builders = Discover<SceneAttribute, Action>();
 
-		static Dictionary<string, Action> Discover()
+		static Dictionary<string, T> Discover<TAttribute, T>() where TAttribute : BuilderAttribute where T : Delegate
 		{
-			var map = new Dictionary<string, Action>();
+			var map = new Dictionary<string, T>();
 			foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-				foreach (SceneAttribute a in m.GetCustomAttributes(typeof(SceneAttribute), false))
-					map[a.Name] = (Action)m.CreateDelegate(typeof(Action));
+				foreach (TAttribute a in m.GetCustomAttributes(typeof(TAttribute), false))
+					map[a.Name] = (T)m.CreateDelegate(typeof(T));
 			return map;
 		}
 

@@ -150,16 +150,9 @@ namespace Game.Tests
 			return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerPressRaycast = new RaycastResult { gameObject = hit } };
 		}
 
-		/// <summary>
-		/// A tap on an object as the event system delivers it: down to the nearest handler up the hierarchy, up to that
-		/// object, and a click when the nearest click handler is that object too.
-		/// </summary>
 		static void Tap(GameObject hit)
 		{
-			var data = Pointer(hit);
-			var press = ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit);
-			ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-			if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit)) ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+			Commands.Press(hit);
 			Host.RunFrames(2);
 		}
 
