@@ -3,6 +3,7 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text.Json;
@@ -84,9 +85,14 @@ namespace GameServer
 			}
 		}
 
+		private static string dataPath(string name)
+		{
+			return Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "Data", name);
+		}
+
 		private static JsonObject readData(string name)
 		{
-			var path = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "Data", name);
+			var path = dataPath(name);
 			var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
 			return JsonNode.Parse(File.ReadAllText(path), null, options).AsObject();
 		}
@@ -108,6 +114,9 @@ namespace GameServer
 				lock (gate) {
 					return handler(request);
 				}
+			}
+			if (request.Path.StartsWith("app_assets/", StringComparison.Ordinal) && Directory.Exists(dataPath(request.Path))) {
+				return bundle(dataPath(request.Path));
 			}
 			foreach (var p in nonPagePrefixes) {
 				if (request.Path.StartsWith(p, StringComparison.Ordinal)) {
@@ -139,6 +148,16 @@ namespace GameServer
 			var reply = error(404, "Not found: " + path);
 			reply.Status = 404;
 			return reply;
+		}
+
+		/// <summary>
+		/// An asset bundle: the folder of that name under Data, its files sent as a zip.
+		/// </summary>
+		private static Reply bundle(string folder)
+		{
+			var zip = new MemoryStream();
+			ZipFile.CreateFromDirectory(folder, zip);
+			return new Reply { ContentType = "application/octet-stream", Data = zip.ToArray() };
 		}
 
 		/// <summary>

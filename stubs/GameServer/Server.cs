@@ -28,6 +28,7 @@ namespace GameServer
 			public int Status = 200;
 			public string ContentType = "application/json; charset=utf-8";
 			public string Body = string.Empty;
+			public byte[] Data;
 			public string SetCookie;
 		}
 
@@ -153,7 +154,7 @@ namespace GameServer
 			var reply = route(request);
 
 			var res = context.Response;
-			var bytes = Encoding.UTF8.GetBytes(reply.Body);
+			var bytes = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body);
 			res.StatusCode = reply.Status;
 			res.ContentType = reply.ContentType;
 			if (reply.SetCookie != null) {
