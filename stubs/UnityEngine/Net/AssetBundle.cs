@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.AssetBundle, a bundle that is a local folder or an empty bundle of blank assets.
+// Engine stand-in: UnityEngine.AssetBundle, a bundle that is a folder (local, or downloaded) or an empty bundle of blank assets.
 using System;
 using System.Collections.Generic;
 using System.IO;

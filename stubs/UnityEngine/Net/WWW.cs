@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -99,9 +100,14 @@ namespace UnityEngine
             return LoadFromCacheOrDownload(url, version, 0u);
         }
 
-        // The bundle is not downloaded: a local folder is the bundle, any other url an empty bundle.
+        // A web address is downloaded (nothing is cached, the crc is not checked): the answer is a zip of the
+        // bundle's folder of files. A local folder is the bundle; any other url an empty bundle.
         public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
         {
+            if (url != null && url.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+            {
+                return new WWW(url);
+            }
             string path = LocalPath(url);
             string folder = path != null && Directory.Exists(path) ? path : null;
             return new WWW(url, new AssetBundle(BundleName(url), folder));
@@ -195,7 +201,7 @@ namespace UnityEngine
                     if (_error == null)
                     {
                         string path = LocalPath(_url);
-                        bundle = new AssetBundle(BundleName(_url), path != null && Directory.Exists(path) ? path : null);
+                        bundle = new AssetBundle(BundleName(_url), path != null && Directory.Exists(path) ? path : data.Length > 0 ? Unzip() : null);
                     }
                 }
                 return bundle;
@@ -271,6 +277,18 @@ namespace UnityEngine
             }
             downloadProgress = 1f;
             done = true;
+        }
+
+        // A downloaded bundle is a zip of its files, opened as a folder under the cache.
+        string Unzip()
+        {
+            string folder = Path.Combine(Application.temporaryCachePath, "WWW", BundleName(_url));
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            ZipFile.ExtractToDirectory(new MemoryStream(data), folder);
+            return folder;
         }
 
         static string Message(Exception e)
