@@ -101,6 +101,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BattleReadsItsExtraDataFromTheServersBundles()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink()));
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
+			Assert.NotNull(opened.AddSupportSkillList);
+			Assert.DoesNotContain(Host.Errors, e => e.Contains("InitializeAdd"));
+		}
+
+		[Fact]
 		public void ReplayPlaysTheFightAgainFromItsStart()
 		{
 			if (Isolated()) return;

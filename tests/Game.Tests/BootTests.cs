@@ -27,6 +27,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LoaderDownloadsEachListedAssetAndShowsItsProgressBeforeNext()
+		{
+			if (Isolated()) return;
+			Prepare();
+			var requests = new List<string>();
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			GameHost.Start();
+			Assert.True(RunUntil(() => (TextAt("Loader/textIndicatorNum") ?? "").EndsWith("%")));
+			Assert.False(Active("Loader/buttonNext"));
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			// The server lists three bundles to cache on the title and one that is fetched when it is needed.
+			lock (requests) Assert.Equal(3, requests.FindAll(r => r.Contains("/app_assets/Json/Battle/")).Count);
+			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("FixedPhrases"));
+		}
+
+		[Fact]
 		public void CheckErrorDialogRetriesTheCheck()
 		{
 			if (Isolated()) return;

@@ -272,6 +272,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FixedPhrasesListTheServersPhrasesAndSendThePressedOne()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://guild.setInfo/?gid=7&ggid=70&is_executive_user=false");
+			Assert.True(RunUntil(() => Active("_ChatWindow/scrollRect/Viewport/Content/2/textMessage")));
+			Press("_ChatWindow/Footer/buttonShowFixedPhrasesDialog");
+			Assert.True(RunUntil(() => TextAt("tags/toggleTabBase(Clone)#2") == "Battle"));
+			Assert.Equal("Thank you!", TextAt("content/toggleMessageBase(Clone)#2"));
+			Press("tags/toggleTabBase(Clone)#2");
+			Press("content/toggleMessageBase(Clone)#2");
+			Press("FixedPhrasesDialog(Clone)/buttonSubmit");
+			Assert.True(RunUntil(() => TextAt("_ChatWindow/scrollRect/Viewport/Content/3/textMessage") == "Hold the line."));
+			Assert.True(Requested("/api/guild/chat/write_do"));
+		}
+
+		[Fact]
 		public void StoppedChatWarnsOnTheChatButtonUntilPressed()
 		{
 			if (Isolated()) return;
