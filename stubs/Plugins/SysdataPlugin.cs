@@ -69,7 +69,7 @@ public class SysdataPlugin
 	public bool GetSoundOff() { return PlayerPrefs.GetInt(KEY_SOUND_OFF, 0) != 0; }
 
 	public void SetInfoDialog(bool flag) { SetInt(KEY_INFO_DIALOG, flag ? 1 : 0); }
-	public bool GetInfoDialog() { return PlayerPrefs.GetInt(KEY_INFO_DIALOG, 1) != 0; }
+	public bool GetInfoDialog() { return PlayerPrefs.GetInt(KEY_INFO_DIALOG, 0) != 0; }
 
 	/// <summary>The plugin's default volumes (0..1).</summary>
 	public float GetBgmVolume() { return PlayerPrefs.GetFloat(KEY_BGM_VOLUME, 1f); }

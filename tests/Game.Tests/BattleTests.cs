@@ -43,6 +43,7 @@ namespace Game.Tests
 			Boot();
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")
 				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running));

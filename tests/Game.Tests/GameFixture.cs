@@ -33,6 +33,13 @@ namespace Game.Tests
 			return texts == null || texts.Length == 0 ? null : texts[0].text;
 		}
 
+		/// <summary>On a new device: the first-run caution about real-money purchases shows; a person presses its OK.</summary>
+		protected static void CloseCaution()
+		{
+			Assert.True(RunUntil(() => TextAt("Detail") == "Some items in this game can be bought with real money. Please take care when making purchases."));
+			Commands.Press("Buttons/ButtonPositive");
+		}
+
 		public void Dispose()
 		{
 			GameHost.Shutdown();

@@ -25,6 +25,7 @@ namespace Game.Tests
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
 			Commands.Press("Title/gameObjectButtonNew");

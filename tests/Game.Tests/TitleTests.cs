@@ -29,6 +29,7 @@ namespace Game.Tests
 			}
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			Assert.True(RunUntil(() => Active(loggedIn ? "Title/gameObjectButtonStart" : "Title/gameObjectButtonContinue")));
 		}
@@ -70,6 +71,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PurchaseCautionShowsOnceOnANewDevice()
+		{
+			if (Isolated()) return;
+			// Closed on the Loader: not again on the title it goes back to, nor on a later start.
+			ToTitle();
+			Assert.False(Active("Buttons/ButtonPositive"));
+			GameHost.Boot(DataDir);
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
+			Assert.False(Active("Buttons/ButtonPositive"));
+		}
+
+		[Fact]
 		public void AnotherLoginKeepsTheTitleToQuitOnly()
 		{
 			if (Isolated()) return;
@@ -93,6 +106,7 @@ namespace Game.Tests
 			Prepare();
 			GameHost.Server.NeedVersionUp = true;
 			GameHost.Start();
+			CloseCaution();
 			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive")));
 			Assert.Equal("A new version of the app is available. Please update it from the store.", TextAt("Detail"));
 			Assert.False(Active("Title/gameObjectButtonNew"));
