@@ -31,8 +31,8 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			Boot(serverUp: false);
-			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive")));
-			Assert.Equal("Retry", TextAt("Buttons/ButtonPositive/Label"));
+			// Over the first-run purchase caution.
+			Assert.True(RunUntil(() => TextAt("Buttons/ButtonPositive/Label") == "Retry"));
 			Assert.False(Active("Title/gameObjectButtonNew"));
 			GameHost.Server.Start();
 			Commands.Press("Buttons/ButtonPositive");

@@ -36,8 +36,10 @@ namespace Game.Tests
 		/// <summary>On a new device: the first-run caution about real-money purchases shows; a person presses its OK.</summary>
 		protected static void CloseCaution()
 		{
-			Assert.True(RunUntil(() => TextAt("Detail") == "Some items in this game can be bought with real money. Please take care when making purchases."));
+			const string caution = "Some items in this game can be bought with real money. Please take care when making purchases.";
+			Assert.True(RunUntil(() => TextAt("Detail") == caution));
 			Commands.Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => TextAt("Detail") != caution));
 		}
 
 		public void Dispose()

@@ -28,6 +28,7 @@ namespace Game.Tests
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			WaitForTitle("gameObjectButtonNew");
 			Commands.Press("Title/gameObjectButtonNew");
@@ -153,6 +154,7 @@ namespace Game.Tests
 			Prepare();
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			WaitForTitle("gameObjectButtonNew");
 			// No one has signed in, so the server answers the deck with {code, message}.

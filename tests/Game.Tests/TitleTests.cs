@@ -106,9 +106,8 @@ namespace Game.Tests
 			Prepare();
 			GameHost.Server.NeedVersionUp = true;
 			GameHost.Start();
-			CloseCaution();
-			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive")));
-			Assert.Equal("A new version of the app is available. Please update it from the store.", TextAt("Detail"));
+			// Over the first-run purchase caution.
+			Assert.True(RunUntil(() => TextAt("Detail") == "A new version of the app is available. Please update it from the store."));
 			Assert.False(Active("Title/gameObjectButtonNew"));
 			Commands.Press("Buttons/ButtonPositive");
 			Assert.True(RunUntil(() => Host.QuitRequested));
