@@ -18,7 +18,7 @@ public class IabPlugin
 	// Return codes the program reads (Jalvabex.Core.PurchaseManager.CallBack).
 	const long RESULT_OK = 0;
 	const long RESULT_BILLING_ERROR = 1001;
-	const long RESULT_PURCHASED = 1701;
+	const long RESULT_OK_NO_PURCHASE = 2;
 
 	static GameObject callbackObject;
 	static string nextPurchaseResult;
@@ -63,10 +63,10 @@ public class IabPlugin
 		return string.Empty;
 	}
 
-	/// <summary>Reports the purchase as not paid (a billing error), unless a test set a result.</summary>
+	/// <summary>No earlier purchase is pending: the code goes on to the server's check, then BuyItem.</summary>
 	public static void Purchase(string itemCode)
 	{
-		ReplyPurchase("Purchase", RESULT_PURCHASED);
+		Reply("Purchase", RESULT_OK_NO_PURCHASE, string.Empty);
 	}
 
 	/// <summary>Reports the purchase as not paid (a billing error), unless a test set a result.</summary>
@@ -85,10 +85,10 @@ public class IabPlugin
 	}
 
 	/// <summary>
-	/// FOR TESTS ONLY: nothing in the program or the start calls this. Makes the NEXT Purchase or
-	/// BuyItem call (one call only) report a completed purchase whose result is <paramref name="resultJson"/>
-	/// (the store's fields: article_id, price, encode, signature, productId), with return code 1701 for
-	/// Purchase and 0 for BuyItem. After that call, or when given null, purchases answer unpaid again.
+	/// FOR TESTS ONLY: nothing in the program or the start calls this. Makes the NEXT BuyItem call
+	/// (one call only) report a completed purchase whose result is <paramref name="resultJson"/>
+	/// (the store's fields: article_id, price, encode, signature, productId), with return code 0.
+	/// After that call, or when given null, purchases answer unpaid again.
 	/// </summary>
 	public static void SetNextPurchaseResultForTest(string resultJson)
 	{

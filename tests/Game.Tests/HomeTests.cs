@@ -20,6 +20,7 @@ namespace Game.Tests
 			WebView.UrlLoaded += url => pages.Add(url);
 			GameHost.Start();
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			CloseCaution();
 			Commands.Press("Loader/buttonNext");
 			// The title has finished loading when CONTINUE shows (after NEW): a page may open a screen then.
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
@@ -91,18 +92,21 @@ namespace Game.Tests
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
 			Assert.Equal("Proceed to Small Pack?", TextAt(ShownDetail));
-			// The store answers unpaid: the code's own failure dialog, and nothing is sent to the server.
+			// The server's check lets it be bought, the store answers unpaid: the code's own failure dialog, and no receipt is sent.
 			Commands.Press(Shown + "ButtonPositive");
 			Assert.True(RunUntil(() => TextAt(ShownDetail) == "The purchase could not be completed."));
+			lock (requests) Assert.True(requests.Exists(r => r.Contains("/shop/set_age")) && requests.Exists(r => r.Contains("/shop/get_iab_item_info")));
+			lock (requests) Assert.Contains(requests, r => r.Contains("/shop/check_iab_flow"));
 			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("accept_signature"));
-			Commands.Press(Shown + "ButtonPositive");
+			Commands.Press(Shown + "ButtonNeutral");
+			lock (requests) requests.Clear();
 
 			IabPlugin.SetNextPurchaseResultForTest("{\"article_id\":\"1\",\"price\":\"0.99\",\"encode\":\"{}\",\"signature\":\"c2ln\",\"productId\":\"crystal_pack_a\"}");
 			Commands.Press("chare1/Buy");
 			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
 			Commands.Press(Shown + "ButtonPositive");
 			Assert.True(RunUntil(() => pages.Exists(p => p.Contains("/item/shop/result_crystal.php?article_id=1"))));
-			lock (requests) Assert.Contains(requests, r => r.Contains("/shop/accept_signature"));
+			lock (requests) Assert.True(requests.Exists(r => r.Contains("/shop/check_iab_flow")) && requests.Exists(r => r.Contains("/shop/accept_signature")));
 		}
 
 		[Fact]
