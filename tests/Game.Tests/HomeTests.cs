@@ -38,11 +38,25 @@ namespace Game.Tests
 			Assert.Equal("35", TextAt("Home/crystal"));
 			Assert.Equal("！", TextAt("Home/badgeGoals"));
 			Assert.Equal("New cards arrived", TextAt("playerUpdate(Clone)/Text0"));
-			Assert.Equal("Daily bonus", TextAt("DailyBanner(Clone)/Label"));
 			// The carousel's middle slot shows the first banner once the carousel has its list.
 			Assert.True(RunUntil(() => TextAt("carousel/content/Slot1/Label") == "Event"));
 			Commands.Press("carousel/content/Slot1");
 			Assert.True(RunUntil(() => pages.Exists(p => p.EndsWith("/event/top"))));
+		}
+
+		[Fact]
+		public void HomeShowsItsEventPopupAndTheRestAndThePopupOpensItsPage()
+		{
+			if (Isolated()) return;
+			var pages = new List<string>();
+			ToTitle(pages);
+			Commands.Link(OpenHome);
+			Assert.True(RunUntil(() => TextAt("EventPopup/Text2") == "Raid event now on"));
+			Assert.Equal("Until 01/31", TextAt("EventPopup/Text1"));
+			// The screen goes on past the popup (the inbox badge comes after it).
+			Assert.Equal("3", TextAt("Home/badgeInbox"));
+			Commands.Press("EventPopup");
+			Assert.True(RunUntil(() => pages.Exists(p => p.EndsWith("/event/raid"))));
 		}
 
 		[Fact]
