@@ -33,6 +33,15 @@ namespace Game.Tests
 			return texts == null || texts.Length == 0 ? null : texts[0].text;
 		}
 
+		/// <summary>On a new device: the first-run caution about real-money purchases shows; a person presses its OK.</summary>
+		protected static void CloseCaution()
+		{
+			const string caution = "Some items in this game can be bought with real money. Please take care when making purchases.";
+			Assert.True(RunUntil(() => TextAt("Detail") == caution));
+			Commands.Press("Buttons/ButtonPositive");
+			Assert.True(RunUntil(() => TextAt("Detail") != caution));
+		}
+
 		public void Dispose()
 		{
 			GameHost.Shutdown();
