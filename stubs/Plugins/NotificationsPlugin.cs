@@ -44,6 +44,10 @@ public abstract class NotificationsPlugin
 	}
 }
 
+public class SwfcNotificationsPlugin : NotificationsPlugin
+{
+}
+
 public class JalvabexNotificationsPlugin : NotificationsPlugin
 {
 }

@@ -152,7 +152,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			SignUp();
-			var plugin = NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>();
+			var plugin = NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>();
 			Commands.Link("dciapp://localpush.regist_all/?array=" + Uri.EscapeDataString("[{message:Stamina full,sec:[60,120]}]"));
 			Assert.Equal(2, plugin.LocalNotifications.Count);
 			Assert.Equal(new KeyValuePair<int, string>(120, "Stamina full"), plugin.LocalNotifications[1]);
@@ -173,7 +173,7 @@ namespace Game.Tests
 			Commands.Link("dciapp://gmenu.toggle/");
 			Commands.Link("no uri at all");
 			Commands.Link("dciapp://localpush.regist/");
-			Assert.Empty(NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().LocalNotifications);
+			Assert.Empty(NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().LocalNotifications);
 			Assert.True(Active("_Header/_ButtonMenuGlobal"));
 			Commands.Link("dciapp://app.quitDialog/");
 			Assert.True(RunUntil(() => TextAt("Buttons/ButtonNegative/Label") == "Yes"));

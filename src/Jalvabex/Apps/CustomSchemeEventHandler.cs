@@ -557,7 +557,7 @@ namespace Jalvabex.Apps
                         int seconds = System.Convert.ToInt32(secitem);
 
                         // Push通知設定
-                        NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RegisterLocalNotification(index, seconds, message);
+                        NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RegisterLocalNotification(index, seconds, message);
                         Debug.Log("LocalpushRegistAll LocalPushRegist " + index + ", " + seconds + ", " + message);
                         ++index;
                     }
@@ -574,7 +574,7 @@ namespace Jalvabex.Apps
                 int sec = int.Parse(args.Get("sec"));
                 string message = args.Get("message");
 
-                NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RegisterLocalNotification(n, sec, message);
+                NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RegisterLocalNotification(n, sec, message);
 
             }
 
@@ -586,7 +586,7 @@ namespace Jalvabex.Apps
             {
                 int n = int.Parse(args.Get("id"));
 
-                NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RemoveLocalNotification(n);
+                NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RemoveLocalNotification(n);
             }
 
             /// <summary>
@@ -595,7 +595,7 @@ namespace Jalvabex.Apps
             /// <param name="args"></param>
             internal static void LocalpushRemoveAll(CustomScheme.Arguments args)
             {
-                NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RemoveAllLocalNotification();
+                NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RemoveAllLocalNotification();
             }
 
             /// <summary>

@@ -1769,7 +1769,7 @@ namespace Jalvabex.Home
                 // All existing local notifications are removed before any are registered, so each
                 // home load fully replaces the schedule. If the payload parses but holds no valid
                 // entries, the schedule ends up empty.
-                NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RemoveAllLocalNotification();
+                NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RemoveAllLocalNotification();
                 // Notification IDs run from 0 across every entry and every second value. For
                 // example, entries with sec [60,120] and [300] get IDs 0, 1 and 2.
                 int counter = 0;
@@ -1796,7 +1796,7 @@ namespace Jalvabex.Home
                         // A value that cannot be converted throws here, and any notifications
                         // after it in the loop are not registered.
                         int seconds = Convert.ToInt32(sec);
-                        NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().RegisterLocalNotification(counter, seconds, message);
+                        NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().RegisterLocalNotification(counter, seconds, message);
                         counter++;
                     }
                 }
