@@ -54,11 +54,33 @@ namespace GameStart
 			Call(root.transform.Find("ButtonWrapper/ButtonNews"), menu, "OpenNews");
 			Call(root.transform.Find("ButtonWrapper/ButtonAdmin"), menu, "OpenAdmin");
 			var news = Prefab<Jalvabex.Apps.Dialog>(menu, "prefabNews", "GlobalNews").gameObject;
-			news.AddComponent<GlobalNews>();
-			news.transform.Find("Admin").gameObject.AddComponent<NewsManager>();
+			var global = news.AddComponent<GlobalNews>();
+			var admin = news.transform.Find("Admin").gameObject.AddComponent<NewsManager>();
+			Call(admin.transform, global, "OnError").onEvent = "OnErrorWithLoadingAll";
+			var element = Call(admin.transform, global, "OnError");
+			element.onEvent = "OnErrorWithLoadingElement";
+			element.argument = true;
 			var updates = news.transform.Find("News").gameObject.AddComponent<PlayerUpdateManager>();
 			Call(updates.transform, updates, "OnErrorDialog").onEvent = "OnErrorWithLoading";
+			// Its two tabs: the toggle that GlobalNews turns on shows its panel; their group turns the other off.
+			Tab(news, "toggleAdmin", admin.gameObject);
+			Tab(news, "toggleNews", updates.gameObject);
+			// The updates list: its element template (a button with its text) under the list, the count text, the dialog it closes.
+			SetField(updates, "DialogNews", news.GetComponent<Jalvabex.Apps.Dialog>());
+			var settings = (Jalvabex.Home.NewsDialogSettings)GetField(updates, "NewsDialog");
+			settings.GameObjectNewsElement = updates.transform.Find("elementParent/newsElement").gameObject;
+			settings.TextNewsElement = settings.GameObjectNewsElement.transform.Find("textDetail").GetComponent<Text>();
+			settings.ButtonNewsElement = settings.GameObjectNewsElement.GetComponent<Button>();
+			settings.textNews = updates.transform.Find("textNews").GetComponent<Text>();
 			Pages(root, "ButtonWrapper/ButtonInbox", "gift/get/list", "ButtonWrapper/ButtonGoals", "mission/list", "ButtonWrapper/ButtonSettings", "setting/setting");
+		}
+
+		static void Tab(GameObject root, string toggle, GameObject panel)
+		{
+			var t = root.transform.Find(toggle).GetComponent<Toggle>();
+			t.group = root.GetComponent<ToggleGroup>();
+			t.gameObject.AddComponent<TabToggle>().panel = panel;
+			panel.SetActive(false);
 		}
 
 		[Prefab("Prefab/Controller/_MenuAlly")]
@@ -124,19 +146,30 @@ namespace GameStart
 		}
 	}
 
-	/// <summary>A prefab's persistent call of a method of its prefab, on a button's click or on the target's event named (Instantiate keeps it, as it keeps the prefab's listeners).</summary>
+	/// <summary>A prefab's persistent call of a method of its prefab (with its one argument), on a button's click or on the event named of its object (Instantiate keeps it, as it keeps the prefab's listeners).</summary>
 	public class PersistentCall : MonoBehaviour
 	{
 		[SerializeField] internal Component target;
 		[SerializeField] internal string method;
 		[SerializeField] internal string onEvent;
+		[SerializeField] internal bool argument;
 
 		void Awake()
 		{
-			UnityAction call = () => target.GetType().GetMethod(method).Invoke(target, null);
+			var m = target.GetType().GetMethod(method);
+			UnityAction call = () => m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[] { argument });
 			if (string.IsNullOrEmpty(onEvent)) GetComponent<Button>().onClick.AddListener(call);
-			else ((UnityEvent)target.GetType().GetProperty(onEvent).GetValue(target)).AddListener(call);
+			else foreach (var c in GetComponents<MonoBehaviour>())
+				if (c.GetType().GetProperty(onEvent) is PropertyInfo p) ((UnityEvent)p.GetValue(c)).AddListener(call);
 		}
+	}
+
+	/// <summary>A prefab tab's toggle: its persistent SetActive call shows its panel while it is on.</summary>
+	public class TabToggle : MonoBehaviour
+	{
+		[SerializeField] internal GameObject panel;
+
+		void Awake() { GetComponent<Toggle>().onValueChanged.AddListener(panel.SetActive); }
 	}
 
 	/// <summary>A prefab menu button's persistent LoadURL call: it loads its content page in the web view.</summary>

@@ -296,9 +296,17 @@ namespace Game.Tests
 			Press("_Header/_ButtonMenuGlobal");
 			Assert.True(RunUntil(() => Active("ButtonWrapper/ButtonNews")));
 			Press("ButtonWrapper/ButtonNews");
+			// The News tab: the server's player updates with their texts.
+			Assert.True(RunUntil(() => TextAt("News/elementParent/newsElement(Clone)/textDetail") == "New card pack available"));
+			Assert.Equal("What's new in this version", TextAt("News/textNews"));
+			// The Admin tab: the news list.
+			Press("GlobalNews(Clone)/toggleAdmin");
 			Assert.True(RunUntil(() => TextAt("GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
 			Assert.True(Requested("/api/news/getNewsJson"));
-			Assert.True(RunUntil(() => Requested("/api/news/getPlayerUpdateJson")));
+			// An update opens its page.
+			Press("GlobalNews(Clone)/toggleNews");
+			Press("News/elementParent/newsElement(Clone)");
+			Assert.True(RunUntil(() => Loaded("gacha/gacha/list")));
 		}
 
 		[Fact]
@@ -317,6 +325,19 @@ namespace Game.Tests
 			Host.Logged += (type, message) => home |= message.Contains("scene\"Home\"") || message.Contains("scene \"Home\"");
 			Assert.Null(Commands.Press("Buttons/ButtonPositive"));
 			Assert.True(RunUntil(() => home));
+		}
+
+		[Fact]
+		public void NewsListThatFailsToLoadShowsItsErrorAndGoesHome()
+		{
+			if (Isolated()) return;
+			SignUp();
+			GameHost.Server.Stop();
+			Press("_Header/_ButtonMenuGlobal");
+			Press("ButtonWrapper/ButtonAdmin");
+			Assert.True(RunUntil(() => TextAt("AlertDialogContent(Clone)/Detail") == "A communication error occurred. Please check your connection and try again.", 6000));
+			Press("Buttons/ButtonPositive");
+			Assert.Equal("Home", Controller.SceneName);
 		}
 	}
 }
