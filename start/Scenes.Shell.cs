@@ -13,12 +13,13 @@ namespace GameStart
 {
 	public static partial class Scenes
 	{
-		/// <summary>The header: a bar whose buttons the Controller finds and wires itself.</summary>
+		/// <summary>The header: a bar whose menu button the Controller finds and wires itself; its shortcut buttons load the Controller's shortcut pages.</summary>
 		[Prefab("Prefab/Controller/_HeaderNormal")]
 		[Prefab("Prefab/Controller/_HeaderSlim")]
 		static void Header(GameObject root)
 		{
 			root.AddComponent<SlidableHeaderAndFooter>();
+			Pages(root, "_ButtonHome", "home/home", "_ButtonInbox", "gift/get/list", "_ButtonGoals", "mission/list", "_ButtonCardPack", "gacha/gacha/list", "_ButtonShop", "item/shop/list");
 		}
 
 		/// <summary>The footer: its button settings in the order Home reads them (quest, card, ally, chat).</summary>

@@ -73,6 +73,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HeaderShortcutsLoadTheirPages()
+		{
+			if (Isolated()) return;
+			SignUp();
+			foreach (var (button, page) in new[] { ("_ButtonHome", "home/home"), ("_ButtonInbox", "gift/get/list"), ("_ButtonGoals", "mission/list"), ("_ButtonCardPack", "gacha/gacha/list"), ("_ButtonShop", "item/shop/list") })
+			{
+				Press("_Header/" + button);
+				Assert.True(RunUntil(() => Loaded(page)), button);
+				Settle();
+			}
+		}
+
+		[Fact]
 		public void PageMessagesLoadScenesAndPages()
 		{
 			if (Isolated()) return;
