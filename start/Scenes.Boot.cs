@@ -63,6 +63,9 @@ namespace GameStart
 			var loader = Canvas().transform.Find("Loader").gameObject.AddComponent<LoaderManager>();
 			// Its news starts when the loader calls Process (after the loader's error listener is in place), not by itself.
 			typeof(Jalvabex.News.NewsManager).GetField("processOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loader.GetComponent<Jalvabex.News.NewsManager>(), false);
+			// Its news (titles, list, spinner) sits inside gameObjectNews, which the loader hides for a user who is not logged in.
+			foreach (var part in new[] { "rectTransformMaskMainTitle", "textMainTitle", "textMainDetail", "textMainUpdate", "scrollbarMainContent", "elementParent", "newsElement", "gameObjectSpinner", "scrollbarNewsElementsContent" })
+				loader.transform.Find(part).SetParent(loader.transform.Find("gameObjectNews"), false);
 			var next = loader.transform.Find("buttonNext").gameObject;
 			next.SetActive(false);
 			var completed = (UnityEngine.Events.UnityEvent)typeof(LoaderManager).GetField("onCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);

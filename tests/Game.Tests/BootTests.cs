@@ -38,5 +38,25 @@ namespace Game.Tests
 			Commands.Press("Buttons/ButtonPositive");
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
 		}
+
+		[Fact]
+		public void LoaderShowsItsNewsOnlyToALoggedInUser()
+		{
+			if (Isolated()) return;
+			bool page = false;
+			Prepare();
+			WebView.UrlLoaded += url => page = true;
+			GameHost.Start();
+			// A new device is logged out: the loader hides its news (the list has come).
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Assert.False(Active("newsElement(Clone)/textTitle"));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
+			Commands.Press("Title/gameObjectButtonNew");
+			Assert.True(RunUntil(() => page));
+			// Signed up, the cache cleared from a page: the loader shows its news.
+			Commands.Link("dciapp://web.clearcache/");
+			Assert.True(RunUntil(() => TextAt("Loader/gameObjectNews/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
+		}
 	}
 }
