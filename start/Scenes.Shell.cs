@@ -87,14 +87,14 @@ namespace GameStart
 		[Prefab("Prefab/Controller/_MenuAlly")]
 		static void MenuAlly(GameObject root)
 		{
-			root.AddComponent<SlidableMenu>();
+			Badges(root.AddComponent<SlidableMenu>(), "ButtonWrapper/ButtonLegion", "ButtonWrapper/FourthRow/ButtonAllyList");
 			Pages(root, "ButtonWrapper/ButtonLegion", "guild/guild/top", "ButtonWrapper/FourthRow/ButtonAllyList", "ally/ally/list");
 		}
 
 		[Prefab("Prefab/Controller/_MenuQuest")]
 		static void MenuQuest(GameObject root)
 		{
-			root.AddComponent<SlidableMenu>();
+			Badges(root.AddComponent<SlidableMenu>(), "ButtonWrapper/ButtonQuestNormal");
 			Pages(root, "ButtonWrapper/ButtonQuestNormal", "quest/quest/list");
 		}
 
@@ -108,8 +108,16 @@ namespace GameStart
 		[Prefab("Prefab/Controller/_MenuCard")]
 		static void MenuCard(GameObject root)
 		{
-			root.AddComponent<SlidableMenu>();
+			Badges(root.AddComponent<SlidableMenu>(), "ButtonWrapper/FirstRow/ButtonCardPack", "ButtonWrapper/FourthRow/ButtonCardBinder");
 			Pages(root, "ButtonWrapper/FirstRow/ButtonCardPack", "gacha/gacha/list", "ButtonWrapper/FourthRow/ButtonCardBinder", "card/card/list");
+		}
+
+		/// <summary>A menu's badges that Home sets from the home data, in its order: each button's notification text and its warning mark (hidden until warned).</summary>
+		static void Badges(SlidableMenu menu, params string[] buttons)
+		{
+			SetField(menu, "notifications", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Notification").GetComponent<Text>()));
+			SetField(menu, "warnings", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Warning").GetComponent<Text>()));
+			foreach (var warning in menu.Warnings) warning.gameObject.SetActive(false);
 		}
 
 		/// <summary>Menu buttons that load a content page (path, page, path, page, ...), as their persistent LoadURL listeners do.</summary>

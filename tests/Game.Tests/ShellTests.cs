@@ -73,6 +73,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HomeDataLightsTheFooterAndMenuBadges()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://unity.open/?scene=Home&params=");
+			Assert.True(RunUntil(() => TextAt("Home/TextPlayerCallsign") == "Pilot"));
+			// The home data names a notice in the quest menu and a warning in the ally menu.
+			var footer = Controller.Footer.ButtonSettings;
+			Assert.True(footer[0].Notification && footer[2].Warning);
+			Assert.False(footer[1].Notification || footer[1].Warning || footer[2].Notification);
+			Press("_Footer/_ButtonMenuQuest");
+			Assert.Equal("New", TextAt("_MenuQuest/ButtonWrapper/ButtonQuestNormal/Notification"));
+			Press("_Footer/_ButtonMenuAlly");
+			Assert.True(Active("_MenuAlly/ButtonWrapper/FourthRow/ButtonAllyList/Warning"));
+			Assert.False(Active("_MenuAlly/ButtonWrapper/ButtonLegion/Warning"));
+		}
+
+		[Fact]
 		public void HeaderShortcutsLoadTheirPages()
 		{
 			if (Isolated()) return;
