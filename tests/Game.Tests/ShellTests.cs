@@ -74,6 +74,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HomeDataLightsTheFooterAndMenuBadges()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Commands.Link("dciapp://unity.open/?scene=Home&params=");
+			Assert.True(RunUntil(() => TextAt("Home/TextPlayerCallsign") == "Pilot"));
+			// The home data names a notice in the quest menu and a warning in the ally menu.
+			var footer = Controller.Footer.ButtonSettings;
+			Assert.True(footer[0].Notification && footer[2].Warning);
+			Assert.False(footer[1].Notification || footer[1].Warning || footer[2].Notification);
+			Press("_Footer/_ButtonMenuQuest");
+			Assert.Equal("New", TextAt("_MenuQuest/ButtonWrapper/ButtonQuestNormal/Notification"));
+			Press("_Footer/_ButtonMenuAlly");
+			Assert.True(Active("_MenuAlly/ButtonWrapper/FourthRow/ButtonAllyList/Warning"));
+			Assert.False(Active("_MenuAlly/ButtonWrapper/ButtonLegion/Warning"));
+		}
+
+		[Fact]
+		public void HeaderShortcutsLoadTheirPages()
+		{
+			if (Isolated()) return;
+			SignUp();
+			foreach (var (button, page) in new[] { ("_ButtonHome", "home/home"), ("_ButtonInbox", "gift/get/list"), ("_ButtonGoals", "mission/list"), ("_ButtonCardPack", "gacha/gacha/list"), ("_ButtonShop", "item/shop/list") })
+			{
+				Press("_Header/" + button);
+				Assert.True(RunUntil(() => Loaded(page)), button);
+				Settle();
+			}
+		}
+
+		[Fact]
 		public void PageMessagesLoadScenesAndPages()
 		{
 			if (Isolated()) return;
@@ -153,7 +184,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			SignUp();
-			var plugin = NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>();
+			var plugin = NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>();
 			Commands.Link("dciapp://localpush.regist_all/?array=" + Uri.EscapeDataString("[{message:Stamina full,sec:[60,120]}]"));
 			Assert.Equal(2, plugin.LocalNotifications.Count);
 			Assert.Equal(new KeyValuePair<int, string>(120, "Stamina full"), plugin.LocalNotifications[1]);
@@ -174,7 +205,7 @@ namespace Game.Tests
 			Commands.Link("dciapp://gmenu.toggle/");
 			Commands.Link("no uri at all");
 			Commands.Link("dciapp://localpush.regist/");
-			Assert.Empty(NotificationsPlugin.GetInstance<JalvabexNotificationsPlugin>().LocalNotifications);
+			Assert.Empty(NotificationsPlugin.GetInstance<SwfcNotificationsPlugin>().LocalNotifications);
 			Assert.True(Active("_Header/_ButtonMenuGlobal"));
 			Commands.Link("dciapp://app.quitDialog/");
 			Assert.True(RunUntil(() => TextAt("Buttons/ButtonNegative/Label") == "Yes"));
@@ -314,9 +345,17 @@ namespace Game.Tests
 			Press("_Header/_ButtonMenuGlobal");
 			Assert.True(RunUntil(() => Active("ButtonWrapper/ButtonNews")));
 			Press("ButtonWrapper/ButtonNews");
+			// The News tab: the server's player updates with their texts.
+			Assert.True(RunUntil(() => TextAt("News/elementParent/newsElement(Clone)/textDetail") == "New card pack available"));
+			Assert.Equal("What's new in this version", TextAt("News/textNews"));
+			// The Admin tab: the news list.
+			Press("GlobalNews(Clone)/toggleAdmin");
 			Assert.True(RunUntil(() => TextAt("GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
 			Assert.True(Requested("/api/news/getNewsJson"));
-			Assert.True(RunUntil(() => Requested("/api/news/getPlayerUpdateJson")));
+			// An update opens its page.
+			Press("GlobalNews(Clone)/toggleNews");
+			Press("News/elementParent/newsElement(Clone)");
+			Assert.True(RunUntil(() => Loaded("gacha/gacha/list")));
 		}
 
 		[Fact]
@@ -335,6 +374,19 @@ namespace Game.Tests
 			Host.Logged += (type, message) => home |= message.Contains("scene\"Home\"") || message.Contains("scene \"Home\"");
 			Assert.Null(Commands.Press("Buttons/ButtonPositive"));
 			Assert.True(RunUntil(() => home));
+		}
+
+		[Fact]
+		public void NewsListThatFailsToLoadShowsItsErrorAndGoesHome()
+		{
+			if (Isolated()) return;
+			SignUp();
+			GameHost.Server.Stop();
+			Press("_Header/_ButtonMenuGlobal");
+			Press("ButtonWrapper/ButtonAdmin");
+			Assert.True(RunUntil(() => TextAt("AlertDialogContent(Clone)/Detail") == "A communication error occurred. Please check your connection and try again.", 6000));
+			Press("Buttons/ButtonPositive");
+			Assert.Equal("Home", Controller.SceneName);
 		}
 	}
 }
