@@ -18,10 +18,12 @@ namespace GameStart
 		{
 			// The 3D field: the camera with the background, the camera's target, the card groups, the effect pool.
 			Host.MakeSceneObject("Main Camera/Background");
-			Host.MakeSceneObject("Target");
 			Host.MakeSceneObject("3D/Card").AddComponent<BattleBillboard>();
-			Host.MakeSceneObject("3D/Card/Card_Ally/Shadow");
-			Host.MakeSceneObject("3D/Card/Card_Enemy/Shadow");
+			// The target and the shadow groups end up beside the cards, which the replay tells apart by their BattleCard:
+			// plain objects, so that no blank BattleCard is added to them when asked for.
+			new GameObject("Target");
+			new GameObject("Shadow").transform.SetParent(Host.MakeSceneObject("3D/Card/Card_Ally").transform, false);
+			new GameObject("Shadow").transform.SetParent(Host.MakeSceneObject("3D/Card/Card_Enemy").transform, false);
 			Host.MakeSceneObject("ObjectPool");
 			Host.MakeSceneObject("Scaleform/Swf");
 
