@@ -101,20 +101,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReplayPlaysTheFightAgainFromItsStart()
+		public void ReplayAfterATurnPlaysTheFightAgainToItsResult()
 		{
 			if (Isolated()) return;
-			Assert.True(Open(FightLink()));
+			// Both sides fire blasters.
+			Assert.True(Open(FightLink(f => { foreach (var card in f["variable"]["data"]["card"].AsArray()) card["weapon_type"] = (int)BattleDefine.WEAPON_TYPE.BLASTER_BLUE; })));
 			var manager = opened;
-			// The strength display hides when the first turn starts; the replay is asked for during the turns.
-			var strength = GameObject.Find(BattleDefine.IMAGE_BATTLE_STRENGTH);
-			Assert.True(RunUntil(() => strength.activeSelf));
-			Assert.True(RunUntil(() => !strength.activeSelf));
+			// The first turn's shot takes half the enemy's health; replay is pressed before the next turn.
+			BattleCard enemy = null;
+			Assert.True(RunUntil(() => (enemy = Array.Find(UnityEngine.Object.FindObjectsOfType<BattleCard>(), c => Host.PathOf(c.gameObject).StartsWith("3D/Card/Card_Enemy/"))) != null && enemy.hp_bar.localScale.x < 1f));
 			Assert.Null(Commands.Press(Host.PathOf(manager.replayButton)));
-			// The replay waits for the next turn, rebuilds the field and plays the opening again.
+			// At the next turn the field is rebuilt (full health) and the opening plays again, then the turns to the result.
 			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+			Assert.Equal(1f, enemy.hp_bar.localScale.x);
+			Assert.True(RunUntil(() => enemy.hp_bar.localScale.x < 1f));
 			Assert.False(manager.youWinObj.activeSelf);
 			Assert.True(RunUntil(() => manager.youWinObj.activeSelf));
+			Assert.DoesNotContain(Host.Errors, e => e.Contains("BattleWeaponEffectManager") || e.Contains("ReplaySetting"));
 		}
 
 		[Fact]
