@@ -161,44 +161,53 @@ namespace Game.Tests
 			return tutorial;
 		}
 
-		[Fact]
-		public void TutorialRunsFromItsPageThroughTheBattleAndBack()
+		/// <summary>Story taps (the first shows a line at once, the next goes on) until the condition holds.</summary>
+		static void TapUntil(Func<bool> condition)
 		{
-			if (Isolated()) return;
-			// Page 9 maps to step 6, so the prologue resumes after the card pack: the new card's detail.
-			var tutorial = OpenTutorial(9);
-			Assert.True(RunUntil(() => tutorial.CardDetailObj.activeSelf));
-			Assert.Equal("Heavy Trooper", tutorial.CardDetailObj.transform.FindChild("Content/Panel/Title/Text").GetComponent<Text>().text);
-			Assert.Null(Commands.Press(Host.PathOf(tutorial.CardDetailObj) + "/Content/NextButtonTop"));
-			// Story taps up to the battle button, and the tutorial battle.
-			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
-			Assert.Null(Commands.Press(Host.PathOf(tutorial.DialogButtonObj)));
-			Assert.True(RunUntil(() => Manager != null && Manager.youWinObj.activeSelf));
-			Assert.True(RunUntil(() => Manager.skipScreenButton.gameObject.activeSelf));
-			Assert.Null(Commands.Press(Host.PathOf(Manager.skipScreenButton.gameObject)));
-			// Back in the prologue at the step after the battle: the win screen.
-			Assert.True(RunUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>()) != null && tutorial.WinBattleObj.activeSelf));
-			Assert.Equal("Battle result", tutorial.WinBattleObj.transform.FindChild("Content/Panel/BattleResults/Text").GetComponent<Text>().text);
+			Assert.True(RunUntil(() => { Tap(); return condition(); }, 600));
 		}
 
 		[Fact]
-		public void TutorialFromItsFirstPageRunsThroughTheCardPackAndBack()
+		public void TutorialRunsFromItsFirstPageThroughBothBattlesAndPacksToItsFinishPage()
 		{
 			if (Isolated()) return;
-			// Page 0 starts the prologue from the beginning: its movies, then the story taps up to the pack's button.
-			var tutorial = OpenTutorial(0);
-			Assert.True(RunUntil(() => { Tap(); return tutorial.DialogButtonObj.activeSelf; }, 300));
-			Assert.Null(Commands.Press(Host.PathOf(tutorial.DialogButtonObj)));
-			// The pack is drawn on the server, then its animation (a tween) takes the content area.
-			Assert.True(RunUntil(() => Requested("gacha/tutorial/gacha")));
-			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>() == null));
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Jalvabex.Tween.TweenManager>());
-			// Skip through the animation; its end returns to the tutorial, at the new card's detail.
-			Assert.True(RunUntil(() => Active("buttonSkip")));
-			Commands.Press("buttonSkip");
-			Assert.True(RunUntil(() => { Commands.Press("buttonSkip"); return Active("buttonNext"); }, 300));
-			Commands.Press("buttonNext");
-			Assert.True(RunUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Jalvabex.Tutorial.Tutorial>()) != null && tutorial.CardDetailObj.activeSelf));
+			// A new player signs up; the page opens the prologue at its first page: its movies, then the story.
+			BootToTitle();
+			Assert.Null(Commands.Press("Title/gameObjectButtonNew"));
+			Assert.True(RunUntil(() => (view.CurrentUrl ?? "").Contains("content_viewer")));
+			Assert.Null(Commands.Link("dciapp://local.open/?path=" + Uri.EscapeDataString("tutorial/index.html?p=0&name=prologue")));
+			// The single pack: drawn on the server, its animation skipped to Next, back at the new card's detail.
+			TapUntil(() => Active("DialogButtonObj"));
+			PressOnceShown("DialogButtonObj");
+			PressOnceShown("buttonSkip");
+			PressOnceShown("buttonNext");
+			PressOnceShown("CardDetail/Content/NextButtonTop");
+			// The first battle, to its win screen.
+			TapUntil(() => Active("DialogButtonObj"));
+			PressOnceShown("DialogButtonObj");
+			Assert.True(RunUntil(() => Active("Battle/youWinObj")));
+			PressOnceShown("Battle/skipScreenButton");
+			PressOnceShown("WinBattle/Content/Panel/NextAreaButton");
+			// The free ten-card pack: Skip, then Next back to the formation before the second battle.
+			TapUntil(() => Active("DialogButtonObj"));
+			PressOnceShown("DialogButtonObj");
+			PressOnceShown("buttonSkip");
+			PressOnceShown("buttonNext");
+			Assert.True(RunUntil(() => Active("PrepareBattle/Content/Panel/StartBattleButton")));
+			TapUntil(() => !Active("BottomObj"));
+			PressOnceShown("PrepareBattle/Content/Panel/StartBattleButton");
+			Assert.True(RunUntil(() => Active("Battle/youWinObj")));
+			PressOnceShown("Battle/skipScreenButton");
+			PressOnceShown("WinBattle/Content/Panel/NextAreaButton");
+			// The call sign, then the story to its last button and the closing animation, whose Next opens the finish page.
+			TapUntil(() => Active("InputDialogObj/RegisterButton"));
+			Assert.Null(Commands.Type("InputDialogObj/InputField", "Rook"));
+			PressOnceShown("InputDialogObj/RegisterButton");
+			PressOnceShown("Buttons/ButtonNegative");
+			TapUntil(() => Active("DialogButtonObj"));
+			PressOnceShown("DialogButtonObj");
+			PressOnceShown("tween@tutorial@clear@main(Clone)/buttonNext");
+			Assert.True(ShowsPage("http://127.0.0.1:18480/app/tutorial/finish_gacha_list"));
 		}
 
 		[Fact]
