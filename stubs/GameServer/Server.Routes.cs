@@ -115,7 +115,8 @@ namespace GameServer
 					return handler(request);
 				}
 			}
-			if (request.Path.StartsWith("app_assets/", StringComparison.Ordinal) && Directory.Exists(dataPath(request.Path))) {
+			// Art is not shipped: a picture's bundle (app_assets/img/...) is served blank.
+			if (request.Path.StartsWith("app_assets/", StringComparison.Ordinal) && (Directory.Exists(dataPath(request.Path)) || request.Path.StartsWith("app_assets/img/", StringComparison.Ordinal))) {
 				return bundle(dataPath(request.Path));
 			}
 			foreach (var p in nonPagePrefixes) {
@@ -151,12 +152,16 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// An asset bundle: the folder of that name under Data, its files sent as a zip.
+		/// An asset bundle: the folder of that name under Data, its files sent as a zip (an empty zip where there is none).
 		/// </summary>
 		private static Reply bundle(string folder)
 		{
 			var zip = new MemoryStream();
-			ZipFile.CreateFromDirectory(folder, zip);
+			if (Directory.Exists(folder)) {
+				ZipFile.CreateFromDirectory(folder, zip);
+			} else {
+				new ZipArchive(zip, ZipArchiveMode.Create).Dispose();
+			}
 			return new Reply { ContentType = "application/octet-stream", Data = zip.ToArray() };
 		}
 
