@@ -168,21 +168,55 @@ namespace GameStart
 		}
 
 		/// <summary>A touch on the object, as the event system delivers it.</summary>
-		public static void Press(GameObject go)
+		public static void Press(GameObject go) { Touch(go, go, Input.mousePosition, Input.mousePosition, 0); }
+
+		/// <summary>
+		/// A finger put down on one object at screen point a, moved towards b over 20 of the frames, and lifted over the
+		/// other object, as the event system delivers it: enter, press down to the nearest handler up the parents and a
+		/// potential drag to the nearest drag handler; once moved past the drag threshold, begin drag, then a drag each
+		/// frame it moves; on release, up where it was pressed, a click if that same object is the nearest click handler
+		/// of where it is lifted, else a drop there, the end of the drag, and exit.
+		/// </summary>
+		static void Touch(GameObject down, GameObject up, Vector3 a, Vector3 b, int frames)
 		{
-			var hit = new RaycastResult { gameObject = go };
+			var hit = new RaycastResult { gameObject = down };
 			var data = new PointerEventData(EventSystem.current)
 			{
-				button = PointerEventData.InputButton.Left, pointerCurrentRaycast = hit, pointerPressRaycast = hit, eligibleForClick = true, clickCount = 1
+				button = PointerEventData.InputButton.Left, pointerCurrentRaycast = hit, pointerPressRaycast = hit, eligibleForClick = true, clickCount = 1,
+				position = a, pressPosition = a, rawPointerPress = down
 			};
-			// As the event system delivers a touch: enter, press down to the nearest handler up the parents, release
-			// there, a click if that same object is the nearest click handler, and exit.
-			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
-			var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-			data.pointerPress = pressed;
-			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
-			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
-			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+			ExecuteEvents.ExecuteHierarchy(down, data, ExecuteEvents.pointerEnterHandler);
+			data.pointerPress = ExecuteEvents.ExecuteHierarchy(down, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(down);
+			data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(down);
+			ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+			for (int i = 1; i <= frames; i++)
+			{
+				Frames(1);
+				Input.mousePosition = Vector3.Lerp(a, b, i / 20f);
+				data.delta = (Vector2)Input.mousePosition - data.position;
+				data.position = Input.mousePosition;
+				if (data.pointerDrag == null || !data.IsPointerMoving()) continue;
+				int threshold = EventSystem.current.pixelDragThreshold;
+				if (!data.dragging && (data.position - data.pressPosition).sqrMagnitude >= threshold * threshold)
+				{
+					ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+					data.dragging = true;
+				}
+				if (!data.dragging) continue;
+				if (data.pointerPress != data.pointerDrag)
+				{
+					ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+					data.eligibleForClick = false;
+					data.pointerPress = null;
+				}
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+			}
+			data.pointerCurrentRaycast = new RaycastResult { gameObject = up };
+			ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+			if (data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(up) && data.eligibleForClick) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+			else if (data.pointerDrag != null) ExecuteEvents.ExecuteHierarchy(up, data, ExecuteEvents.dropHandler);
+			if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+			ExecuteEvents.ExecuteHierarchy(down, data, ExecuteEvents.pointerExitHandler);
 		}
 
 		/// <summary>Text typed on the native keyboard the program opened, and Done.</summary>
@@ -224,8 +258,9 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// A finger (mouse button 0) put down at one point, moved to the other over frames, rested and lifted.
-		/// A point is x,y in screen pixels or an object's path (where the front main camera shows it).
+		/// A finger (mouse button 0) put down at one point, moved to the other over frames, rested and lifted, with the
+		/// touch's events on the objects at the paths. A point is x,y in screen pixels or an object's path (where the
+		/// front main camera shows it).
 		/// </summary>
 		public static string Drag(string from, string to)
 		{
@@ -233,13 +268,8 @@ namespace GameStart
 			if (a == null || b == null) return "no point at " + (a == null ? from : to);
 			Input.mousePosition = a.Value;
 			Input.Hold(KeyCode.Mouse0, 41);
+			Touch(FindActive(from), FindActive(to), a.Value, b.Value, 41);
 			Frames(1);
-			for (int i = 1; i <= 20; i++)
-			{
-				Input.mousePosition = Vector3.Lerp(a.Value, b.Value, i / 20f);
-				Frames(1);
-			}
-			Frames(21);
 			return null;
 		}
 
