@@ -208,15 +208,16 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Formation load: load_deck_template (auto_all, temp1..temp6, copy). Answers only the deck's slots
-		/// (the formation screen reads every pair as a deck slot).
+		/// Formation load: load_deck_template (auto_all, temp1..temp6, copy). Answers the deck's slots and reload_flag, where
+		/// the formation screen stops reading slots (it reads every pair before it as a deck slot); a deck with no cards
+		/// answers reload_flag alone.
 		/// </summary>
 		[Route("card/deck/deck_field_load")]
 		private Reply deckFieldLoad(Request request)
 		{
 			var name = field(request, "load_deck_template");
 			var deck = name == "auto_all" ? decks().Auto : name == "copy" ? deckOrEmpty(100) : deckOrEmpty(templateDeckNo(name));
-			return pairs(deck);
+			return pairs(new List<KeyValuePair<string, string>>(deck) { new KeyValuePair<string, string>("reload_flag", "0") });
 		}
 
 		/// <summary>Formation save: the slots, and save_deck_template (1..6 saves into that template; absent or 0, the formation deck).</summary>
