@@ -215,6 +215,9 @@ namespace GameStart
 			var fm = root.AddComponent<FormationManager>();
 			foreach (var path in new[] { "Header", "CardListSelectBox", "Content/NoCard", "Content/Invisible", "CardList/Content", "FingerFollowObject", "CharacterInfo", "VehicleInfo", "StackInfo", "Footer" })
 				Host.MakeSceneObject(path, root.transform);
+			// The header's totals start at the prefab's 0 (the screen reads them back as numbers).
+			foreach (var value in new[] { "AtkValue", "DefValue", "CostValue" })
+				Host.MakeSceneObject("Header/Param/" + value, root.transform).AddComponent<Text>().text = "0";
 			// The deck's blocks, then one layer of blocks per card size; a block's references are set by its Initialize.
 			var grid = Host.MakeSceneObject("Grid", root.transform).transform;
 			string[] blockFields = { "formationCard", "focusImage", "cardImage", "leaderObj", "tapText", "RangeText", "StackText", "EventPObj", "PilotObj" };
