@@ -134,9 +134,14 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Active("Loader/buttonNext") && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
 			var variable = variables();
 			change?.Invoke(variable);
-			var json = Json.Serialize(new Dictionary<string, object> { { "variable", variable }, { "image", new Dictionary<string, object>() } });
-			Assert.Null(Commands.Link("dciapp://unity.open/?scene=" + scene + "&params=" + Uri.EscapeDataString(json)));
+			Assert.Null(Commands.Link(Link(scene, variable)));
 			Assert.True(RunUntil(() => Host.CurrentScene == scene && ready()));
+		}
+
+		static string Link(string scene, Dictionary<string, object> variable)
+		{
+			var json = Json.Serialize(new Dictionary<string, object> { { "variable", variable }, { "image", new Dictionary<string, object>() } });
+			return "dciapp://unity.open/?scene=" + scene + "&params=" + Uri.EscapeDataString(json);
 		}
 
 		void OpenDeckEdit(Action<Dictionary<string, object>> change = null, bool booted = false)
@@ -381,18 +386,22 @@ namespace Game.Tests
 			return card == null ? null : card.serial;
 		}
 
+		/// <summary>A template loaded through the load dialog and its caution.</summary>
+		static void LoadTemplate(int template)
+		{
+			Assert.Null(Commands.Press("Footer/Load"));
+			Assert.Null(Commands.Press("LoadDialog/ButtonGroup1/Button" + template));
+			Assert.Equal("Load template " + template + "?", TextAt("CautionDialog/Text1"));
+			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+		}
+
 		[Fact]
 		public void FormationLoadsAndSavesTheDeckAndLeavesToTheCallback()
 		{
 			if (Isolated()) return;
 			OpenFormation();
 			Assert.Equal(new[] { "1001", "1002", "2001" }, new[] { FormationSlot(1), FormationSlot(2), FormationSlot(3) });
-
-			// A template loaded through the load dialog and its caution.
-			Assert.Null(Commands.Press("Footer/Load"));
-			Assert.Null(Commands.Press("LoadDialog/ButtonGroup1/Button2"));
-			Assert.Equal("Load template 2?", TextAt("CautionDialog/Text1"));
-			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+			LoadTemplate(2);
 			Assert.True(RunUntil(() => FormationSlot(1) == "1003" && FormationSlot(7) == "3001"));
 
 			// Saved, the screen goes to the callback page.
@@ -400,6 +409,29 @@ namespace Game.Tests
 			Assert.Null(Commands.Press("SaveDialog/SaveButton"));
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<WebView>().CurrentUrl == Url("card/deck/top?from=edit")));
 			Assert.Equal(string.Empty, SystemData.GetDeckEdit());
+		}
+
+		[Fact]
+		public void FormationLoadsAnEmptyTemplateAndThenAnother()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			LoadTemplate(3);
+			Assert.True(RunUntil(() => FormationSlot(1) == null && TextAt("Header/Param/AtkValue") == "0"));
+			LoadTemplate(2);
+			Assert.True(RunUntil(() => FormationSlot(1) == "1003"));
+		}
+
+		[Fact]
+		public void FormationOpensASecondTimeWithItsTotals()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			Assert.Null(Commands.Press("Footer/Cancel"));
+			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+			Assert.True(RunUntil(() => Host.CurrentScene == "EmptyContent"));
+			Assert.Null(Commands.Link(Link("Formation", FormationJson())));
+			Assert.True(RunUntil(() => Host.CurrentScene == "Formation" && TextAt("Header/Param/AtkValue") == "2100"));
 		}
 
 		[Fact]
