@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using GameStart;
-using Jalvabex.Card;
 using Jalvabex.Controllers;
 using Jalvabex.Core;
 using UnityEngine;
@@ -47,14 +46,17 @@ namespace Game.Tests
 			Assert.Contains("type=1&attribute=1&sort=7", LastListRequest());
 			Assert.Equal("1,1,7", SystemData.GetCardSellList());
 
-			// A filter tap reloads the list with it and saves it; the same filter again does nothing.
-			var sell = UnityEngine.Object.FindObjectOfType<CardSell>();
-			sell.tapFilter(3);
-			Assert.True(RunUntil(() => LastListRequest().Contains("attribute=3")));
-			Assert.Equal("1,3,7", SystemData.GetCardSellList());
+			// A type tab and a filter reload the list with them and save them; the same filter again does nothing.
+			Assert.Null(Commands.Press("GameObjectTypeTab/Toggle3"));
+			Assert.True(RunUntil(() => LastListRequest().Contains("type=3&attribute=1") && NetworkManager.CheckWwwAccessMode("cardsell") == NetworkManager.Status.NoAccess));
+			Assert.Null(Commands.Press("GameObjectFilterWrap"));
+			Assert.Null(Commands.Press("GameObjectFilterWindow/Toggle3"));
+			Assert.True(RunUntil(() => LastListRequest().Contains("type=3&attribute=3")));
+			Assert.Equal("3,3,7", SystemData.GetCardSellList());
 			int count;
 			lock (requests) count = requests.Count(r => r.Contains("multiple_selling/list"));
-			sell.tapFilter(3);
+			Assert.Null(Commands.Press("GameObjectFilterWrap"));
+			Assert.Null(Commands.Press("GameObjectFilterWindow/Toggle3"));
 			RunUntil(() => false, 20);
 			lock (requests) Assert.Equal(count, requests.Count(r => r.Contains("multiple_selling/list")));
 		}
