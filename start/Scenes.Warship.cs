@@ -29,6 +29,23 @@ namespace GameStart
 			manager.DialogCombatLog.ButtonPrev = manager.DialogCombatLog.GameObjectPrevButton.GetComponent<Button>();
 			// A hangar row shows its craft's thumbnail.
 			Host.MakeSceneObject("ThumbWrapper/Thumb", manager.DialogVehicle.GameObjectLoopChild.transform).AddComponent<Image>();
+			// A log row's parts sit in the row that the code copies: the action log's text, time and role; a combat log
+			// row's legion name and its lines, each line with its text.
+			var log = manager.DialogLog;
+			Nest(log.GameObjectLoopChild, log.TextLog.gameObject, log.TextTime.gameObject, log.GameObjectImageRole);
+			Nest(log.GameObjectImageRole, log.ImageRole.gameObject);
+			var combat = manager.DialogCombatLog;
+			Nest(combat.GameObjectLoopChildMy, combat.TextNameMy.gameObject, combat.GameObjectLoopTextMy);
+			Nest(combat.GameObjectLoopTextMy, combat.GameObjectLoopChildTextMy);
+			Nest(combat.GameObjectLoopChildTextMy, combat.TextLogMy.gameObject);
+			Nest(combat.GameObjectLoopChildEnemy, combat.TextNameEnemy.gameObject, combat.GameObjectLoopTextEnemy);
+			Nest(combat.GameObjectLoopTextEnemy, combat.GameObjectLoopChildTextEnemy);
+			Nest(combat.GameObjectLoopChildTextEnemy, combat.TextLogEnemy.gameObject);
+		}
+
+		static void Nest(GameObject parent, params GameObject[] parts)
+		{
+			foreach (var part in parts) part.transform.SetParent(parent.transform, false);
 		}
 
 		/// <summary>
