@@ -218,13 +218,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CombatLogPagesBackThroughTurns()
+		public void LogRowsShowTheirTextsAndCombatLogPagesBack()
 		{
 			if (Isolated()) return;
 			Open();
 			Press("WarshipCombat/ButtonLog");
+			Assert.Equal("Turn 3 began.", TextAt("GameObjectLoopChild(Clone)/TextLog"));
 			Press("DialogLog/DialogButton");
 			Assert.Equal("2 / 10", TextAt("DialogCombatLog/TextTurn"));
+			// Each row shows its legion and its lines.
+			Assert.Equal("Red Squadron", TextAt("GameObjectLoopChildMy(Clone)/TextNameMy"));
+			Assert.Equal("Starfighters struck: 300 damage.", TextAt("GameObjectLoopChildMy(Clone)/GameObjectLoopTextMy/GameObjectLoopChildTextMy(Clone)/TextLogMy"));
+			Assert.Equal("Boarding party repelled.", TextAt("GameObjectLoopChildEnemy(Clone)/GameObjectLoopTextEnemy/GameObjectLoopChildTextEnemy(Clone)/TextLogEnemy"));
 			Assert.False(Active("DialogCombatLog/GameObjectNextButton"));
 			Press("DialogCombatLog/GameObjectPrevButton");
 			Assert.True(RunUntil(() => TextAt("DialogCombatLog/TextTurn") == "1 / 10"));
