@@ -684,7 +684,7 @@ namespace UnityEngine.StandIn
 					CallMessage(mb, message);
 		}
 
-		/// <summary>Runs one frame: scene loads, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
+		/// <summary>Runs one frame: scene loads, Start, FixedUpdate, the 2D physics step, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameSeconds);
@@ -697,6 +697,7 @@ namespace UnityEngine.StandIn
 				CallMessage(mb, "Start");
 			}
 			RunMessage("FixedUpdate");
+			Physics2D.Simulate(Time.deltaTime);
 			RunMessage("Update");
 			Animator.SendDueEvents();
 			RunInvokes();
