@@ -259,8 +259,8 @@ namespace GameStart
 
 		/// <summary>
 		/// A finger (mouse button 0) put down at one point, moved to the other over frames, rested and lifted, with the
-		/// touch's events on the objects at the paths. A point is x,y in screen pixels or an object's path (where the
-		/// front main camera shows it).
+		/// touch's events on the objects at the paths. A point is x,y in screen pixels or an object's path (on a screen
+		/// overlay canvas, its world position is in screen pixels; elsewhere, where the front main camera shows it).
 		/// </summary>
 		public static string Drag(string from, string to)
 		{
@@ -279,7 +279,9 @@ namespace GameStart
 			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
 				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) return new Vector3(x, y, 0f);
 			var go = FindActive(point);
+			var canvas = go == null ? null : go.GetComponentInParent<Canvas>();
 			var camera = Camera.allCameras.LastOrDefault(c => c.CompareTag("MainCamera"));
+			if (canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay) return go.transform.position;
 			if (go == null || camera == null) return null;
 			var p = camera.WorldToScreenPoint(go.transform.position);
 			return new Vector3(p.x, p.y, 0f);

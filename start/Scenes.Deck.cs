@@ -56,7 +56,14 @@ namespace GameStart
 					if (part.name.StartsWith(dialog) && part.name != dialog) part.SetParent(root.transform.Find(dialog), false);
 			}
 
-			// The deck grid: one layer of blocks per card size (the layers in card size order, then the support deck's).
+			// The deck grid: one layer of blocks per card size (the layers in card size order, then the support deck's), each
+			// block on its anchor cell. The card that follows the finger has a small box on a kinematic body: its overlap
+			// with a block's trigger box tells the block. The screen has the canvas scale the code's drag ratio assumes
+			// (Screen.width / 320), so the finger's pixels meet the blocks where the code puts the card.
+			root.transform.localScale = Vector3.one * (Screen.width / 320f);
+			var follow = ui.EditFollow.transform.Find("FollowRectTr").gameObject;
+			follow.AddComponent<BoxCollider2D>().size = new Vector2(10f, 10f);
+			follow.AddComponent<Rigidbody2D>().isKinematic = true;
 			var grid = Host.MakeSceneObject("Deck/Grid", root.transform);
 			var parents = new RectTransform[7];
 			for (int s = 0; s < deckSizeNames.Length; s++)
@@ -64,11 +71,11 @@ namespace GameStart
 				var layer = Host.MakeSceneObject("Block" + deckSizeNames[s], grid.transform);
 				parents[s] = (RectTransform)layer.transform;
 				foreach (int cell in deckAnchors[s])
-					Host.MakeSceneObject("Block" + cell, layer.transform).AddComponent<DeckEditBlock>().Index = cell;
+					OnCell(Host.MakeSceneObject("Block" + cell, layer.transform).AddComponent<DeckEditBlock>(), cell);
 			}
 			var supportDeck = Host.MakeSceneObject("SupportDeck", root.transform);
 			var supportGrid = Host.MakeSceneObject("Grid", supportDeck.transform);
-			Many<DeckEditBlock>(supportGrid.transform, "Block", 7, (b, i) => b.Index = i);
+			Many<DeckEditBlock>(supportGrid.transform, "Block", 7, OnCell);
 			supportDeck.SetActive(false);
 			parents[6] = (RectTransform)supportGrid.transform;
 			Set(blocks, "GridRectTr", grid.transform);
@@ -258,6 +265,16 @@ namespace GameStart
 			var sprite = Sprite.Create(empty, new Rect(0, 0, empty.width, empty.height), Vector2.zero);
 			sprite.name = "ThumbCardEmpty";
 			root.transform.Find("CardImage").GetComponent<Image>().sprite = sprite;
+		}
+
+		/// <summary>A grid block on its cell (rows of 6 cells of 50 canvas units), with a trigger box of the cell.</summary>
+		static void OnCell(DeckEditBlock block, int cell)
+		{
+			block.Index = cell;
+			block.transform.localPosition = new Vector3(35f + 50f * ((cell - 1) % 6), 375f - 50f * ((cell - 1) / 6), 0f);
+			var box = block.GetComponent<BoxCollider2D>();
+			box.size = new Vector2(48f, 48f);
+			box.isTrigger = true;
 		}
 
 		/// <summary>Toggles under one toggle group (as the prefab groups them), each calling onChange when it changes.</summary>
