@@ -9,7 +9,6 @@ using Jalvabex.DeckEdit;
 using Jalvabex.Formation;
 using MiniJSON;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -150,31 +149,21 @@ namespace Game.Tests
 			Host.RunFrames(5);
 		}
 
-		static PointerEventData Pointer(GameObject hit)
-		{
-			return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerPressRaycast = new RaycastResult { gameObject = hit } };
-		}
-
 		static void Tap(GameObject hit)
 		{
 			Commands.Press(hit);
 			Host.RunFrames(2);
 		}
 
-		/// <summary>A drag from a block, over another block (its trigger is entered) or off the grid (null), and a release.</summary>
-		static void Drag(Component from, Component over)
+		/// <summary>A finger drag from a block to another block or off the grid (to a point of the screen).</summary>
+		static void Drag(int cell, string to)
 		{
-			var data = Pointer(from.gameObject);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.dragHandler);
-			if (over != null) over.gameObject.SendMessage("OnTriggerEnter2D", over.GetComponent<BoxCollider2D>());
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.dragHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.endDragHandler);
+			Assert.Null(Commands.Drag(BlockPath(cell), to));
 			Host.RunFrames(2);
 		}
 
-		static DeckEditBlock Block(int cell, string layer = "Block1_1") { return Commands.FindActive("DeckEdit/Deck/Grid/" + layer + "/Block" + cell).GetComponent<DeckEditBlock>(); }
+		static string BlockPath(int cell) { return "DeckEdit/Deck/Grid/Block1_1/Block" + cell; }
+		static DeckEditBlock Block(int cell) { return Commands.FindActive(BlockPath(cell)).GetComponent<DeckEditBlock>(); }
 		static string InSlot(int cell) { var card = M.DeckManager.GetDeckBlock(cell).EditCard; return card == null ? null : card.Serial; }
 		static void Yes() { Assert.Null(Commands.Press("CautionDialog/CautionDialogPositiveButton")); }
 		/// <summary>The editor's request has ended and the condition holds.</summary>
@@ -203,10 +192,10 @@ namespace Game.Tests
 			Assert.Equal((1200 + 800 + 2 * 50 + 600).ToString(), M.UiManager.NewAtkValueText.text);
 
 			// Dragged to another block it moves; dragged off the grid it leaves the deck.
-			Drag(Block(4), Block(5));
+			Drag(4, BlockPath(5));
 			Assert.Null(InSlot(4));
 			Assert.Equal("1003", InSlot(5));
-			Drag(Block(5), null);
+			Drag(5, "10,10");
 			Assert.Null(InSlot(5));
 			Assert.False(M.CardManager.CardSerialDic["1003"].CoverObject.activeSelf);
 
@@ -222,7 +211,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			OpenDeckEdit();
-			Drag(Block(2), null);
+			Drag(2, "10,10");
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
 			Assert.Null(Commands.Press("SaveDialog/SaveDialogSaveButton"));
 			Assert.True(RunUntil(() => Shown("Deck 1 saved.")));
