@@ -222,6 +222,8 @@ namespace GameStart
 			var fm = root.AddComponent<FormationManager>();
 			foreach (var path in new[] { "Header", "CardListSelectBox", "Content/NoCard", "Content/Invisible", "CardList/Content", "FingerFollowObject", "CharacterInfo", "VehicleInfo", "StackInfo", "Footer" })
 				Host.MakeSceneObject(path, root.transform);
+			// The card list is a scroll view: a touch on a card there is a potential drag, so its release drops on the screen.
+			root.transform.Find("CardList").gameObject.AddComponent<ScrollRect>();
 			// The header's totals start at the prefab's 0 (the screen reads them back as numbers).
 			foreach (var value in new[] { "AtkValue", "DefValue", "CostValue" })
 				Host.MakeSceneObject("Header/Param/" + value, root.transform).AddComponent<Text>().text = "0";
