@@ -401,6 +401,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FormationPlacesAListCardByTouch()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			// A finger rested on a card of the list chooses it (its release drops on the screen); a tap on a free block places it.
+			Assert.Null(Commands.Drag("CardList/Content/Scout", "CardList/Content/Scout"));
+			Assert.Null(Commands.Press("Grid/Block1_1/Block4"));
+			Assert.True(RunUntil(() => FormationSlot(4) == "1003" && TextAt("Header/Param/AtkValue") == "2700"));
+		}
+
+		[Fact]
 		public void FormationLoadsAnEmptyTemplateAndThenAnother()
 		{
 			if (Isolated()) return;
