@@ -9,7 +9,6 @@ using Jalvabex.DeckEdit;
 using Jalvabex.Formation;
 using MiniJSON;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -134,9 +133,14 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Active("Loader/buttonNext") && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
 			var variable = variables();
 			change?.Invoke(variable);
-			var json = Json.Serialize(new Dictionary<string, object> { { "variable", variable }, { "image", new Dictionary<string, object>() } });
-			Assert.Null(Commands.Link("dciapp://unity.open/?scene=" + scene + "&params=" + Uri.EscapeDataString(json)));
+			Assert.Null(Commands.Link(Link(scene, variable)));
 			Assert.True(RunUntil(() => Host.CurrentScene == scene && ready()));
+		}
+
+		static string Link(string scene, Dictionary<string, object> variable)
+		{
+			var json = Json.Serialize(new Dictionary<string, object> { { "variable", variable }, { "image", new Dictionary<string, object>() } });
+			return "dciapp://unity.open/?scene=" + scene + "&params=" + Uri.EscapeDataString(json);
 		}
 
 		void OpenDeckEdit(Action<Dictionary<string, object>> change = null, bool booted = false)
@@ -145,31 +149,21 @@ namespace Game.Tests
 			Host.RunFrames(5);
 		}
 
-		static PointerEventData Pointer(GameObject hit)
-		{
-			return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerPressRaycast = new RaycastResult { gameObject = hit } };
-		}
-
 		static void Tap(GameObject hit)
 		{
 			Commands.Press(hit);
 			Host.RunFrames(2);
 		}
 
-		/// <summary>A drag from a block, over another block (its trigger is entered) or off the grid (null), and a release.</summary>
-		static void Drag(Component from, Component over)
+		/// <summary>A finger drag from a block to another block or off the grid (to a point of the screen).</summary>
+		static void Drag(int cell, string to)
 		{
-			var data = Pointer(from.gameObject);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.dragHandler);
-			if (over != null) over.gameObject.SendMessage("OnTriggerEnter2D", over.GetComponent<BoxCollider2D>());
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.dragHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(from.gameObject, data, ExecuteEvents.endDragHandler);
+			Assert.Null(Commands.Drag(BlockPath(cell), to));
 			Host.RunFrames(2);
 		}
 
-		static DeckEditBlock Block(int cell, string layer = "Block1_1") { return Commands.FindActive("DeckEdit/Deck/Grid/" + layer + "/Block" + cell).GetComponent<DeckEditBlock>(); }
+		static string BlockPath(int cell) { return "DeckEdit/Deck/Grid/Block1_1/Block" + cell; }
+		static DeckEditBlock Block(int cell) { return Commands.FindActive(BlockPath(cell)).GetComponent<DeckEditBlock>(); }
 		static string InSlot(int cell) { var card = M.DeckManager.GetDeckBlock(cell).EditCard; return card == null ? null : card.Serial; }
 		static void Yes() { Assert.Null(Commands.Press("CautionDialog/CautionDialogPositiveButton")); }
 		/// <summary>The editor's request has ended and the condition holds.</summary>
@@ -198,10 +192,10 @@ namespace Game.Tests
 			Assert.Equal((1200 + 800 + 2 * 50 + 600).ToString(), M.UiManager.NewAtkValueText.text);
 
 			// Dragged to another block it moves; dragged off the grid it leaves the deck.
-			Drag(Block(4), Block(5));
+			Drag(4, BlockPath(5));
 			Assert.Null(InSlot(4));
 			Assert.Equal("1003", InSlot(5));
-			Drag(Block(5), null);
+			Drag(5, "10,10");
 			Assert.Null(InSlot(5));
 			Assert.False(M.CardManager.CardSerialDic["1003"].CoverObject.activeSelf);
 
@@ -217,7 +211,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			OpenDeckEdit();
-			Drag(Block(2), null);
+			Drag(2, "10,10");
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
 			Assert.Null(Commands.Press("SaveDialog/SaveDialogSaveButton"));
 			Assert.True(RunUntil(() => Shown("Deck 1 saved.")));
@@ -381,18 +375,22 @@ namespace Game.Tests
 			return card == null ? null : card.serial;
 		}
 
+		/// <summary>A template loaded through the load dialog and its caution.</summary>
+		static void LoadTemplate(int template)
+		{
+			Assert.Null(Commands.Press("Footer/Load"));
+			Assert.Null(Commands.Press("LoadDialog/ButtonGroup1/Button" + template));
+			Assert.Equal("Load template " + template + "?", TextAt("CautionDialog/Text1"));
+			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+		}
+
 		[Fact]
 		public void FormationLoadsAndSavesTheDeckAndLeavesToTheCallback()
 		{
 			if (Isolated()) return;
 			OpenFormation();
 			Assert.Equal(new[] { "1001", "1002", "2001" }, new[] { FormationSlot(1), FormationSlot(2), FormationSlot(3) });
-
-			// A template loaded through the load dialog and its caution.
-			Assert.Null(Commands.Press("Footer/Load"));
-			Assert.Null(Commands.Press("LoadDialog/ButtonGroup1/Button2"));
-			Assert.Equal("Load template 2?", TextAt("CautionDialog/Text1"));
-			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+			LoadTemplate(2);
 			Assert.True(RunUntil(() => FormationSlot(1) == "1003" && FormationSlot(7) == "3001"));
 
 			// Saved, the screen goes to the callback page.
@@ -400,6 +398,40 @@ namespace Game.Tests
 			Assert.Null(Commands.Press("SaveDialog/SaveButton"));
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<WebView>().CurrentUrl == Url("card/deck/top?from=edit")));
 			Assert.Equal(string.Empty, SystemData.GetDeckEdit());
+		}
+
+		[Fact]
+		public void FormationPlacesAListCardByTouch()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			// A finger rested on a card of the list chooses it (its release drops on the screen); a tap on a free block places it.
+			Assert.Null(Commands.Drag("CardList/Content/Scout", "CardList/Content/Scout"));
+			Assert.Null(Commands.Press("Grid/Block1_1/Block4"));
+			Assert.True(RunUntil(() => FormationSlot(4) == "1003" && TextAt("Header/Param/AtkValue") == "2700"));
+		}
+
+		[Fact]
+		public void FormationLoadsAnEmptyTemplateAndThenAnother()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			LoadTemplate(3);
+			Assert.True(RunUntil(() => FormationSlot(1) == null && TextAt("Header/Param/AtkValue") == "0"));
+			LoadTemplate(2);
+			Assert.True(RunUntil(() => FormationSlot(1) == "1003"));
+		}
+
+		[Fact]
+		public void FormationOpensASecondTimeWithItsTotals()
+		{
+			if (Isolated()) return;
+			OpenFormation();
+			Assert.Null(Commands.Press("Footer/Cancel"));
+			Assert.Null(Commands.Press("CautionDialog/ButtonGroup1/YesButton"));
+			Assert.True(RunUntil(() => Host.CurrentScene == "EmptyContent"));
+			Assert.Null(Commands.Link(Link("Formation", FormationJson())));
+			Assert.True(RunUntil(() => Host.CurrentScene == "Formation" && TextAt("Header/Param/AtkValue") == "2100"));
 		}
 
 		[Fact]
