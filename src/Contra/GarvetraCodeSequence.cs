@@ -119,8 +119,6 @@ namespace Contra
 			saveData.selectedDifficult = ContraType.STAGE_DIFFICULT.HARD;
 			// コナミコマンドを削除しバグを解除しておく
 			saveData.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false);
-			// Hard mode opens with its first stage, as normal mode does (SaveData.OnLoad).
-			saveData.SetGameKey(ContraType.GAME_KEY.STAGE1_HARD_UNLOCK, false);
 			// 選択状態の難易度を保存
 			saveData.Save();
 

@@ -133,7 +133,7 @@ namespace Game.Tests
 		public void DifficultyIsChosenOnTheTitleOnceHardIsUnlocked()
 		{
 			if (Isolated()) return;
-			ToTitle(s => { s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false); s.SetGameKey(ContraType.GAME_KEY.STAGE1_HARD_UNLOCK, false); });
+			ToTitle(s => s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false));
 			Assert.NotNull(Commands.FindActive("btn_difficultyHard"));
 			Press("btn_difficultyHard");
 			Assert.NotNull(Commands.FindActive("btn_difficultyHard_selected"));
@@ -250,7 +250,6 @@ namespace Game.Tests
 			Assert.True(Until<TitleSequence>());
 			var saved = SaveData.Load();
 			Assert.True(saved.HasGameKey(ContraType.GAME_KEY.HARD_UNLOCK));
-			Assert.True(saved.HasGameKey(ContraType.GAME_KEY.STAGE1_HARD_UNLOCK));
 			Assert.Equal(ContraType.STAGE_DIFFICULT.HARD, saved.selectedDifficult);
 		}
 
@@ -395,7 +394,7 @@ namespace Game.Tests
 			Assert.True(ContraGameEngine.GetCommonWork().PlayData.isContinued);
 			ContraGame.EndGame();
 
-			ToStage(1, s => { s.deadCount = 2; s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false); s.SetGameKey(ContraType.GAME_KEY.STAGE1_HARD_UNLOCK, false); s.selectedDifficult = ContraType.STAGE_DIFFICULT.HARD; });
+			ToStage(1, s => { s.deadCount = 2; s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false); s.selectedDifficult = ContraType.STAGE_DIFFICULT.HARD; });
 			FallIntoPit();
 			Assert.True(Until<ResultSequence>());
 			Assert.Equal(3, Save.deadCount);
