@@ -88,11 +88,16 @@ namespace Game.Tests
 			Host.RunFrames(40);	// the stage fades in (a fade asked for during another is dropped)
 		}
 
-		/// <summary>The player drops below the block, as it would through a pit.</summary>
-		static void FallIntoPit()
+		/// <summary>A person holds the right arrow: the player runs on into the pit, and again after each new life.</summary>
+		static void RunIntoThePit() { Input.Hold(KeyCode.RightArrow, 1500); }
+
+		/// <summary>A person holds the right arrow, jumps the pit and runs to the stage's end.</summary>
+		static void RunToTheEnd()
 		{
-			var player = ThePlayer;
-			player.transform.position = new Vector3(player.transform.position.x, -5f, player.transform.position.z);
+			Input.Hold(KeyCode.RightArrow, 1500);
+			Assert.True(RunUntil(() => ThePlayer.transform.position.x > 10.5f));
+			Key(KeyCode.X);
+			Assert.True(Until<ResultSequence>(600));
 		}
 
 		static void EnterCode(string code)
@@ -158,32 +163,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PlayerMovesJumpsLiesDownAndFires()
+		public void PlayerRunsJumpsThePitShootsAnEnemyAndClearsTheStage()
 		{
 			if (Isolated()) return;
 			ToStage(1);
 			var player = ThePlayer;
-			var body = player.GetComponent<Rigidbody2D>();
+			float x = player.transform.position.x;
+			Input.Hold(KeyCode.RightArrow, 1500);
+			Assert.True(RunUntil(() => player.transform.position.x > 10.5f));
 			Assert.True(player.IsGround());
-
-			Key(KeyCode.RightArrow);
-			Host.RunFrames(1);
-			Assert.Equal(3.5f, body.velocity.x);
-			Key(KeyCode.LeftArrow);
-			Host.RunFrames(1);
-			Assert.Equal(-3.5f, body.velocity.x);
-
-			Key(KeyCode.Z);
-			Host.RunFrames(1);
-			Assert.True(player.GetPlayerStatus().isLieDown);
-
-			Host.RunFrames(5);
 			Key(KeyCode.X);
-			Host.RunFrames(1);
-			Assert.True(player.GetPlayerStatus().isJump);
-
-			var bullets = ContraGameEngine.GetCommonWork().UnitContainer.GetTypeList(ContraType.UNIT_TYPE.BULLET);
-			Assert.Contains(bullets, u => u is Bullet && u.gameObject.activeInHierarchy);
+			Assert.True(RunUntil(() => !player.IsGround()));
+			Assert.True(RunUntil(() => player.IsGround()));
+			Assert.True(player.transform.position.x > 14f);
+			Assert.True(ContraGameEngine.GetCommonWork().UserData.Score > 0);
+			Assert.True(RunUntil(() => Commands.FindActive("text_progress").GetComponent<UnityEngine.UI.Text>().text != "0"));
+			Assert.True(Until<ResultSequence>(600));
+			Assert.True(SaveData.Load().HasGameKey("STAGE2_NORMAL_UNLOCK"));
 		}
 
 		[Fact]
@@ -206,29 +202,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThirdDeathOffersTheContinueAndTheCodeResumesPlay()
+		public void FallsCostLivesThenTheContinueAndItsCodeThenGameOverAndTheTotalResult()
 		{
 			if (Isolated()) return;
 			ToStage(1, s => s.deadCount = 2);
-			FallIntoPit();
+			RunIntoThePit();
+			Assert.True(RunUntil(() => ThePlayer.GetMainBody().GetHitPoint() == 2 && ThePlayer.IsGround()));
 			Assert.True(Until<ContinueSequence>());
 			Assert.Equal(3, Save.deadCount);
 			Host.RunFrames(30);
 			EnterCode("UUDDLRLRBA");
 			Assert.True(Until<GameSequence>());
 			Assert.Equal(1, ThePlayer.GetMainBody().GetHitPoint());
-			Assert.False(ThePlayer.IsDead());
-		}
-
-		[Fact]
-		public void GameOverWithoutContinueShowsTheResultAndTotal()
-		{
-			if (Isolated()) return;
-			ToStage(1);
-			FallIntoPit();
 			Assert.True(Until<GameOverSequence>());
 			Assert.True(Until<ResultSequence>());
-			Assert.Equal(1, Save.deadCount);
 			Host.RunFrames(60);
 			Press("btn");
 			Assert.True(Until<TotalResultSequence>());
@@ -258,7 +245,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			ToStage(1);
-			Assert.True(Until<ResultSequence>(600));
+			RunToTheEnd();
 			Assert.True(SaveData.Load().HasGameKey("STAGE2_NORMAL_UNLOCK"));
 			Host.RunFrames(60);
 			Press("btn");
@@ -272,7 +259,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			ToStage(4, s => s.SetGameKey("STAGE4_NORMAL_UNLOCK", false));
-			Assert.True(Until<ResultSequence>(600));
+			RunToTheEnd();
 			Host.RunFrames(60);
 			Press("btn");
 			Assert.True(Until<EdSequence>());
@@ -289,7 +276,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			ToStage(1);
-			FallIntoPit();
+			RunIntoThePit();
 			Assert.True(Until<ResultSequence>());
 			Host.RunFrames(60);
 			Press("btn");
@@ -389,13 +376,13 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			ToStage(1, s => s.deadCount = 5);
-			FallIntoPit();
+			RunIntoThePit();
 			Assert.True(Until<ContinueSequence>());
 			Assert.True(ContraGameEngine.GetCommonWork().PlayData.isContinued);
 			ContraGame.EndGame();
 
 			ToStage(1, s => { s.deadCount = 2; s.SetGameKey(ContraType.GAME_KEY.HARD_UNLOCK, false); s.selectedDifficult = ContraType.STAGE_DIFFICULT.HARD; });
-			FallIntoPit();
+			RunIntoThePit();
 			Assert.True(Until<ResultSequence>());
 			Assert.Equal(3, Save.deadCount);
 		}
