@@ -421,7 +421,7 @@ namespace LORBERIA
 			}
 
 			Vector2 half = GetCameraHalfSize(camera);
-			float from = first.center.x;
+			float from = first.xMin + half.x;
 			float to = last.xMax - half.x;
 			if (to <= from)
 			{

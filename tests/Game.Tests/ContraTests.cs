@@ -171,13 +171,13 @@ namespace Game.Tests
 			float x = player.transform.position.x;
 			Input.Hold(KeyCode.RightArrow, 1500);
 			Assert.True(RunUntil(() => player.transform.position.x > 10.5f));
+			Assert.NotEqual("0", Commands.FindActive("text_progress").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.True(player.IsGround());
 			Key(KeyCode.X);
 			Assert.True(RunUntil(() => !player.IsGround()));
 			Assert.True(RunUntil(() => player.IsGround()));
 			Assert.True(player.transform.position.x > 14f);
 			Assert.True(ContraGameEngine.GetCommonWork().UserData.Score > 0);
-			Assert.True(RunUntil(() => Commands.FindActive("text_progress").GetComponent<UnityEngine.UI.Text>().text != "0"));
 			Assert.True(Until<ResultSequence>(600));
 			Assert.True(SaveData.Load().HasGameKey("STAGE2_NORMAL_UNLOCK"));
 		}
