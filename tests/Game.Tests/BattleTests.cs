@@ -42,9 +42,7 @@ namespace Game.Tests
 		{
 			Boot();
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")
 				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running));
 			view = UnityEngine.Object.FindObjectOfType<WebView>();

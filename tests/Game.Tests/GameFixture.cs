@@ -33,13 +33,18 @@ namespace Game.Tests
 			return texts == null || texts.Length == 0 ? null : texts[0].text;
 		}
 
-		/// <summary>On a new device: the first-run caution about real-money purchases shows; a person presses its OK.</summary>
-		protected static void CloseCaution()
+		/// <summary>
+		/// A new device's Loader, once its download is done: the first-run caution about real-money purchases shows, a
+		/// person presses its OK, then the Loader's Next.
+		/// </summary>
+		protected static void PassLoader()
 		{
 			const string caution = "Some items in this game can be bought with real money. Please take care when making purchases.";
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
 			Assert.True(RunUntil(() => TextAt("Detail") == caution));
 			Commands.Press("Buttons/ButtonPositive");
 			Assert.True(RunUntil(() => TextAt("Detail") != caution));
+			Commands.Press("Loader/buttonNext");
 		}
 
 		public void Dispose()

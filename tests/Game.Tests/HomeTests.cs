@@ -19,9 +19,7 @@ namespace Game.Tests
 			Prepare();
 			WebView.UrlLoaded += url => pages.Add(url);
 			GameHost.Start();
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			// The title has finished loading when CONTINUE shows (after NEW): a page may open a screen then.
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
 		}

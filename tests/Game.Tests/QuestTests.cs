@@ -27,9 +27,7 @@ namespace Game.Tests
 			Prepare();
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			GameHost.Start();
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			WaitForTitle("gameObjectButtonNew");
 			Commands.Press("Title/gameObjectButtonNew");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WebView>() != null && PageShown != null && PageShown.Contains("content_viewer/initialize")));
@@ -153,9 +151,7 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Prepare();
 			GameHost.Start();
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			WaitForTitle("gameObjectButtonNew");
 			// No one has signed in, so the server answers the deck with {code, message}.
 			Assert.Null(Commands.Link(OpenLink));

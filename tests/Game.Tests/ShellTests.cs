@@ -24,9 +24,7 @@ namespace Game.Tests
 			WebView.UrlLoaded += url => pages.Add(url);
 			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			GameHost.Start();
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
 			Commands.Press("Title/gameObjectButtonNew");
 			Assert.True(RunUntil(() => Loaded("content_viewer/initialize")));

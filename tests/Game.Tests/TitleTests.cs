@@ -28,9 +28,7 @@ namespace Game.Tests
 				SysdataPlugin.Instance.SetToken(DemoToken);
 			}
 			GameHost.Start();
-			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
-			CloseCaution();
-			Commands.Press("Loader/buttonNext");
+			PassLoader();
 			Assert.True(RunUntil(() => Active(loggedIn ? "Title/gameObjectButtonStart" : "Title/gameObjectButtonContinue")));
 		}
 
