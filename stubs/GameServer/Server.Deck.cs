@@ -1,7 +1,6 @@
 // Stand-in for the game's server: the deck editor's and the formation screen's deck saves and loads.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -70,19 +69,6 @@ namespace GameServer
 			return int.TryParse(field(request, name), out value) ? value : -1;
 		}
 
-		/// <summary>The deck editor's answers are form-encoded pairs: key=escaped value, joined by &amp;.</summary>
-		private static Reply pairs(IEnumerable<KeyValuePair<string, string>> values)
-		{
-			var body = new StringBuilder();
-			foreach (var pair in values) {
-				if (body.Length > 0) {
-					body.Append('&');
-				}
-				body.Append(pair.Key).Append('=').Append(Uri.EscapeDataString(pair.Value));
-			}
-			return new Reply { ContentType = "text/plain; charset=utf-8", Body = body.ToString() };
-		}
-
 		/// <summary>The deck slots sent with a save: deck&lt;cell&gt;_card|stack|vehicle and deck&lt;cell&gt;_stack_num.</summary>
 		private static Dictionary<string, string> postedDeck(Request request)
 		{
@@ -149,7 +135,7 @@ namespace GameServer
 			var answer = new List<KeyValuePair<string, string>>(name == "auto_all" ? decks().Auto : deckOrEmpty(templateDeckNo(name)));
 			answer.AddRange(supportPairs(intField(request, "to_deck_no")));
 			answer.AddRange(restrictPairs());
-			return pairs(answer);
+			return pairsReply(answer);
 		}
 
 		/// <summary>
@@ -162,7 +148,7 @@ namespace GameServer
 			var answer = supportPairs(templateDeckNo(field(request, "load_deck_template")));
 			answer.AddRange(deckOrEmpty(intField(request, "to_deck_no")));
 			answer.AddRange(restrictPairs());
-			return pairs(answer);
+			return pairsReply(answer);
 		}
 
 		/// <summary>
@@ -172,39 +158,35 @@ namespace GameServer
 		[Route("card/deck/deck_field_save_template")]
 		private Reply deckFieldSaveTemplate(Request request)
 		{
-			int deckNo = intField(request, "deck_no");
-			if (!decks().Support.ContainsKey(deckNo)) {
-				return pairs(new Dictionary<string, string> { { "error_message", "This deck cannot be saved." } });
-			}
 			var deck = postedDeck(request);
-			if (unknownSerial(deck) != null) {
-				return pairs(new Dictionary<string, string> { { "reload_flag", "1" }, { "reload_text", "Your cards have changed. Please start again." } });
-			}
-			decks().Decks[deckNo] = deck;
-			return pairs(new Dictionary<string, string> { { "reload_flag", "0" } });
+			return saveTemplate(request, deck, deckNo => decks().Decks[deckNo] = deck);
 		}
 
 		/// <summary>Deck editor support save: deck_no (100..600) and support1..n; the same refusals as a deck save.</summary>
 		[Route("card/deck/deck_field_save_support_template")]
 		private Reply deckFieldSaveSupportTemplate(Request request)
 		{
-			int deckNo = intField(request, "deck_no");
-			if (!decks().Support.ContainsKey(deckNo)) {
-				return pairs(new Dictionary<string, string> { { "error_message", "This deck cannot be saved." } });
-			}
 			var support = new List<string>();
+			var posted = new List<KeyValuePair<string, string>>();
 			for (int i = 1; request.Form.ContainsKey("support" + i); i++) {
 				support.Add(request.Form["support" + i]);
+				posted.Add(new KeyValuePair<string, string>("support" + i, request.Form["support" + i]));
 			}
-			var posted = new List<KeyValuePair<string, string>>();
-			foreach (var serial in support) {
-				posted.Add(new KeyValuePair<string, string>("support", serial));
+			return saveTemplate(request, posted, deckNo => decks().Support[deckNo] = support);
+		}
+
+		/// <summary>A template save's checks and answers: deck_no must be a template and every posted serial owned; then keep stores it.</summary>
+		private Reply saveTemplate(Request request, IEnumerable<KeyValuePair<string, string>> posted, Action<int> keep)
+		{
+			int deckNo = intField(request, "deck_no");
+			if (!decks().Support.ContainsKey(deckNo)) {
+				return pairsReply(new Dictionary<string, string> { { "error_message", "This deck cannot be saved." } });
 			}
 			if (unknownSerial(posted) != null) {
-				return pairs(new Dictionary<string, string> { { "reload_flag", "1" }, { "reload_text", "Your cards have changed. Please start again." } });
+				return pairsReply(new Dictionary<string, string> { { "reload_flag", "1" }, { "reload_text", "Your cards have changed. Please start again." } });
 			}
-			decks().Support[deckNo] = support;
-			return pairs(new Dictionary<string, string> { { "reload_flag", "0" } });
+			keep(deckNo);
+			return pairsReply(new Dictionary<string, string> { { "reload_flag", "0" } });
 		}
 
 		/// <summary>
@@ -217,7 +199,7 @@ namespace GameServer
 		{
 			var name = field(request, "load_deck_template");
 			var deck = name == "auto_all" ? decks().Auto : name == "copy" ? deckOrEmpty(100) : deckOrEmpty(templateDeckNo(name));
-			return pairs(new List<KeyValuePair<string, string>>(deck) { new KeyValuePair<string, string>("reload_flag", "0") });
+			return pairsReply(new List<KeyValuePair<string, string>>(deck) { new KeyValuePair<string, string>("reload_flag", "0") });
 		}
 
 		/// <summary>Formation save: the slots, and save_deck_template (1..6 saves into that template; absent or 0, the formation deck).</summary>

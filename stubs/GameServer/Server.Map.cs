@@ -94,7 +94,8 @@ namespace GameServer
 			}
 		}
 
-		private static Reply pairsReply(List<KeyValuePair<string, string>> pairs)
+		/// <summary>The maps' and the deck editor's answers: form-encoded pairs, key=value (both escaped) joined by &amp;.</summary>
+		private static Reply pairsReply(IEnumerable<KeyValuePair<string, string>> pairs)
 		{
 			var body = new List<string>();
 			foreach (var pair in pairs) {

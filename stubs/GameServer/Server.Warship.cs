@@ -89,12 +89,6 @@ namespace GameServer
 			warshipState["is_newest_log"] = true;
 		}
 
-		private static int warshipInt(Request request, string name)
-		{
-			int value;
-			return int.TryParse(field(request, name), out value) ? value : -1;
-		}
-
 		[Route("api/guild/event/warship_combat/init")]
 		private Reply warshipInit(Request request)
 		{
@@ -117,8 +111,8 @@ namespace GameServer
 		private Reply warshipCharge(Request request)
 		{
 			var state = warshipState;
-			var type = warshipInt(request, "action_type");
-			var amount = warshipInt(request, "charge_power_resource");
+			var type = intField(request, "action_type");
+			var amount = intField(request, "charge_power_resource");
 			var overCharge = field(request, "over_charge_flag") == "1";
 			var system = type == 10 ? "vehicle" : type >= 1 && type <= 4 ? warshipSystems[type] : null;
 			var share = (int)warshipData()["init"]["charge_one_share"];
@@ -166,7 +160,7 @@ namespace GameServer
 		[Route("api/guild/event/warship_combat/charge_command")]
 		private Reply warshipChargeCommand(Request request)
 		{
-			var type = warshipInt(request, "action_type");
+			var type = intField(request, "action_type");
 			if (!(bool)warshipData()["init"]["is_title_user"] || !(type >= 1 && type <= 4 || type == 10)) {
 				return warshipRefused();
 			}
@@ -211,7 +205,7 @@ namespace GameServer
 			var state = warshipState;
 			var init = warshipData()["init"];
 			var player = state["player"].AsObject();
-			var count = warshipInt(request, "cnt");
+			var count = intField(request, "cnt");
 			var cost = (int)state["power_resource_get_cost"] * count;
 			var ep = (int)player["hp"];
 			var capsules = (int)state["ep_capsule_num"];
@@ -312,7 +306,7 @@ namespace GameServer
 		[Route("api/guild/event/warship_combat/combat_log")]
 		private Reply warshipCombatLogAnswer(Request request)
 		{
-			var turn = warshipInt(request, "target_combat_turn");
+			var turn = intField(request, "target_combat_turn");
 			if (turn < 1 || turn >= (int)warshipData()["base_info"]["turn"]) {
 				return warshipRefused();
 			}
