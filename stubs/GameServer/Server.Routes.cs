@@ -56,16 +56,13 @@ namespace GameServer
 				{ "api/init/check_unity", checkUnity },
 				{ "api/native/svninfo", svnInfo },
 				{ "api/login/createKey", createKey },
-				{ "api/login/signup", signup },
-				{ "api/login/authorize", authorize },
-				{ "api/trans/transitionData", transitionData },
 				{ "api/news/getNewsJson", getNewsJson },
 				{ "api/news/getPlayerUpdateJson", getPlayerUpdateJson },
 				{ "api/setting/push_notification/info", pushNotificationInfo },
-				{ "setting/update", settingUpdate },
 			};
 
-			// Each part's answers sit in their own file as methods marked [Route("path")].
+			// Each part's answers sit in their own file as methods marked [Route("path")]; Server.Title.cs routes signup,
+			// authorize, transitionData and settingUpdate through the maintenance switch and the accounts file.
 			foreach (var m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)) {
 				foreach (RouteAttribute a in m.GetCustomAttributes(typeof(RouteAttribute), false)) {
 					routes[a.Path] = (Func<Request, Reply>)m.CreateDelegate(typeof(Func<Request, Reply>), this);
@@ -77,10 +74,21 @@ namespace GameServer
 			playerUpdate = readData("player_update.json");
 			pushDefaults = readData("push_notification.json");
 
-			foreach (var node in readData("users.json")["users"].AsArray()) {
+			addUsers(readData("users.json"));
+		}
+
+		/// <summary>
+		/// The accounts of a {users: [...]} file (users.json or the accounts file); a field it lacks keeps the new user's default.
+		/// </summary>
+		private void addUsers(JsonNode file)
+		{
+			foreach (var node in file["users"].AsArray()) {
 				var user = newUser((string)node["id"], (string)node["token"]);
 				user.Password = (string)node["password"] ?? string.Empty;
 				user.Cur = (string)node["cur"] ?? string.Empty;
+				user.PushEnable = (bool?)node["push_enable"] ?? user.PushEnable;
+				user.PushStart = (int?)node["push_start"] ?? user.PushStart;
+				user.PushEnd = (int?)node["push_end"] ?? user.PushEnd;
 				users[user.Id] = user;
 			}
 		}
@@ -197,6 +205,9 @@ namespace GameServer
 			var other = apkInfo["other_games_url"];
 			if (other != null) {
 				apkInfo["other_games_url"] = absolute((string)other);
+			}
+			if (NeedVersionUp) {
+				apkInfo["need_versionup"] = true;
 			}
 			body["apk_info"] = apkInfo;
 			string list;

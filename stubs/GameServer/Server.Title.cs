@@ -33,18 +33,6 @@ namespace GameServer
 			}
 		}
 
-		[Route("api/init/check_unity")]
-		private Reply titleCheckUnity(Request request)
-		{
-			var reply = checkUnity(request);
-			if (!NeedVersionUp) {
-				return reply;
-			}
-			var body = JsonNode.Parse(reply.Body).AsObject();
-			body["apk_info"]["need_versionup"] = true;
-			return json(body);
-		}
-
 		[Route("api/login/signup")]
 		private Reply titleSignup(Request request)
 		{
@@ -99,15 +87,7 @@ namespace GameServer
 			if (accountsFile == null || !File.Exists(accountsFile)) {
 				return;
 			}
-			foreach (var node in JsonNode.Parse(File.ReadAllText(accountsFile))["users"].AsArray()) {
-				var user = newUser((string)node["id"], (string)node["token"]);
-				user.Password = (string)node["password"] ?? string.Empty;
-				user.Cur = (string)node["cur"] ?? string.Empty;
-				user.PushEnable = (bool?)node["push_enable"] ?? user.PushEnable;
-				user.PushStart = (int?)node["push_start"] ?? user.PushStart;
-				user.PushEnd = (int?)node["push_end"] ?? user.PushEnd;
-				users[user.Id] = user;
-			}
+			addUsers(JsonNode.Parse(File.ReadAllText(accountsFile)));
 		}
 	}
 }
