@@ -25,7 +25,7 @@ namespace GameServer
 		[Route("player/update_name")]
 		private Reply updateName(Request request)
 		{
-			var name = (field(request, "nickname") ?? string.Empty).Trim();
+			var name = field(request, "nickname").Trim();
 			var taken = name.Length > 0 && name.Length <= 12;
 			return json(new JsonObject { ["error"] = 0, ["ng_lng"] = taken ? 0 : 1, ["name"] = name });
 		}

@@ -1,6 +1,4 @@
 // Stand-in for the game's server: the card-selling list (CardSell).
-using System.Text.Json.Nodes;
-
 namespace GameServer
 {
 	public partial class Server

@@ -124,8 +124,11 @@ namespace GameServer
 				}
 			}
 			// Art is not shipped: a picture's bundle (app_assets/img/...) is served blank.
-			if (request.Path.StartsWith("app_assets/", StringComparison.Ordinal) && (Directory.Exists(dataPath(request.Path)) || request.Path.StartsWith("app_assets/img/", StringComparison.Ordinal))) {
-				return bundle(dataPath(request.Path));
+			if (request.Path.StartsWith("app_assets/", StringComparison.Ordinal)) {
+				var folder = dataPath(request.Path);
+				if (Directory.Exists(folder) || request.Path.StartsWith("app_assets/img/", StringComparison.Ordinal)) {
+					return bundle(folder);
+				}
 			}
 			foreach (var p in nonPagePrefixes) {
 				if (request.Path.StartsWith(p, StringComparison.Ordinal)) {

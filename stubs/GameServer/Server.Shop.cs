@@ -43,11 +43,13 @@ namespace GameServer
 		[Route("shop/check_iab_flow")]
 		private Reply shopCheckIabFlow(Request request)
 		{
+			var shop = readData("shop_iab.json");
+			var product = field(request, "product_id");
 			var known = false;
-			foreach (var item in readData("shop_iab.json")["items"].AsArray()) {
-				known |= (string)item["iab_product_id"] == field(request, "product_id");
+			foreach (var item in shop["items"].AsArray()) {
+				known |= (string)item["iab_product_id"] == product;
 			}
-			return json(new JsonObject { ["code"] = 200, ["result"] = known ? 0 : 1, ["nonce"] = (string)readData("shop_iab.json")["nonce"] });
+			return json(new JsonObject { ["code"] = 200, ["result"] = known ? 0 : 1, ["nonce"] = (string)shop["nonce"] });
 		}
 
 		/// <summary>
