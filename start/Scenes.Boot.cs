@@ -1,4 +1,3 @@
-using System.Reflection;
 using Jalvabex.Controllers;
 using Jalvabex.Loader;
 using Jalvabex.Opening;
@@ -21,8 +20,7 @@ namespace GameStart
 			var camera = Host.MakeSceneObject("_CameraMain");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
-			var canvas = Host.MakeSceneObject("_CanvasMain");
-			canvas.AddComponent<Canvas>();
+			var canvas = Canvas("_CanvasMain");
 			canvas.AddComponent<CanvasScaler>();
 			canvas.AddComponent<GraphicRaycaster>();
 			canvas.AddComponent<Jalvabex.Controllers.Controller>();
@@ -62,13 +60,13 @@ namespace GameStart
 		{
 			var loader = Canvas().transform.Find("Loader").gameObject.AddComponent<LoaderManager>();
 			// Its news starts when the loader calls Process (after the loader's error listener is in place), not by itself.
-			typeof(Jalvabex.News.NewsManager).GetField("processOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loader.GetComponent<Jalvabex.News.NewsManager>(), false);
+			SetSerialized(loader.GetComponent<Jalvabex.News.NewsManager>(), "processOnStart", false);
 			// Its news (titles, list, spinner) sits inside gameObjectNews, which the loader hides for a user who is not logged in.
 			foreach (var part in new[] { "rectTransformMaskMainTitle", "textMainTitle", "textMainDetail", "textMainUpdate", "scrollbarMainContent", "elementParent", "newsElement", "gameObjectSpinner", "scrollbarNewsElementsContent" })
 				loader.transform.Find(part).SetParent(loader.transform.Find("gameObjectNews"), false);
 			var next = loader.transform.Find("buttonNext").gameObject;
 			next.SetActive(false);
-			var completed = (UnityEngine.Events.UnityEvent)typeof(LoaderManager).GetField("onCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);
+			var completed = (UnityEngine.Events.UnityEvent)GetField(loader, "onCompleted");
 			completed.AddListener(() => next.SetActive(true));
 		}
 

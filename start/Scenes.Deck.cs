@@ -307,9 +307,7 @@ namespace GameStart
 
 		static string[] Names(string prefix, int from, int to)
 		{
-			var names = new string[to - from + 1];
-			for (int i = 0; i < names.Length; i++) names[i] = prefix + (from + i);
-			return names;
+			return System.Array.ConvertAll(Range(from, to), i => prefix + i);
 		}
 
 		static int[] Range(int from, int to)

@@ -27,7 +27,7 @@ namespace GameStart
 		[Prefab("Prefab/Controller/_FooterSlim")]
 		static void Footer(GameObject root)
 		{
-			SetField(root.AddComponent<SlidableHeaderAndFooter>(), "buttonSettings", new ButtonSettingBase[] {
+			SetSerialized(root.AddComponent<SlidableHeaderAndFooter>(), "buttonSettings", new ButtonSettingBase[] {
 				MenuButton(root, "_ButtonMenuQuest", Jalvabex.Controllers.Controller.MenuType.Quest),
 				MenuButton(root, "_ButtonMenuCard", Jalvabex.Controllers.Controller.MenuType.Card),
 				MenuButton(root, "_ButtonMenuAlly", Jalvabex.Controllers.Controller.MenuType.Ally),
@@ -43,7 +43,7 @@ namespace GameStart
 		static ButtonSettingMenu MenuButton(GameObject root, string path, Jalvabex.Controllers.Controller.MenuType menu)
 		{
 			var button = root.transform.Find(path).gameObject.AddComponent<ButtonSettingMenu>();
-			SetField(button, "matchingMenu", menu);
+			SetSerialized(button, "matchingMenu", menu);
 			return button;
 		}
 
@@ -67,7 +67,7 @@ namespace GameStart
 			Tab(news, "toggleAdmin", admin.gameObject);
 			Tab(news, "toggleNews", updates.gameObject);
 			// The updates list: its element template (a button with its text) under the list, the count text, the dialog it closes.
-			SetField(updates, "DialogNews", news.GetComponent<Jalvabex.Apps.Dialog>());
+			SetSerialized(updates, "DialogNews", news.GetComponent<Jalvabex.Apps.Dialog>());
 			var settings = (Jalvabex.Home.NewsDialogSettings)GetField(updates, "NewsDialog");
 			settings.GameObjectNewsElement = updates.transform.Find("elementParent/newsElement").gameObject;
 			settings.TextNewsElement = settings.GameObjectNewsElement.transform.Find("textDetail").GetComponent<Text>();
@@ -115,8 +115,8 @@ namespace GameStart
 		/// <summary>A menu's badges that Home sets from the home data, in its order: each button's notification text and its warning mark (hidden until warned).</summary>
 		static void Badges(SlidableMenu menu, params string[] buttons)
 		{
-			SetField(menu, "notifications", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Notification").GetComponent<Text>()));
-			SetField(menu, "warnings", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Warning").GetComponent<Text>()));
+			SetSerialized(menu, "notifications", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Notification").GetComponent<Text>()));
+			SetSerialized(menu, "warnings", System.Array.ConvertAll(buttons, b => menu.transform.Find(b + "/Warning").GetComponent<Text>()));
 			foreach (var warning in menu.Warnings) warning.gameObject.SetActive(false);
 		}
 
@@ -138,20 +138,14 @@ namespace GameStart
 		/// <summary>A prefab that a serialized field names: a blank prefab of its own, not a child of the owner's object.</summary>
 		static T Prefab<T>(Component owner, string field, string name) where T : Component
 		{
-			Object.DestroyImmediate(((Component)GetField(owner, field)).gameObject);
 			var prefab = Host.MakePlaceholder(name).GetComponent<T>();
-			SetField(owner, field, prefab);
+			Set(owner, field, prefab);
 			return prefab;
 		}
 
 		static object GetField(object owner, string name)
 		{
 			return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
-		static void SetField(object owner, string name, object value)
-		{
-			owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
 		}
 	}
 

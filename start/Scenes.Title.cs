@@ -21,10 +21,10 @@ namespace GameStart
 		/// </summary>
 		internal static void ContinueDialog(TitleManager title)
 		{
-			var dialog = (Dialog)typeof(TitleManager).GetField("dialogContinue", Instance).GetValue(title);
+			var dialog = (Dialog)GetField(title, "dialogContinue");
 			foreach (var (name, y) in new[] { ("textUserID", 40f), ("textPassword", -40f) })
 			{
-				var text = (Text)typeof(TitleManager).GetField(name, Instance).GetValue(title);
+				var text = (Text)GetField(title, name);
 				text.transform.SetParent(dialog.transform, false);
 				((RectTransform)text.transform).anchoredPosition = new Vector2(0f, y);
 			}
@@ -49,17 +49,17 @@ namespace GameStart
 		{
 			var manager = root.AddComponent<SettingManager>();
 			foreach (var section in new[] { "language", "sound", "graphic", "pushNotification", "data" })
-				Blanks(root.transform.Find(section), typeof(SettingManager).GetField(section, Instance).GetValue(manager));
-			var language = typeof(SettingManager).GetField("language", Instance).GetValue(manager);
-			var toggles = (IList)language.GetType().GetField("toggles", Instance).GetValue(language);
+				Blanks(root.transform.Find(section), GetField(manager, section));
+			var language = GetField(manager, "language");
+			var toggles = (IList)GetField(language, "toggles");
 			var group = root.transform.Find("language/toggles").gameObject.AddComponent<ToggleGroup>();
 			foreach (Jalvabex.Consts.Language.LanguageType type in Enum.GetValues(typeof(Jalvabex.Consts.Language.LanguageType)))
 			{
 				var pair = Activator.CreateInstance(toggles.GetType().GetGenericArguments()[0], true);
 				var toggle = root.transform.Find("language/toggles/" + type).GetComponent<Toggle>();
 				toggle.group = group;
-				pair.GetType().GetField("language", Instance).SetValue(pair, type);
-				pair.GetType().GetField("toggle", Instance).SetValue(pair, toggle);
+				SetSerialized(pair, "language", type);
+				SetSerialized(pair, "toggle", toggle);
 				toggles.Add(pair);
 			}
 			foreach (var section in new[] { "sound", "graphic", "pushNotification" })

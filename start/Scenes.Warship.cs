@@ -92,7 +92,7 @@ namespace GameStart
 				game.player.animationController = effects;
 				game.enemy.animationController = effects;
 				game.SkipButton.onClick.AddListener(game.Skip);
-				transform.Find("SwitchToggle").GetComponent<Button>().onClick.AddListener(ui.SwitchUnderPanel);
+				Wire(this, "SwitchToggle", ui.SwitchUnderPanel);
 			}
 		}
 
