@@ -3,9 +3,9 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Jalvabex.Map;
 using Jalvabex.GalacticOperations;
+using Jalvabex.MapBase;
 
 namespace GameStart
 {
@@ -115,21 +115,26 @@ namespace GameStart
 	/// </summary>
 	sealed class QuestMapCalls : MonoBehaviour
 	{
-		internal static readonly string[] Pad = { "Pad/Up", "Pad/Left", "Pad/Right", "Pad/Down" };
+		static readonly string[] Pad = { "Pad/Up", "Pad/Left", "Pad/Right", "Pad/Down" };
 
 		void Awake()
 		{
 			var ui = transform.Find("Canvas/Content").GetComponent<QuestMapUiManager>();
-			var player = transform.Find("Game/Player").GetComponent<QuestMapPlayer>();
-			for (int i = 0; i < Pad.Length; i++)
-			{
-				int id = i + 1;
-				ui.transform.Find(Pad[i]).GetComponent<Button>().onClick.AddListener(() => player.MoveByButton(id));
-			}
-			ui.UiHighSpeedToggle.onValueChanged.AddListener(on => ui.SwitchPlaySpeed());
+			PadAndSpeed(ui, transform.Find("Game/Player").GetComponent<QuestMapPlayer>());
 			ui.EnemyBattleSkipToggle.onValueChanged.AddListener(on => ui.ToggleEnemyBattleSkip());
 			ui.BossBattleSkipToggle.onValueChanged.AddListener(on => ui.ToggleBossBattleSkip());
 			ui.CameraControlToggle.onValueChanged.AddListener(on => ui.ToggleCameraControle());
+		}
+
+		/// <summary>The direction pad and the high-speed toggle, wired alike on both maps (each map wires its other toggles: its UI manager's methods hide the base's).</summary>
+		internal static void PadAndSpeed<T>(MapUiManager<T> ui, MapPlayer<T> player) where T : MapManager<T>
+		{
+			for (int i = 0; i < Pad.Length; i++)
+			{
+				int id = i + 1;
+				Scenes.Wire(ui, Pad[i], () => player.MoveByButton(id));
+			}
+			ui.UiHighSpeedToggle.onValueChanged.AddListener(on => ui.SwitchPlaySpeed());
 		}
 	}
 
@@ -139,13 +144,7 @@ namespace GameStart
 		void Awake()
 		{
 			var ui = transform.Find("Canvas/Content").GetComponent<GOUiManager>();
-			var player = transform.Find("Game/Player").GetComponent<GOPlayer>();
-			for (int i = 0; i < QuestMapCalls.Pad.Length; i++)
-			{
-				int id = i + 1;
-				ui.transform.Find(QuestMapCalls.Pad[i]).GetComponent<Button>().onClick.AddListener(() => player.MoveByButton(id));
-			}
-			ui.UiHighSpeedToggle.onValueChanged.AddListener(on => ui.SwitchPlaySpeed());
+			QuestMapCalls.PadAndSpeed(ui, transform.Find("Game/Player").GetComponent<GOPlayer>());
 			ui.mapDetailToggle.onValueChanged.AddListener(on => ui.ToggleMapDetail());
 			ui.EnemyBattleSkipToggle.onValueChanged.AddListener(on => ui.ToggleEnemyBattleSkip());
 			ui.CameraControlToggle.onValueChanged.AddListener(on => ui.ToggleCameraControl());
