@@ -60,21 +60,13 @@ namespace UnityEngine
             Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
             Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - transform.InverseTransformPoint(ray.origin);
             float[] os = { origin.x, origin.y, origin.z }, ds = { direction.x, direction.y, direction.z }, ss = { size.x, size.y, size.z };
-            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            float near = 0f, far = float.PositiveInfinity;
             for (int axis = 0; axis < 3; axis++)
             {
-                float o = os[axis], d = ds[axis], half = Mathf.Abs(ss[axis]) * 0.5f;
-                if (Mathf.Abs(d) < 1e-8f)
-                {
-                    if (o < -half || o > half) return false;
-                    continue;
-                }
-                float t1 = (-half - o) / d, t2 = (half - o) / d;
-                near = Mathf.Max(near, Mathf.Min(t1, t2));
-                far = Mathf.Min(far, Mathf.Max(t1, t2));
+                float half = Mathf.Abs(ss[axis]) * 0.5f;
+                if (!Physics2D.Clip(os[axis], ds[axis], -half, half, ref near, ref far)) return false;
             }
-            if (far < 0f || near > far) return false;
-            distance = near >= 0f ? near : 0f;
+            distance = near;
             return true;
         }
     }

@@ -219,7 +219,8 @@ namespace UnityEngine
             return hits.Length > 0 ? hits[0].collider : null;
         }
 
-        private static bool Clip(float s, float d, float min, float max, ref float near, ref float far)
+        // The slab test on one axis: narrows [near, far] to where the ray is between min and max; false once it is empty.
+        internal static bool Clip(float s, float d, float min, float max, ref float near, ref float far)
         {
             if (Mathf.Abs(d) < 1e-6f) return min <= s && s <= max;
             float t1 = (min - s) / d, t2 = (max - s) / d;
