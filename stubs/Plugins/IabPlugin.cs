@@ -72,7 +72,13 @@ public class IabPlugin
 	/// <summary>Reports the purchase as not paid (a billing error), unless a test set a result.</summary>
 	public static void BuyItem(string itemCode)
 	{
-		ReplyPurchase("BuyItem", RESULT_OK);
+		string result = nextPurchaseResult;
+		nextPurchaseResult = null;
+		if (result != null) {
+			Reply("BuyItem", RESULT_OK, result);
+		} else {
+			Reply("BuyItem", RESULT_BILLING_ERROR, string.Empty);
+		}
 	}
 
 	public static void Consume(string itemCode)
@@ -96,17 +102,6 @@ public class IabPlugin
 	}
 
 	//-----------------------------------
-
-	static void ReplyPurchase(string function, long purchasedCode)
-	{
-		string result = nextPurchaseResult;
-		nextPurchaseResult = null;
-		if (result != null) {
-			Reply(function, purchasedCode, result);
-		} else {
-			Reply(function, RESULT_BILLING_ERROR, string.Empty);
-		}
-	}
 
 	static void Reply(string function, long code, string result)
 	{

@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal int WaitFrame;
 		internal bool Done;
 		internal Coroutine() { }
+		// A coroutine runs while its owner is alive and active.
+		internal bool OwnerActive { get { return Owner != null && !Owner.destroyed && Owner.gameObjectRef.activeInHierarchy; } }
 	}
 
 	public sealed class WaitForSeconds : YieldInstruction

@@ -250,7 +250,7 @@ namespace UnityEngine.StandIn
 			comp.gameObjectRef = go;
 			SerializedData.FillDefaults(comp);
 			go.components.Add(comp);
-			if (go.IsPlaceholder || placeholder) SerializedData.FillBlanks(comp, 0);
+			if (go.IsPlaceholder || placeholder) SerializedData.FillBlanks(comp);
 			if (suspend == 0 && go.activeInHierarchy) Wake(comp);
 			return comp;
 		}
@@ -433,7 +433,7 @@ namespace UnityEngine.StandIn
 		static void ResumeWaiters(Coroutine c)
 		{
 			foreach (var w in running.ToArray())
-				if (w.Waiting == c && !w.Done && w.Owner != null && !w.Owner.destroyed && w.Owner.gameObjectRef.activeInHierarchy) Advance(w);
+				if (w.Waiting == c && !w.Done && w.OwnerActive) Advance(w);
 		}
 
 		static bool Ready(Coroutine c, bool endOfFrame)
@@ -458,7 +458,7 @@ namespace UnityEngine.StandIn
 			foreach (var c in running.ToArray())
 			{
 				if (c.Done) continue;
-				if (c.Owner == null || c.Owner.destroyed || !c.Owner.gameObjectRef.activeInHierarchy) { Finish(c); continue; }
+				if (!c.OwnerActive) { Finish(c); continue; }
 				if (Ready(c, endOfFrame)) Advance(c);
 			}
 			running.RemoveAll(c => c.Done);

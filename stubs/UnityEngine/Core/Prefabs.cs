@@ -70,7 +70,7 @@ namespace UnityEngine.StandIn
 				if (prop.Name == "$type") continue;
 				var pi = comp.GetType().GetProperty(prop.Name, BindingFlags.Instance | BindingFlags.Public);
 				if (pi == null || !pi.CanWrite || pi.GetIndexParameters().Length > 0) continue;
-				try { pi.SetValue(comp, SerializedData.ConvertValue(prop.Value, pi.PropertyType)); }
+				try { pi.SetValue(comp, SerializedData.Convert(prop.Value, pi.PropertyType)); }
 				catch (Exception e) { Debug.LogWarning("Prefab data: " + comp.GetType().Name + "." + prop.Name + ": " + e.Message); }
 			}
 		}
@@ -92,7 +92,8 @@ namespace UnityEngine.StandIn
 			return new Vector3(Next(), Next(), Next());
 		}
 
-		static Type FindType(string fullName)
+		/// <summary>The type of a full name in the game's assemblies (a prefab's or a resource's "$type"), or null.</summary>
+		internal static Type FindType(string fullName)
 		{
 			foreach (var asm in Host.Assemblies())
 			{

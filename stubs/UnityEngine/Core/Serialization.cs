@@ -94,9 +94,9 @@ namespace UnityEngine.StandIn
 		[ThreadStatic] static int fillDepth;
 
 		/// <summary>A component made on a placeholder gets blank objects in its null serialized Object fields.</summary>
-		internal static void FillBlanks(Component comp, int depth)
+		internal static void FillBlanks(Component comp)
 		{
-			if (depth + fillDepth > 3) return;
+			if (fillDepth > 3) return;
 			fillDepth++;
 			try
 			{
@@ -175,7 +175,7 @@ namespace UnityEngine.StandIn
 			if (v == null) return null;
 			var t = v.GetType();
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-			if (v is string || (t.IsValueType && (engineField || t.IsPrimitive || t.IsEnum || t.Assembly == engine || !t.IsDefined(typeof(SerializableAttribute), false)))) return v;
+			if (v is string || (t.IsValueType && (t.IsPrimitive || t.IsEnum || t.Assembly == engine))) return v;
 			if (v is Array arr)
 			{
 				var copy = (Array)arr.Clone();
@@ -207,9 +207,7 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		internal static object ConvertValue(JsonElement v, Type t) { return Convert(v, t); }
-
-		static object Convert(JsonElement v, Type t)
+		internal static object Convert(JsonElement v, Type t)
 		{
 			if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();

@@ -320,19 +320,18 @@ namespace UnityEngine
 					if (!prefabs.TryGetValue(texKey, out var tex) || !tex) { var t = new Texture2D(2, 2) { name = name }; t.LoadImage(File.ReadAllBytes(file)); prefabs[texKey] = tex = t; }
 					return tex;
 				}
-				if (file.EndsWith(".prefab") && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
-				{
-					if (!prefabs.TryGetValue(path, out var data) || !data) prefabs[path] = data = Host.LoadPrefab(file, name);
-					return typeof(Component).IsAssignableFrom(type) ? ((GameObject)data).GetComponent(type) : data;
-				}
 			}
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				if (!prefabs.TryGetValue(path, out var prefab) || !prefab)
 				{
-					prefabs[path] = prefab = Host.MakePlaceholder(name);
-					Host.PrefabBuilder?.Invoke(path, (GameObject)prefab);
+					if (file != null && file.EndsWith(".prefab")) prefabs[path] = prefab = Host.LoadPrefab(file, name);
+					else
+					{
+						prefabs[path] = prefab = Host.MakePlaceholder(name);
+						Host.PrefabBuilder?.Invoke(path, (GameObject)prefab);
+					}
 				}
 				if (typeof(Component).IsAssignableFrom(type)) return ((GameObject)prefab).GetComponent(type);
 				return prefab;
@@ -346,14 +345,7 @@ namespace UnityEngine
 		{
 			using var doc = JsonDocument.Parse(File.ReadAllText(file));
 			var root = doc.RootElement;
-			if (root.TryGetProperty("$type", out var tn))
-			{
-				foreach (var a in Host.Assemblies())
-				{
-					var t = a.GetType(tn.GetString());
-					if (t != null && type.IsAssignableFrom(t)) { type = t; break; }
-				}
-			}
+			if (root.TryGetProperty("$type", out var tn) && Host.FindType(tn.GetString()) is Type t && type.IsAssignableFrom(t)) type = t;
 			if (type == typeof(Object) || type.IsAbstract) return null;
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
 			SerializedData.FillDefaults(so);

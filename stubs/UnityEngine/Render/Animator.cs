@@ -102,18 +102,14 @@ namespace UnityEngine
         {
             foreach (var animator in withEvents.ToArray())
             {
-                if (animator == null || !animator.enabled || !animator.gameObject.activeInHierarchy)
-                {
-                    if (animator == null || animator.pendingEvents.Count == 0) withEvents.Remove(animator);
-                    continue;
-                }
-                foreach (var pending in animator.pendingEvents.ToArray())
-                {
-                    if (Time.time < pending.at) continue;
-                    animator.pendingEvents.Remove(pending);
-                    animator.gameObject.SendMessage(pending.ev.functionName, pending.ev.stringParameter, SendMessageOptions.DontRequireReceiver);
-                }
-                if (animator.pendingEvents.Count == 0) withEvents.Remove(animator);
+                if (animator != null && animator.enabled && animator.gameObject.activeInHierarchy)
+                    foreach (var pending in animator.pendingEvents.ToArray())
+                    {
+                        if (Time.time < pending.at) continue;
+                        animator.pendingEvents.Remove(pending);
+                        animator.gameObject.SendMessage(pending.ev.functionName, pending.ev.stringParameter, SendMessageOptions.DontRequireReceiver);
+                    }
+                if (animator == null || animator.pendingEvents.Count == 0) withEvents.Remove(animator);
             }
         }
 
