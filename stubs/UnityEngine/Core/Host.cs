@@ -145,7 +145,7 @@ namespace UnityEngine.StandIn
 			return t;
 		}
 
-		static Transform MakeChild(Transform parent, string name)
+		internal static Transform MakeChild(Transform parent, string name)
 		{
 			assetDepth += parent.gameObjectRef.isAsset ? 1 : 0;
 			try

@@ -112,7 +112,7 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			// A placeholder (unwritten prefab content) has the blank children asked for.
-			if (gameObjectRef.IsPlaceholder) while (index >= children.Count && index >= 0) Host.FindChild(this, "Child" + children.Count);
+			if (gameObjectRef.IsPlaceholder) while (index >= children.Count && index >= 0) Host.MakeChild(this, "Child" + children.Count);
 			return children[index];
 		}
 		[Obsolete] public int GetChildCount() { return children.Count; }
