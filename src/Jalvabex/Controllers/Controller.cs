@@ -465,9 +465,8 @@ namespace Jalvabex.Controllers
     /*
      * Description
      * Loads a scene into the content area. Pending network and asset bundle requests are reset.
-     * autoDownload: scenes are part of the build, so there is nothing to download for a scene (a
-     * missing scene is reported as IOFileNotFound); the flag matters for Load.
-     * waitFirst: true waits for a load in progress to finish first; false refuses the new load.
+     * autoDownload: not read; scenes are part of the build (a missing scene is IOFileNotFound).
+     * waitFirst: not read; a load while another is in progress is refused.
      */
     public static void LoadScene( string sceneName, Dictionary<string, object> sceneParams = null, bool autoDownload = true, bool waitFirst = false )
     {
@@ -478,10 +477,7 @@ namespace Jalvabex.Controllers
       // two loads from interleaving.
       if ( ContentLoadingState != ContentLoadingStateType.Running )
       {
-        if ( waitFirst && IsAvailable )
-          controller.StartCoroutine( waitForRunning( () => LoadScene( sceneName, sceneParams, autoDownload, true ) ) );
-        else
-          Debug.LogError( "<color=red>現在シーンを読み込み中のため読み込むことができませんでした.</color>" );
+        Debug.LogError( "<color=red>現在シーンを読み込み中のため読み込むことができませんでした.</color>" );
         return;
       }
 
@@ -550,27 +546,18 @@ namespace Jalvabex.Controllers
     /*
      * Description
      * Instantiates a prefab from Resources as the content; its parameters are the SceneParams.
-     * autoDownload: a prefab that is not in Resources is downloaded as an asset bundle and
-     * instantiated (ControllerDeploymentAssetBundleManager); without it, it is IOFileNotFound.
-     * waitFirst: true waits for a load in progress to finish first; false refuses the new load.
+     * A prefab that is not in Resources is downloaded as an asset bundle and instantiated
+     * (ControllerDeploymentAssetBundleManager).
+     * autoDownload, waitFirst: not read; a load while another is in progress is refused.
      */
     public static void Load( string resource, Dictionary<string, object> scriptParams = null, bool autoDownload = true, bool waitFirst = false )
     {
       if ( IsErrorOccurred )
         return;
       if ( ContentLoadingState != ContentLoadingStateType.Running )
-      {
-        if ( waitFirst && IsAvailable )
-          controller.StartCoroutine( waitForRunning( () => Load( resource, scriptParams, autoDownload, true ) ) );
         return;
-      }
 
       GameObject prefab = UnityEngine.Resources.Load<GameObject>( resource );
-      if ( prefab == null && !autoDownload )
-      {
-        OnError( ErrorType.IOFileNotFound, resource );
-        return;
-      }
 
       Time.timeScale = 1f;
       ContentLoadingState = ContentLoadingStateType.Loading;
@@ -1309,24 +1296,11 @@ namespace Jalvabex.Controllers
     /// to clear all cached files and user setting informations
     /// </summary>
     /// <param name="confirm">
-    /// true asks first with the confirmation dialog (Cancel / OK) and clears only on OK. The title,
-    /// the settings screen and the page's web.clearcache have confirmed already and pass false.
+    /// Not read: the cache is cleared at once. The title, the settings screen and the page's
+    /// web.clearcache have confirmed already and pass false.
     /// </param>
     public static void ClearCache( bool confirm )
     {
-      if ( confirm )
-      {
-        AlertDialog dialog = AlertDialog.Create();
-        dialog.Title = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_CLEAR_CACHE" );
-        dialog.Detail = LocalizationManager.Instance.GetValue( "UNITY_CLIENT_DIALOG_CONFIRMATION_DETAIL" );
-        dialog.PositiveButtonSettings = new AlertDialog.ButtonSettings( true, Localization.StringConsts.Cancel, null, "se_sys_menu_entr" );
-        dialog.NeutralButtonSettings = new AlertDialog.ButtonSettings( false, string.Empty, null, "se_sys_menu_entr" );
-        dialog.NegativeButtonSettings = new AlertDialog.ButtonSettings( true, Localization.StringConsts.OK, () => { ClearCache( false ); }, "se_sys_menu_entr" );
-        dialog.CancelMode = Dialog.CancelModeType.Dismiss;
-        dialog.Show();
-        return;
-      }
-
       UnityEngine.Resources.UnloadUnusedAssets();
 
       if ( WebView != null )
@@ -1648,13 +1622,6 @@ namespace Jalvabex.Controllers
       }
       ContentLoadingState = ContentLoadingStateType.Running;
       ContentVisible = true;
-    }
-
-    private static IEnumerator waitForRunning( Action load )
-    {
-      while ( ContentLoadingState != ContentLoadingStateType.Running )
-        yield return 0;
-      load();
     }
 
     /*
