@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Contra {
 	/// <summary>
 	/// プレーヤーの描画以外のオブジェクト (当たり判定、ピボット) の形を切り替えるAnimatorのコントローラ.

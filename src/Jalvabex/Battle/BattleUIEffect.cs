@@ -114,11 +114,10 @@ namespace Jalvabex.Battle
 			bMgr.UpdatePanelCoroutineList();
 		}
 
-		/// <summary>The message panel for a support ability.</summary>
+		/// <summary>The message panel for a support ability: the same panel as RisePanel.</summary>
 		public IEnumerator SupportAbilityProc(string title, string text, string[] kind, IList unitList, IDictionary bsElementDic, IDictionary scenarioDic, IDictionary skillInfoDic, BattleManager.BuffType buffType)
 		{
-			yield return StartCoroutine(ShowPanel(title, text));
-			bMgr.UpdatePanelCoroutineList();
+			return RisePanel(title, text, kind, unitList, bsElementDic, scenarioDic, skillInfoDic, buffType);
 		}
 
 		/// <summary>A support card's message panel with its card image (loaded by the network manager).</summary>
@@ -155,10 +154,10 @@ namespace Jalvabex.Battle
 			yield return StartCoroutine(PlayCutin(bgm));
 		}
 
-		/// <summary>The player's own cut-in before the battle; sets the manager's CutinEndFlag when done.</summary>
+		/// <summary>The player's own cut-in before the battle: the same cut-in as Cutin.</summary>
 		public IEnumerator CutinAlly(IDictionary cutinDic, string bgm)
 		{
-			yield return StartCoroutine(PlayCutin(bgm));
+			return Cutin(cutinDic, bgm);
 		}
 
 		private IEnumerator PlayCutin(string bgm)

@@ -146,7 +146,7 @@ namespace Jalvabex.WarshipCombat
         /// </summary>
         /// <param name="chargeType">チャージ種別</param>
         /// <param name="dict">JSONダウンロードDict (its values are already in the fields)</param>
-        /// <param name="isCharge">チャージ可否</param>
+        /// <param name="isCharge">チャージ可否 (always true: the dialog only opens when charging is allowed)</param>
         /// <returns></returns>
         private bool setChargeDialogInfo(int chargeType, IDictionary dict, bool isCharge)
         {
@@ -268,7 +268,7 @@ namespace Jalvabex.WarshipCombat
 
                 DialogCharge.ButtonChargePlusInfo.GameObjectDisable.SetActive(addCharge + oneSharePower > limit);
                 DialogCharge.ButtonChargeMinusInfo.GameObjectDisable.SetActive(addCharge - oneSharePower < oneSharePower);
-                DialogCharge.ButtonChargeInfo.GameObjectDisable.SetActive(!isCharge || addCharge <= 0);
+                DialogCharge.ButtonChargeInfo.GameObjectDisable.SetActive(addCharge <= 0);
             };
             refresh();
 
@@ -299,7 +299,7 @@ namespace Jalvabex.WarshipCombat
             DialogCharge.ButtonChargeInfo.ButtonElement.onClick.RemoveAllListeners();
             DialogCharge.ButtonChargeInfo.ButtonElement.onClick.AddListener(() =>
             {
-                if (!isCharge || addCharge <= 0)
+                if (addCharge <= 0)
                 {
                     return;
                 }
