@@ -30,18 +30,11 @@ namespace Game.Tests
 
 		WebView view;
 		BattleManager opened;
-		readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
-
-		bool Requested(string path)
-		{
-			lock (requests) return requests.Exists(r => r.Contains(path));
-		}
 
 		/// <summary>Boots a fresh device to the title (through the first download), as a person starts.</summary>
 		void BootToTitle()
 		{
 			Boot();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			PassLoader();
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")
 				&& Jalvabex.Controllers.Controller.ContentLoadingState == Jalvabex.Controllers.Controller.ContentLoadingStateType.Running));

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using GameStart;
 using Xunit;
 
@@ -10,10 +9,7 @@ namespace Game.Tests
 		public void BootFetchesTheCheckAndShowsTheTitle()
 		{
 			if (Isolated()) return;
-			Prepare();
-			var requests = new List<string>();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			GameHost.Start();
+			Boot();
 			// A fresh device downloads its assets once in the Loader, whose Next shows when it is done.
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
 			Commands.Press("Loader/buttonNext");
@@ -30,10 +26,7 @@ namespace Game.Tests
 		public void LoaderDownloadsEachListedAssetAndShowsItsProgressBeforeNext()
 		{
 			if (Isolated()) return;
-			Prepare();
-			var requests = new List<string>();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			GameHost.Start();
+			Boot();
 			Assert.True(RunUntil(() => (TextAt("Loader/textIndicatorNum") ?? "").EndsWith("%")));
 			Assert.False(Active("Loader/buttonNext"));
 			Assert.True(RunUntil(() => Active("Loader/buttonNext")));

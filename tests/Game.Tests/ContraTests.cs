@@ -30,12 +30,6 @@ namespace Game.Tests
 		static SaveData Save { get { return ContraGameEngine.GetCommonWork().SaveData; } }
 		static Player ThePlayer { get { return ContraGameEngine.GetCommonWork().Player; } }
 
-		static void Press(string path)
-		{
-			Assert.Null(Commands.Press(path));
-			Host.RunFrames(10);
-		}
-
 		static void Key(KeyCode key) { Input.Press(key); Host.RunFrames(1); }
 
 		/// <summary>A new device: the mini-game's save data is read afresh from this test's prefs.</summary>
@@ -75,7 +69,7 @@ namespace Game.Tests
 			Assert.True(Until<OpSequence>());
 			Press("btn");
 			Assert.True(Until<TitleSequence>());
-			Assert.True(RunUntil(() => Commands.FindActive("btn_start") != null));
+			Assert.True(RunUntil(() => Active("btn_start")));
 		}
 
 		void ToStage(int stageNumber, Action<SaveData> saved = null)

@@ -304,9 +304,8 @@ namespace Game.Tests
 		public void DeckEditRefusesToSaveADeckOverItsLimits()
 		{
 			if (Isolated()) return;
-			var requests = new List<string>();
 			OpenDeckEdit(json => json["cost_max"] = "20");
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			lock (requests) requests.Clear();
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
 			Assert.True(Shown("Cost over."));
 			Assert.Equal(Dialog.StateType.Idle, M.UiManager.SaveDialog.State);
@@ -438,9 +437,8 @@ namespace Game.Tests
 		public void FormationNamesATemplateAndSortsAndCancels()
 		{
 			if (Isolated()) return;
-			var requests = new List<string>();
 			OpenFormation();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			lock (requests) requests.Clear();
 
 			// Template 1 saved under a typed name; the dialogs then show it.
 			Assert.Null(Commands.Press("Footer/Save"));

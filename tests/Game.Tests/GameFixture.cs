@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using GameStart;
+using Jalvabex.Controllers;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -17,8 +19,27 @@ namespace Game.Tests
 	{
 		protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-		protected void Prepare(bool serverUp = true) { GameHost.Prepare(DataDir, serverUp); }
-		protected void Boot(bool serverUp = true) { GameHost.Boot(DataDir, serverUp); }
+		/// <summary>The requests the server stand-in has had ("METHOD /path?query"), from the first Prepare on.</summary>
+		protected readonly List<string> requests = new List<string>();
+
+		/// <summary>Prepares the engine and a new server stand-in, whose requests are recorded.</summary>
+		protected void Prepare(bool serverUp = true)
+		{
+			GameHost.Prepare(DataDir, serverUp);
+			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+		}
+
+		protected void Boot(bool serverUp = true) { Prepare(serverUp); GameHost.Start(); }
+
+		/// <summary>Whether a request so far contains that part.</summary>
+		protected bool Requested(string part) { lock (requests) return requests.Exists(r => r.Contains(part)); }
+
+		/// <summary>A click, then ten frames.</summary>
+		protected static void Press(string path)
+		{
+			Assert.Null(Commands.Press(path));
+			Host.RunFrames(10);
+		}
 
 		protected static bool RunUntil(Func<bool> condition, int maxFrames = 3000) { return Host.RunUntil(condition, maxFrames); }
 
@@ -45,6 +66,21 @@ namespace Game.Tests
 			Commands.Press("Buttons/ButtonPositive");
 			Assert.True(RunUntil(() => TextAt("Detail") != caution));
 			Commands.Press("Loader/buttonNext");
+		}
+
+		/// <summary>Boots a new device through the Loader to the title, until that button of it shows.</summary>
+		protected void BootToTitle(string button)
+		{
+			Boot();
+			PassLoader();
+			Assert.True(RunUntil(() => Active("Title/" + button)));
+		}
+
+		/// <summary>Boots and waits until the Controller is up and its content loading runs (a page may open a screen then).</summary>
+		protected void BootUntilRunning()
+		{
+			Boot();
+			Assert.True(RunUntil(() => Controller.IsAvailable && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
 		}
 
 		public void Dispose()

@@ -16,12 +16,9 @@ namespace Game.Tests
 		/// <summary>Boots to the title, as a person does before a page opens a screen.</summary>
 		protected void ToTitle(List<string> pages)
 		{
-			Prepare();
 			WebView.UrlLoaded += url => pages.Add(url);
-			GameHost.Start();
-			PassLoader();
 			// The title has finished loading when CONTINUE shows (after NEW): a page may open a screen then.
-			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
+			BootToTitle("gameObjectButtonContinue");
 		}
 
 		[Fact]
@@ -99,9 +96,8 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			var pages = new List<string>();
-			var requests = new List<string>();
 			ShopWithAge(pages);
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			lock (requests) requests.Clear();
 			Assert.True(RunUntil(() => TextAt(ShownTitle) == "Confirm"));
 			Assert.Equal("Proceed to Small Pack?", TextAt(ShownDetail));
 			// The server's check lets it be bought, the store answers unpaid: the code's own failure dialog, and no receipt is sent.
@@ -143,9 +139,8 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			var pages = new List<string>();
-			var requests = new List<string>();
 			ToTitle(pages);
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
+			lock (requests) requests.Clear();
 			var tween = "{\"variable\":{\"card_num\":\"2\",\"card_rare_1\":\"2\",\"card_rare_2\":\"3\",\"callback\":\"dciapp://unity.open/?scene=Home&params=\"},"
 				+ "\"image\":{\"card_img_id[0]\":\"http://127.0.0.1:18480/app/img/card/1_l.png\"},\"tweenBehaviourAssetBundlePath\":\"Tween/Gacha/Gacha/Main\"}";
 			Commands.Link("dciapp://tweenc.open/?params=" + System.Uri.EscapeDataString(tween));

@@ -15,12 +15,9 @@ namespace Game.Tests
 	/// <summary>The quest map and Galactic Operations, opened as a page opens them: unity.open?scene=MapController.</summary>
 	public class MapTests : GameTest
 	{
-		readonly List<string> requests = new List<string>();
-
 		public MapTests()
 		{
 			Boot();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			Assert.True(RunUntil(() => Controller.IsAvailable && UnityEngine.Object.FindObjectOfType<WebView>() != null));
 		}
 
@@ -44,7 +41,7 @@ namespace Game.Tests
 
 		bool Reached(string path) { return RunUntil(() => Count(path) > 0, 600); }
 
-		void Press(string path)
+		new void Press(string path)
 		{
 			Assert.Null(Commands.Press(path));
 			Host.RunFrames(60);

@@ -13,8 +13,6 @@ namespace Game.Tests
 	{
 		const string OpenLink = "dciapp://unity.open/?scene=Quest&params=%7B%7D";
 
-		readonly List<string> requests = new List<string>();
-
 		static QuestGameManager Quest { get { return QuestGameManager.Instance; } }
 
 		static string PageShown { get { return Object.FindObjectOfType<WebView>().CurrentUrl; } }
@@ -24,11 +22,7 @@ namespace Game.Tests
 		/// <summary>Boots, signs up from the title (NEW) and waits for the first page, as a person would.</summary>
 		void SignUp()
 		{
-			Prepare();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			GameHost.Start();
-			PassLoader();
-			WaitForTitle("gameObjectButtonNew");
+			ToTitle();
 			Commands.Press("Title/gameObjectButtonNew");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WebView>() != null && PageShown != null && PageShown.Contains("content_viewer/initialize")));
 			Host.RunFrames(30);
@@ -41,12 +35,12 @@ namespace Game.Tests
 			Host.RunFrames(30);
 		}
 
-		bool Requested(string start) { return Requests().Any(r => r.StartsWith(start)); }
+		new bool Requested(string start) { return Requests().Any(r => r.StartsWith(start)); }
 
-		/// <summary>The title, once its load has settled (a scene cannot be loaded while another loads).</summary>
-		static void WaitForTitle(string button)
+		/// <summary>Boots to the title, once its load has settled (a scene cannot be loaded while another loads).</summary>
+		void ToTitle()
 		{
-			Assert.True(RunUntil(() => Active("Title/" + button)));
+			BootToTitle("gameObjectButtonNew");
 			Host.RunFrames(45);
 		}
 
@@ -149,10 +143,7 @@ namespace Game.Tests
 		public void ADeckAnswerWithACodeEndsInTheNetworkErrorDialog()
 		{
 			if (Isolated()) return;
-			Prepare();
-			GameHost.Start();
-			PassLoader();
-			WaitForTitle("gameObjectButtonNew");
+			ToTitle();
 			// No one has signed in, so the server answers the deck with {code, message}.
 			Assert.Null(Commands.Link(OpenLink));
 			Assert.True(RunUntil(() => Active("Buttons/ButtonPositive")));

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using GameStart;
-using Jalvabex.Controllers;
 using Jalvabex.Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,15 +10,6 @@ namespace Game.Tests
 	/// <summary>The card-selling list a page opens.</summary>
 	public class RestTests : GameTest
 	{
-		readonly List<string> requests = new List<string>();
-
-		void Start()
-		{
-			Boot();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			Assert.True(RunUntil(() => Controller.IsAvailable && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
-		}
-
 		static Transform List() { return GameObject.Find("CardListSmallContent").transform; }
 
 		static string[] Names()
@@ -38,7 +27,7 @@ namespace Game.Tests
 		public void CardSellListsTheCardsAndKeepsTheChosenFilter()
 		{
 			if (Isolated()) return;
-			Start();
+			BootUntilRunning();
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
 			Assert.True(RunUntil(() => GameObject.Find("CardListSmallContent") != null && Names().Length == 2));
 			Assert.Equal(new[] { "Scout pilot", "Patrol craft" }, Names());
@@ -65,7 +54,7 @@ namespace Game.Tests
 		public void CardSellReadsTheSavedChoiceAndResetsABadOne()
 		{
 			if (Isolated()) return;
-			Start();
+			BootUntilRunning();
 			SystemData.SetCardSellList("2,3,5");
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
 			Assert.True(RunUntil(() => GameObject.Find("CardListSmallContent") != null && Names().Length == 2));

@@ -15,17 +15,12 @@ namespace Game.Tests
 	public class ShellTests : GameTest
 	{
 		readonly List<string> pages = new List<string>();
-		readonly List<string> requests = new List<string>();
 
 		/// <summary>A new player signed up from the title, on the first page, with the header and footer shown as a page asks.</summary>
 		void SignUp()
 		{
-			Prepare();
 			WebView.UrlLoaded += url => pages.Add(url);
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			GameHost.Start();
-			PassLoader();
-			Assert.True(RunUntil(() => Active("Title/gameObjectButtonNew")));
+			BootToTitle("gameObjectButtonNew");
 			Commands.Press("Title/gameObjectButtonNew");
 			Assert.True(RunUntil(() => Loaded("content_viewer/initialize")));
 			Commands.Link("dciapp://menu.show/");
@@ -41,10 +36,8 @@ namespace Game.Tests
 
 		bool Loaded(string page) { return pages.Exists(p => p.Contains("/app/" + page)); }
 
-		bool Requested(string path) { lock (requests) return requests.Exists(r => r.Contains(path)); }
-
 		/// <summary>A click, then frames at a person's pace (as the start's press command runs them).</summary>
-		static void Press(string path)
+		new static void Press(string path)
 		{
 			Assert.Null(Commands.Press(path));
 			RunUntil(() => false, 60);

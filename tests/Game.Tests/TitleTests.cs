@@ -13,14 +13,12 @@ namespace Game.Tests
 		const string DemoId = "123456789";
 		const string DemoToken = "0123456789abcdef0123456789abcdef";
 
-		readonly List<string> requests = new List<string>();
 		readonly List<string> pages = new List<string>();
 
 		/// <summary>Boots a device (with the demo account stored when asked) through the Loader to the title.</summary>
 		void ToTitle(bool loggedIn = false)
 		{
 			Prepare();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			WebView.UrlLoaded += pages.Add;
 			if (loggedIn)
 			{
@@ -31,8 +29,6 @@ namespace Game.Tests
 			PassLoader();
 			Assert.True(RunUntil(() => Active(loggedIn ? "Title/gameObjectButtonStart" : "Title/gameObjectButtonContinue")));
 		}
-
-		bool Requested(string path) { lock (requests) return requests.Exists(r => r.Contains(path)); }
 
 		bool ContentViewer() { return pages.Exists(p => p.Contains("/content_viewer/initialize")); }
 
@@ -59,9 +55,8 @@ namespace Game.Tests
 			Assert.True(RunUntil(ContentViewer));
 			var id = SysdataPlugin.Instance.GetId();
 			// The start is closed and opened again on the same device: the server knows the account still.
-			GameHost.Boot(DataDir);
+			Boot();
 			pages.Clear();
-			WebView.UrlLoaded += pages.Add;
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonStart")));
 			Commands.Press("Title/gameObjectButtonStart");
 			Assert.True(RunUntil(ContentViewer));
@@ -75,7 +70,7 @@ namespace Game.Tests
 			// Closed on the Loader: not again on the title it goes back to, nor on a later start.
 			ToTitle();
 			Assert.False(Active("Buttons/ButtonPositive"));
-			GameHost.Boot(DataDir);
+			Boot();
 			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
 			Assert.False(Active("Buttons/ButtonPositive"));
 		}
@@ -220,7 +215,6 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			Prepare();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
 			SysdataPlugin.Instance.SetId(DemoId);
 			SysdataPlugin.Instance.SetToken(DemoToken);
 			GameHost.Start();

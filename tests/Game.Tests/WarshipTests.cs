@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using GameStart;
-using Jalvabex.Controllers;
 using Jalvabex.Core;
 using Jalvabex.WarshipCombat;
 using UnityEngine;
@@ -13,18 +11,9 @@ namespace Game.Tests
 	/// <summary>The legion's warship combat screen and its battle replay, opened as a page opens them.</summary>
 	public class WarshipTests : GameTest
 	{
-		readonly List<string> requests = new List<string>();
-
-		void Start()
-		{
-			Boot();
-			GameHost.Server.OnRequest += r => { lock (requests) requests.Add(r); };
-			Assert.True(RunUntil(() => Controller.IsAvailable && Controller.ContentLoadingState == Controller.ContentLoadingStateType.Running));
-		}
-
 		void Open()
 		{
-			Start();
+			BootUntilRunning();
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=WarshipCombat"));
 			Assert.True(RunUntil(() => TextAt("WarshipCombat/TextTurn") == "3 / 10"));
 		}
@@ -34,13 +23,7 @@ namespace Game.Tests
 			Assert.Null(Commands.Link("dciapp://unity.open/?scene=WarshipCombatBattle&params=" + pageParams));
 		}
 
-		static void Press(string path)
-		{
-			Assert.Null(Commands.Press(path));
-			RunUntil(() => false, 10);
-		}
-
-		bool Requested(string path)
+		new bool Requested(string path)
 		{
 			lock (requests) return requests.Any(r => r.Contains("/app/" + path));
 		}
@@ -269,7 +252,7 @@ namespace Game.Tests
 		public void ReplayPlaysAndSkipGoesToTheJumpPage()
 		{
 			if (Isolated()) return;
-			Start();
+			BootUntilRunning();
 			OpenReplay("{}");
 			Assert.True(RunUntil(() => Requested("api/guild/event/warship_combat/warship_combat_battle")));
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WarshipCombatBattleGameManager>()?.Turn == 1));
@@ -281,14 +264,14 @@ namespace Game.Tests
 		public void ReplayKeepsTheLayoutChoice()
 		{
 			if (Isolated()) return;
-			Start();
+			BootUntilRunning();
 			OpenReplay("{}");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WarshipCombatBattleGameManager>()?.Turn == 1));
 			Assert.False(Object.FindObjectOfType<WarshipCombatBattleUiManager>().isSwitchUnderPanel);
 			Press("SwitchToggle");
 			Assert.Equal(1, SystemData.GetWarshipCombatLayout());
 			// The next replay, after the app starts again on this device, is in the chosen layout.
-			Start();
+			BootUntilRunning();
 			OpenReplay("{}");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<WarshipCombatBattleGameManager>()?.Turn == 1));
 			Assert.True(Object.FindObjectOfType<WarshipCombatBattleUiManager>().isSwitchUnderPanel);
@@ -298,7 +281,7 @@ namespace Game.Tests
 		public void ReplayErrorOkReopensWarshipCombat()
 		{
 			if (Isolated()) return;
-			Start();
+			BootUntilRunning();
 			OpenReplay("{\"variable\":{\"callback_api\":\"api/guild/event/warship_combat/missing\"}}");
 			Assert.True(RunUntil(() => Active("ButtonNegative")));
 			Press("ButtonNegative");
