@@ -128,7 +128,7 @@ namespace Game.Tests
 			if (Isolated()) return;
 			Assert.True(Open(FightLink()));
 			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
-			opened.speedSlider.value = 2f;
+			Assert.Null(Commands.Slide(Host.PathOf(opened.speedSlider.gameObject), 2f));
 			Assert.Equal(2, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
 			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
 			Assert.True(ShowsPage(Callback));
@@ -136,7 +136,7 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
 			Assert.Equal(2f, opened.speedSlider.value);
 			// A pause (3) is stored while it lasts, and as normal speed once the battle is left.
-			opened.speedSlider.value = 3f;
+			Assert.Null(Commands.Slide(Host.PathOf(opened.speedSlider.gameObject), 3f));
 			Assert.Equal(3, PlayerPrefs.GetInt("SYSDATA_BATTLE_SPEED"));
 			Assert.Null(Commands.Press(Host.PathOf(opened.skipButton.gameObject)));
 			Assert.True(ShowsPage(Callback + "?again=1"));

@@ -166,6 +166,18 @@ namespace Game.Tests
 		static DeckEditBlock Block(int cell) { return Commands.FindActive(BlockPath(cell)).GetComponent<DeckEditBlock>(); }
 		static string InSlot(int cell) { var card = M.DeckManager.GetDeckBlock(cell).EditCard; return card == null ? null : card.Serial; }
 		static void Yes() { Assert.Null(Commands.Press("CautionDialog/CautionDialogPositiveButton")); }
+		/// <summary>Save, and the save dialog's Save.</summary>
+		static void Save()
+		{
+			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
+			Assert.Null(Commands.Press("SaveDialog/SaveDialogSaveButton"));
+		}
+		/// <summary>A button of the template list (Copy2, Switch1...), the list opened by its button.</summary>
+		static void Template(string button)
+		{
+			Assert.Null(Commands.Press("DeckEdit/TemplateListButton"));
+			Assert.Null(Commands.Press("TemplateListWindowAnim/" + button));
+		}
 		/// <summary>The editor's request has ended and the condition holds.</summary>
 		static bool Loaded(Func<bool> condition) { return RunUntil(() => !M.Params.IsCommunication && condition()); }
 		static bool Shown(string caution) { return M.UiManager.CautionDialogSentence.text == caution; }
@@ -212,20 +224,19 @@ namespace Game.Tests
 			if (Isolated()) return;
 			OpenDeckEdit();
 			Drag(2, "10,10");
-			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
-			Assert.Null(Commands.Press("SaveDialog/SaveDialogSaveButton"));
+			Save();
 			Assert.True(RunUntil(() => Shown("Deck 1 saved.")));
 			Yes();
 
 			// Template 2 copied into this deck, then switched to template 1 again: the server's saved deck comes back.
-			M.UiManager.LoadTemplate(2);
+			Template("Copy2");
 			Yes();
 			Assert.True(Loaded(() => InSlot(1) == "1003" && InSlot(7) == "3001"));
 			Assert.Equal(100, M.Params.DeckNo);
-			M.UiManager.SwitchTemplate(2);
+			Template("Switch2");
 			Yes();
 			Assert.True(Loaded(() => M.Params.DeckNo == 200 && InSlot(1) == "1003"));
-			M.UiManager.SwitchTemplate(1);
+			Template("Switch1");
 			Yes();
 			Assert.True(Loaded(() => M.Params.DeckNo == 100 && InSlot(1) == "1001"));
 			Assert.Null(InSlot(2));
@@ -313,7 +324,9 @@ namespace Game.Tests
 			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("deck_field_save"));
 
 			// The support deck's limit is a third of the cost, rounded down: 6 here, and 1004 and 1005 cost 14.
-			M.UiManager.SwitchToSupportDeckEdit(1);
+			Yes();
+			Assert.Null(Commands.Press("DeckEdit/DeckSwitchButton"));
+			Yes();
 			Assert.True(Loaded(() => InSlot(2) == "1005"));
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
 			Assert.True(Shown("Cost over."));
@@ -324,7 +337,7 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			OpenDeckEdit(json => json["deck_no"] = "700");
-			M.DeckManager.Save();
+			Save();
 			Assert.True(RunUntil(() => Shown("This deck cannot be saved.")));
 
 			// A card the server does not know ends the edit: the error's button goes back to the title.
@@ -343,7 +356,7 @@ namespace Game.Tests
 			if (Isolated()) return;
 			OpenDeckEdit();
 			GameHost.Server.Stop();
-			M.DeckManager.Save();
+			Save();
 			Assert.True(RunUntil(() => M.UiManager.ErrorDialog.State != Dialog.StateType.Idle));
 			Assert.Null(Commands.Press("ErrorDialog/ErrorDialogButton"));
 			Assert.True(RunUntil(() => Host.CurrentScene == "Opening"));

@@ -3,7 +3,6 @@ using GameStart;
 using Jalvabex.Core;
 using Jalvabex.WarshipCombat;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -28,12 +27,10 @@ namespace Game.Tests
 			lock (requests) return requests.Any(r => r.Contains("/app/" + path));
 		}
 
-		/// <summary>The common dialog's buttons are copies of one template: the n-th copy.</summary>
+		/// <summary>The common dialog's buttons are copies of one template: the n-th copy (from 0).</summary>
 		static void PressCommonButton(int n)
 		{
-			var buttons = Object.FindObjectOfType<WarshipCombat>().DialogCommon.GameObjectLoopParent.GetComponentsInChildren<Button>();
-			buttons[n].onClick.Invoke();
-			RunUntil(() => false, 10);
+			Press("DialogCommon/GameObjectLoopParent/ButtonSetting(Clone)#" + (n + 1));
 		}
 
 		[Fact]
