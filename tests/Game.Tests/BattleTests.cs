@@ -201,12 +201,12 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Active("Battle/youWinObj")));
 			PressOnceShown("Battle/skipScreenButton");
 			PressOnceShown("WinBattle/Content/Panel/NextAreaButton");
-			// The call sign, then the story to its last button and the closing animation, whose Next opens the finish page.
+			// The suggested call sign, then the story to its last button and the closing animation, whose Next opens the finish page.
 			TapUntil(() => Active("InputDialogObj/RegisterButton"));
-			Assert.Null(Commands.Type("InputDialogObj/InputField", "Rook"));
 			PressOnceShown("InputDialogObj/RegisterButton");
 			PressOnceShown("Buttons/ButtonNegative");
 			TapUntil(() => Active("DialogButtonObj"));
+			Assert.DoesNotContain("Undefined", SystemData.GetPrologueCallSign());
 			PressOnceShown("DialogButtonObj");
 			PressOnceShown("tween@tutorial@clear@main(Clone)/buttonNext");
 			Assert.True(ShowsPage("http://127.0.0.1:18480/app/tutorial/finish_gacha_list"));
