@@ -171,7 +171,10 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => !player.IsGround()));
 			Assert.True(RunUntil(() => player.IsGround()));
 			Assert.True(player.transform.position.x > 14f);
-			Assert.True(ContraGameEngine.GetCommonWork().UserData.Score > 0);
+			// Standing before the enemy, the player's fire shoots it down, then the player runs on to the end.
+			Input.Hold(KeyCode.RightArrow, 1);
+			Assert.True(RunUntil(() => ContraGameEngine.GetCommonWork().UserData.Score > 0, 900));
+			Input.Hold(KeyCode.RightArrow, 1500);
 			Assert.True(Until<ResultSequence>(600));
 			Assert.True(SaveData.Load().HasGameKey("STAGE2_NORMAL_UNLOCK"));
 		}
@@ -218,6 +221,26 @@ namespace Game.Tests
 			Assert.True(Until<GameSequence>());
 			Assert.True(RunUntil(() => ThePlayer != null && ThePlayer.IsInitialized()));
 			Assert.Equal(1, ContraGameEngine.GetInstance().GetGameLevelFlow().GetStageNumber());
+		}
+
+		[Fact]
+		public void AnEnemyHitsAPlayerWhoStandsBeforeItAndItsLastHitLeadsToTheContinue()
+		{
+			if (Isolated()) return;
+			ToStage(1, s => s.deadCount = 2);
+			RunIntoThePit();
+			Assert.True(RunUntil(() => ThePlayer.GetMainBody().GetHitPoint() == 1 && ThePlayer.IsGround()));
+			// Two lives gone in the pit: the player lets go at its edge, then runs, jumps it and stands before the enemy.
+			Input.Hold(KeyCode.RightArrow, 1);
+			Host.RunFrames(30);
+			Input.Hold(KeyCode.RightArrow, 1500);
+			Key(KeyCode.X);
+			Assert.True(RunUntil(() => ThePlayer.transform.position.x > 14f && ThePlayer.IsGround()));
+			Input.Hold(KeyCode.RightArrow, 1);
+			Assert.True(RunUntil(() => ThePlayer.GetMainBody().GetHitPoint() == 0, 600));
+			Assert.True(ThePlayer.transform.position.y > 0.9f);
+			Assert.True(Until<ContinueSequence>());
+			Assert.Equal(3, Save.deadCount);
 		}
 
 		[Fact]
