@@ -350,6 +350,11 @@ public static class AssetBundleManager
         string mode = Path.GetFileName(url);
         CheckWwwAccessMode(mode);
 
+        if (!dictAssetBundleRefs.ContainsKey(mode))
+        {
+            return false;
+        }
+
         string fileName = dictAssetBundleRefs[mode].fileName;
         if (accessModes[fileName] == AssetBundleConst.Status.Finished)
         {
@@ -470,6 +475,13 @@ public static class AssetBundleManager
     /// </summary>
     static public void ResetAllRequest()
     {
+        foreach (AssetBundleRef abRef in dictAssetBundleRefs.Values)
+        {
+            if (abRef.assetBundle != null)
+            {
+                abRef.assetBundle.Unload(false);
+            }
+        }
         foreach (WWW www in wwwObjects.Values)
         {
             www.Dispose();
@@ -537,6 +549,7 @@ public static class AssetBundleManager
         int ver = (version == 0) ? GetVersion(url) : version;
         using (WWW www = WWW.LoadFromCacheOrDownload(url, ver, 1))
         {
+            yield return www;
             DebugEx.Log("ABM: Delete cache using WWW.LoadFromCacheOrDownload with wrong crc. URL:" + url);
         }
     }

@@ -653,9 +653,10 @@ namespace Jalvabex.AssetBundles
 			
 			int ver = version == 0 ? GetVersion (url) : version;
 			// Loading with a deliberately wrong CRC of 1 makes the cached copy fail the check,
-			// which evicts it; the WWW is disposed at once.
-			using (WWW.LoadFromCacheOrDownload (url, ver, 1))
+			// which evicts it; the WWW is disposed once it is done.
+			using (WWW www = WWW.LoadFromCacheOrDownload (url, ver, 1))
 			{
+				yield return www;
 				Debug.Log ("ABM: Delete cache using WWW.LoadFromCacheOrDownload with wrong crc. URL:" + url);
 			}
 		}
