@@ -200,7 +200,7 @@ namespace Banners
 				Vector2 v = endPos - startPos;
 				
 				// Only a horizontal move of at least dragMoveRange pixels, 80 by default, starts a
-				// scroll; a shorter drag leaves isDrag true until the next reset.
+				// scroll; a shorter drag clears isDrag unless a scroll is already running.
 				if (v.x >= dragMoveRange && v.x >= 0 || v.x < 0 && v.x < -dragMoveRange)
 				{
 					autoMoveTimer = 0;
@@ -217,6 +217,10 @@ namespace Banners
 					}
 					eventData.Reset();
 					isScroll = true;
+				}
+				else if (isScroll == false)
+				{
+					isDrag = false;
 				}
 			}
 		}
@@ -445,16 +449,21 @@ namespace Banners
 						}
 
 						//【Banner】の【Text】設定
-						if (bannerDict.Contains("message") && item.GetComponent<Text>() != null)
+						if (item.GetComponent<Text>() != null)
 						{
 							bannerElement.TextElement = item.GetComponent<Text>();
-							item.GetComponent<Text>().text = System.Convert.ToString(bannerDict["message"]);
+							item.GetComponent<Text>().text = bannerDict.Contains("message") ? System.Convert.ToString(bannerDict["message"]) : "";
 							// Text is reset to white before setBannerDetail, so a banner without a
 							// color entry does not keep the previous banner's color.
 							item.GetComponent<Text>().color = new Color(1, 1, 1, 1);
 						}
 					}
 					#endregion
+
+					if (child.GetComponent<Button>() != null)
+					{
+						child.GetComponent<Button>().onClick.RemoveAllListeners();
+					}
 
 					//取得したバナーの情報からUriの存在確認
 					if (child.GetComponent<Button>() != null &&

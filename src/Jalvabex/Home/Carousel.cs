@@ -169,7 +169,7 @@ namespace Jalvabex.Home
                 var offset = swipePosition - startPos;
 
                 // A swipe must move more than dragMoveRange pixels horizontally, 80 by default. A
-                // shorter swipe leaves isDrag set, so the timer scroll can still end it.
+                // shorter swipe clears isDrag unless a scroll is already running.
                 if (offset.x >= dragMoveRange && offset.x >= 0 || offset.x < 0 && offset.x < -dragMoveRange)
                 {
                     autoMoveTimer = 0.0f;
@@ -187,6 +187,10 @@ namespace Jalvabex.Home
 
                     eventData.Reset();
                     isScroll = true;
+                }
+                else if (!isScroll)
+                {
+                    isDrag = false;
                 }
             }
         }
@@ -367,21 +371,25 @@ namespace Jalvabex.Home
                             setImage(bannerPartTransform.GetComponent<Image>(), banDict);
                         }
 
-                        if(banDict.Contains("message") && bannerPartTransform.GetComponent<Text>()!= null)
+                        if(bannerPartTransform.GetComponent<Text>()!= null)
                         {
                             bannerSetting.TextElement = bannerPartTransform.GetComponent<Text>();
-                            bannerPartTransform.GetComponent<Text>().text = Convert.ToString(banDict["message"]);
+                            bannerPartTransform.GetComponent<Text>().text = banDict.Contains("message") ? Convert.ToString(banDict["message"]) : "";
                             bannerPartTransform.GetComponent<Text>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
                         }
+                    }
+
+                    // Old listeners are removed first, so a refilled slot opens only its current
+                    // banner's link, or none.
+                    if (childTransform.GetComponent<Button>() != null)
+                    {
+                        childTransform.GetComponent<Button>().onClick.RemoveAllListeners();
                     }
 
                     if (childTransform.GetComponent<Button>() != null && banDict.Contains("uri"))
                     {
                         bannerSetting.ButtonElement = childTransform.GetComponent<Button>();
 
-                        // Old listeners are removed first, so a refilled slot opens only its
-                        // current banner's link.
-                        bannerSetting.ButtonElement.onClick.RemoveAllListeners();
                         bannerSetting.ButtonElement.onClick.AddListener(() =>
                         {
 							AudioManager.Play("se_sys_menu_entr");
