@@ -260,9 +260,8 @@ public class BattleCardControl : MonoBehaviour {
 
 		#region エフェクトの識別をしているときは援軍関係アイコンを非表示にする
 
-		// Unlike the later loop, this one does not check icon_anim for null and expects the array
-		// to exist.
-		for(int i=0; i < bc.icon_anim.Length; i++)
+		// Like the later loop, this one skips a null icon_anim array.
+		for(int i=0; bc.icon_anim!=null && i < bc.icon_anim.Length; i++)
 		{
 			if(
 				bc.icon_anim_name[i]=="Helper"	// カードセットEX2ではアイコン名を入れ替えてるので”Reinforcement”では識別できないため変更
