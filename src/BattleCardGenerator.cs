@@ -158,8 +158,11 @@ public class BattleCardGenerator : MonoBehaviour
 							bc.ally_enemy_flag = u == 0 ? true : false;
 							deck[u, iy, ix] = bc;
 
-							StartCoroutine(Loading(id, bc));
-							loadCount++;
+							if (!flag)
+							{
+								loadCount++;
+								StartCoroutine(Loading(id, bc));
+							}
 
 							flag = true;
 							// Each placed unit yields one frame, so card creation is spread over
@@ -196,8 +199,8 @@ public class BattleCardGenerator : MonoBehaviour
 				Debug.Log("Entry name " + bc.name + " id " + unitId);
 				// Add throws if unitId is already a key. Each id from the loop is distinct.
 				entryDic.Add(unitId, bc);
-				StartCoroutine(LoadingEntry(bc));
 				loadCount++;
+				StartCoroutine(LoadingEntry(bc));
 				count++;
 			}
 			flag = false;
@@ -206,6 +209,7 @@ public class BattleCardGenerator : MonoBehaviour
 		// This only means every card object exists. Textures may still be loading until loadCount
 		// reaches zero.
 		createDeckFlag = true;
+		LoadCompleteNoAtlas();
 	}
 
 	/// <summary>
@@ -329,11 +333,11 @@ public class BattleCardGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the last finished load, when loadCount is at or below zero, ends the loading scene.
+	/// Ends the loading scene once every card has been created and loadCount is at or below zero.
 	/// </summary>
 	private void LoadCompleteNoAtlas()
 	{
-		if (loadCount <= 0)
+		if (loadCount <= 0 && createDeckFlag)
 		{
 			//	カードのロード完了
 			LogManager.RemoveLog(LogManager.LogType.PUSH, "BattleStanby");
