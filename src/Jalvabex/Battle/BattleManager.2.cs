@@ -2561,6 +2561,8 @@ namespace JALVABEX.Battle
 			group[0]											= GameObject.Find(BattleDefine.GROUP_NAME[0]).transform;
 			group[1]											= GameObject.Find(BattleDefine.GROUP_NAME[1]).transform;
 
+			Array.Clear(deck, 0, deck.Length);
+
 			for (int i = 0; i < BattleDefine.GROUP_NAME.Length; i++)
 			{
 				for (int j = 0; j < group[i].childCount; j++)
