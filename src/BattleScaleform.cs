@@ -424,6 +424,7 @@ public class BattleScaleform : MonoBehaviour
 		if( battleScaleformParamDic.ContainsKey( label ) )
 		{
 			int frame = battleScaleformParamDic[ label ].endframe;
+			int lastFrame = int.MaxValue;
 
 			while( true )
 			{
@@ -431,15 +432,16 @@ public class BattleScaleform : MonoBehaviour
 				{
 					SwfMovie swfm = swfCamera.GetSwf();
 
-					// Equality, not >=, is tested, so if a frame is skipped between polls the
-					// movie keeps playing and this loop never ends. The label must be a table key
-					// or nothing is paused and only true is yielded.
-					if( frame == swfm.GetCurrentFrame() )
+					// Stops on the end frame, or when it was passed between two polls. The label
+					// must be a table key or nothing is paused and only true is yielded.
+					int currentFrame = swfm.GetCurrentFrame();
+					if( frame == currentFrame || ( lastFrame < frame && currentFrame > frame ) )
 					{
 						swfm.SetPaused( true );
 						image.enabled = false;
 						break;
 					}
+					lastFrame = currentFrame;
 				}
 				yield return 0;
 			}
