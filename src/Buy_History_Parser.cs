@@ -181,7 +181,7 @@ public class Buy_History_Parser: MonoBehaviour {
                     spawn.GetComponentInChildren<Text>().text = "≪";
                 }else{
                     // Page numbers count down from the left, so the numbers show in reverse order.
-                    spawn.GetComponentInChildren<Text>().text = (pageCount-i).ToString();
+                    spawn.GetComponentInChildren<Text>().text = (pageCount-i-(currentPage!=1?1:0)).ToString();
                 }
                 
                 spawnPos = GameObject.Find("/Canvas/Button/Page");
