@@ -293,10 +293,12 @@ namespace Contra
 						m_enemyStatus.stompContinueNum < 2 &&
 						false == IsDead())
 					{
-						// The state and attack queues are cleared before the stomp is queued so
+						// The state, attack and move queues are cleared before the stomp is queued so
 						// the stomp replaces whatever was underway instead of waiting behind it.
 						m_taskManager.RemoveCategory( TASK_TYPE.STATE );
 						m_taskManager.RemoveCategory( TASK_TYPE.ATTACK );
+						m_taskManager.RemoveCategory( TASK_TYPE.MOVE );
+						GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 
 						// The reticle is hidden and reset first because the cleared attack tasks
 						// may have left it visible and partway through a move.
@@ -2186,7 +2188,7 @@ namespace Contra
 			if( 1.0f <= time )
 			{
 				// 正確に目標角度へ.
-				objCannon.transform.localRotation.SetLookRotation( cannonRotateTargetDir );
+				objCannon.transform.localRotation = Quaternion.AngleAxis( fStartAngle + rotAngle, Vector3.forward );
 				return true;
 			}
 
