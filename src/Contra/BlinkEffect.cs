@@ -65,6 +65,7 @@ namespace Contra
                 return;
             }
             EndEffect();
+            m_taskManager.RemoveAll();
 
             m_blinkSpeed = speed;
 
