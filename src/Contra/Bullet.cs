@@ -259,9 +259,11 @@ namespace Contra {
 			}
 
 			Bullet obj = prefab;
-			// Applies the ratios to the shared prefab itself, so the returned Status reflects the
-			// current difficulty.
-			obj.ResetDifficultySetting(data.is3D);
+			// For enemy bullet types, applies the ratios to the shared prefab itself, so the
+			// returned Status reflects the current difficulty.
+			if (!data.name.StartsWith("player_")) {
+				obj.ResetDifficultySetting(data.is3D);
+			}
 			return obj.GetStatus();
 		}
 
