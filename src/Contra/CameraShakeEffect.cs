@@ -248,7 +248,10 @@ namespace Contra
             var globalTaskManager = ContraGameEngine.GetInstance().GetGlobalTaskManager();
 
             // Restoring basePos undoes any offset from the last frame of shaking.
-            m_effectData.camera.transform.position = m_effectData.basePos;
+            if (null != m_effectData)
+            {
+                m_effectData.camera.transform.position = m_effectData.basePos;
+            }
             enabled = false;
 
             m_effectData = null;
