@@ -30,7 +30,7 @@ namespace Contra {
 	return;
 
       foreach(Enemy enemy in m_popEvent.GetBossList()) {
-	ATST boss = (ATST)enemy;
+	ATST boss = enemy as ATST;
 	if (boss == null) {
 	  continue;
 	}
