@@ -91,11 +91,11 @@ namespace Contra {
 
 
 		/// <summary>
-		/// View Awake.
+		/// View Start.
 		/// </summary>
-		void Awake() {
-			// Awake runs inside AddComponent, before Create assigns m_ver and m_timeout, so this
-			// setup sees the field defaults.
+		void Start() {
+			// Start runs after Create has assigned m_ver and m_timeout, so this setup sees the
+			// requested values.
 			m_time = 0.0F;
 
 			// Create resource manager.
