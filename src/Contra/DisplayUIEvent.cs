@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LORBERIA;
 using UnityEngine;
 
@@ -114,7 +115,7 @@ namespace Contra
 		}
 
 		/// <summary>
-		/// m_value is parsed with the current culture and throws on bad text; Trigger ignores
+		/// m_value is parsed with the invariant culture and throws on bad text; Trigger ignores
 		/// m_value.
 		/// </summary>
 		protected void SetParameters(UIObject uiObject, params ParamInfo[] parameters)
@@ -127,10 +128,10 @@ namespace Contra
 					uiObject.SetTrigger(paramInfo.m_key);
 					break;
 				case ParamType.Integer:
-					uiObject.SetInteger(paramInfo.m_key, int.Parse(paramInfo.m_value));
+					uiObject.SetInteger(paramInfo.m_key, int.Parse(paramInfo.m_value, CultureInfo.InvariantCulture));
 					break;
 				case ParamType.Float:
-					uiObject.SetFloat(paramInfo.m_key, float.Parse(paramInfo.m_value));
+					uiObject.SetFloat(paramInfo.m_key, float.Parse(paramInfo.m_value, CultureInfo.InvariantCulture));
 					break;
 				case ParamType.Bool:
 					uiObject.SetBool(paramInfo.m_key, bool.Parse(paramInfo.m_value));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using LORBERIA;
 using Contra;
@@ -244,21 +245,21 @@ namespace Contra
 				// and counting starts only once its message has arrived.
 				if(data.message.StartsWith(m_scoreCountUpPrefix))
 				{
-					// double.Parse uses the current culture and throws on text that is not a
+					// double.Parse uses the invariant culture and throws on text that is not a
 					// number.
-					double count = double.Parse(data.message.Substring(m_scoreCountUpPrefix.Length));
+					double count = double.Parse(data.message.Substring(m_scoreCountUpPrefix.Length), CultureInfo.InvariantCulture);
 					m_score.m_isCounting = true;
 					m_score.m_countTimeMax = count;
 				}
 				if(data.message.StartsWith(m_clearBonusCountUpPrefix))
 				{
-					double count = double.Parse(data.message.Substring(m_clearBonusCountUpPrefix.Length));
+					double count = double.Parse(data.message.Substring(m_clearBonusCountUpPrefix.Length), CultureInfo.InvariantCulture);
 					m_clearBonus.m_isCounting = true;
 					m_clearBonus.m_countTimeMax = count;
 				}
 				if(data.message.StartsWith(m_timeBonusCountUpPrefix))
 				{
-					double count = double.Parse(data.message.Substring(m_timeBonusCountUpPrefix.Length));
+					double count = double.Parse(data.message.Substring(m_timeBonusCountUpPrefix.Length), CultureInfo.InvariantCulture);
 					m_timeBonus.m_isCounting = true;
 					m_timeBonus.m_countTimeMax = count;
 				}
