@@ -176,9 +176,9 @@ public class Enemy : Character {
 
 		base.OnUnitCollisionEnter2D(colData);
 
-		// Hits are ignored once isDied is set, so a second bullet arriving in the same frame
+		// Hits on a body whose HP is already zero are ignored, so a second bullet arriving in the same frame
 		// cannot queue another death task or play the destroy sound twice.
-		if ((colData.myUnitCol is BodyCollision) && (colData.hitUnitCol is DamageCollision) && !m_commonStatus.isDied) {
+		if ((colData.myUnitCol is BodyCollision) && (colData.hitUnitCol is DamageCollision) && (0 < ((BodyCollision)colData.myUnitCol).GetHitPoint())) {
 			BodyCollision body	= (BodyCollision)colData.myUnitCol;
 			DamageCollision damage = (DamageCollision)colData.hitUnitCol;
 
@@ -878,7 +878,9 @@ public class Enemy : Character {
 		}
 
 		SetAllCollisionEnable(true);
-		GetComponent<Rigidbody2D>().isKinematic = false;
+		if (GetComponent<Rigidbody2D>() != null) {
+			GetComponent<Rigidbody2D>().isKinematic = false;
+		}
 		m_taskManager.Add((int)TASK_TYPE.CHECK_PAUSE, Task_CheckPauseOn);
 		return true;
 	}
