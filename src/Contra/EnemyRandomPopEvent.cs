@@ -239,7 +239,7 @@ namespace Contra
             while (true)
             {
                 // ウェイト値ランダム値を求める
-                int rand = UnityEngine.Random.Range(0, popWeightMax - 1) + 1;
+                int rand = UnityEngine.Random.Range(0, popWeightMax) + 1;
 
                 // 確率上、選択されたオブジェクトを検索
                 int weightValue = 0;
