@@ -19,7 +19,7 @@ namespace Contra {
 	return;
 
       // Waits until the current object is destroyed.
-      if (m_destroyOrder[m_index] != null)
+      if (m_index < m_destroyOrder.Length && m_destroyOrder[m_index] != null)
 	return;
 
       // A later object already gone means the order was broken.
@@ -33,13 +33,14 @@ namespace Contra {
 
       // Plays the sound when the object at m_playSoundIndex is destroyed; the default -1 never
       // matches.
-      if (m_playSound != SoundDefine.LabelString.NON && m_index == m_playSoundIndex) {
+      if (m_playSound != SoundDefine.LabelString.NON && m_index == m_playSoundIndex && m_index < m_destroyOrder.Length) {
 	ContraGameEngine gameEngine = ContraGameEngine.GetInstance();
 	SoundEngine soundEngine = gameEngine.GetSoundEngine();
 	soundEngine.Play(m_playSound, m_playSoundDelay);
       }
 
-      m_index++;
+      if (m_index < m_destroyOrder.Length)
+	m_index++;
       if (m_index < m_destroyOrder.Length) {
 	return;
       }
@@ -61,7 +62,7 @@ namespace Contra {
       if (evt == null)
 	return null;
 
-      ExitAreaEvent exitEvt = (ExitAreaEvent)evt;
+      ExitAreaEvent exitEvt = evt as ExitAreaEvent;
       if (exitEvt == null)
 	return null;
 
