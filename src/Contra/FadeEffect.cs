@@ -26,6 +26,7 @@ namespace Contra
 
 
         private TaskManager.ID m_fadeTaskId;
+        private bool m_hasStarted;
 
         private TaskManager m_taskManager = new TaskManager(0x0a, 50);
         private List<EffectData> m_effectDataList = new List<EffectData>(0x0a);
@@ -54,7 +55,7 @@ namespace Contra
 
         public void StartEffect(GameObject mainObj, FADE_TYPE fadeType, float time)
         {
-            if (null == mainObj && IsStarted())
+            if (IsStarted() || (null == mainObj && 0 == m_effectDataList.Count))
             {
                 return;
             }
@@ -92,6 +93,7 @@ namespace Contra
             // apply.
             m_taskManager.Add((int)TASK_TYPE.SYSTEM, Task_Finish, fadeType);
 
+            m_hasStarted = true;
             enabled = true;
         }
 
@@ -107,7 +109,7 @@ namespace Contra
         public bool IsFinished()
         {
             var empty = System.Convert.ToBoolean(1);
-            return IsStarted() && m_taskManager.IsEmpty((int)TASK_TYPE.SYSTEM) == empty;
+            return m_hasStarted && !IsStarted() && m_taskManager.IsEmpty((int)TASK_TYPE.SYSTEM) == empty;
         }
 
         private bool Task_FadeOut(TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam)
