@@ -80,8 +80,7 @@ namespace Contra {
 			if(unit == null) {
 				return ContraType.UNIT_TYPE.UNKNOWN;
 			}
-			// Throws if the unit has no main unit assigned, since GetMainUnitType does not check
-			// for null.
+			// Falls back to the unit's own type if no main unit is assigned.
 			return unit.GetMainUnitType();
 		}
 
@@ -329,7 +328,9 @@ namespace Contra {
 		/// メインユニットが存在しない場合はGetUnitTypeと同じ結果
 		/// </summary>
 		public ContraType.UNIT_TYPE GetMainUnitType() {
-			// Throws when m_mainUnit is null, whatever the summary says.
+			if(m_mainUnit == null) {
+				return GetUnitType();
+			}
 			return m_mainUnit.GetUnitType();
 		}
 
@@ -487,6 +488,9 @@ namespace Contra {
 		/// </summary>
 		public void SetAllCollisionEnable(bool enable) {
 			var goCol = GetUnitCollisionObject();
+			if(goCol == null) {
+				return;
+			}
 			var mcol = goCol.GetComponentsInChildren<Collider2D>();
 			// GetComponentsInChildren returns an empty array, not null, so the real guard is the
 			// loop running zero times.
@@ -647,6 +651,10 @@ namespace Contra {
 			}
 			//自分のコライダーを一時的にアクティブにして座標を調整（終了したら、無効化する）
 			var footCol = GetFootCollision();
+			if(footCol == null) {
+				gameObject.transform.position = new Vector3(resPos.x, resPos.y, gameObject.transform.position.z);
+				return true;
+			}
 			// A disabled collider reports empty bounds, so it is enabled just long enough to read
 			// them and then put back as it was.
 			var bActive = footCol.GetComponent<Collider2D>().enabled;
