@@ -345,12 +345,15 @@ namespace Contra
 		/// <param name="code">入力したコード</param>
 		private void InputCode(string code)
 		{
+			if (m_inputCode == GarvetraCode) {
+				return;
+			}
 			m_inputCode += code;
 
 			int len = m_inputCode.Length;
 			// The input is checked as a prefix after every press. For example "UUD" matches and
 			// waits for more, while "UUL" fails at once. Input can never grow longer than the
-			// code, because a wrong press resets it.
+			// code, because a wrong press resets it and presses after a full match are ignored.
 			if (GarvetraCode.Substring(0, len) != m_inputCode) {
 				InvokeFail();
 				return;
