@@ -261,6 +261,10 @@ public class ExplosionBullet : Bullet
   bool StateTask_DamageWait( TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam )
   {
     float lifeTimeRatio = (float)tParam;
+    if( null == m_explotionEffect ) {
+      DestroyUnitGameObject();
+      return true;
+    }
     // A playing time of 0 is treated as not yet known, so the task keeps waiting.
     float time = m_explotionEffect.GetEffectTime();
     

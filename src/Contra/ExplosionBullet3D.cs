@@ -288,6 +288,10 @@ public class ExplosionBullet3D : Bullet
   bool StateTask_DamageWait( TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam )
   {
     float lifeTimeRatio = (float)tParam;
+    if( null == m_explotionEffect ) {
+      DestroyUnitGameObject();
+      return true;
+    }
     float time = m_explotionEffect.GetEffectTime();
     
     // 何もしない

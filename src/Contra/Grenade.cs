@@ -94,7 +94,7 @@ public class Grenade : Bullet
         GameObject pivot = GetUnitPivotObject();
 
         // A prefab without a pivot or without a "[DamageArea]" child leaves m_effectDamage null;
-        // ResetGameUnit calls it without a check.
+        // ResetGameUnit checks for null.
         if ( pivot != null )
         {
             // ダメージ設定
@@ -155,7 +155,10 @@ public class Grenade : Bullet
         // Clearing the target and turning collision off keep a pooled grenade from exploding at an
         // old position when it is reused.
         m_targetPos = Vector3.zero;
-        m_effectDamage.SetCollisionEnable( false );
+        if ( m_effectDamage != null )
+        {
+            m_effectDamage.SetCollisionEnable( false );
+        }
 
         // Replacing the manager instead of calling RemoveAll drops every queued INITIALIZE and
         // STATE task in one step.
@@ -434,6 +437,12 @@ public class Grenade : Bullet
         float range = (float)tParam;
 
         // ダメージ判定の終了時間取得
+        if ( m_explotionEffect == null )
+        {
+            // 消去
+            DestroyUnitGameObject();
+            return true;
+        }
         float endTime = m_explotionEffect.GetEffectTime( );
         // An effect time of zero is treated as endless, so the grenade is never removed here.
         if ( endTime.IsFlaotEqual( 0.0f ) )
