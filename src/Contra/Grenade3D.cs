@@ -110,8 +110,8 @@ public class Grenade3D : Bullet
         //----------------------------------
         GameObject pivot = GetUnitPivotObject();
 
-        // Without a pivot or a "[DamageArea]" child, m_effectDamage stays null; ResetGameUnit uses
-        // it unchecked.
+        // Without a pivot or a "[DamageArea]" child, m_effectDamage stays null; ResetGameUnit checks
+        // it before use.
         if ( pivot != null )
         {
             // ダメージ設定
@@ -168,7 +168,10 @@ public class Grenade3D : Bullet
     public override void ResetGameUnit()
     {
         // Collision is turned off first so a reused grenade never carries an active damage area.
-        m_effectDamage.SetCollisionEnable( false );
+        if ( m_effectDamage != null )
+        {
+            m_effectDamage.SetCollisionEnable( false );
+        }
         m_targetPos         = Vector3.zero;
         m_throwPow          = 0.0f;
         m_throwTime         = 0.0f;
@@ -504,6 +507,13 @@ public class Grenade3D : Bullet
     {
         // Fraction of the effect time, set in StateTask_Explosion.
         float range = (float)tParam;
+
+        if ( m_explotionEffect == null )
+        {
+            // 消去
+            DestroyUnitGameObject();
+            return true;
+        }
 
         // ダメージ判定の終了時間取得
         float endTime = m_explotionEffect.GetEffectTime( );
