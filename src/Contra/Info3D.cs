@@ -35,12 +35,13 @@ namespace Contra {
     }
 
     /// <summary>
-    /// Resets only the init flag, so the area lookup runs again on the next query and can pick up
-    /// the areas of a new level.
+    /// Resets the init flag and the rect cache, so the area lookup runs again on the next query and
+    /// can pick up the areas of a new level.
     /// </summary>
     public void Initialize(AREA baseArea) {
       this.baseAreaFlag = baseArea;
       this.isInitialize = false;
+      this.dirty = true;
     }
 
     public void UpdatePositionZ(float z) {
