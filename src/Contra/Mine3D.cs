@@ -478,9 +478,9 @@ namespace Contra
 
             // エフェクトの位置調整（Z軸）.
             Player tPlayer = ContraGameEngine.GetCommonWork().Player;
-            Vector3 effectPos = m_explotionEffect.transform.position;
+            Vector3 effectPos = worldUI.transform.position;
             // プレイヤーの位置 + 手前にするオフセット（1.0f）.
-            effectPos.Set(m_explotionEffect.transform.position.x, m_explotionEffect.transform.position.y, tPlayer.transform.position.z + 1.0f);
+            effectPos.Set(worldUI.transform.position.x, worldUI.transform.position.y, tPlayer.transform.position.z + 1.0f);
 
             // Reached only without damage, as from the death check; the object and its shadow are
             // removed at once.
@@ -504,10 +504,10 @@ namespace Contra
             // 指定秒数後にDestroyさせる.
             float damageWaitTime = (float)tParam;
 
-            float fTotalTime = m_explotionEffect.GetEffectTime();
+            float fTotalTime = (m_explotionEffect != null) ? m_explotionEffect.GetEffectTime() : 0.0f;
 
             // コールバックタイプなので、時間指定が無いと進まない.
-            if (LORBERIA.Math2D.IsFlaotEqual(fTotalTime, 0.0f, 0.0001f))
+            if (m_explotionEffect != null && LORBERIA.Math2D.IsFlaotEqual(fTotalTime, 0.0f, 0.0001f))
             {
                 // Without a set effect time the wait never ends.
                 return false;
