@@ -67,6 +67,9 @@ public class PhysicsGrenade : Bullet
     // The explosion prefab loads here and again in Task_Initialize, so it is set even if only one
     // of the two runs.
     m_prefabData.prefabExplosionEffect = resManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "effect_blust01")) as GameObject;
+
+    // 初期化待ち
+    m_taskManager.Add( (int)TASK_TYPE.INITIALIZE, new TaskManager.Task(Task_Initialize) );
   }
   
   //-----------------------------------------------------------------------------------------------
