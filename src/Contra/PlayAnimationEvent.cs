@@ -78,6 +78,10 @@ namespace Contra
 		/// </summary>
 		protected void SetParameters(GameObject gobj, params ParamInfo[] parameters)
 		{
+			if(gobj == null)
+			{
+				return;
+			}
 			Animator animator = gobj.GetComponent<Animator>();
 			if(animator == null)
 			{
