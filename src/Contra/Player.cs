@@ -95,7 +95,7 @@ namespace Contra
 
 				// シングルトン解放
 				CommonWork common = ContraGameEngine.GetCommonWork();
-				if (common != null) {
+				if (common != null && common.Player == this) {
 					common.Player = null;
 					common.GameTimer = null;
 				}
@@ -105,7 +105,7 @@ namespace Contra
 				ContraGameEngine instance = ContraGameEngine.GetInstance();
 				if (instance != null) {
 					TaskManager globalMgr = instance.GetGlobalTaskManager();
-					if (globalMgr != null) {
+					if (globalMgr != null && m_cameraController != null) {
 						globalMgr.RemoveCategory((int)TaskManager.GLOBAL_TASK_TYPE.CAMERA_UPDATE);
 					}
 				}
@@ -1710,7 +1710,7 @@ namespace Contra
 			m_charaStatus.mainBody.gameObject.SetActive(!val);
 			// The body GameObject is deactivated while invincible. The task stays alive while
 			// enabled and ends when disabled.
-			m_charaStatus.mainBody.SetInvincible(true);
+			m_charaStatus.mainBody.SetInvincible(val);
 			if (val) {
 				return false;
 			}
