@@ -1673,7 +1673,7 @@ namespace Contra {
 			m_charaStatus.mainBody.gameObject.SetActive( !enable ) ;
 
 			// 無敵の設定
-			m_charaStatus.mainBody.SetInvincible( true ) ;
+			m_charaStatus.mainBody.SetInvincible( enable ) ;
 
 			// Returns true when invincibility is turned off, ending the task after reactivating
 			// the body.
