@@ -317,7 +317,7 @@ namespace Contra {
 		public void SetStateAttackAngle( float angle ) {
 			// Compares aim buckets rather than raw angles, so small aim changes inside one bucket
 			// cause no clip change; the raw angle is still what gets stored.
-			if( (int)m_animator.GetFloat( ATTACK_ANGLE ) == (int)FilterAttackAngle( angle, ATTACK_ANGLE_NUM ) )  return;
+			if( (int)FilterAttackAngle( m_animator.GetFloat( ATTACK_ANGLE ), ATTACK_ANGLE_NUM ) == (int)FilterAttackAngle( angle, ATTACK_ANGLE_NUM ) )  return;
 
 			m_animator.SetFloat( ATTACK_ANGLE, angle );
 
