@@ -83,8 +83,11 @@ namespace Contra {
 			base.Update();
 
 			var		playerStatus		= m_player.GetPlayerStatus();
-			// bulletFirePoint is read with no null check here, unlike in Start.
-			Vector3	corePosition		= playerStatus.bulletFirePoint.transform.position;
+			// Falls back to the unit origin when no fire point is set, as in Start.
+			Vector3	corePosition		= m_player.transform.position;
+			if( playerStatus.bulletFirePoint != null ) {
+				corePosition	= playerStatus.bulletFirePoint.transform.position;
+			}
 			Vector3	coreDirection	= m_player.GetCharacterDir();
 
 			// TARGET_SPEED is the largest rotation per frame, in the unit that
