@@ -229,7 +229,7 @@ namespace Contra
             {
                 // Mirrors the sprite once for a left-moving helper; the drop state later resets
                 // the scale to one.
-                this.transform.localScale = new Vector3(-this.transform.localScale.x, this.transform.localScale.y, this.transform.localScale.z);
+                this.transform.localScale = new Vector3(-Mathf.Abs(this.transform.localScale.x), this.transform.localScale.y, this.transform.localScale.z);
             }
 
             // jump の場合は出現しない.
@@ -279,8 +279,8 @@ namespace Contra
                 Vector2 st = new Vector2(startAreaPos.x, y);
                 Vector2 ed = new Vector2(endAreaPos.x, y);
 
-                // The second argument is used as the cast direction, not as an end point.
-                RaycastHit2D hit = Physics2D.Raycast(st, ed);
+                // Casts from the start point to the end point only.
+                RaycastHit2D hit = Physics2D.Raycast(st, ed - st, Vector2.Distance(st, ed));
                 // -> nullなら貫通、nullでなければisTriggerだったら貫通、それ以外壁.
                 if (null != hit.collider && false == hit.collider.isTrigger)
                 {
@@ -444,7 +444,7 @@ namespace Contra
             // at 2 s. A new move task is added every frame.
             m_taskManager.Add((int)TASK_TYPE.MOVE, this.Task_Move, Vector2.up * 7 * time);
 
-            return true;
+            return false;
         }
 
 

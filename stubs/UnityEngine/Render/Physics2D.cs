@@ -191,9 +191,9 @@ namespace UnityEngine
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity)
         {
-            var all = RaycastAll(origin, direction, float.PositiveInfinity);
+            var all = RaycastAll(origin, direction, distance);
             return all.Length > 0 ? all[0] : new RaycastHit2D();
         }
 
