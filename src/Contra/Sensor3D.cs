@@ -341,7 +341,7 @@ namespace Contra
             foreach (Sensor3D sensor in listSensor)
             {
                 LORBERIA.SceneBlock sensorBlock = sensor.GetMySceneBlock();
-                if (myblock != sensorBlock || null != myblock)
+                if (myblock != sensorBlock)
                 {
                     continue;
                 }
