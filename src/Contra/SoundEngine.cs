@@ -98,6 +98,9 @@ namespace Contra
 			for(int i=0; i<m_audioClipList.Count; ++i) {
 				AudioManager.RemoveAudioClip( m_audioClipList[i] );
 			}
+			m_audioClipList.Clear();
+			m_playLavelList.Clear();
+			m_systemActive = false;
 
 
 			if( SwfcApplication.IsContraStandalone ) {
