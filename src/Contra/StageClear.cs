@@ -14,7 +14,7 @@ public class StageClear : UnitEventAttribute
     {
         var player = ContraGameEngine.GetCommonWork().Player;
         // A dead player gets no carry-over data and no result sequence.
-        if (player.IsDead()) return;
+        if (null != player && player.IsDead()) return;
 
         
         // 次のステージに持ち越しデータを記録しておく
