@@ -614,7 +614,7 @@ namespace Contra
 		private bool IsAttackEnableAngle(float attacAngleRangeRatio = 1.0f)
 		{
 			// 角度から攻撃範囲内かどうか、
-			int nAngle = (int)LORBERIA.Math2D.GetRotateAngle(m_enemyStatus.attackTargetDir.GetDir(), m_charaStatus.characterDir);
+			float nAngle = LORBERIA.Math2D.GetRotateAngle(m_enemyStatus.attackTargetDir.GetDir(), m_charaStatus.characterDir);
 			float atackAngle = m_enemyStatus.attackTargetDir.GetAngleLimit();
 			if (-atackAngle <= nAngle && nAngle <= atackAngle)
 			{
