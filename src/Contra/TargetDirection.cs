@@ -106,8 +106,9 @@ namespace Contra {
       // 移動方向が変わっていたら
       m_dir = Math2D.Normalized(m_targetObject.transform.position, m_coreObject.transform.position);
 
-      // A divide count of 0 or 1 keeps the raw direction, and m_angle keeps its previous value.
+      // A divide count of 0 or 1 keeps the raw direction, and m_angle follows it.
       if (m_divideAngleNum <= 1) {
+        m_angle = Math2D.ConvertAngleRangePI2(Math2D.GetAngle(m_dir));
         return true;
       }
 
