@@ -205,8 +205,8 @@ namespace Contra {
 			btnObjectName += "android";
 			m_resultUI.SetVisibility(btnObjectName, true, true);
 			m_resultUI.AddPointerClickEventListener(btnObjectName, delegate(UIEventData data) {
-				// The lock is released only by OnShareFinished, so if sharing never reports
-				// finishing, retry and title stay blocked as well.
+				// The lock is released by OnShareFinished, or here when preparing the share throws,
+				// so if sharing never reports finishing, retry and title stay blocked as well.
 				if (!CanTransition(TRANSITION_TYPE.SHARE)) {
 					return;
 				}
@@ -230,6 +230,7 @@ namespace Contra {
 					ContraShare.Instance.Share(message, url, image);
 				} catch (System.Exception ex) {
 					Debug.LogException(ex);
+					ResetTransition();
 				}
 			});
 			// This handler is removed in OnTerminate, so the shared ContraShare instance does not
