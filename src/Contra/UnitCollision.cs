@@ -50,7 +50,7 @@ namespace Contra
 			{
 				// Colliders already using the shared default are skipped; any other material,
 				// including a custom one, is replaced.
-				if( col.sharedMaterial == defaultPhysicsMaterial2D )
+				if( defaultPhysicsMaterial2D != null && col.sharedMaterial == defaultPhysicsMaterial2D )
 				{
 					continue;
 				}
