@@ -83,13 +83,14 @@ namespace Contra
         }
 
         /// <summary>
-        /// The read-only list cache is not cleared here, so a cached list can outlive the units it
-        /// was built from.
+        /// The read-only list cache is cleared here as well, so no cached list outlives the units
+        /// it was built from.
         /// </summary>
         public void Clear()
         {
             m_container.Clear();
             m_dirtyFlagList.Clear();
+            m_readonlyDataListCache.Clear();
         }
 
 
