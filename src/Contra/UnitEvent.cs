@@ -10,6 +10,7 @@ namespace Contra
 	public class UnitEvent : GameUnit
 	{
 		private bool				m_isStarted = false;	// 開始したか
+		private bool				m_isFinished = false;	// 終了したか
 		private UnitEventAttribute[] m_attributes = null;	// アトリビュート
 
 		///////////////////////////////////////////////////////////////////////
@@ -42,6 +43,12 @@ namespace Contra
 		protected override void Update()
 		{
 			base.Update();
+
+			// 終了済み
+			if( m_isFinished )
+			{
+				return;
+			}
 
 			// 開始していない
 			if( ! m_isStarted )
@@ -170,6 +177,7 @@ namespace Contra
 			// Cleared before callbacks, then the main object is destroyed, so the event cannot
 			// finish twice.
 			m_isStarted = false;
+			m_isFinished = true;
 
 			// 終了イベント
 			OnEventFinish();
