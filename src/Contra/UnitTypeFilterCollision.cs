@@ -91,9 +91,12 @@ namespace Contra
         //  切り替え更新.
         private bool Task_UpdateSwitchCollisionEnable( LORBERIA.TaskManager.ID tThis, int nExecNum, float fExecSec, System.Object tParam )
         {
-            // Until initialization succeeds, this is null and the loop below throws; a null
+            // Until initialization succeeds, this is null and the update waits; a null
             // m_noHitUnitTypeList also throws.
             UnitContainer   bufUnitContainer = m_unitContainer;
+            if( bufUnitContainer == null ){
+                return false;
+            }
 
 
             //  指定タイプすべて.
