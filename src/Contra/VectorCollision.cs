@@ -40,7 +40,7 @@ namespace Contra {
 		void OnCollisionEnter2D(Collision2D col)
 		{
 			if (IsCollision(col)) {
-                SendUnitCollisionEnter2D(col.gameObject.GetComponent<Collider>().gameObject);
+                SendUnitCollisionEnter2D(col.collider.gameObject);
 			}
 			else {
 				// Switching to a trigger lets the other body pass through, and the stay and exit
@@ -52,14 +52,14 @@ namespace Contra {
 		void OnCollisionStay2D(Collision2D col)
 		{
 			if (!GetComponent<Collider2D>().isTrigger) {
-                SendUnitCollisionStay2D(col.gameObject.GetComponent<Collider>().gameObject);
+                SendUnitCollisionStay2D(col.collider.gameObject);
 			}
 		}
 
 		void OnCollisionExit2D(Collision2D col)
 		{
 			if (!GetComponent<Collider2D>().isTrigger) {
-                SendUnitCollisionExit2D(col.gameObject.GetComponent<Collider>().gameObject);
+                SendUnitCollisionExit2D(col.collider.gameObject);
 			}
 
 			// Restores the solid collider once the body has left, so its next contact is tested
