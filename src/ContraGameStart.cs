@@ -55,6 +55,10 @@ public class ContraGameStart : MonoBehaviour
 		return assetpath;
 	}
 	
+	private string GetAssetPathOrDefault(IDictionary paramsDic ,string key ,string defaultPath){
+		return paramsDic.Contains(key) ? GetAssetPath(paramsDic ,key) : defaultPath;
+	}
+	
 	IEnumerator BeginGame()
 	{
 		BaseSystem.SpreadContentArea(false);
@@ -88,15 +92,15 @@ public class ContraGameStart : MonoBehaviour
 			paramsDic = ((IDictionary)MiniJSON.Json.Deserialize(paramsjson));
 			
 			// AssertPath
-			assetPathAndroid = GetAssetPath(paramsDic ,"assetpath_android");
+			assetPathAndroid = GetAssetPathOrDefault(paramsDic ,"assetpath_android" ,assetPathAndroid);
 			
 			// AssertPath
-			assetPathIos = GetAssetPath(paramsDic ,"assetpath_ios");
+			assetPathIos = GetAssetPathOrDefault(paramsDic ,"assetpath_ios" ,assetPathIos);
 			
 			// 新試験運用サーバー変更に伴いディレクトリ変更
-			picturePath = GetAssetPath(paramsDic ,"picture_path");
+			picturePath = GetAssetPathOrDefault(paramsDic ,"picture_path" ,picturePath);
 			
-			htmlBase = GetAssetPath(paramsDic ,"html_base");
+			htmlBase = GetAssetPathOrDefault(paramsDic ,"html_base" ,htmlBase);
 			
 			// entry_date
 			if(paramsDic.Contains("entry_date") && ! string.IsNullOrEmpty(paramsDic["entry_date"].ToString()))
