@@ -260,7 +260,7 @@ public class FormationBlock : MonoBehaviour, IPointerUpHandler, IPointerDownHand
 			current = GameObject.Find ("Grid/Block1_1/" + name).GetComponent<FormationBlock>();
 
 			//車両を外して他のカードに差し替えてたらDeckの車両セット解除
-			if (formationCard != null && formationCard.size == FormationDefine.FormationSize.ONE) {
+			if (formationCard != null && formationCard.size == FormationDefine.FormationSize.ONE && formationCard.serial != FormationManager.SelectedCard.serial) {
 				FormationManager.SetInstalledCard (formationCard, null);
 			}
 
