@@ -244,6 +244,15 @@ public class FormationCard : MonoBehaviour {
 		// すでにCardImageがある場合はImageを変更しておく
 		FormationManager.SetCollisionBlockImage( ref block, FormationManager.FingerFollowImage.sprite );
 
+		// if スタックブロックなら
+		if( block.formationCard != null && block.formationCard.card_type == FDefine.CardType.STACK )
+		{
+			// スタック情報もろもろ削除しておく
+			block.StackText.transform.parent.gameObject.SetActive(false);
+			block.formationCard.stackBlockDic.Remove( collisionobj.name );
+			block.formationCard.stack_in_field_num -= int.Parse(block.StackText.text);
+		}
+
 		// 直接入れるパターンはbaseになる
 		FormationManager.SetInstalledCard( block.formationCard, null );
 		block.formationCard = this;
