@@ -1132,8 +1132,8 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 			}
 		}
 
-		// This counter must reach exactly 0 for LoadImage to finish scene start-up. Every
-		// LoadImage coroutine started adds one.
+		// When LoadImage coroutines are started, this counter must reach exactly 0 for LoadImage
+		// to finish scene start-up. Every LoadImage coroutine started adds one.
 		imageLoadCount = loadcount;
 		
 		//カードを親指規定のカードリストに仕分けする
@@ -1180,6 +1180,28 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 		}
 
 		DebugEx.Log("!!!!!!IMAGE_LOAD_COUNT " + imageLoadCount);
+
+		if(imageLoadCount == 0)
+		{
+			StartCoroutine(FinishLoadingWithoutImages());
+		}
+	}
+
+	/// <summary>
+	/// With no image to wait for, scene start-up runs one frame later, after Start has finished.
+	/// </summary>
+	private IEnumerator FinishLoadingWithoutImages()
+	{
+		yield return 0;
+
+		LogFile.RemoveLog(LogFile.LOG_TYPE.MISIIRU_FORMATION,"Formation");
+		DisplayCardType((int)FormationDefine.CardType.CHARACTER);
+		LoadDeckProc(variableDic,true);
+		StartCoroutine(SortDialogExec());
+		DisplayCardInfoText();
+		SetActivateAllColliderBlock(false);
+		BaseSystem.FinishLoadingScene();
+		LayerAllAnim.Play("FadeIn");
 	}
 
 	/// <summary>
@@ -1995,6 +2017,7 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 		// A normal save (number 0) sends no template request, so that side counts as already done.
 		bool[] endflag = new bool[2]{false,number == 0 ? true : false};
 		bool AlartFlag = false;
+		bool saveErrorFlag = false;
 
 		while(true)
 		{
@@ -2018,6 +2041,7 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 					else
 					{
 						DebugEx.Log("FINISH ERROR SAVING " + retData.text + " " + retData.error);
+						saveErrorFlag = true;
 						SetVisibilityErrorDialog(1);
 					}
 					break;
@@ -2093,7 +2117,14 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 			//通常保存ならシーン終了、テンプレート保存なら名前を更新
 			if(number == 0)
 			{
-				PostProcess(true);
+				if(!saveErrorFlag)
+				{
+					PostProcess(true);
+				}
+				else
+				{
+					spinnerDialog.Hide();
+				}
 			}
 			else
 			{
@@ -2238,6 +2269,12 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 		WWW retData = NetworkManager.GetWwwData("Load");
 		
 		DebugEx.Log("LoAD " + retData.text);
+
+		if(!string.IsNullOrEmpty(retData.error) || string.IsNullOrEmpty(retData.text))
+		{
+			SetVisibilityErrorDialog(1);
+			return;
+		}
 		
 		string[] split = new string[1]{"&"};
 		string[] jsonSplit = retData.text.Split(split,StringSplitOptions.None);

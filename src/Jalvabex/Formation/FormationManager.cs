@@ -1846,6 +1846,10 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 		bool codeFlag = false;
 		WWW www_temp = NetworkManager.GetWwwData("Load");
 		Debug.Log("LoAD " + www_temp.text);
+		if (string.IsNullOrEmpty(www_temp.text)) {
+			SetVisibilityErrorDialog(1);
+			return;
+		}
 		string[] cut = { "&" };
 		string[] deckDataArray = www_temp.text.Split(cut,StringSplitOptions.None);
 		Dictionary<string,string> deckdic = new Dictionary<string,string>();
