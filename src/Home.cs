@@ -665,7 +665,7 @@ public class Home : MonoBehaviour
             LeaderCardDetailDefText.text = Convert.ToString(leaderCardDict["defence"]);
         }
         // This reads the language config saved at the start of parseAndApplyUserData.
-        if (multiLanguageConfigDict.Contains("CAMEL_CHANGELEADERCARD")
+        if (multiLanguageConfigDict != null && multiLanguageConfigDict.Contains("CAMEL_CHANGELEADERCARD")
             && LeaderCardDetailChangeText != null) {
             LeaderCardDetailChangeText.text = Convert.ToString(multiLanguageConfigDict["CAMEL_CHANGELEADERCARD"]);
         }
