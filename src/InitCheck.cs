@@ -218,8 +218,11 @@ public static class InitCheck
 				if (localJson.Length > 0)
 				{
 					IDictionary tmpDict = (IDictionary)Json.Deserialize(localJson);
-					AssetBundleManager.SetAssetBundleVersionList((IList)tmpDict["asset_data"]);
-					localAssetver = GetAssetVerFromDict(tmpDict);
+					if (tmpDict != null)
+					{
+						AssetBundleManager.SetAssetBundleVersionList((IList)tmpDict["asset_data"]);
+						localAssetver = GetAssetVerFromDict(tmpDict);
+					}
 				}
 				dlAssetver = GetAssetVerFromDict(tmpDlDict);
 
@@ -516,9 +519,9 @@ public static class InitCheck
 			DebugEx.LogError("Failed to download check json. url:" + checkUrl);
 			yield break;
 		}
-		// This throws if assetver is missing or not a numeric string. Zero and 1 are handled below
-		// as a wrong format and as maintenance.
-		assetver = int.Parse((string)apkInfo[SVNINFO_KEY]);
+		// A missing assetver gives 0. Zero and 1 are handled below as a wrong format and as
+		// maintenance.
+		assetver = GetAssetVerFromDict(tmpDlDict);
 		if (assetver == 0)
 		{
 			DebugEx.LogError("Failed to download check json. wrong format. no assetver");
@@ -928,7 +931,10 @@ public static class InitCheck
 		// Resetting the version to 0 together with deleting the check file forces a full
 		// comparison on the next Check.
 		AssetVer = 0;
-		File.Delete(localCheckFilePath);
+		if (File.Exists(localCheckFilePath))
+		{
+			File.Delete(localCheckFilePath);
+		}
 
 		if (isDeleteAllCache)
 		{
