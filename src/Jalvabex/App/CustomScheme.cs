@@ -129,7 +129,7 @@ namespace JALVABEX.App {
 					string[] kv = kvStr.Split(new char[] { ':' }, 2);
 
 					string key = kv[0].Trim().Trim(QUOTATIONS);
-					string value = kv[1].Trim().Trim(QUOTATIONS);
+					string value = kv.Length > 1 ? kv[1].Trim().Trim(QUOTATIONS) : string.Empty;
 
 					Debug.Log(key + " = " + value);
 
@@ -153,7 +153,7 @@ namespace JALVABEX.App {
 			/// <param name="uri">受け取ったクエリのURI</param>
 			public Arguments(Uri uri) {
 				// クエリ文字列取得. (Uriクラス.GetComponentsメソッド)
-				string queryString = uri.GetComponents (UriComponents.Query, UriFormat.Unescaped);
+				string queryString = uri.GetComponents (UriComponents.Query, UriFormat.UriEscaped);
 
 				// クエリ解析.(クエリ文字列)
 				if(queryString != null){
@@ -163,7 +163,7 @@ namespace JALVABEX.App {
 						string[] keyval = keyvals [keyvalIdx].Split (new char[]{ '=' }, StringSplitOptions.None);
 						if (1 <= keyval.Length) {
 							query.Add (
-								keyval [0],
+								Uri.UnescapeDataString (keyval [0]),
 								(1 < keyval.Length) ? Uri.UnescapeDataString (keyval [1]) : string.Empty
 							);
 						}
