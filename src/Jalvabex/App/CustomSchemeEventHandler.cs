@@ -98,10 +98,11 @@ namespace JALVABEX.App {
 		/// <param name="message">受け取ったURI</param>
 		public static void OnReceivedMessage(string message) {
 			if (customSchemeEventHandler == null) init();
-			if (customScheme.Execute(new Uri(message))) {
-				Debug.Log("次のイベントを正常実行: " + message);
+			Uri uri = new Uri(message);
+			if (customScheme.Execute(uri)) {
+				Debug.Log("次のイベントを正常実行: " + uri.Host);
 			} else {
-				Debug.Log("次のイベントの実行に失敗: " + message);
+				Debug.Log("次のイベントの実行に失敗: " + uri.Host);
 			}
 		}
 		/// <summary>

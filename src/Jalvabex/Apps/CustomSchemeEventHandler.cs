@@ -124,13 +124,14 @@ namespace Jalvabex.Apps
             }
 
             // 解析
-            if (customScheme.Execute(new Uri(message)))
+            Uri uri = new Uri(message);
+            if (customScheme.Execute(uri))
             {
-                Debug.Log("次のイベントを正常実行: " + message);
+                Debug.Log("次のイベントを正常実行: " + uri.Host);
             }
             else
             {
-                Debug.Log("次のイベントの実行に失敗: " + message);
+                Debug.Log("次のイベントの実行に失敗: " + uri.Host);
             }
         }
 
