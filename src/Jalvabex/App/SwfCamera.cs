@@ -117,8 +117,8 @@ namespace JALVABEX.App
             {
                 GL.InvalidateState();
             }
-            // The flag stays set until ClearSwf runs, so with settings present but no error page,
-            // and no settings-free path, the reset repeats every frame.
+            // The flag stays set until ClearSwf runs, which every branch below calls once the
+            // error has been handled.
             if (this.CreationError.IsErrorOccured)
             {
                 NetworkManager.ResetAllRequest();
@@ -130,14 +130,15 @@ namespace JALVABEX.App
                         // The error page replaces the movie; ClearSwf then clears the flag so the
                         // page is opened only once.
                         Controller.LoadUrl(this.CreationError.Url, null, true);
-                        this.ClearSwf();
                     }
+                    this.ClearSwf();
                 }
                 else
                 {
                     // Without settings there is no error page, so the missing movie file is
                     // reported instead.
                     Controller.OnError(Controller.ErrorType.IOFileNotFound, this.MoviePath);
+                    this.ClearSwf();
                 }
             }
 
@@ -379,10 +380,10 @@ namespace JALVABEX.App
             {
                 if (pair.Value != null)
                 {
-                    // These textures come from this class and from the shared bundle texture
-                    // store, so unloading them here also affects SwfAssetBundleManager, which is
-                    // cleared just below.
-                    Resources.UnloadAsset(pair.Value);
+                    // These textures are made at run time by this class and are shared with the
+                    // bundle texture store, so destroying them here also affects
+                    // SwfAssetBundleManager, which is cleared just below.
+                    UnityEngine.Object.Destroy(pair.Value);
                 }
             }
             this.MovieTextures.Clear();
@@ -591,10 +592,13 @@ namespace JALVABEX.App
                             }
 
                             // Decoded into RGBA32 without mipmaps before the rows are flipped.
-                            var tmpTexture = new Texture2D((int)www.texture.width, (int)www.texture.height, TextureFormat.RGBA32, false);
+                            Texture2D wwwTexture = www.texture;
+                            var tmpTexture = new Texture2D((int)wwwTexture.width, (int)wwwTexture.height, TextureFormat.RGBA32, false);
+                            UnityEngine.Object.Destroy(wwwTexture);
                             www.LoadImageIntoTexture(tmpTexture);
                             int? size = (linkage.Contains("bg")) ? 512 : default(int?);
                             Texture2D assignedTexture = CreateFixedTexture(tmpTexture,size);
+                            UnityEngine.Object.Destroy(tmpTexture);
                             MovieTextures.Add(linkage, assignedTexture);
 
                             // free
