@@ -16,6 +16,10 @@ namespace JALVABEX.App
         private SwfCamera camera;
         protected MonoBehaviour networkBehaviour;
 
+        private class NetworkCoroutineRunner : MonoBehaviour
+        {
+        }
+
         public SwfMovie(SwfCamera camera, SFManager sfmgr, SFMovieCreationParams cp) : base(sfmgr, cp)
         {
             this.camera = camera;
@@ -24,7 +28,7 @@ namespace JALVABEX.App
 
             // Movie is not a MonoBehaviour, so coroutines run on this helper object, which Destroy
             // removes.
-            networkBehaviour = new GameObject("NetworkBehaviour").AddComponent<MonoBehaviour>();
+            networkBehaviour = new GameObject("NetworkBehaviour").AddComponent<NetworkCoroutineRunner>();
         }
 
         public override bool HandleTouchEvent(int fingerId, float x, float y, int icase, ref bool breturnOnHandled)
