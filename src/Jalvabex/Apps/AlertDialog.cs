@@ -180,10 +180,6 @@ namespace Jalvabex.Apps
                 InitParams2.NegativeButtonInitParams.ShouldOverrideButtonColor ? InitParams2.NegativeButtonInitParams.Color : (Color?)null
             );
 
-            PositiveButton.onClick.AddListener(OnButtonClicked);
-            NeutralButton.onClick.AddListener(OnButtonClicked);
-            NegativeButton.onClick.AddListener(OnButtonClicked);
-
             if (InitParams2.ShouldUseLocalization)
             {
                 Detail = LocalizationManager.Instance.GetValue(InitParams2.Detail,false, "Undefined");
