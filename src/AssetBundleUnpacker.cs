@@ -155,8 +155,22 @@ public class AssetBundleUnpacker : MonoBehaviour
                             // A leading "_" becomes "." in the written file name, e.g. "_foo" with
                             // "ogg" is written as ".foo.ogg".
                             fileName = fileName.StartsWith("_") ? "." + fileName.Substring(1) : fileName;
+                            if (pair.Length < 2)
+                            {
+                                DebugEx.LogWarning("invalid file name: " + pair[0]);
+                                continue;
+                            }
                             string filePath = path + fileName + "." + pair[1];
-                            File.WriteAllBytes(filePath, data.bytes);
+                            try
+                            {
+                                File.WriteAllBytes(filePath, data.bytes);
+                            }
+                            catch (System.Exception e)
+                            {
+                                asyncLoadStatus = ASYNC_LOAD_STATUS_ERROR;
+                                DebugEx.LogWarning("write error: " + filePath + " " + e.Message);
+                                yield break;
+                            }
                             DebugEx.Log("!!!! write file: " + filePath);
                         }
                     }

@@ -166,14 +166,17 @@ namespace Contra {
 								yield return null;
 							}
 
-							// An entry with no comma makes pair[1] throw when the path is built,
-							// which ends the coroutine before FINISH is set.
 							if (string.IsNullOrEmpty(audioList[i]))
 							{
 								continue;
 							}
 
 							string[] pair = audioList[i].Split(',');
+							// An entry with no comma has no extension and is skipped.
+							if (pair.Length < 2)
+							{
+								continue;
+							}
 
 							string path = AssetBundleUnpacker.GetResourcePath();
 							if (path != null)
@@ -186,7 +189,16 @@ namespace Contra {
 								{
 									fileName = "." + fileName.Substring(1);
 								}
-								System.IO.File.WriteAllBytes(path + "/" + fileName + "." + pair[1], data.bytes);
+								try
+								{
+									System.IO.File.WriteAllBytes(path + "/" + fileName + "." + pair[1], data.bytes);
+								}
+								catch (System.Exception)
+								{
+									// A failed write ends the unpack as an error instead of leaving it loading.
+									this.asyncLoadStatus = ASYNC_LOAD_STATUS_ERROR;
+									yield break;
+								}
 							}
 						}
 					}

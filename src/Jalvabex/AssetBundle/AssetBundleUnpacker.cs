@@ -123,8 +123,8 @@ namespace JALVABEX.AssetBundle
 			
 			for( int i=0; i<audioList.Length; i++ )
 			{
-				// An entry without a comma makes pair[1] throw when its asset exists in the
-				// bundle.
+				// An entry without a comma is skipped with a warning when its asset exists in
+				// the bundle.
 				string[] pair = audioList[i].Split(new char[]{','});
 				if( bundle.Contains( pair[0] ) ) {
 					Debug.Log("!!!! load async:" + pair[0]);
@@ -155,13 +155,23 @@ namespace JALVABEX.AssetBundle
 						// A leading "_" in the asset name stands for ".", so that hidden-style
 						// files can be written.
 						fileName = fileName.StartsWith ("_") ? "." + fileName.Substring (1) : fileName;
+						if (pair.Length < 2) {
+							Debug.LogWarning ("invalid file name: " + pair [0]);
+							continue;
+						}
 						string filePath = path + fileName + "." + pair [1];
 						if (!IsUnderSavePath(path, filePath)) {
 							Debug.LogWarning ("invalid file name: " + pair [0]);
 							continue;
 						}
 						
-						System.IO.File.WriteAllBytes( filePath, data.bytes);
+						try {
+							System.IO.File.WriteAllBytes( filePath, data.bytes);
+						} catch (System.Exception e) {
+							asyncLoadStatus = ASYNC_LOAD_STATUS_ERROR;
+							Debug.LogWarning ("write error: " + filePath + " " + e.Message);
+							yield break;
+						}
 						Debug.Log("!!!! write file: " + filePath);
 					}
 				}
