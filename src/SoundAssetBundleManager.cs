@@ -252,10 +252,10 @@ public static class SoundAssetBundleManager
                     {
                         DebugEx.Log("DNSound.ReloadTable(" + tableId + "," + tableId + "," + dlTableFilePath + "," + GetSoundPath() + "," + dlSoundPath + ")");
                         // Once the table is ready it is reloaded so the downloaded files take
-                        // effect, and the loop ends only when the reload reports 2.
+                        // effect, and the loop ends once the reload no longer reports 1.
                         DNSound.ReloadTable(tableId, tableId, dlTableFilePath, GetSoundPath(), dlSoundPath);
 
-                        while (DNSound.GetReloadTableStatus(tableId) != 2)
+                        while (DNSound.GetReloadTableStatus(tableId) == 1)
                         {
                             yield return 0;
                         }

@@ -300,9 +300,9 @@ namespace JALVABEX.AssetBundle
                             string dirPath = SoundAssetBundleManager.GetSoundPath();
                             Debug.Log("DNSound.ReloadTable(" + tableId + "," + tableId + "," + dlTableFilePath + "," + dirPath + "," + dlSoundPath + ")");
                             DNSound.ReloadTable(tableId, tableId, dlTableFilePath, dirPath, dlSoundPath);
-                            // Blocks until the reload reports 2; any other final status keeps this
-                            // loop running.
-                            while (DNSound.GetReloadTableStatus(tableId) != 2)
+                            // Waits while the reload reports 1; any other status ends the wait,
+                            // including failure.
+                            while (DNSound.GetReloadTableStatus(tableId) == 1)
                             {
                                 yield return 0;
                             }
