@@ -36,8 +36,8 @@ public class BattleAssetBundleLoader : SingletonBase<BattleAssetBundleLoader>
 	public void SetTexture(ulong cardId, Texture2D texture)
 	{
 		DebugEx.Log("BattleAssetBundleLoader:SetTexture:" + cardId);
-		// Dictionary.Add throws if the ID already has a texture.
-		cardTextureList.Add(cardId, texture);
+		// Setting an ID again replaces its earlier texture.
+		cardTextureList[cardId] = texture;
 	}
 
 	/// <summary>
@@ -61,6 +61,7 @@ public class BattleAssetBundleLoader : SingletonBase<BattleAssetBundleLoader>
 	public IEnumerator LoadCardImg(IList cardList)
 	{
 		DebugEx.Log("Start LoadCardImg cardList:" + cardList);
+		currentState = State.WAIT;
 		foreach( IDictionary card in cardList )
 		{
 			string json = Json.Serialize(card);

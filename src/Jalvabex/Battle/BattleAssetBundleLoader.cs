@@ -61,8 +61,8 @@ namespace Jalvabex.Battle
             SetTexture(ulong cardId, Texture2D texture)
         {
             Debug.Log("BattleAssetBundleLoader:SetTexture:" + cardId);
-            // Dictionary.Add throws if the same card id is set twice.
-            cardTextureList.Add(cardId, texture);
+            // Setting the same card id again replaces the earlier texture.
+            cardTextureList[cardId] = texture;
         }
 
         /// <summary>
@@ -89,6 +89,7 @@ namespace Jalvabex.Battle
             LoadCardImg(IList cardList)
         {
             Debug.Log("Start LoadCardImg cardList:" + cardList);
+            currentState = State.WAIT;
             foreach (IDictionary card in cardList)
             {
                 string json = MiniJSON.Json.Serialize(card);
