@@ -319,8 +319,8 @@ namespace Jalvabex.Battle
                 Touch touch0 = Input.GetTouch(0);
                 Touch touch1 = Input.GetTouch(1);
 
-                // The pinch baseline is stored when the second finger lands; moving the fingers
-                // apart lowers Distance, which zooms in.
+                // The pinch baseline is stored when the second finger lands and then follows each
+                // move; moving the fingers apart lowers Distance, which zooms in.
                 if (touch1.phase == TouchPhase.Began)
                 {
                     backDist = Vector2.Distance(touch0.position, touch1.position);
@@ -330,6 +330,7 @@ namespace Jalvabex.Battle
                     float nowDist = Vector2.Distance(touch0.position, touch1.position);
                     // Dividing by 2000 makes a 400 pixel pinch change the distance by 0.2.
                     float dist = (backDist - nowDist) / 2000f;
+                    backDist = nowDist;
 
                     if (dist != 0)
                     {
