@@ -244,7 +244,10 @@ namespace Jalvabex.Battle
             }
             // The bullet takes the defender's tag before it is sent back at the attacker, so its
             // collisions now count for the defender's side.
-            bCBullet.tag = ally.tag;
+            if (bCBullet != null)
+            {
+                bCBullet.tag = ally.tag;
+            }
             this.beMgr.PlayEffect(ally, BattleDefine.EFFECT_TYPE.PARRY, false, 0);
             BattleUtil.PlaySound("se_battle_lightsaber_swing", BattleUtil.SOUND_TYPE.DAMAGE, false);
             ally.effect_weapon_anim.Rebind();
@@ -252,12 +255,15 @@ namespace Jalvabex.Battle
 
             // The returned shot aims at the enemy card's current position, unlike the random
             // direction used by Avoid.
-            Vector3 diff = enemy.obj.transform.position - ally.obj.transform.position;
-            Vector3 norm = diff.normalized;
-            norm *= BattleDefine.BLASTER_SPEED[this.bMgr.BattleSpeed];
-            bCBullet.transform.rotation = Quaternion.LookRotation(diff);
-            bCBullet.transform.Rotate(90.0f, 0.0f, 0.0f);
-            StartCoroutine(MoveBlaster(bCBullet, norm, bulletId));
+            if (bCBullet != null)
+            {
+                Vector3 diff = enemy.obj.transform.position - ally.obj.transform.position;
+                Vector3 norm = diff.normalized;
+                norm *= BattleDefine.BLASTER_SPEED[this.bMgr.BattleSpeed];
+                bCBullet.transform.rotation = Quaternion.LookRotation(diff);
+                bCBullet.transform.Rotate(90.0f, 0.0f, 0.0f);
+                StartCoroutine(MoveBlaster(bCBullet, norm, bulletId));
+            }
             while (true)
             {
                 AnimatorStateInfo animInfo = ally.effect_weapon_anim.GetCurrentAnimatorStateInfo(0);
