@@ -1175,6 +1175,11 @@ namespace Jalvabex.Battle
                                     (float)Convert.ToDouble(positionParams[1]),
                                     (float)Convert.ToDouble(positionParams[2]));
 
+                        if (!effectDic.ContainsKey(anim_name))
+                        {
+                            effectDic.Add(anim_name, position);
+                        }
+
                         SetCardEffect(ref bcSkillDic, bcSkilltunidary, anim_name);
                         Debug.Log("Additional Support Skill is Found !!" + supp_effect_no + " sound " + skillSoundLabel);
                         break;
