@@ -840,6 +840,10 @@ public class BattleManager : MonoBehaviour
             {
                 StartCoroutine(bUiEffect.CutinAlly(cutinInfoDic, cutin_bgm_val.ToString()));
             }
+            else
+            {
+                cutinEndFlag = true;
+            }
         }
         else
         {
@@ -944,7 +948,7 @@ public class BattleManager : MonoBehaviour
             bUiEffect.Gray[0].transform.parent.gameObject.SetActive(true);
             StartCoroutine(bUiEffect.Fade(bUiEffect.Gray[0], true, BattleDefine.FADE_FRAME_NUM, true, 0.5f));
             StartCoroutine(bUiEffect.Fade(bUiEffect.Gray[1], true, BattleDefine.FADE_FRAME_NUM, true, 0.5f));
-            while (frame != endFlash)
+            while (frame < endFlash)
             {
                 frame = BattleScaleform.GetCurrentFrame();
                 yield return 0;
@@ -1017,7 +1021,7 @@ public class BattleManager : MonoBehaviour
 
             frame = -1;
             endFlash = 530;
-            while (frame != endFlash)
+            while (frame < endFlash)
             {
                 if (frame == -1)
                 {

@@ -888,7 +888,7 @@ namespace JALVABEX.Battle
 			if (cutinID != 0)
 			{
 				// IDs below the threshold play the opponent cut-in, and IDs above it play the ally
-				// one. An ID equal to the threshold starts neither, and cutinEndFlag stays false.
+				// one. An ID equal to the threshold starts neither and sets cutinEndFlag at once.
 				if (cutinID < BattleDefine.CUTIN_ID_THRESHOLD)
 				{
 					StartCoroutine(bUiEffect.Cutin(cutinDic, bgm.ToString()));
@@ -896,6 +896,10 @@ namespace JALVABEX.Battle
 				else if(cutinID > BattleDefine.CUTIN_ID_THRESHOLD)
 				{
 					StartCoroutine(bUiEffect.CutinAlly(cutinDic, bgm.ToString()));
+				}
+				else
+				{
+					cutinEndFlag            = true;
 				}
 			}
 			else
@@ -975,9 +979,9 @@ namespace JALVABEX.Battle
 				StartCoroutine(bUiEffect.Fade (bUiEffect.Gray[0], true, BattleDefine.FADE_FRAME_NUM, true, 0.5f));
 				StartCoroutine(bUiEffect.Fade (bUiEffect.Gray[1], true, BattleDefine.FADE_FRAME_NUM, true, 0.5f));
 
-				// Needs the clip to report exactly endFlash. A clip that skips that frame keeps
-				// this loop waiting.
-				while (frame != endFlash)
+				// Waits until the clip reaches or passes endFlash, so a skipped frame still ends
+				// it.
+				while (frame < endFlash)
 				{
 					frame					= BattleScaleform.GetCurrentFrame();
 
@@ -1048,7 +1052,7 @@ namespace JALVABEX.Battle
 				frame               = -1;
 				endFlash            = 530;
 
-				while (frame != endFlash)
+				while (frame < endFlash)
 				{
 					if(frame == -1)
 					{

@@ -1151,14 +1151,14 @@ namespace Jalvabex.Battle
 
             yield return StartCoroutine (InitializeJson ());
 
-            InitializeComponent ();
-            InitializeUI ();
-
-            // These run after InitializeComponent, so bcGen.Initialize received addWeaponList
-            // before this load filled it.
+            // These run before InitializeComponent, so bcGen.Initialize receives the loaded
+            // addWeaponList.
             yield return StartCoroutine (InitializeAddWeapon ());
             yield return StartCoroutine (InitializeAddSkill ());
             yield return StartCoroutine (InitializeAddSupportSkill ());
+
+            InitializeComponent ();
+            InitializeUI ();
 
             if (this.isScaleformNeedInitialized())
             {
@@ -1708,6 +1708,10 @@ namespace Jalvabex.Battle
                 {
                     StartCoroutine(bUiEffect.CutinAlly(cutinDictionary, cutinBgm.ToString()));
                 }
+                else
+                {
+                    this.cutinEndFlag = true;
+                }
             }
             else
             {
@@ -1792,7 +1796,7 @@ namespace Jalvabex.Battle
 				if (changeView == true)
 				{
 					// The trap animation ends at a different frame depending on the viewing side.
-					// The loop waits until the frame equals that value.
+					// The loop waits until the frame reaches that value.
 					endFlash = 815;
 				}
 				else
@@ -1808,7 +1812,7 @@ namespace Jalvabex.Battle
 
 				while(true)
 				{
-					if (frame == endFlash)
+					if (frame >= endFlash)
 					{
 						break;
 					}
@@ -1903,7 +1907,7 @@ namespace Jalvabex.Battle
 					
 					// Waits for the win/lose Scaleform to reach frame 530. The message panel is
 					// set up on the first pass, while frame is still -1.
-					if (frame == endFlash)
+					if (frame >= endFlash)
 					{
 						break;
 					}
