@@ -93,11 +93,12 @@ namespace Jalvabex.Battle {
 			for (int i = 0; i < supportCardCount; ++i) {
 				Debug.Log("support_skill_" + supportCardIdList[i]);
 			}
-			if (TextureDic.ContainsKey(key) == false) {
+			string url = (ImageDic != null && ImageDic.Contains(key)) ? ImageDic[key].ToString() : key;
+			if (TextureDic.ContainsKey(url) == false) {
 				Debug.LogWarning("Texture Missing");
 				return null;
 			} else {
-				return TextureDic[key].Texture;
+				return TextureDic[url].Texture;
 			}
 
 		}
@@ -105,11 +106,12 @@ namespace Jalvabex.Battle {
 			for (int i = 0; i < supportCardCount; ++i) {
 				Debug.Log("support_skill_" + supportCardIdList[i]);
 			}
-			if (TextureDic.ContainsKey(key) == false) {
+			string url = (ImageDic != null && ImageDic.Contains(key)) ? ImageDic[key].ToString() : key;
+			if (TextureDic.ContainsKey(url) == false) {
 				Debug.LogWarning("AnimationData Missing");
 				return null;
 			} else {
-				return TextureDic[key].AnimationData;
+				return TextureDic[url].AnimationData;
 			}
 		}
 
