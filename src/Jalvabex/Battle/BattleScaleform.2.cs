@@ -338,8 +338,8 @@ namespace JALVABEX.Battle
 		}
 		
 		/// <summary>
-		/// Pauses the movie and hides the image when the current frame equals the label's stop
-		/// frame; the match is exact, so a skipped frame keeps it waiting.
+		/// Pauses the movie and hides the image once the current frame reaches or passes the
+		/// label's stop frame, so a skipped frame still stops it.
 		/// </summary>
 		public static IEnumerator AutoStop(string label)
 		{
@@ -351,7 +351,7 @@ namespace JALVABEX.Battle
 
 					if(swfCamera != null && swfCamera.GetSwf() != null){
 						SwfMovie swfm = swfCamera.GetSwf();
-						if(frame == swfm.GetCurrentFrame()){
+						if(swfm.GetCurrentFrame() >= frame){
 							swfm.SetPaused(true);
 							image.enabled = false;
 							break;
