@@ -224,8 +224,14 @@ namespace Jalvabex.Card
 
 								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.Error) {
 										Debug.LogError ("Failed to download asset bundle file list.");
+										isAccess = false;
+										isInitialize = false;
+										NetworkManager.ResetRequest ("cardsell");
 								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.TimeOut) {
 										Debug.LogError ("Connection timeout occurred while downloading asset bundle file list.");
+										isAccess = false;
+										isInitialize = false;
+										NetworkManager.ResetRequest ("cardsell");
 								} else if (NetworkManager.CheckWwwAccessMode ("cardsell") == NetworkManager.Status.Access) {
 										Debug.Log ("Connecting...");
 								}
