@@ -114,12 +114,12 @@ namespace Jalvabex
 
             public override int GetHashCode()
             {
-                // Throws when name, date or message is null, as with the default constructor; XOR
+                // A null name, date or message, as with the default constructor, hashes as zero; XOR
                 // also lets swapped field values produce the same hash.
                 return
-                    name.GetHashCode() ^
-                    date.GetHashCode() ^
-                    message.GetHashCode() ^
+                    (name == null ? 0 : name.GetHashCode()) ^
+                    (date == null ? 0 : date.GetHashCode()) ^
+                    (message == null ? 0 : message.GetHashCode()) ^
                     isMine.GetHashCode() ^
                     submitType.GetHashCode() ^
                     inputType.GetHashCode();
