@@ -126,6 +126,7 @@ namespace Jalvabex.Controllers.ButtonSetting
 		private void OnDestroy()
 		{
 			controllerShortcutButtonSettings.Remove(this);
+			actived.Remove(this);
 		}
 
 		#endregion
