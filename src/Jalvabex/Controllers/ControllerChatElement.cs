@@ -59,7 +59,7 @@ namespace Jalvabex.Controllers
                 // Own messages align right with the body after the spacer; others align left with
                 // the body first.
                 layout.childAlignment = chat.IsMine ? TextAnchor.UpperRight : TextAnchor.UpperLeft;
-                (chat.IsMine ? new System.Action(imageBody.transform.SetAsLastSibling) : imageBody.transform.SetAsFirstSibling)();
+                (chat.IsMine ? new System.Action(gameObjectBody.transform.SetAsLastSibling) : gameObjectBody.transform.SetAsFirstSibling)();
             }
             get
             {
