@@ -184,7 +184,7 @@ namespace Jalvabex.Controllers
 		protected virtual void OnDestroy()
 		{
 			var type = GetType();
-			if (instances.ContainsKey(type))
+			if (instances.ContainsKey(type) && object.ReferenceEquals(instances[type], this))
 			{
 				instances.Remove(type);
 			}
