@@ -434,9 +434,9 @@ namespace Jalvabex.Controllers.Slidable
                 entry.callback.AddListener(onEventTriggerSizeEndDrag);
                 eventTriggerSize.triggers.Add(entry);
             }
-            // Add throws if the key already exists. Because filterName is static, this runs
-            // without error only once; OnEnable uses the indexer to refresh the text.
-            filterName.Add(SubmitType.Important, LocalizationManager.Instance.GetValue("UNITY_CLIENT_COMMENT_AS_NOTICE"));
+            // filterName is static, so the indexer is used to overwrite any entry left from an
+            // earlier instance; OnEnable uses the indexer to refresh the text.
+            filterName[SubmitType.Important] = LocalizationManager.Instance.GetValue("UNITY_CLIENT_COMMENT_AS_NOTICE");
             // Pooled elements stay under an inactive parent so they are never drawn.
             rectTransformElementPool.gameObject.SetActive(false);
             ChatManager.OnReceivedNewMessages += onReceivedMessages;
