@@ -106,6 +106,7 @@ namespace Jalvabex.Controllers.Slidable
             // Deactivating triggers OnDisable, and OnEnable later resets the anchors to the closed
             // values.
             gameObject.SetActive(false);
+            if (rectTransform == null) rectTransform = GetComponent<RectTransform>();
             state = StateType.Closed;
             {
                 var vec = destAnchorMin = firstAnchorMin;
@@ -131,6 +132,7 @@ namespace Jalvabex.Controllers.Slidable
 
         protected virtual void OnEnable()
         {
+            if (state == StateType.Opened) state = StateType.Closed;
             {
                 var vec = firstAnchorMin;
                 // Every enable starts from the closed anchors. Subclasses that change dest values
