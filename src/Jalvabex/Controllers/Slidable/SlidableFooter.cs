@@ -130,6 +130,7 @@ namespace Jalvabex.Controllers.Slidable
 					inputPlugin.Create(inputBuffer, 0, true, false, false, string.Empty);
 					inputPlugin.OnSubmit += (text) =>
 					{
+						inputBuffer = text;
 						// Empty submissions are dropped without sending.
 						if (!string.IsNullOrEmpty(text))
 						{
