@@ -202,8 +202,10 @@ namespace JALVABEX.Core
 					int dlAssetver = 0;
 					if (localJson.Length > 0) {
 						IDictionary tmpDict = MiniJSON.Json.Deserialize (localJson) as IDictionary;
-						JALVABEX.AssetBundle.AssetBundleManager.SetAssetBundleVersionList (tmpDict ["asset_data"] as IList);
-						localAssetver = GetAssetVerFromDict (tmpDict);
+						if (tmpDict != null) {
+							JALVABEX.AssetBundle.AssetBundleManager.SetAssetBundleVersionList (tmpDict ["asset_data"] as IList);
+							localAssetver = GetAssetVerFromDict (tmpDict);
+						}
 					}
 					dlAssetver = GetAssetVerFromDict (tmpDlDict);
 					// With no readable local version the stored value becomes 1 when the server
@@ -441,7 +443,7 @@ namespace JALVABEX.Core
 				Debug.LogError ("Failed to download check json. url:" + CheckUrl);
 				yield break;
 			}
-			assetver = int.Parse ((string)apkInfo [SVNINFO_KEY]);
+			assetver = GetAssetVerFromDict (tmpDlDict);
 			// The value 0 means no asset version could be read and 1 means maintenance; in both
 			// cases checkState stays unchanged, so Check reports a communication error.
 			if (assetver == 0) {
@@ -726,7 +728,8 @@ namespace JALVABEX.Core
 			Debug.Log("DeleteLocalData isDeleteAllCache:"+isDeleteAllCache.ToString());
 
 			AssetVer = 0;
-			File.Delete(localCheckFilePath);
+			if (File.Exists(localCheckFilePath))
+				File.Delete(localCheckFilePath);
 
 			if (isDeleteAllCache) {
 				JALVABEX.AssetBundle.AssetBundleManager.DeleteAllCache ();

@@ -232,8 +232,10 @@ namespace Jalvabex.Core
                 int dlAssetver = 0;
                 if( localJson.Length > 0 ) {
                     var tmpDict = (IDictionary)Json.Deserialize(localJson);
-                    AssetBundleManager.SetAssetBundleVersionList( (IList)tmpDict["asset_data"] );
-                    localAssetver = GetAssetVerFromDict(tmpDict);
+                    if (tmpDict != null) {
+                        AssetBundleManager.SetAssetBundleVersionList( (IList)tmpDict["asset_data"] );
+                        localAssetver = GetAssetVerFromDict(tmpDict);
+                    }
                 }
                 dlAssetver = GetAssetVerFromDict(tmpDlDict);
                 if( localAssetver == 0 ) {
@@ -450,7 +452,7 @@ namespace Jalvabex.Core
                 yield break;
             }
 
-            assetver = int.Parse (apkInfo[SVNINFO_KEY].ToString());
+            assetver = GetAssetVerFromDict(tmpDlDict);
             if (assetver == 0) {
                 Debug.LogError("Failed to download check json. wrong format. no assetver");
                 yield break;
