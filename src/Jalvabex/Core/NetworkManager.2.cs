@@ -293,7 +293,7 @@ namespace JALVABEX.Core
 
 			foreach (KeyValuePair<string, string> pair in postData)
 			{
-				b = b + ((num == 0) ? string.Empty : "&") + pair.Key + "=" + pair.Value;
+				b = b + ((num == 0) ? string.Empty : "&") + System.Uri.EscapeDataString(pair.Key) + "=" + ((!string.IsNullOrEmpty(pair.Value))?System.Uri.EscapeDataString(pair.Value):string.Empty);
 				num++;
 			}
 
@@ -474,9 +474,9 @@ namespace JALVABEX.Core
 		public static int GetProgress( string mode )
 		{
 			if ( wwwObjects.ContainsKey(mode) && wwwObjects[mode] != null &&
-				accessModes[mode] == NetworkConst.Status.Access){
+				accessModes.ContainsKey(mode) && accessModes[mode] == NetworkConst.Status.Access){
 				return Mathf.CeilToInt(wwwObjects[mode].progress * 100.0f);
-			} else if ( accessModes[mode] == NetworkConst.Status.Finished ){
+			} else if ( accessModes.ContainsKey(mode) && accessModes[mode] == NetworkConst.Status.Finished ){
 				return 100;
 			}
 			return -1;
