@@ -127,7 +127,7 @@ namespace Jalvabex.Core {
         /// <summary>
         /// SystemDataに保存する際のPlayerPrefsキー（ローカルパスワードの生成日時）
         /// </summary>
-        private const string SYSDATA_LOCAL_PASSWORD_DATE = "SYSDATA_BATTLE_SPEED";
+        private const string SYSDATA_LOCAL_PASSWORD_DATE = "SYSDATA_LOCAL_PASSWORD_DATE";
         /// <summary>
         /// SystemDataに保存する際のPlayerPrefsキー（クエスト結果 for 起動待ち）
         /// </summary>
@@ -442,7 +442,7 @@ namespace Jalvabex.Core {
             }
             // The DateTime is stored as the decimal text of ToBinary, so GetLocalPasswordDate can
             // round-trip it with Convert.ToInt64 and FromBinary.
-            setStringValue(SYSDATA_BATTLE_SPEED, value.ToBinary().ToString());
+            setStringValue(SYSDATA_LOCAL_PASSWORD_DATE, value.ToBinary().ToString());
         }
         /// <summary>
         /// ローカルパスワードの生成日時の取得
@@ -450,10 +450,8 @@ namespace Jalvabex.Core {
         /// <returns></returns>
         public static DateTime GetLocalPasswordDate()
         {
-            // This reads and writes SYSDATA_BATTLE_SPEED, the same key that SetBattleSpeed stores
-            // an int under. The string getter skips a cached int and reads PlayerPrefs.GetString
-            // instead.
-            string value = getStringValue(SYSDATA_BATTLE_SPEED);
+            // This reads and writes SYSDATA_LOCAL_PASSWORD_DATE, a key of its own.
+            string value = getStringValue(SYSDATA_LOCAL_PASSWORD_DATE);
             if (value == null || value.Equals(string.Empty)) 
             {
                 Debug.LogWarning("SYSDATA_LOCAL_PASSWORD_DATE is not set");
@@ -461,7 +459,7 @@ namespace Jalvabex.Core {
                 // value reads back as that date instead of failing in Convert.ToInt64. Non-numeric
                 // text would still throw.
                 SetLocalPasswordDate(false);
-                value = getStringValue(SYSDATA_BATTLE_SPEED);
+                value = getStringValue(SYSDATA_LOCAL_PASSWORD_DATE);
             }
             // ToBinary keeps the DateTimeKind, so a Local time written by SetLocalPasswordDate
             // comes back as Local.
