@@ -220,11 +220,12 @@ namespace Jalvabex.DeckEdit
 			switch (DeckEditManager.Instance.Params.EditPatternData) {
 				case DeckEditParams.EditPattern.None :
 					Debug.Log("PU None", this); 
+					if (EditCard == null) {
+						break;
+					}
 					DeckEditManager.Instance.BlockManager.SelectedBlock = this;
 					DeckEditManager.Instance.Params.EditPatternData = DeckEditParams.EditPattern.FromDeck;
 					DeckEditManager.Instance.UiManager.ShowCardInfo(EditCard, this);
-					// EditCard.Size indexes BlockParents, so EditCard must not be null when the
-					// pattern is None.
 					DeckEditManager.Instance.UiManager.BlockParents[(int)EditCard.Size].SetAsLastSibling();
 					break;
 				case DeckEditParams.EditPattern.FromCardList :
@@ -590,7 +591,11 @@ namespace Jalvabex.DeckEdit
 			}
 
 			// vehicle...
-			int[] incrementalDic = DeckEditManager.Instance.BlockManager.VehicleBlockIncrementalDic[card.Size];
+			var size = card.Size;
+			if (DeckEditManager.Instance.Params.SupportDeckEditMode) {
+				size = DeckEditCard.CardSize._Support;
+			}
+			int[] incrementalDic = DeckEditManager.Instance.BlockManager.VehicleBlockIncrementalDic[size];
 			DeckEditDeck deck = DeckEditManager.Instance.DeckManager.GetDeckBlock(Index);
 
 			for (int i = 0, max = incrementalDic.Length; i < max; i++) {
