@@ -2454,6 +2454,7 @@ namespace Jalvabex.DeckEdit
 		public void Error(UnityAction negative, string negativeLabel, string title, string message)
 		{
 			this.ErrorDialogButton.onClick.RemoveAllListeners();
+			this.ErrorDialogButton.interactable = true;
 			this.ErrorDialogButton.onClick.AddListener(() =>
 			{
 				// The button is disabled at the first press so the retry action cannot run twice.
