@@ -126,9 +126,9 @@ namespace Jalvabex.Events {
 
     void OnDestroy() {
       // Only unhook what Awake hooked. isSetActions stays false when the controller was
-      // unavailable in Awake, and the availability check is repeated because it may have changed
-      // since then.
-      if (Controller.IsAvailable && isSetActions) {
+      // unavailable in Awake. Availability is not checked again here, because it may have changed
+      // since then while the subscriptions remain attached.
+      if (isSetActions) {
         Controller.OnGlobalMenuShow   -= GlobalMenu.onShowAction;
         Controller.OnGlobalMenuShown  -= GlobalMenu.onShownAction;
         Controller.OnGlobalMenuClose  -= GlobalMenu.onCloseAction;
