@@ -570,6 +570,7 @@ namespace Jalvabex.Formation
 				if (FormationManager.SelectedCard == null)
 				{
 					Debug.Log("FM.SelectedCard is NULL");
+					break;
 				}
 				// A stack card is placed only with a non-zero count, so a slot never holds zero
 				// copies.
