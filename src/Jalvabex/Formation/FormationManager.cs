@@ -1638,6 +1638,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 		// Slot 1 starts as finished when no template save was requested.
 		bool[] endflag = new bool[] { false,((number == 0) ? true : false) };
 		bool timeoutflag = false;
+		bool saveErrorFlag = false;
 		while (true) {
 			if (!endflag[0] && NetworkManager.CheckWwwAccessMode("Save") != NetworkManager.Status.Access) {
 				//通信終了で
@@ -1664,6 +1665,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 					else {
 						//code失敗
 						Debug.Log("FINISH ERROR SAVING " + www_temp.text + " " + www_temp.error);
+						saveErrorFlag = true;
 						SetVisibilityErrorDialog(1);
 					}
 				break;
@@ -1728,9 +1730,10 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 
 		if (!timeoutflag) {
 			if (number == 0) {
-				// Only a plain save with no time-out leaves the screen; a template save stays on
-				// it.
-				PostProcess(true);
+				// Only a plain save with no time-out or error leaves the screen; a template save
+				// stays on it.
+				if (!saveErrorFlag) PostProcess(true);
+				else spinnerDialog.Hide();
 			}
 			else {
 				Debug.Log("TEMPLATE SAVED " + template_name);
