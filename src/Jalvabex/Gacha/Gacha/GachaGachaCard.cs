@@ -28,6 +28,11 @@ namespace Jalvabex.Gacha.Gacha
             // reads "card_img_id[0]".
             object t = this.manager.GetTexture(string.Format("card_img_id[{0}]", (index - 1).ToString()), out type, true);
 
+            foreach (var oldPlayer in gameObject.GetComponents<AnimationCardPlayerMeshRenderer>())
+            {
+                UnityEngine.Object.Destroy(oldPlayer);
+            }
+
             if (type == typeof(AnimationCardData))
             {
                 // An animated card adds a new player component each time this runs, and it returns
