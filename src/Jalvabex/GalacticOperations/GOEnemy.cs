@@ -32,6 +32,7 @@ namespace Jalvabex.GalacticOperations
         Transform hpBitParent;
         Transform actionBitParent;
         int actionCount;
+        bool isDying;
 
         #region // 重ね合わせるカード //
 
@@ -311,14 +312,13 @@ namespace Jalvabex.GalacticOperations
         public void UpdateCommunicate(Dictionary<string, string> wwwDic)
         {
             IDictionary dic = mapManager.GOParams.VariableDic;
-            // The keys are checked in the stage variables but read from the reply, so the reply
-            // must also hold them or indexing throws.
-            if (dic.Contains("p" + Index + "_name"))
+            // The keys are checked in the reply and read from the reply.
+            if (wwwDic.ContainsKey("p" + Index + "_name"))
             {
                 Name = wwwDic["p" + Index + "_name"].ToString();
             }
-            // Looks for "_hp" but reads "_life" from the reply.
-            if (dic.Contains("p" + Index + "_hp"))
+            // Looks for "_life" and reads "_life" from the reply.
+            if (wwwDic.ContainsKey("p" + Index + "_life"))
             {
                 hp = Convert.ToInt32(wwwDic["p" + Index + "_life"].ToString());
             }
@@ -480,8 +480,9 @@ namespace Jalvabex.GalacticOperations
 
             // At 0 HP the piece plays Death and then removes itself from the map and ObjDic and
             // ends the turn.
-            if (hp <= 0)
+            if (hp <= 0 && !isDying)
             {
+                isDying = true;
                 obj.transform.FindChild("Action").gameObject.SetActive(false);
                 StartCoroutine(MapUtil.WaitAnimation(animator, "Death",
                     () =>
@@ -507,10 +508,10 @@ namespace Jalvabex.GalacticOperations
         public override void Damage(int hp)
         {
             // UpdateHp already starts the Death sequence when hp is 0 or less, so this branch
-            // starts a second one, which ends the turn again.
+            // only runs if no Death sequence has started yet.
             UpdateHp(hp);
 
-            if (hp <= 0)
+            if (hp <= 0 && !isDying)
             {
                 obj.transform.FindChild("Action").gameObject.SetActive(false);
                 StartCoroutine(MapUtil.WaitAnimation(animator, "Death",
@@ -532,7 +533,7 @@ namespace Jalvabex.GalacticOperations
                     }
                     , 0.95f));
             }
-            else
+            else if (hp > 0)
             {
                 // Damage that does not kill still ends the turn, but only after the Damage
                 // animation.
