@@ -127,8 +127,9 @@ namespace Jalvabex.GalacticOperations{
 			if (MapPieceArray == null)
 				return false;
 
-			// The point must be in range and hold a created piece. A null entry throws here
-			// instead of returning false.
+			// The point must be in range. A null entry returns false.
+			if (MapPieceArray [point.x, point.y] == null)
+				return false;
 			return MapPieceArray [point.x, point.y].MapObject != null ? true : false;                  
 		}
 
