@@ -100,10 +100,11 @@ namespace Jalvabex.GalacticOperations
 		{
 			foreach (KeyValuePair<MapUtil.Point, MapPiece<GOManager>> piece in ObjDic) {
 				if (piece.Value.MapObject != null) {
-					// Every non-null MapObject is cast to GOEnemy; the cast throws for any object
-					// that is not a GOEnemy.
-					GOEnemy enemy = (GOEnemy)piece.Value.MapObject;
-					enemy.PlayerTurnStart ();
+					// Only objects that are a GOEnemy receive the turn start; others are skipped.
+					GOEnemy enemy = piece.Value.MapObject as GOEnemy;
+					if (enemy != null) {
+						enemy.PlayerTurnStart ();
+					}
 				}
 			}
 		}
@@ -113,8 +114,10 @@ namespace Jalvabex.GalacticOperations
 			foreach (KeyValuePair<MapUtil.Point, MapPiece<GOManager>> piece in ObjDic) {
 				// Only objects with a positive Index receive the downloaded data.
 				if (piece.Value.MapObject != null && piece.Value.MapObject.Index > 0) {
-					GOEnemy enemy = (GOEnemy)piece.Value.MapObject;
-					enemy.UpdateCommunicate (wwwDic);
+					GOEnemy enemy = piece.Value.MapObject as GOEnemy;
+					if (enemy != null) {
+						enemy.UpdateCommunicate (wwwDic);
+					}
 				}
 			}
 		}
