@@ -501,7 +501,7 @@ namespace Jalvabex.GalacticOperations
                 }
                 if(MapUtil.CheckKey("pinch_music_file"))
                 {
-                    MapSoundManager.Play("pinch_music_file");
+                    MapSoundManager.Play(param.VariableDic["pinch_music_file"].ToString());
                 }
 
                 HpGaugeAnim.SetBool("isCaution", true);
@@ -1342,8 +1342,8 @@ namespace Jalvabex.GalacticOperations
             confirmDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings(false, string.Empty);
             confirmDialog.CloseButtonEnabled = false;
 
-            // Listeners are added without being removed, so repeated encounters stack trader
-            // handlers.
+            // Earlier trade handlers are removed before the new one is added.
+            traderInfo.ButtonPositive.onClick.RemoveAllListeners();
             traderInfo.ButtonPositive.onClick.AddListener(delegate()
             {
                 MapSoundManager.Play("se_sys_check");
