@@ -685,7 +685,7 @@ namespace JALVABEX.Home
 			}
 			// Reads multiLanguageConfigDict, which parseAndApplyUserData assigns only when
 			// multi_language_config is present.
-			if(multiLanguageConfigDict.Contains(@"CAMEL_CHANGELEADERCARD") &&  LeaderCardDetailChangeText != null) 
+			if(multiLanguageConfigDict != null && multiLanguageConfigDict.Contains(@"CAMEL_CHANGELEADERCARD") &&  LeaderCardDetailChangeText != null) 
 			{
 				LeaderCardDetailChangeText.text = System.Convert.ToString(multiLanguageConfigDict[@"CAMEL_CHANGELEADERCARD"]);
 			}
