@@ -72,13 +72,11 @@ namespace Banners
 									    colorList[2].ToString() != null &&
 									    colorList[3].ToString() != null)
 									{
-										// float.Parse uses the current culture, so a decimal comma
-										// locale can read "0.5" differently.
 										bannerElement.TextElement.color = new Color(
-											float.Parse(colorList[0].ToString()),
-											float.Parse(colorList[1].ToString()),
-											float.Parse(colorList[2].ToString()),
-											float.Parse(colorList[3].ToString()));
+											float.Parse(colorList[0].ToString(), System.Globalization.CultureInfo.InvariantCulture),
+											float.Parse(colorList[1].ToString(), System.Globalization.CultureInfo.InvariantCulture),
+											float.Parse(colorList[2].ToString(), System.Globalization.CultureInfo.InvariantCulture),
+											float.Parse(colorList[3].ToString(), System.Globalization.CultureInfo.InvariantCulture));
 									}
 								}
 								break;

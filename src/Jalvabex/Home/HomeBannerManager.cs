@@ -2,6 +2,7 @@ namespace Jalvabex.Home
 {
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using UnityEngine;
   using UnityEngine.UI;
 
@@ -55,10 +56,10 @@ namespace Jalvabex.Home
           // color stays as it was.
           try
           {
-            var r = float.Parse(color[0]);
-            var g = float.Parse(color[1]);
-            var b = float.Parse(color[2]);
-            var a = float.Parse(color[3]);
+            var r = float.Parse(color[0], CultureInfo.InvariantCulture);
+            var g = float.Parse(color[1], CultureInfo.InvariantCulture);
+            var b = float.Parse(color[2], CultureInfo.InvariantCulture);
+            var a = float.Parse(color[3], CultureInfo.InvariantCulture);
 
             text.color = new Color(r, g, b, a);
           }
