@@ -43,12 +43,12 @@ namespace Jalvabex.Login
 
         // The plain text is "userId,seconds,counter,realtime", encoded with the user token as key.
         var token = goosefish.E(
-          string.Format("{1}{0}{2}{0}{3}{0}{4}",
+          string.Format(System.Globalization.CultureInfo.InvariantCulture, "{1}{0}{2}{0}{3}{0}{4}",
             ",",
             SystemData.GetUserId(),
             t,
             counter.ToString(),
-            Time.realtimeSinceStartup.ToString()
+            Time.realtimeSinceStartup.ToString(System.Globalization.CultureInfo.InvariantCulture)
           ),
           SystemData.GetUserToken()
         );
