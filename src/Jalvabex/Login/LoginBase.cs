@@ -201,7 +201,7 @@ namespace Jalvabex.Login {
 				var goosefish = new Goosefish();
 				// The device hash is joined with the time since startup and encrypted using the
 				// account key, so LoginCreateKey has to set the key first.
-				var dh = goosefish.E(SystemData.GetDeviceHash() + "," + UnityEngine.Time.realtimeSinceStartup.ToString(), SystemData.AccountKey);
+				var dh = goosefish.E(SystemData.GetDeviceHash() + "," + UnityEngine.Time.realtimeSinceStartup.ToString(System.Globalization.CultureInfo.InvariantCulture), SystemData.AccountKey);
 				return new Dictionary<string, string> {
 					{ "key", SystemData.AccountKey },
 					{ "on", SystemData.GetOsName() },
