@@ -54,8 +54,11 @@ namespace JALVABEX.Login
 				Controller.EndProcessing();
 				Dictionary<string, object> d = MiniJSON.Json.Deserialize(www.text) as Dictionary<string, object>;
 				Debug.Log("LoginCreateKey response received");
-				// The response is cast directly. A non-JSON body or a missing or non-long code
-				// throws here, after EndProcessing has already run.
+				// A non-JSON body or a missing or non-long code is treated as a communication error.
+				if (d == null || !d.ContainsKey ("code") || !(d ["code"] is long)) {
+					Controller.OnError(Controller.ErrorType.NetworkCommunication);
+					return;
+				}
 				long code = (long)d ["code"];
 				string key = null;
 				switch (code) {
