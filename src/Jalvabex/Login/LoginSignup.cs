@@ -59,7 +59,11 @@ namespace JALVABEX.Login
 				Controller.EndProcessing();
 				Dictionary<string, object> d = MiniJSON.Json.Deserialize(www.text) as Dictionary<string, object>;
 				Debug.Log("LoginSignup response received");
-				// This is a direct cast, so a malformed body throws instead of showing the dialog.
+				// A body that is not an object with a numeric code is treated as a communication error.
+				if (d == null || !d.ContainsKey ("code") || !(d ["code"] is long)) {
+					Controller.OnError(Controller.ErrorType.NetworkCommunication);
+					return;
+				}
 				long code = (long)d ["code"];
 				switch (code) {
 				case 200:
