@@ -391,9 +391,8 @@ namespace JALVABEX.Maintenance
                         tmpJson = NetworkManager.GetWwwData(URL_MAIN_API).text;
                         if (id < 0)
                         {
-                            // The raw text is cached before it is parsed, so a reply that later
-                            // fails the checks below still stays in the cache and is served again
-                            // on the next cached call.
+                            // The raw text is cached before it is parsed; a reply that later
+                            // fails the checks below is dropped from the cache again by onError.
                             json = tmpJson;
                         }
                         else
@@ -531,7 +530,12 @@ namespace JALVABEX.Maintenance
 
             if (id < 0)
             {
+                json = null;
                 isErrorOccured = true;
+            }
+            else
+            {
+                jsons.Remove(id);
             }
         }
 
