@@ -190,8 +190,12 @@ namespace Jalvabex.Map
                 return false;
             }
 
-            // There are no bounds or null-piece checks here. An empty cell, such as row 0, throws
-            // instead of returning false.
+            // An out-of-range or empty cell, such as row 0, returns false.
+            if (point.x < 0 || point.y < 0 || point.x >= MapPieceArray.GetLength(0) || point.y >= MapPieceArray.GetLength(1) || MapPieceArray[point.x, point.y] == null)
+            {
+                return false;
+            }
+
             return (MapPieceArray[point.x, point.y].MapObject != null) ? true : false;
         }
 
