@@ -160,7 +160,7 @@ namespace Jalvabex.Map
 		/// <summary>
 		/// 見えるように
 		/// </summary>
-		public void Show()
+		public override void Show()
 		{
 			// Invisible allies never appear and never set their minimap cell.
 			if(IsInvisible){
