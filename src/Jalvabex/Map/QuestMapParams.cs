@@ -72,7 +72,7 @@ namespace Jalvabex.Map
             // without range checking, so an unknown number reaches the warning branch in
             // UpdateValue.
             ChanceTimeTypeData = ChanceTimeType.RotB;
-            if (MapUtil.CheckKey("chance_time_type"))
+            if (MapUtil.CheckKeyNotEmpty("chance_time_type"))
             {
                 ChanceTimeTypeData = (ChanceTimeType)System.Convert.ToInt32(VariableDic["chance_time_type"].ToString());
             }
