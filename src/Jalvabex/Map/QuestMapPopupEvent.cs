@@ -485,7 +485,6 @@ namespace Jalvabex.Map
                 case UiType.Enemy:
                 case UiType.Boss:
                     mapManager.QuestMapUiManager.EncountRival(this);
-                    mapManager.QuestMapUiManager.EncountRival(this);
                     break;
                 case UiType.Raid:
                     break;
