@@ -121,8 +121,8 @@ namespace GameStart
 		{
 			var ui = transform.Find("Canvas/Content").GetComponent<QuestMapUiManager>();
 			PadAndSpeed(ui, transform.Find("Game/Player").GetComponent<QuestMapPlayer>());
-			ui.EnemyBattleSkipToggle.onValueChanged.AddListener(on => ui.ToggleEnemyBattleSkip());
-			ui.BossBattleSkipToggle.onValueChanged.AddListener(on => ui.ToggleBossBattleSkip());
+			Host.AddPersistentListener(ui.EnemyBattleSkipToggle.onValueChanged, on => ui.ToggleEnemyBattleSkip());
+			Host.AddPersistentListener(ui.BossBattleSkipToggle.onValueChanged, on => ui.ToggleBossBattleSkip());
 			ui.CameraControlToggle.onValueChanged.AddListener(on => ui.ToggleCameraControle());
 		}
 

@@ -849,7 +849,7 @@ namespace Jalvabex.Map
                 {
                     LevelUp();
                 }
-                mapManager.QuestMapParams.ExpNow = mapManager.QuestMapParams.ExpMax - mapManager.QuestMapParams.ExpNow;
+                mapManager.QuestMapParams.ExpNow = mapManager.QuestMapParams.ExpNow - mapManager.QuestMapParams.ExpMax;
                 // Reaching the EXP threshold refills EP to EpMax.
                 mapManager.QuestMapParams.EpNow = mapManager.QuestMapParams.EpMax;
             }
@@ -1018,6 +1018,7 @@ namespace Jalvabex.Map
                     Texture2D insigniaTexture = mapManager.QuestMapNetworkManager.GetTexture(card.InsigniaKey);
                     Sprite insipniaSprite = Sprite.Create(insigniaTexture, new Rect(0f, 0f, insigniaTexture.width, insigniaTexture.height), Vector2.zero);
                     enemyInfo.Insignia.sprite = insipniaSprite;
+                    enemyInfo.Insignia.gameObject.SetActive(true);
                 }
             else if (enemyInfo.Insignia != null)
                 {
@@ -1101,6 +1102,7 @@ namespace Jalvabex.Map
                 Texture2D insigniaTexture = mapManager.QuestMapNetworkManager.GetTexture(card.InsigniaKey);
                 Sprite insipniaSprite = Sprite.Create(insigniaTexture, new Rect(0f, 0f, insigniaTexture.width, insigniaTexture.height), Vector2.zero);
                 bossInfo.Insignia.sprite = insipniaSprite;
+                bossInfo.Insignia.gameObject.SetActive(true);
             }
             else if (bossInfo.Insignia != null)
             {
@@ -1387,6 +1389,7 @@ namespace Jalvabex.Map
             });
             // Toggling skip changes which buttons are shown, so the layout is recomputed with the
             // avoid rules.
+            battleUi.ToggleSkip.onValueChanged.RemoveAllListeners();
             battleUi.ToggleSkip.onValueChanged.AddListener(delegate(bool flag)
             {
                 ToggleBattleUi(battleUi, true);
@@ -1656,6 +1659,7 @@ namespace Jalvabex.Map
                     }
                 }
             });
+            battleUi.ToggleSkip.onValueChanged.RemoveAllListeners();
             battleUi.ToggleSkip.onValueChanged.AddListener(delegate(bool flag)
             {
                 ToggleBattleUi(battleUi, false);

@@ -174,6 +174,12 @@ namespace UnityEngine.StandIn
 			finally { assetDepth--; }
 		}
 
+		/// <summary>A scene's or prefab's persistent listener, which the start wires for content that is not written: RemoveAllListeners keeps it, as in Unity.</summary>
+		public static void AddPersistentListener<T0>(Events.UnityEvent<T0> unityEvent, Events.UnityAction<T0> call)
+		{
+			unityEvent.AddPersistentCall(call);
+		}
+
 		/// <summary>A blank placeholder root object in the scene being built (scene content that is not written).</summary>
 		public static GameObject MakeSceneObject(string path, Transform parent = null)
 		{

@@ -19,8 +19,9 @@ namespace UnityEngine.Events
 
 	/// <summary>
 	/// Holds the runtime listeners (added by AddListener). Persistent listeners come from scenes and prefabs, which
-	/// are not written in this stand-in, so their list stays empty. Invoke runs the listeners in the order they were added,
-	/// over a copy of the list, so a listener that adds or removes listeners does not break the running call.
+	/// are not written in this stand-in: the start adds the ones it wires for them (Host.AddPersistentListener).
+	/// Invoke runs the persistent listeners, then the runtime ones in the order they were added, over a copy of the
+	/// list, so a listener that adds or removes listeners does not break the running call.
 	/// </summary>
 	[Serializable]
 	public abstract class UnityEventBase
@@ -29,6 +30,7 @@ namespace UnityEngine.Events
 		{
 			public string methodName = string.Empty;
 			public UnityEventCallState callState = UnityEventCallState.RuntimeOnly;
+			public Delegate call;
 		}
 
 		private readonly List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -63,6 +65,11 @@ namespace UnityEngine.Events
 			m_Calls.Clear();
 		}
 
+		internal void AddPersistentCall(Delegate call)
+		{
+			m_PersistentCalls.Add(new PersistentCall { methodName = call.Method.Name, call = call });
+		}
+
 		protected void AddCall(Delegate call)
 		{
 			if (call != null)
@@ -79,10 +86,19 @@ namespace UnityEngine.Events
 			}
 		}
 
-		/// <summary>A copy of the runtime listeners, taken when Invoke starts.</summary>
+		/// <summary>A copy of the persistent listeners that are not off and the runtime ones, taken when Invoke starts.</summary>
 		protected List<Delegate> PrepareInvoke()
 		{
-			return new List<Delegate>(m_Calls);
+			var calls = new List<Delegate>();
+			foreach (var persistent in m_PersistentCalls)
+			{
+				if (persistent.call != null && persistent.callState != UnityEventCallState.Off)
+				{
+					calls.Add(persistent.call);
+				}
+			}
+			calls.AddRange(m_Calls);
+			return calls;
 		}
 
 		/// <summary>A listener whose target is a destroyed engine object is skipped, as in Unity.</summary>
