@@ -166,10 +166,10 @@ namespace Jalvabex.MapBase
                             var mx = Input.GetAxis("Mouse X");
                             var my = Input.GetAxis("Mouse Y");
 
-                            // Dividing by timeScale cancels the scaling in deltaTime, so panning
+                            // Using the unscaled frame time ignores timeScale, so panning
                             // keeps the same real-time speed under slow motion.
-                            targetObj.localPosition += mapManager.MapParams.MapMoveSpeed * Time.deltaTime / Time.timeScale * transform.forward * my;
-                            targetObj.localPosition += mapManager.MapParams.MapMoveSpeed * Time.deltaTime / Time.timeScale * transform.right * mx;
+                            targetObj.localPosition += mapManager.MapParams.MapMoveSpeed * Time.unscaledDeltaTime * transform.forward * my;
+                            targetObj.localPosition += mapManager.MapParams.MapMoveSpeed * Time.unscaledDeltaTime * transform.right * mx;
 
                             moveDiffPosition += new Vector3(
                                 Mathf.Abs(Input.mousePosition.x - movePosition.x),
