@@ -559,7 +559,7 @@ namespace Jalvabex.MapBase
                                         continue;
                                     if (ty >= mapPieceArray.GetLength(1))
                                         continue;
-                                    for (int tx = x + searchValue - 1; tx > x; tx--)
+                                    for (int tx = x + searchValue + 1; tx > x; tx--)
                                     {
                                         if (tx < 0)
                                             continue;
@@ -571,7 +571,7 @@ namespace Jalvabex.MapBase
                             }
                             else if (y > this.point.y && x < this.point.x)
                             {
-                                for (int ty = y + searchValue - 1; ty > y; ty--)
+                                for (int ty = y + searchValue + 1; ty > y; ty--)
                                 {
                                     if (ty < 0)
                                         continue;
@@ -589,13 +589,13 @@ namespace Jalvabex.MapBase
                             }
                             else if (y > this.point.y && x > this.point.x)
                             {
-                                for (int ty = y + searchValue - 1; ty > y; ty--)
+                                for (int ty = y + searchValue + 1; ty > y; ty--)
                                 {
                                     if (ty < 0)
                                         continue;
                                     if (ty >= mapPieceArray.GetLength(1))
                                         continue;
-                                    for (int tx = x + searchValue - 1; tx > x; tx--)
+                                    for (int tx = x + searchValue + 1; tx > x; tx--)
                                     {
                                         if (tx < 0)
                                             continue;
