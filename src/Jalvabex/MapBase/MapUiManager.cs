@@ -340,8 +340,8 @@ namespace Jalvabex.MapBase
         }
 
         /// <summary>
-        /// titleKey is not read here. Input stays disabled afterward, and neither button turns it
-        /// back on.
+        /// titleKey is not read here. Input stays disabled afterward, and only the negative button
+        /// turns it back on.
         /// </summary>
         protected virtual void ExaustCommon(string titleKey, string textKey, UnityAction callback, bool isOneButton = false)
         {
@@ -383,6 +383,7 @@ namespace Jalvabex.MapBase
                 ScreenAnim.Play("Hide");
                 ExaustAnim.Rebind();
                 ExaustAnim.Play("Hide");
+                SetInputEnable(true);
             });
         }
 
