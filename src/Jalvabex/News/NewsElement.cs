@@ -76,6 +76,7 @@ namespace Jalvabex.News {
 					// Update restarts it and the first wait repeats.
 					if (textTitle.rectTransform.anchoredPosition.x < 0f) {
 						textTitle.rectTransform.anchoredPosition = Vector2.zero;
+						moveTextWorker = null;
 						break;
 					}
 				}

@@ -419,8 +419,9 @@ namespace Jalvabex.News
                     else
                     {
                         textMainTitle.rectTransform.anchoredPosition = Vector2.zero;
-                        // After the break, moveTextWorker stays non-null, so Update does not start
-                        // a second scroll until stopText resets it.
+                        // Clearing the worker lets Update start the next scroll, whose first wait
+                        // repeats.
+                        moveTextWorker = null;
                         break;
                     }
                 }
