@@ -166,14 +166,15 @@ namespace Jalvabex.News
             if (!available) 
                 return;
 
-            // Only the latest worker is kept; a second call while one runs leaves the first
-            // running untracked, both polling the same request key.
+            // Only the latest worker is kept; a first one still running cancels itself at its
+            // next poll, and its request is cancelled before the new one is sent.
             getJsonWorker = getJsonCoroutine(id, useCache);
             StartCoroutine(getJsonWorker);
         }
 
         IEnumerator getJsonCoroutine(int id, bool useCache)
         {
+            IEnumerator self = getJsonWorker;
             if (gameObjectSpinner != null) gameObjectSpinner.SetActive(true);
 
             string tmpJson = null;
@@ -182,6 +183,8 @@ namespace Jalvabex.News
             if (id >= 0 && useCache && jsons.ContainsKey(id) && jsons[id] != null) {
                 tmpJson = jsons[id];
             } else {
+				// An older worker's request still holds the key and would hide this one.
+				Core.NetworkManager.ResetRequest(urlMainApi);
 				if (id < 0) {
 					jsons.Clear();
 					Core.NetworkManager.RequestHttp(urlMainApi, Core.NetworkManager.GetUri(urlMainApi), queries);
@@ -196,14 +199,19 @@ namespace Jalvabex.News
                 // or Access ends with tmpJson still null, which is reported as an error below.
                 while (true)
                 {
+                    if (getJsonWorker != self)
+                    {
+                        if (getJsonWorker == null) Core.NetworkManager.ResetRequest(urlMainApi);
+                        yield break;
+                    }
                     var currentStatus = Core.NetworkManager.CheckWwwAccessMode(urlMainApi);
                     if (currentStatus == Core.NetworkManager.Status.Finished)
                     {
                         tmpJson = Core.NetworkManager.GetWwwData(urlMainApi).text;
                         if (id >= 0)
                         {
-                            // An empty body is cached as well, but the cache check above still
-                            // passes it through to the error path.
+                            // An empty body is cached as well; onError removes it again so the
+                            // next click refetches.
                             if (jsons.ContainsKey(id)) jsons[id] = tmpJson;
                             else jsons.Add(id, tmpJson);
                         }
@@ -304,6 +312,7 @@ namespace Jalvabex.News
             }
             else
             {
+				jsons.Remove(id);
 				OnErrorWithLoadingElement.Invoke();
             }
 		}
