@@ -79,7 +79,7 @@ namespace Jalvabex.Podrace
 			refObj = GameObject.Find ("Wall5");
 
 			// 透明度の初期化
-			this.GetComponent<Renderer> ().material.color = new Color (122, 273, 200, 255);
+			this.GetComponent<Renderer> ().material.color = new Color (122, 273, 200, 1);
 		}
 
 		void Update ()
@@ -89,7 +89,7 @@ namespace Jalvabex.Podrace
 			// Resets to full opacity when Wall5 snaps back, then fades by 0.005 alpha each frame.
 			if( wall5.transform.position.x == 0 )
 			{
-				this.GetComponent<Renderer> ().material.color = new Color (122, 273, 200, 255);
+				this.GetComponent<Renderer> ().material.color = new Color (122, 273, 200, 1);
 			}
 
 			this.GetComponent<Renderer> ().material.color -= alpha ;
