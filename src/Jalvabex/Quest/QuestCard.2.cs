@@ -1292,7 +1292,7 @@ namespace JALVABEX.Quest
 			defCard.PlayEffectCardAnimation("Recover" + therapistType, 0);
 			
 			// object of healing is recovered as aim
-			float power = defCard.Atk * defCard.AttackCoefficients;
+			float power = Atk * AttackCoefficients;
 			power = power * bias;
 			defCard.Life += power;
 			LogAttackCount++;
