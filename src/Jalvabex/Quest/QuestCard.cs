@@ -1812,7 +1812,7 @@ namespace Jalvabex.Quest {
 			defCard.PlayEffectCardAnimation("Recover" + evaState, 0.0f);
 
 			// 回復させる
-			var value = defCard.Atk * defCard.AttackCoefficients;
+			var value = Atk * AttackCoefficients;
 			value *= bias;
 			defCard.Life += value;
 
