@@ -46,7 +46,7 @@ namespace JALVABEX.Quest
         {
             get
             {
-                return Deck.Count;
+                return (Deck != null) ? Deck.Count : 0;
             }
         }
 

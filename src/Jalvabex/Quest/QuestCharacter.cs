@@ -87,9 +87,8 @@ namespace Jalvabex.Quest
         {
             get
             {
-                // Deck is only built in Start once the game is playing, so this throws if read
-                // earlier.
-                return this.Deck.Count;
+                // Deck is only built in Start once the game is playing; before that it is 0.
+                return (this.Deck != null) ? this.Deck.Count : 0;
             }
         }
 
