@@ -313,7 +313,7 @@ namespace JALVABEX.Quest
 
         /// <summary>
         /// Prefers an open row with no Player cards; failing that, the open row whose
-        /// second-to-last line holds a Player card and has the most Player cards; otherwise the row
+        /// second-to-last line holds a Player card and has the most Player cards; otherwise the open row
         /// with the fewest non-Player cards.
         /// </summary>
         private int determineRowOnTheory2()
@@ -349,9 +349,8 @@ namespace JALVABEX.Quest
                 {
                     minPlayerNumber = playerNumberArray[r];
                 }
-                // Unlike tactics 0 and 1, this fallback does not skip rows whose last line is
-                // occupied.
-                if (enemyNumberArray[r] < minEnemyNumber)
+                // As in tactics 0 and 1, rows whose last line is occupied are skipped.
+                if (!attackedFirstColArray[r] && enemyNumberArray[r] < minEnemyNumber)
                 {
                     minEnemyNumber = enemyNumberArray[r];
                     index = r;

@@ -319,7 +319,7 @@ namespace Jalvabex.Quest
             int minOffensiveCount = QuestGameManager.Instance.Stage.Lines;
 
             // Defense counts player cards and offense counts the remaining cards. targetRow ends
-            // as the first row with the fewest non-player cards, and that includes full rows.
+            // as the first row with the fewest non-player cards, skipping full rows.
             for (int row = 0; row < QuestGameManager.Instance.Stage.Rows; row++)
             {
                 //最前列の行に相手カードがあったらalready
@@ -348,7 +348,7 @@ namespace Jalvabex.Quest
                     minDefensiveCount = defensiveCount[row];
                 }
 
-                if (offensiveCount[row] < minOffensiveCount)
+                if (!existedPlayerCardOnLinesZero[row] && offensiveCount[row] < minOffensiveCount)
                 {
                     minOffensiveCount = offensiveCount[row];
                     targetRow = row;
@@ -389,7 +389,7 @@ namespace Jalvabex.Quest
             }
             else
             {
-                // Fallback when nothing qualifies; this value is not checked against full rows.
+                // Fallback when nothing qualifies; full rows were skipped when choosing this value.
                 return targetRow;
             }
         }
