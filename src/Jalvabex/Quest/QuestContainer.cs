@@ -205,9 +205,9 @@ namespace Jalvabex.Quest
 			{
 				return 0;
 			}
-			// A negative num always passes the limit check when the pool is within its limit; the
+			// A negative num always passes the limit check when the limit is not negative; the
 			// stored value is then clamped to zero.
-			if( !limitCountCheck( rarity, num ) )
+			if( !limitCountCheck( rarity, num - poolList[rarity] ) )
 			{
 				return 0;
 			}
