@@ -568,7 +568,7 @@ namespace Jalvabex.Quest
                         break;
                 }
             }
-            else
+            else if (!Util.HasFinishedBattle)
             {
                 // リザルトもロード再生もせずプレイ中
                 int sec = (int)Stage.StageElapsedTime;
