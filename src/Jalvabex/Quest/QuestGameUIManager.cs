@@ -473,10 +473,12 @@ namespace Jalvabex.Quest
             setPanels();
 
             UseToggleWhenFastForwarding = false;
-            Controllers.Controller.OnBackPressed += () =>
-            {
-                pause();
-            };
+            Controllers.Controller.OnBackPressed += onBackPressed;
+        }
+
+        private void onBackPressed()
+        {
+            pause();
         }
 
         private void Update()
@@ -552,6 +554,7 @@ namespace Jalvabex.Quest
 
         private void OnDestroy()
         {
+            Controllers.Controller.OnBackPressed -= onBackPressed;
             if (instance == this)
             {
                 instance = null;
@@ -630,13 +633,17 @@ namespace Jalvabex.Quest
                             true, Localization.StringConsts.Yes,
                             () =>
                             {
-                                // The visible info panels are destroyed before the battle is set
-                                // to Lose.
+                                // The visible info panels are hidden and returned to the pool
+                                // before the battle is set to Lose.
                                 int size = activePanels.Count;
                                 for (int i = 0; i < size; i++)
                                 {
-                                    Destroy(activePanels[i].gameObject);
+                                    QuestGameUIPanel p = activePanels[i];
+                                    panels[p] = 0;
+                                    poolPanels.Add(p);
+                                    p.gameObject.SetActive(false);
                                 }
+                                activePanels.Clear();
 
                                 QuestGameManager.Instance.PlayLog.Pool(QuestPlayLog.LogLevel.System, new Dictionary<string, string>
                                     {

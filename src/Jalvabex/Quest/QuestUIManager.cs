@@ -472,12 +472,15 @@ namespace JALVABEX.Quest
                             Localization.StringConsts.Yes,
                             () => 
                             {
-                                // Panels are destroyed but left in activePanels, since the battle
-                                // ends straight after with a Lose.
+                                // The shown panels are hidden and returned to the pool before the
+                                // battle is set to Lose.
                                 for(int i = activePanels.Count, j = 0; j < i; j++)
                                 {
-                                    Destroy(activePanels[j].gameObject);
+                                    panels[activePanels[j]] = 0f;
+                                    poolPanels.Add(activePanels[j]);
+                                    activePanels[j].gameObject.SetActive(false);
                                 }
+                                activePanels.Clear();
                                 QuestManager.BattleState = QuestManager.BattleStateType.Lose;
                             },
                             "se_sys_menu_entr"
@@ -711,11 +714,12 @@ namespace JALVABEX.Quest
             setTextContainers();
             setPanels();
             UseToggleWhenFastForwarding = false;
-            // This subscription is never removed.
-            Controller.OnBackPressed += () => 
-            {
-                pause();
-            };
+            Controller.OnBackPressed += onBackPressed;
+        }
+
+        private void onBackPressed()
+        {
+            pause();
         }
 
         private void Update()
@@ -789,6 +793,7 @@ namespace JALVABEX.Quest
 
         private void OnDestroy()
         {
+            Controller.OnBackPressed -= onBackPressed;
             if(instance == this)
             {
                 instance = null;
