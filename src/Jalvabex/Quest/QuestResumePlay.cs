@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 using MiniJSON;
@@ -154,7 +155,7 @@ namespace Jalvabex.Quest {
       if (scenario != null) {
         val += scenario.Lane.ToString();
         val += ",";
-        val += scenario.Timer.ToString("f2");
+        val += scenario.Timer.ToString("f2", CultureInfo.InvariantCulture);
         val += ",";
         val += scenario.Index.ToString();
       }
@@ -201,11 +202,11 @@ namespace Jalvabex.Quest {
           val += ",";
           val += (card.IsPlayer? 1: 0);
           val += ",";
-          val += card.Life.ToString("f2");
+          val += card.Life.ToString("f2", CultureInfo.InvariantCulture);
           val += ",";
-          val += card.Atk.ToString("f2");
+          val += card.Atk.ToString("f2", CultureInfo.InvariantCulture);
           val += ",";
-          val += card.Def.ToString("f2");
+          val += card.Def.ToString("f2", CultureInfo.InvariantCulture);
           val += ",";
           val += card.AtkWaitCounter;
           val += ",";
@@ -213,7 +214,7 @@ namespace Jalvabex.Quest {
           val += ",";
           val += (card.IsPlayingEffectCardAnimationOf(EffectNameDownSkill)? 1: 0);
           val += ",";
-          val += card.TurnElapsedTime.ToString("f2");
+          val += card.TurnElapsedTime.ToString("f2", CultureInfo.InvariantCulture);
           break;
         default:
           break;
@@ -529,7 +530,7 @@ namespace Jalvabex.Quest {
             if (item.Key.StartsWith(QuestResumePlay.EnemyScenarioKey)) {
               var x = parseLoadEnemyScenarioValue(item.Value);
               if (x.ContainsKey("lane") && x.ContainsKey("timer") && x.ContainsKey("index")) {
-                QuestGameManager.Instance.EnemyScenario.SetProgress(int.Parse(x["lane"]),float.Parse(x["timer"]),int.Parse(x["index"]));
+                QuestGameManager.Instance.EnemyScenario.SetProgress(int.Parse(x["lane"]),float.Parse(x["timer"], CultureInfo.InvariantCulture),int.Parse(x["index"]));
               }
             }
             break;
@@ -570,13 +571,13 @@ namespace Jalvabex.Quest {
             // those keys throws here, before the ContainsKey checks below run.
             Debug.Log("putStageCard:set parameter:[atk]"+dic["atk"]+" [def]"+dic["def"]+" [wait]"+dic["wait"]+" [upskill]"+dic["upskill"]+" [downskill]"+dic["downskill"]);
             if (dic.ContainsKey("life")) {
-              c.Life = float.Parse(dic["life"]);
+              c.Life = float.Parse(dic["life"], CultureInfo.InvariantCulture);
             }
             if (dic.ContainsKey("atk")) {
-              c.Atk = float.Parse(dic["atk"]);
+              c.Atk = float.Parse(dic["atk"], CultureInfo.InvariantCulture);
             }
             if (dic.ContainsKey("def")) {
-              c.Def = float.Parse(dic["def"]);
+              c.Def = float.Parse(dic["def"], CultureInfo.InvariantCulture);
             }
             if (dic.ContainsKey("wait")) {
               c.AtkWaitCounter = int.Parse(dic["wait"]);
@@ -588,7 +589,7 @@ namespace Jalvabex.Quest {
               c.PlayEffectCardAnimation(EffectNameDownSkill, 0.0f);
             }
             if (dic.ContainsKey("turntime")) {
-              c.TurnElapsedTime = float.Parse(dic["turntime"]);
+              c.TurnElapsedTime = float.Parse(dic["turntime"], CultureInfo.InvariantCulture);
             }
           }
         }
