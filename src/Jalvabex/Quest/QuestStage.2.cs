@@ -304,6 +304,11 @@ namespace JALVABEX.Quest
             // opposing anchor's depth and removed; it keeps that cell occupied while waiting.
             yield return new WaitForSeconds(TimeDwell);
 
+            if (cards[line, row] != card)
+            {
+                yield break;
+            }
+
             // Only z changes, so the card slides straight along its lane toward the opponent's
             // anchor while keeping its x and y.
             Vector3 destPos = new Vector3(card.transform.position.x, card.transform.position.y, card.Owner == Player ? transformAnchorEnemy.position.z : transformAnchorPlayer.position.z);

@@ -308,6 +308,8 @@ namespace Jalvabex.Quest
 
             yield return new WaitForSeconds(this.TimeDwell);
 
+            if (this.cards[line, row] != card) { yield break; }
+
             Vector3 destPos = new Vector3(card.transform.position.x,
                                           card.transform.position.y,
                                           (card.Owner == QuestGameManager.Instance.Player) ? this.transformAnchorEnemy.position.z : this.transformAnchorPlayer.position.z);
