@@ -499,16 +499,19 @@ namespace JALVABEX.Quest
                         }
 
                         int i = 0;
-                        // Fresh arrays of reference types hold nulls, so this loop skips every
-                        // element and the array stays filled with nulls.
-                        foreach (object it in (array as System.Array))
+                        // Null reference-type elements are created before filling, and each
+                        // element is stored back so value-type changes are kept.
+                        System.Array elements = array as System.Array;
+                        for (int n = 0; n < elements.Length; n++)
                         {
-                            if (it == null || !(questObjectList[i] is Dictionary<string, object>))
+                            if (!(questObjectList[i] is Dictionary<string, object>))
                             {
                                 continue;
                             }
 
+                            object it = elements.GetValue(n) ?? System.Activator.CreateInstance(valueType);
                             setProperties(it, questObjectList[i++] as Dictionary<string, object>);
+                            elements.SetValue(it, n);
                         }
                     }
                 }

@@ -195,16 +195,19 @@ namespace Jalvabex.Quest
                         if (obj2 == null) { return; }
 
                         int index = 0;
-                        foreach (var obj3 in obj2 as Array)
+                        Array array = obj2 as Array;
+                        for (int i = 0; i < array.Length; i++)
                         {
-                            // Elements of a new reference-type array are null, so only value-type
-                            // elements reach SetProperties.
-                            if (obj3 == null) { continue; }
+                            // Null reference-type elements are created before filling, and each
+                            // element is stored back so value-type changes are kept.
                             // The index advances only on a match, so a non-object entry shifts
                             // later elements.
                             if (!(list[index] is Dictionary<string, object>)) { continue; }
 
+                            object obj3 = array.GetValue(i);
+                            if (obj3 == null) { obj3 = Activator.CreateInstance(elementType); }
                             SetProperties(obj3, list[index++] as Dictionary<string, object>);
+                            array.SetValue(obj3, i);
                         }
                     }
                 }
