@@ -101,8 +101,10 @@ namespace JALVABEX.Quest.Weapon
             if (colors == null || colors.Length == 0)
                 return null;
 
-            // Null-checks only the colours; if Create returns null, SetColor throws.
+            // Returns null when the colours are missing or Create returns null.
             WeaponLightSaber saber = WeaponLightSaber.Create(instance, owner, type);
+            if (saber == null)
+                return null;
             for (int i = 0; i < colors.Length; i++)
             {
              
