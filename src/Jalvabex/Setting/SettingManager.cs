@@ -323,9 +323,9 @@ namespace Jalvabex.Setting
 
                 public GameObject GameObject
                 {
-                    // A destroyed UnityEngine.Object is not null to the ?? operator, so a later
-                    // fallback is reached only when an earlier reference is a true null.
-                    get { return this.canvasGroup.gameObject ?? this.button.gameObject ?? this.text.gameObject; }
+                    // Uses the UnityEngine.Object null check, so a missing or destroyed reference
+                    // falls through to the next one.
+                    get { return (this.canvasGroup != null) ? (this.canvasGroup.gameObject) : ((this.button != null) ? (this.button.gameObject) : (this.text.gameObject)); }
                 }
 
                 public Button Button
