@@ -57,9 +57,9 @@ namespace Jalvabex.Setting
 
                 RectTransform rt = button.image.rectTransform;
                 // The button image's transform is reparented, which here is expected to be the
-                // button's own root transform. Setting parent directly keeps the world position
-                // rather than the layout.
-                rt.parent = this.rectTransformParent;
+                // button's own root transform. Setting parent without keeping the world position
+                // lets it take the parent's local layout.
+                rt.SetParent(this.rectTransformParent, false);
                 rt.SetAsLastSibling();
             }
         }
