@@ -256,7 +256,7 @@ namespace JALVABEX.Shop
 					}
 					else
 					{
-						resource.GetComponentInChildren<Text>().text = (length - i).ToString();
+						resource.GetComponentInChildren<Text>().text = (length - i - (current != 1 ? 1 : 0)).ToString();
 					}
 					
 					resource.transform.parent = GameObject.Find("/Canvas/Button/Page").transform;
