@@ -215,7 +215,7 @@ namespace Jalvabex.Shop
 				} else if (i == buttonNum - 1 && nowPageNum != 1) {
 					canvas.GetComponentInChildren<Text> ().text = "≪";
 				} else {
-					canvas.GetComponentInChildren<Text> ().text = ( buttonNum - i ).ToString();
+					canvas.GetComponentInChildren<Text> ().text = ( buttonNum - i - ( nowPageNum != 1 ? 1 : 0 ) ).ToString();
 				}
 				record = GameObject.Find ("/Canvas/Button/Page");
 				canvas.transform.parent = record.transform;
