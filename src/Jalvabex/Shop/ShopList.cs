@@ -157,6 +157,11 @@ namespace Jalvabex.Shop
 					string text = NetworkManager.GetWwwData ("shop_top").text;
 					jsonParse (text);
 					Debug.Log (text);
+					if ((long)jsonData ["code"] != 200) {
+						NetworkManager.ResetRequest ("shop_top");
+						isParseFinish = true;
+						break;
+					}
 					// initDialog must run after jsonParse, because it reads labels from jsonData.
 					initDialog ();
 					NetworkManager.ResetRequest ("shop_top");
