@@ -563,6 +563,7 @@ namespace JALVABEX.Tutorial
                 // "opening" payload then leads back to this scene with params "-1".
                 if (movieEndFlag)
                 {
+                    movieEndFlag = false;
                     PlayFlash("opening");
                 }
             }
