@@ -294,7 +294,7 @@ namespace Jalvabex.Tutorial
 			jsonDic.Add("gacha2",gacha10_json);
 
 
-			string clear_json = "{\"sf_error_url\":\""+CustomScheme.CreateCustomScheme("unity.open", "{\"scene\":\"Tutorial\", \"params\":\"41\"}")+"\",\"variable\":{\"maxFrameSkip\":\"3\",\"title_text1\":\""+storyDic["23-1"]+"\",\"main_text1\":\""+storyDic["23-2"]+"\",\"title_text2\":\""+storyDic["23-3"]+"\",\"main_text2\":\""+storyDic["23-4"]+"\",\"txt_next\":\""+keyValueDic["txt_reward"]+"\",\"callback\":\""+CustomScheme.CreateCustomScheme("unity.open", "{\"scene\":\"Tutorial\", \"params\":\"40\"}")+"\"},\"isTweenBehaviour\":true,\"tweenBehaviourAssetBundlePath\":\"Tween/Tutorial/Clear/Main\"}";
+			string clear_json = "{\"sf_error_url\":\""+CustomScheme.CreateCustomScheme("unity.open", "{\"scene\":\"Tutorial\", \"params\":\"40\"}")+"\",\"variable\":{\"maxFrameSkip\":\"3\",\"title_text1\":\""+storyDic["23-1"]+"\",\"main_text1\":\""+storyDic["23-2"]+"\",\"title_text2\":\""+storyDic["23-3"]+"\",\"main_text2\":\""+storyDic["23-4"]+"\",\"txt_next\":\""+keyValueDic["txt_reward"]+"\",\"callback\":\""+CustomScheme.CreateCustomScheme("unity.open", "{\"scene\":\"Tutorial\", \"params\":\"40\"}")+"\"},\"isTweenBehaviour\":true,\"tweenBehaviourAssetBundlePath\":\"Tween/Tutorial/Clear/Main\"}";
 
 			clear_json = Uri.EscapeDataString(clear_json);
 			clear_json = CustomScheme.CreateCustomScheme("tweenc.open", "{\"params\":\""+clear_json+"\"}");
@@ -1493,6 +1493,7 @@ namespace Jalvabex.Tutorial
 		private void PlayFlash(string key)
 		{
 			canTapFlag = false;
+			lockFlag = true;
 			CustomSchemeEventHandler.Invoke (jsonDic [key]);
 		}
 
