@@ -76,7 +76,9 @@ namespace Jalvabex.Tween {
 							hasFinished = true;
 							WWW www = NetworkManagerSecured.Instance.GetWww(id);
 							if (www != null && string.IsNullOrEmpty(www.error)) {
-								tmpTexture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGBA32, false);
+								Texture2D sourceTexture = www.texture;
+								tmpTexture = new Texture2D(sourceTexture.width, sourceTexture.height, TextureFormat.RGBA32, false);
+								UnityEngine.Object.Destroy(sourceTexture);
 								www.LoadImageIntoTexture(tmpTexture as Texture2D);
 							}
 							break;
@@ -330,7 +332,7 @@ namespace Jalvabex.Tween {
 
 			if (textures != null) {
 				// Passes a snapshot of the values, since the dictionary is emptied right after.
-				StartCoroutine(releaseTextureCoroutine(textures.Values));
+				StartCoroutine(releaseTextureCoroutine(new List<UnityEngine.Object>(textures.Values)));
 				textures.Clear();
 			}
 
