@@ -78,6 +78,7 @@ namespace Jalvabex.WarshipCombat
             }
 
             WarshipCombatBattleSound.Play("se_knt_recover");
+            player[intParam - 1].EffRecover.gameObject.SetActive(true);
             player[intParam - 1].EffRecover.Play();
             bg_idle();
 
@@ -94,6 +95,7 @@ namespace Jalvabex.WarshipCombat
             }
 
             WarshipCombatBattleSound.Play("se_knt_main_battery");
+            player[intParam - 1].TLaserCg.gameObject.SetActive(true);
             player[intParam - 1].TLaserCg.Play();
             bg_idle();
 
@@ -111,6 +113,7 @@ namespace Jalvabex.WarshipCombat
 
             Debug.Log("LaserCg Play");
             WarshipCombatBattleSound.Play("se_knt_main_battery");
+            player[intParam - 1].LaserCg.gameObject.SetActive(true);
             player[intParam - 1].LaserCg.Play();
             bg_idle();
 
@@ -127,6 +130,7 @@ namespace Jalvabex.WarshipCombat
             }
 
             WarshipCombatBattleSound.Play("se_knt_shield");
+            player[intParam - 1].SheldCg.gameObject.SetActive(true);
             player[intParam - 1].SheldCg.Play();
             bg_idle();
 
