@@ -187,8 +187,8 @@ namespace Jalvabex.WarshipCombat
     /// </summary>
     private void Awake()
     {
-      // This handler is added here and never removed in OnDestroy. Only the chat interval is put
-      // back there.
+      // This handler is added here and removed in OnDestroy, where the chat interval is also put
+      // back.
       ChatManager.OnReceivedNewMessages += this.onReceivedNewMessages;
       initialIntervalTime = ChatManager.IntervalTime;
     }
@@ -572,6 +572,7 @@ namespace Jalvabex.WarshipCombat
     {
       // The chat polling interval saved in Awake is put back when this controller is destroyed.
       ChatManager.IntervalTime = initialIntervalTime;
+      ChatManager.OnReceivedNewMessages -= this.onReceivedNewMessages;
     }
   }
 }
