@@ -191,6 +191,10 @@ namespace Jalvabex.WarshipCombat
 		void OnDestroy()
 		{
 			Debug.Log("WCBM DESTROY");
+			if (instance != this)
+			{
+				return;
+			}
 			var headerButtonSetting = Controller.Header.ButtonSettings;
 			var footerButtonSetting = Controller.Footer.ButtonSettings;
 
