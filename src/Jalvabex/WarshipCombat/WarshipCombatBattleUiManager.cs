@@ -339,7 +339,7 @@ namespace Jalvabex.WarshipCombat{
 				int v_i = 0;
 
 				if( int.TryParse( str, out v_i ) ){
-					iTween.ValueTo( gameObject, iTween.Hash( "from", NumShield, "to", v_i, "time", gaugeFillTime, "onUpdate", "UpdateShieldNum", "onupdatetarget", gameObject ) );
+					iTween.ValueTo( gameObject, iTween.Hash( "from", NumShield, "to", v_i, "time", gaugeFillTime, "onUpdate", "UpdateShieldNum", "onupdatetarget", gameObject, "oncomplete", "CompleteShieldNum", "oncompleteparams", prefixKey, "oncompletetarget", gameObject ) );
 				}else if( variableDic.Contains( "turn" + turn + "_param_shield" ) && variableDic[ "turn" + turn + "_param_shield" ].ToString().Equals( "shield_break" ) ){
 					// The turn prefix is passed on so the completion callback reads the HP value
 					// of the same turn.
