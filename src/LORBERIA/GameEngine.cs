@@ -168,6 +168,7 @@ namespace LORBERIA
             public void Change(Camera gameCamera, SystemSetting systemSetting, params Camera[] moreCamera)
             {
                 // ゲームで使用するカメラを追加する
+                m_cameraList.Clear();
                 m_cameraList.Add(gameCamera);
                 // Null cameras may be passed here. They are skipped when cameras are enabled and
                 // disabled.
