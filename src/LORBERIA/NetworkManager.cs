@@ -395,6 +395,7 @@ namespace LORBERIA
 			if (req.isStarted() == false) {
 				req.Start();
 			}
+			req.Update();
 
 			// キューの最初の要素（＝送受信が完了したリクエスト）を削除
 			if (req.isFinished()) {
