@@ -123,6 +123,7 @@ public class ObjectPool : SystemBase
     }
 
     // 予約コンテナに追加されます
+    if (num <= 0) return;
     m_reserveContainer.Add(new ReserveData(obj.name, obj, num));
   }
 
