@@ -252,6 +252,8 @@ public class ResourceManager : SystemBase
 
     // Drops any earlier request held by this info, so UpdateSystem starts a fresh one.
     StopDownload(info);
+    info.isDone = false;
+    info.retryCount = 0;
 
     m_downloadList.Add(info);
 
@@ -282,7 +284,7 @@ public class ResourceManager : SystemBase
       
       if( callback != null )
       {
-        callback( true, ret );
+        callback( false, ret );
         return null;
       }
       else
@@ -314,10 +316,10 @@ public class ResourceManager : SystemBase
         break;
       }
 
-      if (info.isDone == false)
+      if (info.isDone == false || info.assetBundle == null)
       {
-        // The bundle is registered but not finished, so this returns null and never calls the
-        // callback.
+        // The bundle is registered but not finished or holds no bundle, so this returns null and
+        // never calls the callback.
         return null;
       }
       
@@ -325,7 +327,7 @@ public class ResourceManager : SystemBase
       {
         AssetLoadInfo async_info = new AssetLoadInfo()
         {
-          request       = info.assetBundle.LoadAssetAsync( AssetBundleUtility.FormatAssetName(info.assetBundle, assetPath), typeof(UnityEngine.Object) ),
+          request       = info.assetBundle.LoadAssetAsync( AssetBundleUtility.FormatAssetName(info.assetBundle, assetPath), type ),
           resourcesPath = resourcesPath,
           finishCallback= callback,
         };
@@ -381,6 +383,11 @@ public class ResourceManager : SystemBase
     if (m_assetBundleMap.ContainsKey(path) == true)
     {
       AssetBundleInfo info = m_assetBundleMap[path];
+
+      if (info.assetBundle != null)
+      {
+        info.assetBundle.Unload(false);
+      }
 
       if (info.www != null)
       {
