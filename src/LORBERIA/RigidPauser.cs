@@ -52,7 +52,7 @@ public class RigidPauser : SystemBase
         r.Sleep();
       }
     }
-    else
+    else if (!enable)
     {
       // 停止開始時に取得した情報を現在の状態に反映して解除
       foreach (PauseData data in m_pauseDataList )
