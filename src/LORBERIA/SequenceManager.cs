@@ -319,10 +319,11 @@ namespace LORBERIA
 			m_lstSequencePool.Add(tSeq);
 			// Set before OnInitialize so that calls made during it see the new sequence as
 			// current.
+			Sequence tLastSeq = m_tNowSequence;
 			m_tNowSequence = tSeq;
 			
 			// プロセスへ初期化命令をだす。
-			tSeq.OnInitialize(m_tNowSequence);
+			tSeq.OnInitialize(tLastSeq);
 
 			return true;
 		}
