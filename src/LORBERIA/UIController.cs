@@ -378,11 +378,11 @@ namespace LORBERIA
 		/// <param name="callback">コールバック関数.</param>
 		public UIObject Popup(string resourcesPath, string text, Action<int, UIObject, UIObject> callback, int priority = 0, GameObject parent = null)
 		{
-			// The text goes to the child labelled "TEXT" if there is one; otherwise the popup is
-			// shown without it.
+			// The text goes to the child labelled "TEXT" if there is one (inactive children too, as a
+			// queued popup waits hidden); otherwise the popup is shown without it.
 			var obj = Popup(resourcesPath, callback, priority, parent);
 			if (obj != null) {
-				var textObj = obj.GetUIObjectByLabel("TEXT", false);
+				var textObj = obj.GetUIObjectByLabel("TEXT", true);
 				if (textObj != null) {
 					textObj.SetText(text);
 				}
@@ -511,6 +511,11 @@ namespace LORBERIA
 			// OrderBy is stable, so popups with equal priority keep their insertion order, and
 			// lower values come first.
 			m_popupList = m_popupList.OrderBy(i => i.priority).ToList();
+			// A popup that is not at the head waits hidden until the ones in front of it are gone.
+			if (m_popupList[0] != data)
+			{
+				uiObject.gameObject.SetActive(false);
+			}
 			return data;
 		}
 
