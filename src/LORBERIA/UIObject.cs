@@ -261,12 +261,13 @@ namespace LORBERIA
 		/// <returns></returns>
 		public UIObject GetUIObjectByName(string name, bool isIncludeInactive = false)
 		{
-			// A cached hit is returned even if the object was destroyed or renamed since, and
+			// A cached hit is returned even if the object was renamed since, and
 			// whatever isIncludeInactive is passed now. Misses are not cached, so a missing name
 			// searches the hierarchy on every call.
-			if (m_childNames.ContainsKey(name))
+			UIObject cached;
+			if (m_childNames.TryGetValue(name, out cached) && cached != null)
 			{
-				return m_childNames[name];
+				return cached;
 			}
 
 			UIObject child = null;
@@ -310,9 +311,10 @@ namespace LORBERIA
 		{
 			// Labels use their own cache, separate from names. Changing a child's m_label with
 			// SetLabel does not refresh entries already cached.
-			if (m_childLabels.ContainsKey(label))
+			UIObject cached;
+			if (m_childLabels.TryGetValue(label, out cached) && cached != null)
 			{
-				return m_childLabels[label];
+				return cached;
 			}
 
 			UIObject child = null;
