@@ -41,11 +41,15 @@ namespace Login
             client.OnDone     = (WWW www) => {
 				BaseSystem.EndProcessing();
 				Dictionary<string, object> body = Json.Deserialize(www.text) as Dictionary<string, object>;
+				if (body == null)
+					body = new Dictionary<string, object>();
 				DebugEx.Log("LoginCreateKey");
 
-				// The casts assume a JSON object with an integer code; any other response throws
-				// here.
-				long code = (long)body["code"];
+				// A response without an integer code, or a success without a key, is handled
+				// as an error.
+				long code = (body.ContainsKey("code") && body["code"] is long) ? (long)body["code"] : -1;
+				if (code == 200 && !(body.ContainsKey("key") && body["key"] is string))
+					code = -1;
 
 				switch (code)
 				{
