@@ -45,7 +45,7 @@ namespace Login
 				Dictionary<string, object> body = Json.Deserialize(www.text) as Dictionary<string, object>;
 				DebugEx.Log("LoginSignup");
 
-				long code = (long)body["code"];
+				long code = (body != null && body.ContainsKey ("code")) ? (long)body["code"] : 0;
 
 				switch (code)
 				{
@@ -76,7 +76,7 @@ namespace Login
 
 						alert.CancelMode = Dialog.CancelModeType.Dismiss;
 						string errormsg = Localization.GetValue ("UNITY_CLIENT_ERROR", false, "Undefined");
-						if (body.ContainsKey ("message"))
+						if (body != null && body.ContainsKey ("message"))
 							errormsg = Localization.GetValue (System.Convert.ToString (body ["message"]), false, errormsg);
 
 						alert.Title = Localization.GetValue ("UNITY_CLIENT_ERROR", false, "Undefined");
