@@ -726,10 +726,8 @@ public abstract class MapPiece<T> : MapBase<T> where T : MapManager<T> {
     { int i = 0;
     while (i < count) {
       MapUtil.SetColor (rendererTemp[i], new Color(1.0f, 1.0f, 1.0f, 1.0f));
-      if (textureFloorKey == null || textureFloorKey.Equals(string.Empty))
-        yield break;
-
-      SetSortingOrderFloor(rendererTemp[i], FLOOR_SORT_ORDER_BASE, FLOOR_SORT_ORDER_VISIBLE);
+      if (textureFloorKey != null && !textureFloorKey.Equals(string.Empty))
+        SetSortingOrderFloor(rendererTemp[i], FLOOR_SORT_ORDER_BASE, FLOOR_SORT_ORDER_VISIBLE);
       i++;
     }
     }
