@@ -258,7 +258,7 @@ public static class NetworkManager
 		int i = 0;
 		foreach (KeyValuePair<string, string> p in postData)
 		{
-	        param = param + ((i == 0) ? string.Empty : "&") + p.Key + "=" + p.Value;
+	        param = param + ((i == 0) ? string.Empty : "&") + Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty);
 	        i++;	
 		}
 		RequestPostHttp(mode, url, param, timeOut);
@@ -491,11 +491,11 @@ public static class NetworkManager
     /// <returns>進行度</returns>
     public static int GetProgress(string mode)
     {
-        if (wwwObjects.ContainsKey(mode) && wwwObjects[mode] != null && accessModes[mode].Equals(NetworkConst.Status.Access))
+        if (wwwObjects.ContainsKey(mode) && wwwObjects[mode] != null && GetWwwAccess(mode).Equals(NetworkConst.Status.Access))
         {
             return Mathf.CeilToInt(wwwObjects[mode].progress * 100);
         }
-        else if (accessModes[mode].Equals(NetworkConst.Status.Finished))
+        else if (GetWwwAccess(mode).Equals(NetworkConst.Status.Finished))
         {
             return 100;
         }
