@@ -121,7 +121,8 @@ public class ShopParser : MonoBehaviour
 				DebugEx.Log(jsonCode);
 				actionEvent = GetComponent<Events.ActionEvent>();
 				jsonParse(jsonCode);
-				initDialog ();
+				if((long)jsonData["code"] == 200)
+					initDialog ();
 				// The request is reset only after parsing and dialog setup, because both read the
 				// downloaded data.
 				NetworkManager.ResetRequest("shop_top");

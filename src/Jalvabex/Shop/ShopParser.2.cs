@@ -140,8 +140,10 @@ namespace JALVABEX.Shop
                     // actionEvent must be fetched before jsonParse builds the buttons.
                     actionEvent = GetComponent<JALVABEX.Events.ActionEvent> ();
                     jsonParse (dataText);
-                    // The dialogs read jsonData, so they are built only after parsing.
-                    initDialog ();
+                    // The dialogs read jsonData, so they are built only after parsing, and only
+                    // from a 200 reply.
+                    if ((long)jsonData["code"] == 200)
+                        initDialog ();
                     NetworkManager.ResetRequest ("shop_top");
                     isParseFinish = true;
                     break;
