@@ -211,7 +211,7 @@ public static class SoundAssetBundleManager
             string logMsg = string.Empty;
 
             // The first streaming-assets table is added; any other case updates an existing table.
-            if (!UseStreamingAssets || addSoundTableNum > 0)
+            if (!UseStreamingAssets || addSoundTableNum > 1)
             {
                 ret = DNSound.UpdateTable(dlTableFilePath, tableId, true);
                 logMsg = "DNSound.UpdateTable(" + dlTableFilePath + ", " + tableId + ", true)  result:" + ret;
@@ -232,7 +232,7 @@ public static class SoundAssetBundleManager
                 while (true)
                 {
                     int status = -1;
-                    if (!UseStreamingAssets || addSoundTableNum > 0)
+                    if (!UseStreamingAssets || addSoundTableNum > 1)
                     {
                         status = DNSound.GetUpdateTableStatus(tableId);
                     }

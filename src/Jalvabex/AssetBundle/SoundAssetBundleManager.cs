@@ -267,11 +267,11 @@ namespace JALVABEX.AssetBundle
             else
             {
                 // addSoundTableNum=0議扮昆(SDCard貧音亳戦體)賠騒村AddTable;徭篆議扮寂贋刈AddTable
-                int ret = ((!UseStreamingAssets || addSoundTableNum > 0) ?
+                int ret = ((!UseStreamingAssets || addSoundTableNum > 1) ?
                     DNSound.UpdateTable(dlTableFilePath, tableId, true) :
                     DNSound.AddTable(tableId, dlTableFilePath, dlSoundPath, tableId, true));
 
-                string logMsg = ((!UseStreamingAssets || addSoundTableNum > 0) ?
+                string logMsg = ((!UseStreamingAssets || addSoundTableNum > 1) ?
                     "DNSound.UpdateTable(" + dlTableFilePath + ", " + tableId + ", true)  result:" + ret :
                     "DNSound.AddTable(" + tableId + ", " + dlTableFilePath + ", " + dlSoundPath + ", " + tableId + ", true)  result:" + ret);
                 if (ret != 0)
@@ -284,7 +284,7 @@ namespace JALVABEX.AssetBundle
                     while (true)
                     {
                         // addSoundTableNum=0議扮昆(SDCard貧音亳戦體)賠騒村GetUpdateTableStatus;徭篆議扮寂贋刈GetAddTableStatus
-                        int status = ((!UseStreamingAssets || addSoundTableNum > 0) ? DNSound.GetUpdateTableStatus(tableId) :
+                        int status = ((!UseStreamingAssets || addSoundTableNum > 1) ? DNSound.GetUpdateTableStatus(tableId) :
                             DNSound.GetAddTableStatus(tableId));
                         // Status 0 means the id is unknown, status 1 means still working, and
                         // status 2 means ready to reload.
