@@ -137,11 +137,17 @@ public class SwfCamera : Scaleform.SFCamera
 					BaseSystem.LoadUrl(CreationError.Url);
 					ClearSwf();
 				}
+				else
+				{
+					BaseSystem.OnError(BaseSystem.ErrorType.IOFileNotFound, MoviePath);
+					ClearSwf();
+				}
 			}
 			else
 			{
 				// swf本体がなくて404になったからUrl引数がないのに、LoadUrlする訳にいかないよね！
 				BaseSystem.OnError(BaseSystem.ErrorType.IOFileNotFound, MoviePath);
+				ClearSwf();
 			}
 		}
 
@@ -343,7 +349,7 @@ public class SwfCamera : Scaleform.SFCamera
 		{
 			if ( pair.Value != null )
 			{
-				Resources.UnloadAsset( pair.Value );
+				Destroy( pair.Value );
 			}
 		}
 		MovieTextures.Clear();
@@ -543,10 +549,13 @@ public class SwfCamera : Scaleform.SFCamera
 					
 					// A 32-bit ARGB texture of the downloaded size is decoded here before it is
 					// flipped.
-					Texture2D tmpTexture = new Texture2D( www.texture.width, www.texture.height, TextureFormat.ARGB32, false );
+					Texture2D wwwTexture = www.texture;
+					Texture2D tmpTexture = new Texture2D( wwwTexture.width, wwwTexture.height, TextureFormat.ARGB32, false );
+					Destroy( wwwTexture );
 					www.LoadImageIntoTexture( tmpTexture );
 					
 					Texture2D assignedTexture = CreateFixedTexture (tmpTexture, linkage.Contains ("bg") ? 512 : (int?)null);
+					Destroy( tmpTexture );
 					MovieTextures.Add(linkage, assignedTexture);
 
 					NetworkManager.ResetRequest( linkage );
