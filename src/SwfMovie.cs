@@ -12,13 +12,15 @@ public class SwfMovie : Movie
 	private SwfCamera camera = null;
     protected MonoBehaviour networkBehaviour;
 
+    private class NetworkRunner : MonoBehaviour {}
+
     // SEを鳴らすべきか;
     protected bool ShouldHandleEvents = true;
 
 	public SwfMovie (SwfCamera camera, SFManager sfmgr, SFMovieCreationParams cp) : base (sfmgr, cp) {
 		this.camera = camera;
 		SetFocus (true);
-		this.networkBehaviour = new GameObject ("NetworkBehaviour").AddComponent<MonoBehaviour>();
+		this.networkBehaviour = new GameObject ("NetworkBehaviour").AddComponent<NetworkRunner>();
 	}
 
 	public override bool HandleTouchEvent(int fingerId, float x , float y , int icase , ref bool breturnOnHandled)
