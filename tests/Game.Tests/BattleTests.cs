@@ -123,6 +123,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMembersCutinAtOrBelowTheThresholdStillLetsTheBattleStart()
+		{
+			if (Isolated()) return;
+			Assert.True(Open(FightLink(f =>
+			{
+				var cutin = f["variable"]["data"]["base"]["cutin_info"];
+				cutin["cutin_id"] = BattleDefine.CUTIN_ID_THRESHOLD;
+				cutin["owner_member_id_1"] = "7";
+			})));
+			var manager = opened;
+			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+		}
+
+		[Fact]
 		public void SpeedSliderSetsTheBattleSpeedAndTheNextBattleKeepsItButNotAPause()
 		{
 			if (Isolated()) return;
