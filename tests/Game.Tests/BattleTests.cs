@@ -137,6 +137,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AVehicleOverTwoRowsIsBuiltOnce()
+		{
+			if (Isolated()) return;
+			// The ally's card is a 1x2 vehicle filling column 2 of the first two rows.
+			Assert.True(Open(FightLink(f =>
+			{
+				var card = f["variable"]["data"]["card"][0];
+				card["type"] = (int)BattleDefine.CARD_TYPE.CARD_TYPE_VEHICLE;
+				card["size_y"] = 2;
+				f["variable"]["data"]["deck"][0][1][2] = 0;
+			})));
+			var manager = opened;
+			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+			var vehicle = manager.Deck[0, 0, 2];
+			Assert.Same(vehicle, manager.Deck[0, 1, 2]);
+			// One cell effect for each of its two cells.
+			int effects = 0;
+			foreach (Transform child in vehicle.obj_card.transform)
+			{
+				if (child.name.StartsWith("EffectCard(Clone)")) effects++;
+			}
+			Assert.Equal(2, effects);
+		}
+
+		[Fact]
 		public void SpeedSliderSetsTheBattleSpeedAndTheNextBattleKeepsItButNotAPause()
 		{
 			if (Isolated()) return;
