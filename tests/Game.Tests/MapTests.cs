@@ -155,6 +155,17 @@ namespace Game.Tests
 			Assert.True(Reached(page));
 		}
 
+		/// <summary>The rival panel's own skip toggle, switched on by the player, makes Normal a skipped battle.</summary>
+		[Fact]
+		public void RivalPanelSkipToggleSkipsTheBattle()
+		{
+			Open(Quest("map_enemy2_1", 1, "ene_max_attack_flag1", 1), "api/quest/map/write_do");
+			Step();
+			Press("enemyInfo/ToggleSkip");
+			Press("enemyInfo/ButtonNormalGroup/ButtonNormal");
+			Assert.True(Reached("quest/map/map_event_skip"));
+		}
+
 		[Theory]
 		[InlineData("allyInfo/ButtonAssist")]
 		[InlineData("allyInfo/ButtonMapDetail")]
