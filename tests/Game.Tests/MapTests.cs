@@ -230,6 +230,15 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Count("api/quest/map/uppoint") == 1));
 		}
 
+		[Fact]
+		public void LevelUpCarriesTheExcessExperienceOver()
+		{
+			Open(Quest("EXP_now", 99, "EXP_play_num", 5), "api/quest/map/write_do");
+			Step();
+			Assert.True(RunUntil(() => Count("api/quest/map/write_do") == 2));
+			Assert.Equal(4, Find<QuestMapParams>().ExpNow);
+		}
+
 		[Theory]
 		[InlineData("dialogInfo/PositiveButton", "quest/map/popup_positive")]
 		[InlineData("dialogInfo/NegativeButton", "quest/map/popup_negative")]
