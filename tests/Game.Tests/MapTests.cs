@@ -354,6 +354,16 @@ namespace Game.Tests
 			Assert.Equal(At(2, 1), map.GOPlayer.point);
 		}
 
+		/// <summary>An enemy that only the page lists (the status answer names no p7_*) keeps its page values, and the turn begins.</summary>
+		[Fact]
+		public void OperationsEnemyThatOnlyThePageNamesLetsTheTurnBegin()
+		{
+			var map = OpenOperations("", "map_enemy1_2", 7, "p7_name", "Scout", "p7_life", 3, "p7_life_max", 3);
+			Assert.Equal("Scout", map.GOEnemyManager.ObjDic[At(1, 2)].MapObject.Name);
+			Pad("Right");
+			Assert.Equal(At(2, 1), map.GOPlayer.point);
+		}
+
 		/// <summary>Meeting an enemy: Battle opens the battle page, or with battle skip on the turn replays the win.</summary>
 		[Theory]
 		[InlineData(false)]
