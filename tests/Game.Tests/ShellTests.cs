@@ -350,6 +350,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NewsShowsTheLastEntryTappedWhileTheFirstStillLoads()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Press("_Header/_ButtonMenuGlobal");
+			Press("ButtonWrapper/ButtonAdmin");
+			const string entry = "GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)";
+			Assert.True(RunUntil(() => TextAt(entry + "/textTitle#2") == "Scheduled maintenance"));
+			// Two taps before the first entry's detail has come: the second entry's detail shows.
+			Assert.Null(Commands.Press(entry));
+			Assert.Null(Commands.Press(entry + "#2"));
+			Assert.True(RunUntil(() => TextAt("Admin/textMainUpdate") == "2024/01/10"));
+			Assert.Equal("Scheduled maintenance", TextAt("Admin/textMainTitle"));
+		}
+
+		[Fact]
 		public void PlayerUpdatesThatFailToLoadGoHome()
 		{
 			if (Isolated()) return;
