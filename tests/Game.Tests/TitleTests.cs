@@ -64,6 +64,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StartAfterACutShortCheckFileWriteStillShowsTheTitle()
+		{
+			if (Isolated()) return;
+			ToTitle();
+			var checkFile = Path.Combine(Application.persistentDataPath, "data", "checkFile.json");
+			// The device was switched off while the check file was being written: half of it is left.
+			var text = File.ReadAllText(checkFile);
+			File.WriteAllText(checkFile, text.Substring(0, text.Length / 2));
+			Boot();
+			// The half file counts as none: the Loader downloads the list again.
+			Assert.True(RunUntil(() => Active("Loader/buttonNext")));
+			Commands.Press("Loader/buttonNext");
+			Assert.True(RunUntil(() => Active("Title/gameObjectButtonContinue")));
+		}
+
+		[Fact]
 		public void PurchaseCautionShowsOnceOnANewDevice()
 		{
 			if (Isolated()) return;
