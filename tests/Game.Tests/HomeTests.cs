@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GameStart;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -37,6 +38,22 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => TextAt("carousel/content/Slot1/Label") == "Event"));
 			Commands.Press("carousel/content/Slot1");
 			Assert.True(RunUntil(() => pages.Exists(p => p.EndsWith("/event/top"))));
+		}
+
+		[Fact]
+		public void CarouselSlotsTakeTheTextAndLinkOfTheBannerTheyTurnTo()
+		{
+			if (Isolated()) return;
+			var pages = new List<string>();
+			ToTitle(pages);
+			Commands.Link(OpenHome);
+			// The carousel turns by itself; after "Card packs" the middle slot gets the third banner, a picture only.
+			Assert.True(RunUntil(() => TextAt("carousel/content/Slot1/Label") == "Card packs"));
+			Assert.True(RunUntil(() => TextAt("carousel/content/Slot0/Label") == "Card packs"));
+			Assert.Equal("", TextAt("carousel/content/Slot1/Label"));
+			Commands.Press("carousel/content/Slot1");
+			Host.RunFrames(60);
+			Assert.DoesNotContain(pages, p => p.EndsWith("/gacha/top"));
 		}
 
 		[Fact]
