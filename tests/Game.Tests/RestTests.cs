@@ -51,6 +51,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CardSellTakesTapsAgainAfterTheListFailedToLoad()
+		{
+			if (Isolated()) return;
+			BootUntilRunning();
+			GameHost.Server.Stop();
+			Assert.Null(Commands.Link("dciapp://unity.open/?scene=CardSell"));
+			Assert.True(RunUntil(() => GameObject.Find("CardListSmallContent") != null));
+			RunUntil(() => false, 200);
+			GameHost.Server.Start();
+
+			// A type tab loads the list once the server answers again.
+			Assert.Null(Commands.Press("GameObjectTypeTab/Toggle3"));
+			Assert.True(RunUntil(() => LastListRequest() != null && LastListRequest().Contains("type=3") && Names().Length == 2));
+		}
+
+		[Fact]
 		public void CardSellReadsTheSavedChoiceAndResetsABadOne()
 		{
 			if (Isolated()) return;
