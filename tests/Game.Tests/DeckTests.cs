@@ -219,6 +219,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DeckEditShowsABlocksCardAfterATapOnAnEmptyBlock()
+		{
+			if (Isolated()) return;
+			OpenDeckEdit();
+			Tap(Block(4).gameObject);
+			Tap(Block(1).gameObject);
+			Assert.Equal("Pilot Ace", M.UiManager.EditUiCard[0].Name.text);
+		}
+
+		[Fact]
 		public void DeckEditSavesTheDeckAndTemplatesLoadAndSwitch()
 		{
 			if (Isolated()) return;
