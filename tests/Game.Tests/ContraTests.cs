@@ -258,6 +258,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APressAfterTheWholeCodeIsIgnored()
+		{
+			if (Isolated()) return;
+			ToTitle(s => s.SetGameKey(ContraType.GAME_KEY.HARD_READY, false));
+			Press("btn_unlock");
+			EnterCode("UUDDLRLRBA");
+			Press("btn_a");
+			Assert.True(Until<TitleSequence>());
+			Assert.True(SaveData.Load().HasGameKey(ContraType.GAME_KEY.HARD_UNLOCK));
+		}
+
+		[Fact]
 		public void StageClearSavesTheUnlockAndGoesToTheNextStage()
 		{
 			if (Isolated()) return;
