@@ -284,6 +284,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StageResultCountsUpOnADeviceWithACommaDecimalLocale()
+		{
+			if (Isolated()) return;
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			try
+			{
+				ToStage(1);
+				RunToTheEnd();
+				Host.RunFrames(60);
+				Press("btn");
+				Assert.True(Until<GameSequence>());
+			}
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
 		public void LastStageEndsWithTheEndingAndTheTotalResult()
 		{
 			if (Isolated()) return;
