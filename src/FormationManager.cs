@@ -1194,14 +1194,7 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 	{
 		yield return 0;
 
-		LogFile.RemoveLog(LogFile.LOG_TYPE.MISIIRU_FORMATION,"Formation");
-		DisplayCardType((int)FormationDefine.CardType.CHARACTER);
-		LoadDeckProc(variableDic,true);
-		StartCoroutine(SortDialogExec());
-		DisplayCardInfoText();
-		SetActivateAllColliderBlock(false);
-		BaseSystem.FinishLoadingScene();
-		LayerAllAnim.Play("FadeIn");
+		FinishStartUp();
 	}
 
 	/// <summary>
@@ -1467,28 +1460,36 @@ public class FormationManager : MonoBehaviour, IDropHandler, IPointerDownHandler
 		// Only the coroutine that brings the count to zero runs the one-time start-up below.
 		if(imageLoadCount == 0)
 		{
-			LogFile.RemoveLog(LogFile.LOG_TYPE.MISIIRU_FORMATION,"Formation");
-
-			//最初はみんなを映す
-			DisplayCardType((int)FormationDefine.CardType.CHARACTER);
-			// The deck is applied only after all the preloaded images arrive, so grid blocks copy
-			// real sprites instead of placeholders.
-			LoadDeckProc(variableDic,true);
-
-			//ソートをかける
-			StartCoroutine(SortDialogExec());
-
-			//上のバーにあるCost/atk/defを表示メニューを開く
-			DisplayCardInfoText();
-
-			//flickして進んでしまわないようにCollider消す
-			SetActivateAllColliderBlock(false);
-
-			BaseSystem.FinishLoadingScene();
-
-			//カード初期動作が終わったらフェードインからみれるように
-			LayerAllAnim.Play("FadeIn");
+			FinishStartUp();
 		}
+	}
+
+	/// <summary>
+	/// The one-time scene start-up, once every preloaded image has arrived (or none was needed).
+	/// </summary>
+	private void FinishStartUp()
+	{
+		LogFile.RemoveLog(LogFile.LOG_TYPE.MISIIRU_FORMATION,"Formation");
+
+		//最初はみんなを映す
+		DisplayCardType((int)FormationDefine.CardType.CHARACTER);
+		// The deck is applied only after all the preloaded images arrive, so grid blocks copy
+		// real sprites instead of placeholders.
+		LoadDeckProc(variableDic,true);
+
+		//ソートをかける
+		StartCoroutine(SortDialogExec());
+
+		//上のバーにあるCost/atk/defを表示メニューを開く
+		DisplayCardInfoText();
+
+		//flickして進んでしまわないようにCollider消す
+		SetActivateAllColliderBlock(false);
+
+		BaseSystem.FinishLoadingScene();
+
+		//カード初期動作が終わったらフェードインからみれるように
+		LayerAllAnim.Play("FadeIn");
 	}
 
 	/// <summary>
