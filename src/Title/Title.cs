@@ -613,10 +613,7 @@ namespace Title
                 };
                 checkErrorDialog.NegativeButtonSettings = checkErrorDialog.NeutralButtonSettings = new AlertDialog.ButtonSettings(false);
                 checkErrorDialog.CancelMode = Dialog.CancelModeType.Dismiss;
-                checkErrorDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings(true, Localization.StringConsts.Retry, () =>
-                {
-                    StartCoroutine(InitCheck.Init());
-                });
+                checkErrorDialog.PositiveButtonSettings = new AlertDialog.ButtonSettings(true, Localization.StringConsts.Retry);
             }
             checkErrorDialog.Show();
         }
