@@ -62,9 +62,10 @@ public class WarshipCombatBattleSticker : MonoBehaviour
 
         transform.localPosition = new Vector3(positionX, positionY, positionZ);
 
-        // Euler angles come back in the range 0 to 360, so scaling them can jump near the wrap.
-        // For example, -1° reads as 359°, and a ratio of 0.5 gives 179.5°.
+        // Euler angles come back in the range 0 to 360, so they are mapped to -180 to 180 before scaling.
+        // For example, 359° is read as -1°, and a ratio of 0.5 gives -0.5°.
         Vector3 targetRotation = target.rotation.eulerAngles;
+        targetRotation = new Vector3(Mathf.DeltaAngle(0f, targetRotation.x), Mathf.DeltaAngle(0f, targetRotation.y), Mathf.DeltaAngle(0f, targetRotation.z));
 
         float rotationX = isRotationXAxisValid ? targetRotation.x * RotationRatioXAxis : transform.localRotation.eulerAngles.x;
         float rotationY = isRotationYAxisValid ? targetRotation.y * RotationRatioYAxis : transform.localRotation.eulerAngles.y;
