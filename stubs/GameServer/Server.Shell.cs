@@ -4,7 +4,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		// The legion chat: its messages (first from Data/shell_chat.json) and the next message id, guarded by gate.
+		// The legion chat: its messages (first from Data/shell_chat.json), guarded by gate.
 		private JsonArray chats;
 
 		private JsonArray chatList()
