@@ -12,7 +12,7 @@ namespace GameServer
 		// quest left in the middle is opened again with them (and the client's saved resume data fits).
 		private string questHash;
 		private string questKey;
-		private string questDone;
+		private string doneQuestHash;
 
 		/// <summary>
 		/// The quest's whole set-up: Data/quest.json with this quest's hash, resume key and result URL
@@ -60,9 +60,9 @@ namespace GameServer
 		{
 			// The client may send the same result again while its page changes.
 			var hash = field(request, "h");
-			var known = hash.Length > 0 && (hash == questHash || hash == questDone);
+			var known = hash.Length > 0 && (hash == questHash || hash == doneQuestHash);
 			if (hash.Length > 0 && hash == questHash) {
-				questDone = questHash;
+				doneQuestHash = questHash;
 				questHash = null;
 				questKey = null;
 			}
