@@ -34,7 +34,7 @@ namespace UnityEngine
         bool bundleMade;
         bool disposed;
 
-        public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
+        public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 

@@ -312,7 +312,7 @@ namespace UnityEngine
         // The message goes to the collider's object and to its body's object, as in Unity.
         private static void Send(Collider2D self, Collider2D other, string phase, bool trigger, Vector2 point, Vector2 normal)
         {
-            object arg = trigger ? (object)other : new Collision2D { m_Collider = other, m_Contacts = phase == "Exit" ? new ContactPoint2D[0] : new[] { new ContactPoint2D { m_Point = point, m_Normal = normal } } };
+            object arg = trigger ? other : new Collision2D { m_Collider = other, m_Contacts = phase == "Exit" ? new ContactPoint2D[0] : new[] { new ContactPoint2D { m_Point = point, m_Normal = normal } } };
             string name = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
             Host.SendMessage(self.gameObject, name, arg, SendMessageOptions.DontRequireReceiver);
             var body = Body(self);
