@@ -49,8 +49,8 @@ namespace UnityEngine.Serialization
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		readonly string oldName;
-		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-		public string oldName_ { get { return oldName; } }
+		readonly string m_oldName;
+		public FormerlySerializedAsAttribute(string oldName) { m_oldName = oldName; }
+		public string oldName { get { return m_oldName; } }
 	}
 }

@@ -295,10 +295,10 @@ namespace UnityEngine
 	/// <summary>Resources.Load reads data files under the start's resources folder; prefabs and art with no file are blank placeholders.</summary>
 	public static class Resources
 	{
-		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 
-		internal static void Forget() { prefabs.Clear(); }
+		internal static void Forget() { loaded.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -317,19 +317,19 @@ namespace UnityEngine
 				if ((file.EndsWith(".png") || file.EndsWith(".jpg")) && (type == typeof(Object) || typeof(Texture).IsAssignableFrom(type)))
 				{
 					var texKey = "Texture:" + path;
-					if (!prefabs.TryGetValue(texKey, out var tex) || !tex) { var t = new Texture2D(2, 2) { name = name }; t.LoadImage(File.ReadAllBytes(file)); prefabs[texKey] = tex = t; }
+					if (!loaded.TryGetValue(texKey, out var tex) || !tex) { var t = new Texture2D(2, 2) { name = name }; t.LoadImage(File.ReadAllBytes(file)); loaded[texKey] = tex = t; }
 					return tex;
 				}
 			}
 			if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				if (!prefabs.TryGetValue(path, out var prefab) || !prefab)
+				if (!loaded.TryGetValue(path, out var prefab) || !prefab)
 				{
-					if (file != null && file.EndsWith(".prefab")) prefabs[path] = prefab = Host.LoadPrefab(file, name);
+					if (file != null && file.EndsWith(".prefab")) loaded[path] = prefab = Host.LoadPrefab(file, name);
 					else
 					{
-						prefabs[path] = prefab = Host.MakePlaceholder(name);
+						loaded[path] = prefab = Host.MakePlaceholder(name);
 						Host.PrefabBuilder?.Invoke(path, (GameObject)prefab);
 					}
 				}
@@ -337,7 +337,7 @@ namespace UnityEngine
 				return prefab;
 			}
 			string key = type.FullName + ":" + path;
-			if (!prefabs.TryGetValue(key, out var art) || !art) prefabs[key] = art = SerializedData.BlankAsset(type, name);
+			if (!loaded.TryGetValue(key, out var art) || !art) loaded[key] = art = SerializedData.BlankAsset(type, name);
 			return art;
 		}
 
