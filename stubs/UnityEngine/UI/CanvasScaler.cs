@@ -138,7 +138,7 @@ namespace UnityEngine.UI
 			SetReferencePixelsPerUnit(m_ReferencePixelsPerUnit);
 		}
 
-		/// <summary>There is no screen DPI in the stand-in, so the fallback DPI is used.</summary>
+		/// <summary>The fallback DPI is used, not Screen.dpi.</summary>
 		protected virtual void HandleConstantPhysicalSize()
 		{
 			float dpi = m_FallbackScreenDPI;

@@ -150,8 +150,7 @@ namespace UnityEngine.UI
 			{
 				return;
 			}
-			Color current = canvasRenderer.GetColor();
-			Color result = current;
+			Color result = canvasRenderer.GetColor();
 			if (useRGB)
 			{
 				result.r = targetColor.r;

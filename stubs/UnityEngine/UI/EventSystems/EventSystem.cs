@@ -121,7 +121,7 @@ namespace UnityEngine.EventSystems
 		/// <summary>No pointer exists in the stand-in, so no pointer is over any object.</summary>
 		public bool IsPointerOverGameObject()
 		{
-			return IsPointerOverGameObject(-1);
+			return IsPointerOverGameObject(PointerInputModule.kMouseLeftId);
 		}
 
 		public bool IsPointerOverGameObject(int pointerId)
