@@ -125,7 +125,7 @@ namespace Game.Tests
 			SignUp();
 			OpenQuest();
 			// Saves come at whole multiples of 5 s of play. Every saved value goes through Goosefish, whose
-			// token asset is not shipped (DESIGN: hidden strings), so each save is abandoned.
+			// token asset is not shipped, so each save is abandoned.
 			Assert.True(RunUntil(() => Quest.Stage.StageElapsedTime > 11f));
 			Assert.True(string.IsNullOrEmpty(SystemData.GetQuestResume()));
 			var elapsed = Quest.Stage.StageElapsedTime;
