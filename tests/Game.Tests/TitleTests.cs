@@ -131,7 +131,7 @@ namespace Game.Tests
 			Commands.Press("Title/gameObjectButtonContinue");
 			Assert.True(RunUntil(() => Active("dialogContinue/ButtonOK")));
 			RunUntil(() => false, 30);
-			Commands.Type("dialogContinue/textUserID", "123456789");
+			Commands.Type("dialogContinue/textUserID", DemoId);
 			Commands.Type("dialogContinue/textPassword", "demo1234");
 			RunUntil(() => false, 2);
 			Assert.Equal(DemoId, TextAt("dialogContinue/textUserID"));
