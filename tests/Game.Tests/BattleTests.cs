@@ -132,8 +132,7 @@ namespace Game.Tests
 				cutin["cutin_id"] = BattleDefine.CUTIN_ID_THRESHOLD;
 				cutin["owner_member_id_1"] = "7";
 			})));
-			var manager = opened;
-			Assert.True(RunUntil(() => manager.battleStartObj.activeSelf));
+			Assert.True(RunUntil(() => opened.battleStartObj.activeSelf));
 		}
 
 		[Fact]
