@@ -18,7 +18,7 @@ namespace Game.Tests
 	/// <summary>The deck editor (DeckEdit) and the formation screen (Formation), opened as a page opens them.</summary>
 	public class DeckTests : GameTest
 	{
-		static DeckEditManager M { get { return DeckEditManager.Instance; } }
+		static DeckEditManager Editor { get { return DeckEditManager.Instance; } }
 		static string Url(string path) { return NetworkManager.GetBaseServer() + path; }
 
 		// ---------------------------------------------------------------- the page's JSON (Data/deck.json's cards)
@@ -145,7 +145,7 @@ namespace Game.Tests
 
 		void OpenDeckEdit(Action<Dictionary<string, object>> change = null, bool booted = false)
 		{
-			Open("DeckEdit", DeckEditJson, change, () => M != null && M.DeckManager != null && M.DeckManager.GetDeckBlock(1).EditCard != null, booted);
+			Open("DeckEdit", DeckEditJson, change, () => Editor != null && Editor.DeckManager != null && Editor.DeckManager.GetDeckBlock(1).EditCard != null, booted);
 			Host.RunFrames(5);
 		}
 
@@ -164,7 +164,7 @@ namespace Game.Tests
 
 		static string BlockPath(int cell) { return "DeckEdit/Deck/Grid/Block1_1/Block" + cell; }
 		static DeckEditBlock Block(int cell) { return Commands.FindActive(BlockPath(cell)).GetComponent<DeckEditBlock>(); }
-		static string InSlot(int cell) { var card = M.DeckManager.GetDeckBlock(cell).EditCard; return card == null ? null : card.Serial; }
+		static string InSlot(int cell) { var card = Editor.DeckManager.GetDeckBlock(cell).EditCard; return card == null ? null : card.Serial; }
 		static void Yes() { Assert.Null(Commands.Press("CautionDialog/CautionDialogPositiveButton")); }
 		/// <summary>Save, and the save dialog's Save.</summary>
 		static void Save()
@@ -179,11 +179,11 @@ namespace Game.Tests
 			Assert.Null(Commands.Press("TemplateListWindowAnim/" + button));
 		}
 		/// <summary>The editor's request has ended and the condition holds.</summary>
-		static bool Loaded(Func<bool> condition) { return RunUntil(() => !M.Params.IsCommunication && condition()); }
-		static bool Shown(string caution) { return M.UiManager.CautionDialogSentence.text == caution; }
+		static bool Loaded(Func<bool> condition) { return RunUntil(() => !Editor.Params.IsCommunication && condition()); }
+		static bool Shown(string caution) { return Editor.UiManager.CautionDialogSentence.text == caution; }
 		static string[] Listed(Transform list = null)
 		{
-			list = list ?? M.UiManager.CardListContentRectTr;
+			list = list ?? Editor.UiManager.CardListContentRectTr;
 			return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).name).ToArray();
 		}
 
@@ -195,13 +195,13 @@ namespace Game.Tests
 			if (Isolated()) return;
 			OpenDeckEdit();
 			Assert.Equal(new[] { "1001", "1002", "2001" }, new[] { InSlot(1), InSlot(2), InSlot(3) });
-			Assert.Equal("2 / 180", M.UiManager.StackLimitValueText.text);
+			Assert.Equal("2 / 180", Editor.UiManager.StackLimitValueText.text);
 
 			// A tap on a card in the list, then on a free block, places it; the deck's totals follow.
-			Tap(M.CardManager.CardSerialDic["1003"].CardImage.gameObject);
+			Tap(Editor.CardManager.CardSerialDic["1003"].CardImage.gameObject);
 			Tap(Block(4).gameObject);
 			Assert.Equal("1003", InSlot(4));
-			Assert.Equal((1200 + 800 + 2 * 50 + 600).ToString(), M.UiManager.NewAtkValueText.text);
+			Assert.Equal((1200 + 800 + 2 * 50 + 600).ToString(), Editor.UiManager.NewAtkValueText.text);
 
 			// Dragged to another block it moves; dragged off the grid it leaves the deck.
 			Drag(4, BlockPath(5));
@@ -209,11 +209,11 @@ namespace Game.Tests
 			Assert.Equal("1003", InSlot(5));
 			Drag(5, "10,10");
 			Assert.Null(InSlot(5));
-			Assert.False(M.CardManager.CardSerialDic["1003"].CoverObject.activeSelf);
+			Assert.False(Editor.CardManager.CardSerialDic["1003"].CoverObject.activeSelf);
 
 			// The card info's Remove takes a placed card back.
 			Tap(Block(2).gameObject);
-			Assert.Equal("Trooper", M.UiManager.EditUiCard[0].Name.text);
+			Assert.Equal("Trooper", Editor.UiManager.EditUiCard[0].Name.text);
 			Assert.Null(Commands.Press("CharacterInfo/ButtonRemove"));
 			Assert.Null(InSlot(2));
 		}
@@ -225,7 +225,7 @@ namespace Game.Tests
 			OpenDeckEdit();
 			Tap(Block(4).gameObject);
 			Tap(Block(1).gameObject);
-			Assert.Equal("Pilot Ace", M.UiManager.EditUiCard[0].Name.text);
+			Assert.Equal("Pilot Ace", Editor.UiManager.EditUiCard[0].Name.text);
 		}
 
 		[Fact]
@@ -242,13 +242,13 @@ namespace Game.Tests
 			Template("Copy2");
 			Yes();
 			Assert.True(Loaded(() => InSlot(1) == "1003" && InSlot(7) == "3001"));
-			Assert.Equal(100, M.Params.DeckNo);
+			Assert.Equal(100, Editor.Params.DeckNo);
 			Template("Switch2");
 			Yes();
-			Assert.True(Loaded(() => M.Params.DeckNo == 200 && InSlot(1) == "1003"));
+			Assert.True(Loaded(() => Editor.Params.DeckNo == 200 && InSlot(1) == "1003"));
 			Template("Switch1");
 			Yes();
-			Assert.True(Loaded(() => M.Params.DeckNo == 100 && InSlot(1) == "1001"));
+			Assert.True(Loaded(() => Editor.Params.DeckNo == 100 && InSlot(1) == "1001"));
 			Assert.Null(InSlot(2));
 			Assert.Equal("2001", InSlot(3));
 		}
@@ -260,14 +260,14 @@ namespace Game.Tests
 			OpenDeckEdit();
 			Assert.Null(Commands.Press("DeckEdit/DeckSwitchButton"));
 			Yes();
-			Assert.True(Loaded(() => M.Params.SupportDeckEditMode && Active("SupportDeck/Grid/Block1") && InSlot(2) == "1005"));
+			Assert.True(Loaded(() => Editor.Params.SupportDeckEditMode && Active("SupportDeck/Grid/Block1") && InSlot(2) == "1005"));
 			Assert.Equal("1004", InSlot(1));
 
 			// The ability of 1005 (race bit 6, thresholds 1 and 3) is at level 2 with two race-6 cards of 1.5.
-			Assert.Equal("Tactics", M.UiManager.AbilityListObj[0].AbilityText.text);
+			Assert.Equal("Tactics", Editor.UiManager.AbilityListObj[0].AbilityText.text);
 			Assert.Null(Commands.Press("Abilities/Ability1"));
-			Assert.Equal("Tactics (Lv: 2)", M.UiManager.AbilityDetailDialogName.text);
-			Assert.Equal("Raises attack by 10%", M.UiManager.AbilityDetailDialogText.text);
+			Assert.Equal("Tactics (Lv: 2)", Editor.UiManager.AbilityDetailDialogName.text);
+			Assert.Equal("Raises attack by 10%", Editor.UiManager.AbilityDetailDialogText.text);
 
 			// Its race icon asks, then filters the list to that race.
 			Assert.Null(Commands.Press("AbilityDetailDialog/Races/Race6"));
@@ -277,7 +277,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Pilot Ace", "Trooper", "Scout", "Medic", "Strategist" }, Listed());
 
 			// A card placed in the support deck is saved with it.
-			Tap(M.CardManager.CardSerialDic["1003"].CardImage.gameObject);
+			Tap(Editor.CardManager.CardSerialDic["1003"].CardImage.gameObject);
 			Tap(Commands.FindActive("SupportDeck/Grid/Block3"));
 			Assert.Equal("1003", InSlot(3));
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
@@ -329,7 +329,7 @@ namespace Game.Tests
 			lock (requests) requests.Clear();
 			Assert.Null(Commands.Press("DeckEdit/ButtonSave"));
 			Assert.True(Shown("Cost over."));
-			Assert.Equal(Dialog.StateType.Idle, M.UiManager.SaveDialog.State);
+			Assert.Equal(Dialog.StateType.Idle, Editor.UiManager.SaveDialog.State);
 			Host.RunFrames(30);
 			lock (requests) Assert.DoesNotContain(requests, r => r.Contains("deck_field_save"));
 
@@ -352,10 +352,10 @@ namespace Game.Tests
 
 			// A card the server does not know ends the edit: the error's button goes back to the title.
 			Yes();
-			M.Params.DeckNo = 100;
-			M.CardManager.CardSerialDic["1001"].Serial = "9999";
-			M.DeckManager.Save();
-			Assert.True(RunUntil(() => M.UiManager.ErrorDialogSentence.text == "Your cards have changed. Please start again."));
+			Editor.Params.DeckNo = 100;
+			Editor.CardManager.CardSerialDic["1001"].Serial = "9999";
+			Editor.DeckManager.Save();
+			Assert.True(RunUntil(() => Editor.UiManager.ErrorDialogSentence.text == "Your cards have changed. Please start again."));
 			Assert.Null(Commands.Press("ErrorDialog/ErrorDialogButton"));
 			Assert.True(RunUntil(() => Host.CurrentScene == "Opening"));
 		}
@@ -367,7 +367,7 @@ namespace Game.Tests
 			OpenDeckEdit();
 			GameHost.Server.Stop();
 			Save();
-			Assert.True(RunUntil(() => M.UiManager.ErrorDialog.State != Dialog.StateType.Idle));
+			Assert.True(RunUntil(() => Editor.UiManager.ErrorDialog.State != Dialog.StateType.Idle));
 			Assert.Null(Commands.Press("ErrorDialog/ErrorDialogButton"));
 			Assert.True(RunUntil(() => Host.CurrentScene == "Opening"));
 		}
@@ -377,9 +377,9 @@ namespace Game.Tests
 		{
 			if (Isolated()) return;
 			OpenDeckEdit();
-			Assert.Equal(new[] { 1, 1, 2, 6, 8, 16, 19 }, new[] { 1, 10, 11, 15, 16, 20, 21 }.Select(M.DeckManager.CalcStackCost));
+			Assert.Equal(new[] { 1, 1, 2, 6, 8, 16, 19 }, new[] { 1, 10, 11, 15, 16, 20, 21 }.Select(Editor.DeckManager.CalcStackCost));
 			Assert.Equal(new[] { 1, 1, 2, 6, 8, 16, 19 }, new[] { 1, 10, 11, 15, 16, 20, 21 }.Select(FormationManager.CalcStackCost));
-			Assert.Equal(9, M.DeckManager.CalcStackAcc(5, 12));
+			Assert.Equal(9, Editor.DeckManager.CalcStackAcc(5, 12));
 		}
 
 		// ---------------------------------------------------------------- formation
