@@ -64,19 +64,19 @@ namespace Game.Tests
 			return v;
 		}
 
-		static void Card(Dictionary<string, object> v, string p, string[] c, string race)
+		static void Card(Dictionary<string, object> v, string prefix, string[] values, string race)
 		{
 			string[] keys = { "serial", "name", "cost", "atk", "def", "side", "range" };
-			for (int i = 0; i < keys.Length; i++) v[p + keys[i]] = c[i];
-			v[p + "range_short"] = c[6].Substring(0, 1);
-			v[p + "acc"] = v[p + "eva"] = "10";
-			v[p + "hp"] = "1000";
-			v[p + "lvl"] = "10";
-			v[p + "rare"] = "2";
-			v[p + "thumb"] = "card/" + c[0];
-			v[p + "race"] = race;
-			v[p + "kindvalue"] = "1.5";
-			v[p + "attribute_num"] = "0";
+			for (int i = 0; i < keys.Length; i++) v[prefix + keys[i]] = values[i];
+			v[prefix + "range_short"] = values[6].Substring(0, 1);
+			v[prefix + "acc"] = v[prefix + "eva"] = "10";
+			v[prefix + "hp"] = "1000";
+			v[prefix + "lvl"] = "10";
+			v[prefix + "rare"] = "2";
+			v[prefix + "thumb"] = "card/" + values[0];
+			v[prefix + "race"] = race;
+			v[prefix + "kindvalue"] = "1.5";
+			v[prefix + "attribute_num"] = "0";
 		}
 
 		static Dictionary<string, object> DeckEditJson()
