@@ -97,7 +97,6 @@ namespace UnityEngine
 			{
 				gameObjectRef.sceneName = p.gameObjectRef.sceneName;
 				gameObjectRef.isAsset = p.gameObjectRef.isAsset;
-				if (p.gameObjectRef.IsPlaceholder) { }
 			}
 			if (worldPositionStays)
 			{
