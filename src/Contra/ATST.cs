@@ -1825,7 +1825,7 @@ namespace Contra
 
 			string labelSE = (string)tParam;
 			SoundEngine sound = ContraGameEngine.GetInstance().GetSoundEngine();
-			sound.Play( (string)labelSE );
+			sound.Play( labelSE );
 
 			return true;
 		}

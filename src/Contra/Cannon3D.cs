@@ -185,7 +185,7 @@ namespace Contra
 		/*================================================*/
 		protected Vector3 GetCannonTargetPosition()
 		{
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			
 			if( player == null ){ return Vector3.zero; }
 			
@@ -256,7 +256,7 @@ namespace Contra
 		private Vector3 GetPlayerAttackTargetPos()
 		{
 			//プレイヤー取得
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			if( player == null ){ return Vector3.zero; }
 			
 			return player.GetAttackTargetPoint();
@@ -308,7 +308,7 @@ namespace Contra
 		private bool Task_Initialize( TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam )
 		{
 			// プレイヤー
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			if( player == null || !player.IsInitialized()){ return false; }
 			
 			// グラフィックスオン
@@ -318,7 +318,7 @@ namespace Contra
 			SetupComponent();			
 			
 			GameObject obj = GetUnitGraphics2DObject();
-			m_animationController = (Cannon3DAnimationController)obj.GetComponent<Cannon3DAnimationController>();	
+			m_animationController = obj.GetComponent<Cannon3DAnimationController>();	
 			if( m_animationController != null ){ m_animationController.ClearState(); }
 			
 			ResourceManager resourceManager = ContraGameEngine.GetInstance().GetResourceManager();
@@ -397,7 +397,7 @@ namespace Contra
 			if( nExecNum == 1 )
 			{
 				// 索敵音
-				SoundEngine soundEngine = (SoundEngine)ContraGameEngine.GetInstance().GetSoundEngine();
+				SoundEngine soundEngine = ContraGameEngine.GetInstance().GetSoundEngine();
 				soundEngine.Play( SoundDefine.LabelString.CT_SE_AT_READY, 0.0f );
 				
 				GameLevelFlow gameLevelFlow					= ContraGameEngine.GetInstance().GetGameLevelFlow();
@@ -405,7 +405,7 @@ namespace Contra
 				Player3DArea			   	area			= gameLevelFlow.GetNowPlayer3DArea();
 				Rect						areaRect		= area.GetAreaRect();
 				
-				Player						player			= (Player)ContraGameEngine.GetCommonWork().Player;
+				Player						player			= ContraGameEngine.GetCommonWork().Player;
 
 				// A quarter of the area width; for a 16 wide area the marker starts 4 units from
 				// the player, on the side toward the area centre.
@@ -466,7 +466,7 @@ namespace Contra
 		private bool StateTask_Searching( TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam )
 		{			
 			// プレイヤー取得
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			
 			if( player == null ){ return false; }
 
@@ -538,7 +538,7 @@ namespace Contra
 						
 			float speed = m_enemyStatus.cannonTargetSpeed;
 			// The marker moves toward the player at a constant speed, independent of frame rate.
-			GetMainTarget().transform.position += (Vector3)( targetVect.normalized * speed * Time.deltaTime );
+			GetMainTarget().transform.position += targetVect.normalized * speed * Time.deltaTime;
 			   
 			return false;
 		}
@@ -596,7 +596,7 @@ namespace Contra
 			if( nExecNum == 1 )
 			{
 				// 狙いを付ける音
-				SoundEngine soundEngine = (SoundEngine)ContraGameEngine.GetInstance().GetSoundEngine();
+				SoundEngine soundEngine = ContraGameEngine.GetInstance().GetSoundEngine();
 				soundEngine.Play( SoundDefine.LabelString.CT_SE_AT_LOCKON, 0.0f );
 			}
 			
@@ -605,7 +605,7 @@ namespace Contra
 			if( localTarget.IsWarning() ){ return true; }
 			
 			//プレイヤー取得
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			if( player == null ){ return false; }
 			
 			ExecuteAttack( localTarget );
@@ -689,7 +689,7 @@ namespace Contra
 				if( item != null )
 				{		
 					// プレイヤー
-					Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+					Player player = ContraGameEngine.GetCommonWork().Player;
 			
 					// プレイヤー位置取得
 					Vector3 playerPos = Vector3.zero;
@@ -748,7 +748,7 @@ namespace Contra
 		private bool Task_AttackShot( TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam )
 		{
 			// プレイヤー
-			Player player = (Player)ContraGameEngine.GetCommonWork().Player;
+			Player player = ContraGameEngine.GetCommonWork().Player;
 			// Returning true drops the shot when there is no player.
 			if( player == null ){ return true; }
 			
@@ -760,7 +760,7 @@ namespace Contra
 			else{ return false; }
 			
 			
-			Bullet bullet = (Bullet)Bullet.CreateBullet
+			Bullet bullet = Bullet.CreateBullet
 			(
 				this,
 				attackInfo.bulletType,

@@ -1197,7 +1197,7 @@ namespace Contra
                 return;
             }
 
-            Enemy enemy = gobj.GetComponent<Enemy>() as Enemy;
+            Enemy enemy = gobj.GetComponent<Enemy>();
             if (enemy == null)
             {
                 return;

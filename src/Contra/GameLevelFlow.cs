@@ -271,7 +271,7 @@ namespace Contra
 			//	開始位置オブジェクトからシーンブロックを特定する
 			if (startPointObject != null)
 			{
-				SceneBlock[] sceneBlocks = UnityEngine.Object.FindObjectsOfType<SceneBlock> () as SceneBlock[];
+				SceneBlock[] sceneBlocks = UnityEngine.Object.FindObjectsOfType<SceneBlock> ();
 				foreach (var sceneBlock in sceneBlocks)
 				{
 					Rect rect = sceneBlock.GetRect();

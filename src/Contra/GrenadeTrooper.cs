@@ -100,7 +100,7 @@ namespace Contra
             // of this frame's attack.
             for (int i = 1; i < (int)TASK_TYPE.MAX_NUM; ++i)
             {
-                m_taskManager.Execute((int)i);
+                m_taskManager.Execute(i);
             }
         }
         #endregion

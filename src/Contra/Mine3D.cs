@@ -119,7 +119,7 @@ namespace Contra
                 {
                     // Slots run in enum order, so STATE moves the mine before WARNING reads its
                     // depth.
-                    m_taskManager.Execute((int)i);
+                    m_taskManager.Execute(i);
                 }
             }
         }
@@ -251,8 +251,8 @@ namespace Contra
             // プレハブのロード.
             LORBERIA.ResourceManager tResourceManager = ContraGameEngine.GetInstance().GetResourceManager();
             // エフェクト.
-            m_prefabData.prefabExplosionEffect = (UnityEngine.Object)tResourceManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "effect_blust02")) as GameObject;
-            m_prefabData.prefabShadow = (UnityEngine.Object)tResourceManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "enemy_attack_shadow_1")) as GameObject;
+            m_prefabData.prefabExplosionEffect = tResourceManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "effect_blust02")) as GameObject;
+            m_prefabData.prefabShadow = tResourceManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "enemy_attack_shadow_1")) as GameObject;
 
             Info3D target = GetInfo3D();
             Rect playerAreaRect = target.GetPlayerAreaRect();

@@ -824,7 +824,7 @@ namespace Contra
 
 
 			// ターゲットサイト複製
-			GameObject targetSightObj = Instantiate2D(m_playerPrefab.prefabPlayerTarget, Vector2.zero) as GameObject;
+			GameObject targetSightObj = Instantiate2D(m_playerPrefab.prefabPlayerTarget, Vector2.zero);
 			m_playerStatus.playerTargetSight = targetSightObj.GetComponent<PlayerTarget>();
 
 

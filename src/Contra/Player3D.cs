@@ -1474,7 +1474,7 @@ namespace Contra {
 
 			LORBERIA.LevelPlayer levelPlayer = ContraGameEngine.GetInstance().GetGameLevelFlow().GetLevelPlayer() ;
 			LORBERIA.SceneBlock sceneBlock = levelPlayer.GetCurrentSceneBlock() ;
-			Rect rect = (Rect)sceneBlock.GetRect() ;
+			Rect rect = sceneBlock.GetRect() ;
 			// 一定深さまで落ちた場合は落下
 			if( this.transform.position.y < rect.yMin - 1.0f ) {
 				isFallout = true ;

@@ -119,7 +119,7 @@ namespace Contra
 
             GameObject owner_unit = GetUnitCollisionObject();
 
-            var rigidbody2d = gameObject.GetComponent<Rigidbody2D>() as Rigidbody2D;
+            var rigidbody2d = gameObject.GetComponent<Rigidbody2D>();
             if (rigidbody2d != null)
             {
                 // Motion comes from velocities set by tasks, not from physics forces. Only the
@@ -205,7 +205,7 @@ namespace Contra
 
         private bool IsAttack()
         {
-            Player player = ContraGameEngine.GetCommonWork().Player as Player;
+            Player player = ContraGameEngine.GetCommonWork().Player;
 
             float length = LORBERIA.Math2D.Magnitude(
                 player.transform.position - transform.position );
@@ -222,7 +222,7 @@ namespace Contra
 
         private bool Task_Initialize(LORBERIA.TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam)
         {
-            Player player = ContraGameEngine.GetCommonWork().Player as Player;
+            Player player = ContraGameEngine.GetCommonWork().Player;
             if (player == null || !player.IsInitialized())
             {
                 // Returning false keeps this task queued, so initialization is retried every frame
@@ -272,7 +272,7 @@ namespace Contra
             m_enemyStatus.body = owner_unit.GetComponentInChildren<BodyCollision>();
 
             GameObject owner_graphics = GetUnitGraphics2DObject();
-            m_animationController = owner_graphics.GetComponent<Animator>() as Animator;
+            m_animationController = owner_graphics.GetComponent<Animator>();
 
             m_soundEngine = ContraGameEngine.GetInstance().GetSoundEngine();
 
@@ -417,7 +417,7 @@ namespace Contra
                 }
             }
 
-            var player = ContraGameEngine.GetCommonWork().Player as Player;
+            var player = ContraGameEngine.GetCommonWork().Player;
             if (player == null)
             {
                 return false;
@@ -486,7 +486,7 @@ namespace Contra
         }
         private bool StateTask_Entry(LORBERIA.TaskManager.ID tThis, int nExecNum, float fExecSec, object tParam)
         {
-            var player = ContraGameEngine.GetCommonWork().Player as Player;
+            var player = ContraGameEngine.GetCommonWork().Player;
             if (player == null)
             {
                 return false;
@@ -566,7 +566,7 @@ namespace Contra
                 m_taskManager.SetLocalData(tThis, camera.transform.position.x);
             }
 
-            var player = ContraGameEngine.GetCommonWork().Player as Player;
+            var player = ContraGameEngine.GetCommonWork().Player;
             if (player == null)
             {
                 return false;

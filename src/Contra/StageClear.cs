@@ -33,7 +33,7 @@ public class StageClear : UnitEventAttribute
         
         var engine = ContraGameEngine.GetCommonWork().GameEngine;
 
-        var levelPlayer     = (ContraGameEngine.GetInstance().GetGameLevelFlow().GetLevelPlayer() as LORBERIA.LevelPlayer);
+        var levelPlayer     = ContraGameEngine.GetInstance().GetGameLevelFlow().GetLevelPlayer();
         // Missing level values fall back to 0, which gives no bonus.
         int timeBonusBase   = levelPlayer.GetInteger("TimeBonusBase", 0);
         int clearBonus      = levelPlayer.GetInteger("ClearBonus", 0);
