@@ -581,7 +581,7 @@ public class BattleCardGenerator : MonoBehaviour
 		{
 			//基本
 			case BattleDefine.WEAPON_CATEGORY.SABER:
-				weapon_transform.FindChild("Body").renderer.material.mainTexture = (Texture)lightsaber_tex;
+				weapon_transform.FindChild("Body").renderer.material.mainTexture = lightsaber_tex;
 				bc.effect_weapon_anim = weapon_transform.FindChild("Body").GetComponent<Animator>();
 				//trailを設定
 				bc.weapon_trail_obj = new Xft.XWeaponTrail[1];
@@ -604,7 +604,7 @@ public class BattleCardGenerator : MonoBehaviour
 				break;
 			//アナキン
 			case BattleDefine.WEAPON_CATEGORY.SABER_2:
-				weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_05").renderer.material.mainTexture = (Texture)lightsaber_tex;
+				weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_05").renderer.material.mainTexture = lightsaber_tex;
 				bc.weapon_trail_obj = new Xft.XWeaponTrail[2];
 				bc.weapon_trail_obj[0] = weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_05/X-WeaponTrail").GetComponent<Xft.XWeaponTrail>();
 				bc.weapon_trail_obj[1] = weapon_transform.FindChild("EF_Lightsaver1_M_lightsaver_06/X-WeaponTrail").GetComponent<Xft.XWeaponTrail>();
@@ -691,8 +691,8 @@ public class BattleCardGenerator : MonoBehaviour
 				break;
 			//ダークサイド
 			case BattleDefine.WEAPON_CATEGORY.SABER_DOUBLE_BLADE:
-				weapon_transform.FindChild("Body/M_lightsaver_2").renderer.material.mainTexture = (Texture)lightsaber_tex;
-				weapon_transform.FindChild("Body/pasted__pasted__M_lightsaver_2").renderer.material.mainTexture = (Texture)lightsaber_tex;
+				weapon_transform.FindChild("Body/M_lightsaver_2").renderer.material.mainTexture = lightsaber_tex;
+				weapon_transform.FindChild("Body/pasted__pasted__M_lightsaver_2").renderer.material.mainTexture = lightsaber_tex;
 				bc.weapon_trail_obj = new Xft.XWeaponTrail[2];
 				bc.weapon_trail_obj[0] = weapon_transform.FindChild("Body/M_lightsaver_2/X-WeaponTrail").GetComponent<Xft.XWeaponTrail>();
 				bc.weapon_trail_obj[1] = weapon_transform.FindChild("Body/pasted__pasted__M_lightsaver_2/X-WeaponTrail").GetComponent<Xft.XWeaponTrail>();
