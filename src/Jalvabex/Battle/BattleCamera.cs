@@ -261,8 +261,8 @@ namespace Jalvabex.Battle
 
 		public void Reset()
 		{
-			if (FollowFlag) TweenV3(((Component)targetObj).transform.localPosition, TARGET_INIT_POSITION);
-			else TweenV3(((Component)targetObj).transform.localPosition, Vector3.zero);
+			if (FollowFlag) TweenV3(targetObj.transform.localPosition, TARGET_INIT_POSITION);
+			else TweenV3(targetObj.transform.localPosition, Vector3.zero);
 
 			x = 0;
 			// Reset gives the yaw 0 and the pitch the intro angle, and LateUpdate eases the camera
@@ -279,7 +279,7 @@ namespace Jalvabex.Battle
 			args.Add("z", to.z);
 			args.Add("easetype", iTween.EaseType.easeInOutQuad);
 			args.Add("time", 0.8f);
-			iTween.MoveTo(((Component)targetObj).gameObject, args);
+			iTween.MoveTo(targetObj.gameObject, args);
 		}
 
 		private void Common()

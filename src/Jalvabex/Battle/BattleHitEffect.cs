@@ -159,7 +159,7 @@ namespace Jalvabex.Battle
                     {
                         "MISSING WEAPON ",
                         bc.weaponType,
-                        ((UnityEngine.Object)bc).name
+                        bc.name
                     }));
                 }
             }

@@ -2601,7 +2601,7 @@ namespace Jalvabex.Battle
 
                     // If the same unit moves again later in this list, only its last move is
                     // animated. This avoids conflicting move coroutines.
-                    for (int j = (int)(i + 1); j < list.Count; j++)
+                    for (int j = i + 1; j < list.Count; j++)
                     {
                         IDictionary move = (IDictionary)list[j];
 

@@ -104,7 +104,7 @@ namespace Jalvabex.Battle
 			{
 				if (Enum.IsDefined(type2, i))
 				{
-					string weaponName = (string)Enum.GetName(type2, i);
+					string weaponName = Enum.GetName(type2, i);
 					// Each WEAPON_TYPE name must match a public method here of the same spelling
 					// that takes IDictionary[] and returns IEnumerator. Reflection throws if that
 					// name is overloaded.
