@@ -542,7 +542,7 @@ namespace Jalvabex.DeckEdit
             // Shows the copies still available: owned count minus the count in the field. For
             // example, 3 owned with 1 placed shows 2, and the result can go negative.
             StackNumText.text =
-                ((int)(StackHaveNum - StackInFieldNum)).ToString();
+                (StackHaveNum - StackInFieldNum).ToString();
         }
 
 		// カード情報を表示--------------

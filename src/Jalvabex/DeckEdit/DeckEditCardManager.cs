@@ -181,7 +181,7 @@ namespace Jalvabex.DeckEdit
             // with y = 300 and height 74 that is row 4, so loading starts at child 4 *
             // CardCellNum.
             int row = Mathf.FloorToInt(y / CardCellHeight);
-            int renderIndex = (int)(row * CardCellNum);
+            int renderIndex = row * CardCellNum;
             // The load count grows with screen aspect: on a phone with base 15 and a 1920x1080
             // portrait screen it is 15 * 1.78 = 26 cards, truncated to int.
             int renderCount = (int)(CardListLoadCountBase * ((float)Screen.height / Screen.width));

@@ -46,10 +46,10 @@ namespace Jalvabex.DeckEdit {
 			IDictionary strDic = DeckEditManager.Instance.Params.VariableDic;
 			// If a key is missing the label stays null, and the text then shows just ":value".
 			if (DeckEditUtil.CheckKey("atk_text")) {
-				AtkString = (string)strDic ["atk_text"].ToString();
+				AtkString = strDic ["atk_text"].ToString();
 			}
 			if (DeckEditUtil.CheckKey("def_text")) {
-				DefString = (string)strDic ["def_text"].ToString();
+				DefString = strDic ["def_text"].ToString();
 			}
 		}
 

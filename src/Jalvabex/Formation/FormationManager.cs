@@ -325,7 +325,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 		LayerAllAnim.speed = LayerFooterAnim.speed = LayerCardListAnim.speed = LayerGridAnim.speed = FormationDefine.AnimSpeed;
 
 		for (int i = 1;i <= 3;i++) {
-			Texture2D tex = (Texture2D)Resources.Load("2DImage/Formation/DeckFocus" + i) as Texture2D;
+			Texture2D tex = (Texture2D)Resources.Load("2DImage/Formation/DeckFocus" + i);
 			DeckFocus[i - 1] = Sprite.Create(tex,new Rect(0,0,tex.width,tex.height),new Vector2(0,0));
 		}
 
@@ -754,7 +754,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 		}
 
 		for (int i = 0;i < attrib.Length;i++) {
-			Texture2D tex = (Texture2D)Resources.Load("2DImage/Formation/Icon/Attribute_" + attrib[i]) as Texture2D;
+			Texture2D tex = (Texture2D)Resources.Load("2DImage/Formation/Icon/Attribute_" + attrib[i]);
 			if (tex != null) {
 				cardInfo.attributeImage[i].enabled = true;
 				cardInfo.attributeImage[i].sprite = Sprite.Create(tex,new Rect(0,0,tex.width,tex.height),Vector2.zero);
@@ -805,7 +805,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 		//共通レアリティ素材
 		Texture2D[] rarity_tex = new Texture2D[5];
 		for (int i = 0;i < rarity_tex.Length;i++) {
-			rarity_tex[i] = (Texture2D)Resources.Load("2DImage/Formation/Rarity/font_rarity_s" + (i + 1) + "_long") as Texture2D;
+			rarity_tex[i] = (Texture2D)Resources.Load("2DImage/Formation/Rarity/font_rarity_s" + (i + 1) + "_long");
 		}
 		for (int i = 0;i < tempArray.Length;i++) {
 			for (int j = 1;j <= tempMaxNum[i];j++) {
@@ -952,7 +952,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 					#endregion テクスチャデータを設定
 
 					//親オブジェクトの設定
-					(fc.gameObject as GameObject).name = fc.card_name;
+					fc.gameObject.name = fc.card_name;
 					//ペアレントの設定
 					fc.transform.SetParent(trans_tmp);
 					fc.transform.localScale = new Vector3(1,1,1);
