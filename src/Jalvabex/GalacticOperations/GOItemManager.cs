@@ -31,7 +31,7 @@ namespace Jalvabex.GalacticOperations {
 						mapManager.GOMap.MapPieceDic [point].MapObject = item;
 						// ObjDic must not already hold this point. Each point is visited once per
 						// call, so this holds on the first build.
-						ObjDic.Add (new MapUtil.Point (i, j), (MapPiece<GOManager>)mapManager.GOMap.MapPieceArray [i, j]);
+						ObjDic.Add (new MapUtil.Point (i, j), mapManager.GOMap.MapPieceArray [i, j]);
 					}
 				}
 			}
@@ -58,7 +58,7 @@ namespace Jalvabex.GalacticOperations {
 						GOItem item = prefab.AddComponent<GOItem> ();
 						item.Initialize (mapManager, i, j, (GOItem.ItemType)Convert.ToInt32 (wwwDic ["map_item" + point].ToString ()));
 						mapManager.GOMap.MapPieceDic [point].MapObject = item;
-						ObjDic.Add (new MapUtil.Point (i, j), (MapPiece<GOManager>)mapManager.GOMap.MapPieceArray [i, j]);
+						ObjDic.Add (new MapUtil.Point (i, j), mapManager.GOMap.MapPieceArray [i, j]);
 					}
 
 				}
@@ -78,7 +78,7 @@ namespace Jalvabex.GalacticOperations {
 			GOItem item = prefab.AddComponent<GOItem> ();
 			item.Initialize (mapManager, point.x, point.y, itemType);
 			mapManager.GOMap.MapPieceDic [pointStr].MapObject = item;
-			ObjDic.Add (point, (MapPiece<GOManager>)mapManager.GOMap.MapPieceArray [point.x, point.y]);
+			ObjDic.Add (point, mapManager.GOMap.MapPieceArray [point.x, point.y]);
 			return item;
 		}
 	}
