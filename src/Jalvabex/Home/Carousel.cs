@@ -360,7 +360,7 @@ namespace Jalvabex.Home
 
                 if (dict.ContainsKey(loopCount))
                 {
-                    var banDict = dict[loopCount] as IDictionary;
+                    var banDict = dict[loopCount];
 
                     foreach (Transform bannerPartTransform in childTransform)
                     {

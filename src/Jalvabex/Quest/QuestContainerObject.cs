@@ -168,7 +168,7 @@ namespace Jalvabex.Quest
 
                 // Scales until its width matches the footer icon, e.g. an 80-wide icon on a
                 // 160-wide object gives 0.5.
-                float scale = (this.iconImage as Graphic).rectTransform.sizeDelta.x / this.rectTransform.sizeDelta.x;
+                float scale = this.iconImage.rectTransform.sizeDelta.x / this.rectTransform.sizeDelta.x;
 
                 System.Collections.Hashtable hashScale = new System.Collections.Hashtable();
                 hashScale.Add("x", scale);

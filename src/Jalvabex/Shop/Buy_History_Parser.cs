@@ -52,7 +52,7 @@ namespace Jalvabex.Shop
 			TextAsset ms_filedata = Resources.Load (filepath, typeof(TextAsset)) as TextAsset;
 			// Text is appended, not replaced, so a second Parse call on the same component would
 			// feed two concatenated documents to the deserializer and fail.
-			m_JsonCode += (string)ms_filedata.text;
+			m_JsonCode += ms_filedata.text;
 		}
 		public void Parse(string url){
 			GameObject canvas;

@@ -33,7 +33,7 @@ namespace Jalvabex.Utils {
 		private Canvas canvas;
 
 		public static float DefaultScaleFactor {
-			get{ return (float)Screen.width / (float)DefaultWidth; }
+			get{ return (float)Screen.width / DefaultWidth; }
 		}
 		
 		// -----------------------------------------------------------------------------------------------------------

@@ -303,7 +303,7 @@ namespace Jalvabex.WarshipCombat {
                     // OK.
                     Dictionary<string, string> postDataDict = new Dictionary<string, string>();
                     // Same payload as the shield OK, except the action type is CHARGE_HP.
-                    postDataDict.Add("action_type", ((int)(int)Consts.NetParamType.CHARGE_HP).ToString());
+                    postDataDict.Add("action_type", ((int)Consts.NetParamType.CHARGE_HP).ToString());
                     postDataDict.Add("charge_power_resource", addCharge.ToString());
                     postDataDict.Add("over_charge_flag", "1");
                     postDataDict.Add("vehicle_flag", "0");
