@@ -22,7 +22,7 @@ namespace Contra {
 		public const int ASYNC_LOAD_STATUS_UNSET = 0;
 		public const int ASYNC_LOAD_STATUS_LOADING = 1;
 		public const int ASYNC_LOAD_STATUS_FINISH = 2;
-		public int asyncLoadStatus = 0;
+		public int asyncLoadStatus = ASYNC_LOAD_STATUS_UNSET;
 		#endregion
 
 		#region Static member variable

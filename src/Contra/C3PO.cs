@@ -120,17 +120,17 @@ namespace Contra
 			// appearance; later touches find no wait task and do nothing.
 			if( colData.myUnitCol is TriggerCollision && 
 				colData.hitUnitCol.GetMainUnitType() == ContraType.UNIT_TYPE.PLAYER  && 
-				m_taskManager.IsTaskType( 1, StateTask_Wait ) )
+				m_taskManager.IsTaskType( (int)TASK_TYPE.STATE, StateTask_Wait ) )
 			{
 				// Category 1 is STATE; clearing it removes the endless wait task before the
 				// appearance sequence is queued.
-				m_taskManager.RemoveCategory( 1 );
+				m_taskManager.RemoveCategory( (int)TASK_TYPE.STATE );
 				// 出現しタスク
-				m_taskManager.Add( 1, StateTask_Active, null );	
+				m_taskManager.Add( (int)TASK_TYPE.STATE, StateTask_Active, null );	
 				// The tasks run one after another: appear, wait 0.5 seconds, then fade out over 1
 				// second.
-				m_taskManager.Add( 1, Task_Wait, 0.5f );	
-				m_taskManager.Add( 1, StateTask_FadeOut, 1.0f );	
+				m_taskManager.Add( (int)TASK_TYPE.STATE, Task_Wait, 0.5f );	
+				m_taskManager.Add( (int)TASK_TYPE.STATE, StateTask_FadeOut, 1.0f );	
 			}
 		}
 		
@@ -299,7 +299,7 @@ namespace Contra
 			if( SystemEffect.IsEffect<FadeEffect>( gameObject ) ){ return false; }
 			
 			// デストロイ
-			m_taskManager.Add( 1, StateTask_Remove, null );
+			m_taskManager.Add( (int)TASK_TYPE.STATE, StateTask_Remove, null );
 			return true;
 		}
 		

@@ -74,7 +74,7 @@ namespace Contra
         protected virtual void Update()
         {
             // Only the fade category exists, so one category is run per frame.
-            int taskCategory = 1;
+            int taskCategory = (int)TASK_TYPE.MAX_NUM;
             for (int i = 0; i < taskCategory; ++i)
             {
                 m_taskManager.Execute(i, true);

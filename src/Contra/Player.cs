@@ -54,7 +54,7 @@ namespace Contra
 			}
 
 			// 初期化タスク
-			if (m_taskManager.IsEmpty(0)) {
+			if (m_taskManager.IsEmpty((int)Player.TASK_TYPE.INITIALIZE)) {
 				m_taskManager.Add((int)Player.TASK_TYPE.INITIALIZE, new TaskManager.Task(this.Task_Initialize));
 			}
 		}
@@ -71,8 +71,8 @@ namespace Contra
 				// While any initialize task is pending, nothing else runs; Task_Initialize returns
 				// false until the engine, the loading sequence and the common data are ready, so
 				// it is retried every frame.
-				if (!m_taskManager.IsEmpty(0)) {
-					m_taskManager.Execute(0);
+				if (!m_taskManager.IsEmpty((int)Player.TASK_TYPE.INITIALIZE)) {
+					m_taskManager.Execute((int)Player.TASK_TYPE.INITIALIZE);
 					return;
 				}
 					

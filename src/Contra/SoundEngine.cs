@@ -75,12 +75,12 @@ namespace Contra
 			// Group 0 runs in the order added: audio init, then table and clip loading, then
 			// activation. Moving Task_SystemActive earlier would let Play reach labels that have
 			// no clips bound yet.
-			m_taskManager.Add( 0, new LORBERIA.TaskManager.Task( Task_AudioInit ), null);
-			m_taskManager.Add( 0, new LORBERIA.TaskManager.Task( Task_ResourceLoadAll ), null);
-			m_taskManager.Add( 0, new LORBERIA.TaskManager.Task( Task_SystemActive ), null);
+			m_taskManager.Add( (int)TASK_TYPE.INITIALIZE, new LORBERIA.TaskManager.Task( Task_AudioInit ), null);
+			m_taskManager.Add( (int)TASK_TYPE.INITIALIZE, new LORBERIA.TaskManager.Task( Task_ResourceLoadAll ), null);
+			m_taskManager.Add( (int)TASK_TYPE.INITIALIZE, new LORBERIA.TaskManager.Task( Task_SystemActive ), null);
 			// The label clear lives in group 1 and returns false, so it stays queued and runs on
 			// every frame after init.
-			m_taskManager.Add( 1, new LORBERIA.TaskManager.Task( Task_UpatePlayLabelList ), null);
+			m_taskManager.Add( (int)TASK_TYPE.UPDATE_PLAY_LABEL_LIST, new LORBERIA.TaskManager.Task( Task_UpatePlayLabelList ), null);
 
 
 			return true;
