@@ -86,7 +86,7 @@ namespace Contra
 				PrefabPool.UpdateSystem();
 
 				//	グローバルタスクを更新する
-				for (int i = 0, num = 5; i < num; i++)
+				for (int i = 0, num = (int)ContraType.GLOBAL_TASK_TYPE.MAX_NUM; i < num; i++)
 					m_taskManager.Execute(i, false);
 
 				/*
@@ -219,7 +219,7 @@ namespace Contra
 			PrefabPool.CreateTopObject(GetTopGameObject());
 
 			//	グローバルタスクを設定する
-			m_taskManager.Add(3, new TaskManager.Task(GlobalTask_UpdateLevelPlayer), null);
+			m_taskManager.Add((int)ContraType.GLOBAL_TASK_TYPE.LEVEL_PLAYER, new TaskManager.Task(GlobalTask_UpdateLevelPlayer), null);
 
 			//	スタートアップシーケンスを設定する
 			m_sequenceManager.Add(startSequence);

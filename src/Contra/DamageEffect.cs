@@ -36,22 +36,22 @@ namespace Contra
 		protected override void Awake()
 		{
 			base.Awake();
-			m_taskManager.Add(0, Task_Initialize, null);
+			m_taskManager.Add((int)TASK_TYPE.INITIALIZE, Task_Initialize, null);
 		}
 
 		protected override void Update()
 		{
 			// Until initialization finishes, only queue 0 runs and pause is ignored.
-			if (!m_taskManager.IsEmpty(0))
+			if (!m_taskManager.IsEmpty((int)TASK_TYPE.INITIALIZE))
 			{
-				m_taskManager.Execute(0);
+				m_taskManager.Execute((int)TASK_TYPE.INITIALIZE);
 				return;
 			}
 			if (IsPause())
 			{
 				return;
 			}
-			int num = 3;
+			int num = (int)TASK_TYPE.MAX_NUM;
 			for (int i = 1; i < num; i++)
 			{
 				m_taskManager.Execute(i);
@@ -69,10 +69,10 @@ namespace Contra
 			m_prefabData.prefabSmokeEffect = (resourceManager.Load(m_commonBundlePath.GetPath("Prefab/Effect", "damage_smoke01")) as GameObject);
 			GameObject unitGraphics2DObject = GetUnitGraphics2DObject();
 			m_rendererList = unitGraphics2DObject.GetComponentsInChildren<Renderer>();
-			m_taskManager.Add(1, Task_Explosion, null);
+			m_taskManager.Add((int)TASK_TYPE.EXPLOSION, Task_Explosion, null);
 			// Queue 2 runs in order: a 0.3 s wait, then smoke that never finishes.
-			m_taskManager.Add(2, Task_Wait, 0.3f);
-			m_taskManager.Add(2, Task_Smoke, null);
+			m_taskManager.Add((int)TASK_TYPE.SMOKE, Task_Wait, 0.3f);
+			m_taskManager.Add((int)TASK_TYPE.SMOKE, Task_Smoke, null);
 			InitializeFinished();
 			return true;
 		}

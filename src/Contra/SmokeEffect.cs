@@ -27,22 +27,22 @@ namespace Contra
 		/// </summary>
 		protected override void Awake()
 		{
-			m_taskManager.Add(0, Task_Initialize, null);
+			m_taskManager.Add((int)TASK_TYPE.INITIALIZE, Task_Initialize, null);
 		}
 
 		protected override void Update()
 		{
 			base.Update();
-			if (!m_taskManager.IsEmpty(0))
+			if (!m_taskManager.IsEmpty((int)TASK_TYPE.INITIALIZE))
 			{
-				m_taskManager.Execute(0);
+				m_taskManager.Execute((int)TASK_TYPE.INITIALIZE);
 				return;
 			}
 			if (IsPause())
 			{
 				return;
 			}
-			int num = 3;
+			int num = (int)TASK_TYPE.MAX_NUM;
 			for (int i = 1; i < num; i++)
 			{
 				m_taskManager.Execute(i);
@@ -74,14 +74,14 @@ namespace Contra
 			SystemEffect.StartFadeEffect(base.gameObject, FadeEffect.FADE_TYPE.FADE_OUT, m_effectTime);
 			// A random sideways push of -50 to 50, applied once on queue 2.
 			float x = UnityEngine.Random.Range(-50f, 50f);
-			m_taskManager.Add(2, Task_AddForce, new Vector2(x, 0f));
+			m_taskManager.Add((int)TASK_TYPE.ADD_FORCE, Task_AddForce, new Vector2(x, 0f));
 			// With the 2 s default: a wait of about 1.33 s, a fade of about 0.67 s, a wait of
 			// about 0.67 s, then destroy, about 2.67 s in total.
 			float num = m_effectTime / 3f;
-			m_taskManager.Add(1, Task_Wait, m_effectTime - num);
-			m_taskManager.Add(1, Task_FadeOut, num);
-			m_taskManager.Add(1, Task_Wait, num);
-			m_taskManager.Add(1, Task_Delete, null);
+			m_taskManager.Add((int)TASK_TYPE.SYSTEM, Task_Wait, m_effectTime - num);
+			m_taskManager.Add((int)TASK_TYPE.SYSTEM, Task_FadeOut, num);
+			m_taskManager.Add((int)TASK_TYPE.SYSTEM, Task_Wait, num);
+			m_taskManager.Add((int)TASK_TYPE.SYSTEM, Task_Delete, null);
 			InitializeFinished();
 			return true;
 		}

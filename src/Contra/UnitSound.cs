@@ -49,14 +49,14 @@ namespace Contra
 			{
 				// playDelay is passed as the task parameter; Task_Play keeps retrying until that
 				// many seconds have passed.
-				m_taskManager.Add(0, Task_Play, m_mainSoundData.playDelay);
+				m_taskManager.Add((int)TASK_TYPE.SOUND, Task_Play, m_mainSoundData.playDelay);
 			}
 		}
 
 		protected override void Update()
 		{
 			// Only the SOUND queue (index 0) exists, matching TASK_TYPE.MAX_NUM.
-			int num = 1;
+			int num = (int)TASK_TYPE.MAX_NUM;
 			for (int i = 0; i < num; i++)
 			{
 				m_taskManager.Execute(i);
