@@ -114,7 +114,7 @@ namespace Jalvabex.Battle
                 // SABER2_BLUE is excluded. Every other attacker or defender falls through to a
                 // dodge or a vehicle avoid.
                 if (enemy.weaponCategory == BattleDefine.WEAPON_CATEGORY.BLASTER &&
-                    (int)ally.weaponCategory >= 0 && (int)ally.weaponCategory <= 4 &&
+                    (int)ally.weaponCategory >= (int)BattleDefine.WEAPON_CATEGORY.SABER1 && (int)ally.weaponCategory <= (int)BattleDefine.WEAPON_CATEGORY.PUNCH &&
                     ally.weaponType != BattleDefine.WEAPON_TYPE.SABER2_BLUE)
                 {
                     int bulletId = -1;

@@ -471,8 +471,8 @@ namespace Jalvabex.Battle
                         bc.obj_card_anim.Play("Hide");
 
                         //武器種毎に初期化
-                        if ((int)bc.weaponCategory >= 0 &&
-                            (int)bc.weaponCategory <= 6)
+                        if ((int)bc.weaponCategory >= (int)BattleDefine.WEAPON_CATEGORY.DARKLIGHTSABER &&
+                            (int)bc.weaponCategory <= (int)BattleDefine.WEAPON_CATEGORY.SURFBOARD)
                         {
                             bc.effect_weapon_anim.Rebind();
                             bc.effect_weapon_anim.Play("Invisible");
@@ -1173,7 +1173,7 @@ namespace Jalvabex.Battle
             }
 
             // 初めのカウント
-            turnCurrent = -4;
+            turnCurrent = (int)BattleState.Prepare;
             //バトルスピードは前のデータで
             speedSlider.value = SystemData.GetBattleSpeed();
             // スライダー用の処理
