@@ -34,7 +34,7 @@ public class DeckEditBlockManager : MonoBehaviour
 		{
 			// Enum value 6 gets no grid folder in this loop; the _Support list is built after the
 			// loop from SupportGridRectTr instead.
-			if (i == 6)
+			if (i == (int)DeckEditCard.CardSize._Support)
 			{
 				continue;
 			}

@@ -247,7 +247,7 @@ namespace Jalvabex.DeckEdit
             List<DeckEditCard> listTemp = DeckEditManager.Instance.CardManager.CardDic[(DeckEditCardManager.CardType)toggleNum[0]];
             // Side, skill, range and race filters apply only to type 0, Character; stack and
             // vehicle lists are only sorted.
-            if (listTemp != null && toggleNum[0] == 0)
+            if (listTemp != null && toggleNum[0] == (int)DeckEditCardManager.CardType.Character)
             {
                 listTemp = Filter((FilterType)toggleNum[1], listTemp);
                 listTemp = FilterRace(listTemp);

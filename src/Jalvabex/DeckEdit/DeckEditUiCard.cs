@@ -254,9 +254,8 @@ namespace Jalvabex.DeckEdit
                     arr[index++] = i;
                 }
 
-                // Stops once ten bits are found so arr is not written past its end. The literal
-                // must stay equal to AttributeMax.
-                if (index == 10)
+                // Stops once AttributeMax bits are found so arr is not written past its end.
+                if (index == AttributeMax)
                 {
                     break;
                 }

@@ -2733,7 +2733,7 @@ public class FormationManager : MonoBehaviour, IPointerDownHandler, IDropHandler
 			break;
 		}
 		// Filters apply only to characters; other types are listed unfiltered.
-		if (toggle_num[0] == 0) {
+		if (toggle_num[0] == (int)FormationDefine.CardType.CHARACTER) {
 			scopelist = Filter((FormationDefine.FilterCategory)toggle_num[1],list_temp);
 		}
 		else {
