@@ -38,13 +38,13 @@ namespace Jalvabex.WarshipCombat
             int chargeMax = 0;
             switch (chargeType)
             {
-                case 1:
+                case CHARGE_TYPE_HP:
                     chargeMax = maxHpCharge;
                     // The float division does not throw when chargeMax is zero. It gives infinity
                     // or NaN, and Unity clamps fillAmount.
                     scoutInfo.ImageGauge.fillAmount = (float)chargeNum / (float)chargeMax;
                     break;
-                case 2:
+                case CHARGE_TYPE_MAIN_CANNON:
                     chargeMax = maxMainCannonCharge;
                     // The background and stock images are checked here, inside case 2. Only the
                     // main-cannon gauge uses them, so the other types work without them.
@@ -86,11 +86,11 @@ namespace Jalvabex.WarshipCombat
                         scoutInfo.ImageGauge.fillAmount = (chargeNum - ceilingChargeNum * MAX_CHARGE_GAUGE) / 100f;
                     }
                     break;
-                case 3:
+                case CHARGE_TYPE_SUB_CANNON:
                     chargeMax = maxSubCannonCharge;
                     scoutInfo.ImageGauge.fillAmount = (float)chargeNum / (float)chargeMax;
                     break;
-                case 4:
+                case CHARGE_TYPE_SHIELD:
                     chargeMax = maxShieldCharge;
                     scoutInfo.ImageGauge.fillAmount = (float)chargeNum / (float)chargeMax;
                     break;

@@ -145,7 +145,7 @@ namespace Jalvabex.WarshipCombat
             // one number from the ship data. Any other type shows 0 and no gauge.
             switch (chargeType)
             {
-                case 1:
+                case CHARGE_TYPE_HP:
                     shipText = getLang("GUILD_CAMEL_SHIP_HP");
                     if (checkConteins(shipDict, "hp"))
                     {
@@ -163,7 +163,7 @@ namespace Jalvabex.WarshipCombat
                     maxMyShipHp = nowMaxNum;
                     nowMyShipHp = nowNum;
                     break;
-                case 2:
+                case CHARGE_TYPE_MAIN_CANNON:
                     shipText = getLang("GUILD_CAMEL_SHIP_MAIN_CANNON");
 
                     if (checkConteins(shipDict, "main_cannon"))
@@ -172,7 +172,7 @@ namespace Jalvabex.WarshipCombat
                     }
 
                     break;
-                case 3:
+                case CHARGE_TYPE_SUB_CANNON:
                     shipText = getLang("GUILD_CAMEL_SHIP_SUB_CANNON");
 
                     if (checkConteins(shipDict, "sub_cannon"))
@@ -181,7 +181,7 @@ namespace Jalvabex.WarshipCombat
                     }
 
                     break;
-                case 4:
+                case CHARGE_TYPE_SHIELD:
                     shipText = getLang("GUILD_CAMEL_SHIP_SHIELD");
 
                     if (checkConteins(shipDict, "shield"))
@@ -557,12 +557,12 @@ namespace Jalvabex.WarshipCombat
             // Type codes: 1 hull repair, 2 main cannon, 3 sub cannon, 4 shield, plus
             // CHARGE_TYPE_VEHICLE. setChargeInfo and setChargeButton must get the same code for
             // one system.
-            if (!setChargeInfo(2, MyShipChargeInfo.MainCannonChargeInfo, dictionary))
+            if (!setChargeInfo(CHARGE_TYPE_MAIN_CANNON, MyShipChargeInfo.MainCannonChargeInfo, dictionary))
             {
                 Debug.LogWarning("MainCannonCharge setChargeInfo failed.");
             }
 
-            if (!setChargeButton(dictionary, MyShipChargeInfo.MainCannonChargeInfo, 2))
+            if (!setChargeButton(dictionary, MyShipChargeInfo.MainCannonChargeInfo, CHARGE_TYPE_MAIN_CANNON))
             {
                 Debug.LogWarning("MainCannonCharge setChargeButton failed.");
             }
@@ -574,12 +574,12 @@ namespace Jalvabex.WarshipCombat
         /// <param name="dictionary">JSONダウンロードDict</param>
         private void applySubCannonChargeData(IDictionary dictionary)
         {
-            if (!setChargeInfo(3, MyShipChargeInfo.SubCannonChargeInfo, dictionary))
+            if (!setChargeInfo(CHARGE_TYPE_SUB_CANNON, MyShipChargeInfo.SubCannonChargeInfo, dictionary))
             {
                 Debug.LogWarning("SubCannonCharge setChargeInfo failed.");
             }
 
-            if (!setChargeButton(dictionary, MyShipChargeInfo.SubCannonChargeInfo, 3))
+            if (!setChargeButton(dictionary, MyShipChargeInfo.SubCannonChargeInfo, CHARGE_TYPE_SUB_CANNON))
             {
                 Debug.LogWarning("SubCannonCharge setChargeButton failed.");
             }
@@ -591,12 +591,12 @@ namespace Jalvabex.WarshipCombat
         /// <param name="dictionary">JSONダウンロードDict</param>
         private void applyShieldChargeData(IDictionary dictionary)
         {
-            if (!setChargeInfo(4, MyShipChargeInfo.ShieldChargeInfo, dictionary))
+            if (!setChargeInfo(CHARGE_TYPE_SHIELD, MyShipChargeInfo.ShieldChargeInfo, dictionary))
             {
                 Debug.LogWarning("ShieldCharge setChargeInfo failed.");
             }
 
-            if (!setChargeButton(dictionary, MyShipChargeInfo.ShieldChargeInfo, 4))
+            if (!setChargeButton(dictionary, MyShipChargeInfo.ShieldChargeInfo, CHARGE_TYPE_SHIELD))
             {
                 Debug.LogWarning("ShieldCharge setChargeButton failed.");
             }
@@ -608,12 +608,12 @@ namespace Jalvabex.WarshipCombat
         /// <param name="dictionary">JSONダウンロードDict</param>
         private void applyHpChargeData(IDictionary dictionary)
         {
-            if (!setChargeInfo(1, MyShipChargeInfo.HpChargeInfo, dictionary))
+            if (!setChargeInfo(CHARGE_TYPE_HP, MyShipChargeInfo.HpChargeInfo, dictionary))
             {
                 Debug.LogWarning("HpCharge setChargeInfo failed.");
             }
 
-            if (!setChargeButton(dictionary, MyShipChargeInfo.HpChargeInfo, 1))
+            if (!setChargeButton(dictionary, MyShipChargeInfo.HpChargeInfo, CHARGE_TYPE_HP))
             {
                 Debug.LogWarning("HpCharge setChargeButton failed.");
             }
@@ -685,11 +685,11 @@ namespace Jalvabex.WarshipCombat
             {
                 // Only the main cannon (2) has stock gauges; for every other type stock stays 0
                 // and the plain gauge shows the whole count.
-                case 1:
+                case CHARGE_TYPE_HP:
                     stockNumMax = maxHpCharge;
                     stockNum = nowHpCharge;
                     break;
-                case 2:
+                case CHARGE_TYPE_MAIN_CANNON:
                     stockNumMax = maxMainCannonCharge;
                     stockNum = nowMainCannonCharge;
                     if (chargeSettingObj.ImageBackgroundGauge == null)
@@ -739,11 +739,11 @@ namespace Jalvabex.WarshipCombat
                     }
 
                     break;
-                case 3:
+                case CHARGE_TYPE_SUB_CANNON:
                     stockNumMax = maxSubCannonCharge;
                     stockNum = nowSubCannonCharge;
                     break;
-                case 4:
+                case CHARGE_TYPE_SHIELD:
                     stockNumMax = maxShieldCharge;
                     stockNum = nowShieldCharge;
                     break;
@@ -810,28 +810,28 @@ namespace Jalvabex.WarshipCombat
 
             switch (chargeType)
             {
-                case 1:
+                case CHARGE_TYPE_HP:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_REPAIR_ENABLE_TITLE");
                     detail = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_REPAIR_SYSTEM_DOWN");
                     isCharge = isHpCharge;
                     nowNum = nowHpCharge;
                     nowMaxNum = maxHpCharge;
                     break;
-                case 2:
+                case CHARGE_TYPE_MAIN_CANNON:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_TURBO_LASER_ENABLE_TITLE");
                     detail = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_TURBO_LASER_SYSTEM_DOWN");
                     isCharge = isMainCannonCharge;
                     nowNum = nowMainCannonCharge;
                     nowMaxNum = maxMainCannonCharge;
                     break;
-                case 3:
+                case CHARGE_TYPE_SUB_CANNON:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_LASER_CANNON_ENABLE_TITLE");
                     detail = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_LASER_CANNON_SYSTEM_DOWN");
                     isCharge = isSubCannonCharge;
                     nowNum = nowSubCannonCharge;
                     nowMaxNum = maxSubCannonCharge;
                     break;
-                case 4:
+                case CHARGE_TYPE_SHIELD:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_SHIELD_ENABLE_TITLE");
                     detail = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_SHIELD_SYSTEM_DOWN");
                     isCharge = isShieldCharge;
