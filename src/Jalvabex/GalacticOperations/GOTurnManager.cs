@@ -153,7 +153,7 @@ namespace Jalvabex.GalacticOperations
 			// so the next turn cannot start mid-move.
 			yield return StartCoroutine (cardTemp.Move (pointBeforeTemp, pointTemp));
 
-			while (cardTemp.moveSequence != 0) {
+			while (cardTemp.moveSequence != MapObj<GOManager>.MoveSequence.None) {
 				yield return 0;
 			}
 
