@@ -404,7 +404,7 @@ namespace Jalvabex.Core {
                 int f = getIntValue("Force");
                 // An unset or zero stored value is mapped to enum value 1, so Force never reads as
                 // 0.
-                return (Jalvabex.Consts.Force.ForceType)(f == 0 ? 1 : f);
+                return (Jalvabex.Consts.Force.ForceType)(f == 0 ? (int)Jalvabex.Consts.Force.ForceType.Light : f);
             }
             set
             {

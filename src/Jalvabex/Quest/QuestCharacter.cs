@@ -100,7 +100,7 @@ namespace Jalvabex.Quest
         {
             get
             {
-                return (this.ForceSide == 1);
+                return (this.ForceSide == (int)Consts.Force.ForceType.Light);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Jalvabex.Quest
         {
             get
             {
-                return (this.ForceSide == 2);
+                return (this.ForceSide == (int)Consts.Force.ForceType.Dark);
             }
         }
 
