@@ -154,7 +154,7 @@ namespace LORBERIA
 			}
 			sceneBlock.contentsPrefab = null;
 
-			GameObject contents = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			GameObject contents = UnityEngine.Object.Instantiate(prefab);
 			List<Transform> children = new List<Transform>();
 			foreach (Transform child in contents.transform)
 			{
