@@ -192,8 +192,7 @@ namespace LORBERIA
 			}
 
 			m_sceneBlocks.AddRange(blocks);
-			SceneBlock start = FindStartSceneBlock(startSceneBlock);
-			StartLevel(start);
+			StartLevel(FindStartSceneBlock(startSceneBlock));
 			return true;
 		}
 
