@@ -312,12 +312,10 @@ namespace Jalvabex.GalacticOperations
         public void UpdateCommunicate(Dictionary<string, string> wwwDic)
         {
             IDictionary dic = mapManager.GOParams.VariableDic;
-            // The keys are checked in the reply and read from the reply.
             if (wwwDic.ContainsKey("p" + Index + "_name"))
             {
                 Name = wwwDic["p" + Index + "_name"].ToString();
             }
-            // Looks for "_life" and reads "_life" from the reply.
             if (wwwDic.ContainsKey("p" + Index + "_life"))
             {
                 hp = Convert.ToInt32(wwwDic["p" + Index + "_life"].ToString());

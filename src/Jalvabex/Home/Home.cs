@@ -610,7 +610,7 @@ namespace Jalvabex.Home
                         newsTransform.localScale = Vector3.one;
                         newsTransform.localPosition = Vector3.zero;
                         newsElement.Texts[0].text = headline;
-                        // The row opens its own link (the link was read and dropped before).
+                        // The row opens its own link.
                         Button newsButton = newsElement.GetComponent<Button>();
                         if (newsButton != null)
                         {

@@ -25,7 +25,7 @@ namespace Jalvabex.Opening
         {
             animator = GetComponent<Animator>();
             onAnimationEnd = GetComponent<EventHandler>();
-            // The splash's end hands on to the title (the Opening scene), as the prefab's listener did.
+            // The splash's end hands on to the title (the Opening scene).
             onAnimationEnd.OnEvent.AddListener(() => Controller.LoadScene("Opening"));
             // Held off until Start, so the animation does not begin before Start has run.
             animator.enabled = false;
