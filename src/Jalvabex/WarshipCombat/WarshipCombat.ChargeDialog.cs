@@ -110,7 +110,7 @@ namespace Jalvabex.WarshipCombat
             {
                 description = detail;
             }
-            else if (chargeType == (int)CHARGE_TYPE.MAIN_CANNON && isMainCannonFireCoolDown)
+            else if (chargeType == CHARGE_TYPE_MAIN_CANNON && isMainCannonFireCoolDown)
             {
                 description = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_TURBO_LASER_COOL_DOWN") + "\n" + string.Format(getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_TURBO_LASER_COOL_DOWN_UNTIL"), nowRestMainCannonCoolDownTurn.ToString());
             }
@@ -175,7 +175,7 @@ namespace Jalvabex.WarshipCombat
             int restNum;
             switch (chargeType)
             {
-                case (int)CHARGE_TYPE.HP:
+                case CHARGE_TYPE_HP:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_REPAIR_ENABLE_TITLE");
                     systemName = getLang("GUILD_CAMEL_SHIP_HP");
                     description = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_REPAIR_ENABLE");
@@ -184,7 +184,7 @@ namespace Jalvabex.WarshipCombat
                     maxNum = maxHpCharge;
                     restNum = nowRestHpCharge;
                     break;
-                case (int)CHARGE_TYPE.MAIN_CANNON:
+                case CHARGE_TYPE_MAIN_CANNON:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_TURBO_LASER_ENABLE_TITLE");
                     systemName = getLang("GUILD_CAMEL_SHIP_MAIN_CANNON");
                     description = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_TURBO_LASER_ENABLE");
@@ -193,7 +193,7 @@ namespace Jalvabex.WarshipCombat
                     maxNum = maxMainCannonCharge;
                     restNum = nowRestMainCannonCharge;
                     break;
-                case (int)CHARGE_TYPE.SUB_CANNON:
+                case CHARGE_TYPE_SUB_CANNON:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_LASER_CANNON_ENABLE_TITLE");
                     systemName = getLang("GUILD_CAMEL_SHIP_SUB_CANNON");
                     description = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_LASER_CANNON_ENABLE");
@@ -202,7 +202,7 @@ namespace Jalvabex.WarshipCombat
                     maxNum = maxSubCannonCharge;
                     restNum = nowRestSubCannonCharge;
                     break;
-                case (int)CHARGE_TYPE.SHIELD:
+                case CHARGE_TYPE_SHIELD:
                     title = getLang("GUILD_WARSHIP_BATTLE_CAPS_CHARGE_DIALOG_SHIELD_ENABLE_TITLE");
                     systemName = getLang("GUILD_CAMEL_SHIP_SHIELD");
                     description = getLang("GUILD_WARSHIP_BATTLE_TXT_CHARGE_DIALOG_SHIELD_ENABLE");
@@ -389,7 +389,7 @@ namespace Jalvabex.WarshipCombat
         /// </summary>
         private int getChargeStock(int chargeType, int num)
         {
-            if (chargeType != (int)CHARGE_TYPE.MAIN_CANNON || num <= 0)
+            if (chargeType != CHARGE_TYPE_MAIN_CANNON || num <= 0)
             {
                 return 0;
             }
