@@ -203,9 +203,9 @@ public class AssetBundleUnpacker : MonoBehaviour
                         TextAsset sound = (TextAsset)bundle.Load(pair[0], typeof(TextAsset));
                         if (sound != null && path != null)
                         {
-                            // Unlike the async path, names are written as listed with no "_" to
-                            // "." conversion.
-                            File.WriteAllBytes(path + pair[0] + "." + pair[1], sound.bytes);
+                            // A leading "_" becomes "." in the written file name, as in the async path.
+                            string fileName = pair[0].StartsWith("_") ? "." + pair[0].Substring(1) : pair[0];
+                            File.WriteAllBytes(path + fileName + "." + pair[1], sound.bytes);
                         }
                     }
                 }

@@ -204,9 +204,9 @@ namespace JALVABEX.AssetBundle
 				if( bundle.Contains(pair[0]) ) {
 					TextAsset data = (TextAsset)bundle.Load( pair[0], typeof(TextAsset) );
 					if( data!=null  && path!=null) {
-						// Unlike the async path, the synchronous unpack writes the name without
-						// the "_" to "." conversion.
-						string filePath = path + pair[0] + "." + pair[1];
+						// '_'を'.'へ変換
+						string fileName = pair[0].StartsWith("_") ? "." + pair[0].Substring(1) : pair[0];
+						string filePath = path + fileName + "." + pair[1];
 						if (IsUnderSavePath(path, filePath)) {
 							System.IO.File.WriteAllBytes( filePath, data.bytes);
 						} else {
