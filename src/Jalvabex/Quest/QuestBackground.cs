@@ -92,13 +92,10 @@ namespace Jalvabex.Quest
 		void Awake()
 		{
 			// A second QuestBackground destroys the GameObject of the one already registered and
-			// does not register itself, so the static field keeps pointing to the destroyed
-			// instance.
+			// registers itself in its place.
 			if( instance != null )
 			{
 				Destroy( instance.gameObject );
-
-				return;
 			}
 
 			instance = this;
