@@ -40,7 +40,7 @@ namespace Jalvabex.Quest
 		#region Public
 		/// <summary>
 		/// Reads the static instance without a null check, so a QuestBackground must have run Awake
-		/// before this is called. A bundled planet texture is used unless a download is forced;
+		/// before this is called. A set planet's bundled texture is used unless a download is forced;
 		/// otherwise the Path URL is fetched, and a failed fetch or unset Path falls back to
 		/// defaultTexture.
 		/// </summary>
@@ -48,7 +48,7 @@ namespace Jalvabex.Quest
 		{
             Texture texture = null;
 
-			if( Consts.Planet.TexturePath.ContainsKey( instance.planet ) && ( !instance.ForceDownload ) )
+			if( Consts.Planet.TexturePath.ContainsKey( instance.planet ) && ( instance.planet != Consts.Planet.PlanetType.Undefined ) && ( !instance.ForceDownload ) )
 			{
 				// プラネット指定
 				texture = Resources.Load<Texture>( Consts.Planet.TexturePath[instance.planet] );
