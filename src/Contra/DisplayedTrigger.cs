@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Contra {
   /// <summary>
-  /// Latches true the first time the owning Camera's position falls inside the game camera rect.
+  /// Latches true the first time this object's position falls inside the game camera rect.
   /// </summary>
   public class DisplayedTrigger : UnitEventAttribute {
     private bool m_isTrigged;
@@ -19,8 +19,8 @@ namespace Contra {
 	return;
       }
 
-      // Requires a Camera component on this same object.
-      m_isTrigged = GetGameCameraRect().Contains(GetComponent<Camera>().transform.position);
+      // Tests this object's own position.
+      m_isTrigged = GetGameCameraRect().Contains(transform.position);
     }
 
     override public bool CheckStart()
