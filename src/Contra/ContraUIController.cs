@@ -96,10 +96,10 @@ public class ContraUIController : LORBERIA.UIController
 	// スコアを設定。
 	public void						SetScore(int score)
 	{
-		// m_scoreNumber is never updated here, so this only skips redraws while the requested
-		// score is 0.
+		// Redraws only when the score differs from the one shown last.
 		if(score != m_scoreNumber)
 		{
+			m_scoreNumber = score;
 			// Groups thousands, e.g. 12345 becomes "12,345"; the comma must be in SCORE_CHARMAP or
 			// that slot is hidden.
 			string scoreText = string.Format("{0:#,0}", score);
