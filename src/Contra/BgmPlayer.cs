@@ -80,6 +80,12 @@ namespace Contra
 
         public void StartBGM(string label, int fadeInTime)
         {
+            // A playing track of another label is stopped under its own label first, so the new
+            // track starts even when continue play is on.
+            if (m_isPlaying && label != GetMainSound())
+            {
+                StopSound();
+            }
             // The label is set before playing, so the new track is the one that starts.
             SetMainSound(label);
             PlaySound(fadeInTime);

@@ -195,6 +195,11 @@ namespace Contra
 			m_mainSoundData.label = label;
 		}
 
+		public string GetMainSound()
+		{
+			return m_mainSoundData.label;
+		}
+
 		protected override void Construct(ContraType.UNIT_TYPE type)
 		{
 			if (type == ContraType.UNIT_TYPE.NONE)
