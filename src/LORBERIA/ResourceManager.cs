@@ -634,7 +634,8 @@ public class ResourceManager : SystemBase
   public void Clear()
   {
     // Downloads are cancelled first. Unload(true) then also destroys objects already loaded from
-    // each bundle. Map and cache entries are kept.
+    // each bundle, so the bundle infos are reset to not downloaded and the cache is emptied. Map
+    // entries are kept.
     PrepareDownload();
 
     foreach (KeyValuePair<string, AssetBundleInfo> pair in m_assetBundleMap)
@@ -644,8 +645,12 @@ public class ResourceManager : SystemBase
       if (info.assetBundle != null)
       {
         info.assetBundle.Unload(true);
+        info.assetBundle = null;
+        info.isDone = false;
       }
     }
+
+    m_assetCache.Clear();
   }
 
   private void StartDownload(AssetBundleInfo info)
