@@ -561,8 +561,9 @@ namespace Jalvabex.GalacticOperations
         /// </summary>
         public override void Disappear()
         {
-            // UpdateHp(0) also starts a Death sequence, which runs alongside the Hide sequence
-            // below.
+            // Marked as dying first, so UpdateHp(0) starts no Death sequence and only the Hide
+            // sequence below removes the piece and ends the turn.
+            isDying = true;
             UpdateHp(0);
 
             obj.transform.FindChild("Action").gameObject.SetActive(false);
