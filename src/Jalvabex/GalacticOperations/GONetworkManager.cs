@@ -255,9 +255,6 @@ namespace Jalvabex.GalacticOperations
 			postMethods[Core.NetworkManager.Status.Finished] = (UnityEngine.WWW www) =>
 			{
 				Debug.Log("map status Finished");
-				// Cleared as soon as any reply arrives, even an error one, so a retry sends no
-				// attack fields.
-				attackPattern = AttackPattern.None;
 				var message = "";
 				if (isError(www, ref message))
 				{
@@ -287,6 +284,9 @@ namespace Jalvabex.GalacticOperations
 					);
 					return;
 				}
+				// Cleared only once a good reply arrives, so a retry after an error sends the
+				// attack again.
+				attackPattern = AttackPattern.None;
 				var deserializedData = GetWwwDic(www);
 
 				//OPリカバリー(ｽﾃﾙｽｵﾌ→再ビルドの場合)判定
