@@ -121,6 +121,8 @@ namespace Jalvabex.Map
             if (param.isMoveStop)
             {
                 moveSequence = MapObj<QuestMapManager>.MoveSequence.None;
+                // An encounter met at an earlier stop is over once the player stops again.
+                isIgnoreEvent = false;
 
                 // Tiles are keyed as "x_y"; for example, point (3,5) looks up "3_5".
                 MapPiece<QuestMapManager> currentPiece = mapManager.QuestMap.MapPieceDic[point.x + "_" + point.y];
@@ -145,8 +147,8 @@ namespace Jalvabex.Map
                             isNeedCommunication = true;
                             isContact = true;
                             isEvent = true;
-                            // Blocks UpdateEvent's goal handling until the battle flow clears the
-                            // flag.
+                            // Blocks UpdateEvent's goal handling until the player's next stop
+                            // clears the flag.
                             isIgnoreEvent = true;
                             QuestMapBoss boss = (QuestMapBoss)currentMapObj;
                             boss.EncountPlayer();
