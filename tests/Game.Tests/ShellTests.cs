@@ -366,6 +366,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NewsListLeftForTheOtherTabWhileItLoadsStillComes()
+		{
+			if (Isolated()) return;
+			SignUp();
+			Press("_Header/_ButtonMenuGlobal");
+			lock (requests) requests.Clear();
+			Assert.Null(Commands.Press("ButtonWrapper/ButtonAdmin"));
+			// The News tab and back before the list has come: the list still comes.
+			Assert.True(RunUntil(() => Requested("/api/news/getNewsJson")));
+			Assert.Null(Commands.Press("GlobalNews(Clone)/toggleNews"));
+			Press("GlobalNews(Clone)/toggleAdmin");
+			Assert.True(RunUntil(() => TextAt("GlobalNews(Clone)/Admin/elementParent/newsElement(Clone)/textTitle") == "Welcome, pilot"));
+			Assert.False(Active("Admin/gameObjectSpinner"));
+		}
+
+		[Fact]
 		public void PlayerUpdatesThatFailToLoadGoHome()
 		{
 			if (Isolated()) return;

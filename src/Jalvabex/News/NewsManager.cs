@@ -456,8 +456,8 @@ namespace Jalvabex.News
 
         void OnEnable()
 		{
-            // Unity stops a component's coroutines when it is disabled, so the saved handles are
-            // cleared on re-enable to let them restart.
+            // Unity stops a component's coroutines when it is disabled, so the scroll's handle is
+            // cleared on re-enable to let Update restart it, and a fetch cut off mid-way resumes.
             if (moveTextWorker != null)
             {
                 StopCoroutine(moveTextWorker);
@@ -467,7 +467,7 @@ namespace Jalvabex.News
             if (getJsonWorker != null)
             {
                 StopCoroutine(getJsonWorker);
-                getJsonWorker = null;
+                StartCoroutine(getJsonWorker);
             }
 		}
 
